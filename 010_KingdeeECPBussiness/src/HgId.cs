@@ -1,0 +1,4 @@
+internal class HgId {
+    public const string Id = "";
+    public const string Revision = "";
+}

@@ -1,0 +1,6 @@
+internal class HgId
+{
+	public const string Id = "";
+
+	public const string Revision = "";
+}

@@ -1,0 +1,42 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+
+
+// 程序集的一般信息由以下特性集控制。
+// 更改这些特性值可修改与程序集关联的信息。
+[assembly: AssemblyTitle("Kingdee.ECP.DataDispatcher")]
+[assembly: AssemblyDescription("")]
+[assembly: AssemblyConfiguration("")]
+[assembly: AssemblyCompany("")]
+[assembly: AssemblyProduct("Kingdee.ECP.DataDispatcher")]
+[assembly: AssemblyCopyright("Copyright ©  2015")]
+[assembly: AssemblyTrademark("")]
+[assembly: AssemblyCulture("")]
+
+// 将 ComVisible 设置为 false 使此程序集中的类型
+// 对 COM 组件不可见。如果需要从 COM 访问此程序集中的类型，
+// 则将该类型上的 ComVisible 特性设置为 true。
+[assembly: ComVisible(false)]
+
+// 如果此项目向 COM 公开，则下列 GUID 用于类型库的 ID
+[assembly: Guid("0C23FD65-F234-436b-A39E-63422B0E7336")]
+
+// 程序集的版本信息由下面四个值组成:
+// 
+//      主版本
+//      次版本
+//      内部版本号
+//      修订号
+//
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: AssemblyFileVersion("1.0.0.0")]
+
+#pragma warning disable 1591
+
+internal static class LibraryInfo
+{
+    public const string Guid = "7fa08eac-2b3e-4f91-b249-521e168b338e";
+    public const string Title = "Kingdee.ECP.DataDispatcher";
+}

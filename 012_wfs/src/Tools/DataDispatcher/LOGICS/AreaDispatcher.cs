@@ -1,0 +1,8 @@
+using Kingdee.ECP.Model;
+
+namespace Kingdee.ECP.DataDispatcher
+{
+    public class AreaDispatcher
+    {
+    }
+}

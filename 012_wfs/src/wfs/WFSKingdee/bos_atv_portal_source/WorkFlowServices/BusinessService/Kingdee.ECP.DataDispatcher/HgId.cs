@@ -1,0 +1,5 @@
+internal class HgId
+{
+    public const string Id = "";
+    public const string Revision = "";
+}

@@ -1,0 +1,36 @@
+using Kingdee.ECP.Model;
+using System;
+using System.Text;
+
+namespace Kingdee.ECP.KException
+{
+    /// <summary>
+    /// 流程中断异常(可预期的异常)
+    /// </summary>
+    public class DetailLogException : Exception
+    {
+        private DetailLogException() { }
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        /// <param name="strException"></param>
+        public DetailLogException(string strException)
+        {
+            KLogInfo logInfo = new KLogInfo();
+            logInfo.Desc = (TargetSite != null ? TargetSite.Name : string.Empty) + " 发现预期外的异常： "+strException;
+            logInfo.CreateTime = DateTime.Now;
+        }
+
+        public DetailLogException(KLogInfo log)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append("原因 ：").Append(this.Message).AppendLine();
+            sb.Append("位置 ：").Append(this.TargetSite != null ? this.TargetSite.Name : string.Empty).AppendLine();
+            sb.Append("堆栈 ：").Append(this.StackTrace).AppendLine();
+
+            log.Desc = sb.ToString();
+            log.CreateTime = DateTime.Now;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Kingdee.ECP.ILogger;
+using Kingdee.ECP.LogFactory;
+
+namespace Kingdee.ECP.KOSDKFacade
+{
+    internal class LogProxy
+    {
+        private static ILogger logger=null;
+        public static ILogger Logger()
+        {
+            if(logger==null)
+            {
+                logger=LogManager.GetLogger();
+            }
+            return logger;
+        }
+    }
+}

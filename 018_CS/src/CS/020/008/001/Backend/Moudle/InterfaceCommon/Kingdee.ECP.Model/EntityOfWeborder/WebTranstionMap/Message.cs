@@ -1,0 +1,11 @@
+namespace Kingdee.ECP.Model
+{
+    public class Message
+    {
+        public Message()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Kingdee.UploadOrderStatus
+{
+    public static class Globals
+    {
+        public static string PropsString
+        {
+            get;
+            set;
+        }
+    }
+}
