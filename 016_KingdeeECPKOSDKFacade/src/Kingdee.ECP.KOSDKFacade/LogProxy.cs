@@ -5,8 +5,8 @@ namespace Kingdee.ECP.KOSDKFacade
 {
     internal class LogProxy
     {
-        private static ILogger logger=null;
-        public static ILogger Logger()
+        private static ILogger.ILogger logger=null;
+        public static ILogger.ILogger Logger()
         {
             if(logger==null)
             {

@@ -28,6 +28,15 @@ namespace Kingdee.ECP.Model
         /// 任务被取消
         /// </summary>
         Cancel = 4,
+        EXCUTING = 1,
+        FINSHED = 2,
+        CANCAL = 4,
+        /// <summary>
+        /// 已请求取消，任务心跳时停止
+        /// </summary>
+        Canceling = 3,
+        StopUpload = 3,
+        Stopped = 3,
 
     }
     /// <summary>
