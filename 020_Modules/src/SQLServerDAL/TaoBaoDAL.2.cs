@@ -213,14 +213,6 @@ namespace Kingdee.ECP.SQLServerDAL
         }
         #endregion
 
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(object value)
-        {
-            return value == null ? string.Empty : value.ToString().Replace("'", "''");
-        }
-
         ///<summary>
         /// 获取商品条码
         /// </summary>

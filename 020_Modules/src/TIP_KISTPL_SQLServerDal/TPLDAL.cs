@@ -175,14 +175,6 @@ namespace Kingdee.ECP.SQLServerDAL
         }
 
         /// <summary>
-        /// 把值中的单引号转义，以便放入SQL字符串
-        /// </summary>
-        private static String EscapeSql(Object value)
-        {
-            return value == null ? null : value.ToString().Replace("'", "''");
-        }
-
-        /// <summary>
         /// 获取更新海外仓sql
         /// </summary>
         /// <param name="tpl"></param>

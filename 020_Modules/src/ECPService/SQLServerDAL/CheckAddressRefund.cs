@@ -8,7 +8,7 @@ using Kingdee.ECP.Model;                // WebShopInfo
 using System.Data;                      // DataTable
 using System.Text;
 using Kingdee.ECP.ILogger;
-using DownLoadDAL;
+using static Kingdee.ECP.SQLServerDAL.DownLoadDAL;
 using Kingdee.ECP.KISOpAdapter;
 #endregion
 

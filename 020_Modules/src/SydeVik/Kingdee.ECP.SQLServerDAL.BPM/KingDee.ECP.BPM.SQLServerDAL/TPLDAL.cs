@@ -7,7 +7,7 @@ using Kingdee.Utilities.COM;
 
 namespace Kingdee.ECP.SQLServerDAL
 {
-    public class TPLDAL
+    public partial class TPLDAL
     {
 		/*
 		 *方法功 能 说 明:获取新的单据ID

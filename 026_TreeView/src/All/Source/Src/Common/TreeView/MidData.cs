@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 
 namespace Kingdee.SyncStock.Common
 {
-    public class MidData
+    public partial class MidData
     {
         private static SqlConnection con;
         public static string strConnection;

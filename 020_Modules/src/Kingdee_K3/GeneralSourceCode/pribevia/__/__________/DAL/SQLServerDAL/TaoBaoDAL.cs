@@ -18,7 +18,7 @@ using Kingdee.ECP.KException;
 
 namespace Kingdee.ECP.SQLServerDAL
 {
-    public class TaoBaoDAL
+    public partial class TaoBaoDAL
     {
         private static string EscapeSqlLiteral(object value)
         {
