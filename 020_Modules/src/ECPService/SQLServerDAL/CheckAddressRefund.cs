@@ -10,6 +10,7 @@ using System.Text;
 using Kingdee.ECP.ILogger;
 using DownLoadDAL;
 using Kingdee.ECP.KISOpAdapter;
+using Trade = Kingdee.ECP.Model.Trade;
 #endregion
 
 namespace Kingdee.ECP.SQLServerDAL

@@ -14,6 +14,7 @@ using Kingdee.ECP.ILogger;
 using Kingdee.ECP.LogFactory;
 using Kingdee.Order100.SDK.Model;
 using Kingdee.Order100.SDK;
+using Trade = Kingdee.ECP.Model.Trade;
 
 namespace Kingdee.ECP.Bussiness.TradeBLL
 {

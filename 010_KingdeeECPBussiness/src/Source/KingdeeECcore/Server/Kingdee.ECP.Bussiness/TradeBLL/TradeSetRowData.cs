@@ -15,6 +15,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using TimeoutException = Kingdee.ECP.Resources.TimeoutException;
 using Kingdee.ECP.SDKInterface;
+using Trade = Kingdee.ECP.Model.Trade;
 
 namespace Kingdee.ECP.Bussiness.TradeBLL
 {

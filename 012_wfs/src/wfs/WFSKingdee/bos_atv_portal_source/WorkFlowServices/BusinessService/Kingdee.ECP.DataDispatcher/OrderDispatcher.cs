@@ -12,6 +12,7 @@ using Kingdee.ECP.SQLServerDAL;
 using Kingdee.ECP.Resources;
 using Kingdee.ECP.ILogger;
 using Kingdee.Order100.SDK;
+using Trade = Kingdee.ECP.Model.Trade;
 
 namespace Kingdee.ECP.DataDispatcher
 {

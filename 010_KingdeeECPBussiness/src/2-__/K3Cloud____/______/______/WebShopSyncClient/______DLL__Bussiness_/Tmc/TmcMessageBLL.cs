@@ -12,6 +12,7 @@ using Kingdee.ECP.KODataConverter;
 using Kingdee.Order100.SDK.Response;
 using Kingdee.Order100.SDK.Model;
 using Kingdee.Order100.SDK.Request;
+using Message = Top.Tmc.Message;
 
 namespace Kingdee.ECP.Bussiness.Tmc
 {

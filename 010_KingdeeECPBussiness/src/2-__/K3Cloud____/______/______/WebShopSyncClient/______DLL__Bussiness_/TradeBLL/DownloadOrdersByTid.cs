@@ -9,6 +9,7 @@ using Kingdee.Order100.SDK.Response;
 using Kingdee.ECP.SDKInterface;
 using Kingdee.ECP.SQLServerDAL;
 using Kingdee.ECP.ILogger;
+using Trade = Kingdee.ECP.Model.Trade;
 
 namespace Kingdee.ECP.Bussiness.TradeBLL
 {
