@@ -1,5 +1,8 @@
 // Stand-in for the Kingdee Order100 client SDK (Kingdee.Order100.SDK): the client, request and response bases.
-// Written from the callers in 010/012/015/016/020; every request is a signed form POST to the URL the caller gives.
+// Written from the callers in 010/012/015/016/020. Wire: POST <the caller's URL>, application/x-www-form-urlencoded UTF-8
+// (multipart/form-data when a FileItem is set), fields: method (GetApiName), app_key, session, toid, timestamp
+// (yyyy-MM-dd HH:mm:ss), format (xml by default | json), v=2.0, sign_method=md5, the request's properties, the
+// AddOtherParameter pairs, sign (KisUtils.SignRequest with the app secret, both ends). Answers: see ResponseReader.
 using System;
 using System.Collections.Generic;
 using System.Linq;
