@@ -139,3 +139,4 @@ namespace Kingdee.ECP.Utility { internal class NamespaceHolder { } }
 namespace Kingdee.ECP.Exceptiones { internal class NamespaceHolder { } }
 namespace Kingdee.ECP.SQLServerDAL.LogFactory { internal class NamespaceHolder { } }
 namespace Kingdee.ECP.KException { public class ResourceMessage { } }
+namespace Kingdee.ECP.SQLServerDBUtility { internal class NamespaceHolder { } }
