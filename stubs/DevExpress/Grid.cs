@@ -571,7 +571,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             var t = Table;
             if (t == null || syncPending) return;
-            if (!t.IsHandleCreated) { Sync(); return; }
+            if (!t.IsHandleCreated) return;
             syncPending = true;
             t.BeginInvoke((Action)(() => { syncPending = false; Sync(); }));
         }
@@ -594,7 +594,8 @@ namespace DevExpress.XtraGrid.Views.Grid
                 if (Appearance.Row.Font != null) t.DefaultCellStyle.Font = Appearance.Row.Font;
                 if (!Appearance.EvenRow.BackColor.IsEmpty) t.AlternatingRowsDefaultCellStyle.BackColor = Appearance.EvenRow.BackColor;
                 if (columnsDirty) BuildColumns(t);
-                if (t.RowCount != rows.Count) { t.RowCount = 0; t.RowCount = rows.Count; }
+                int count = t.ColumnCount > 0 ? rows.Count : 0;
+                if (t.RowCount != count) { t.RowCount = 0; t.RowCount = count; }
                 t.Invalidate();
                 if (Valid(focused) && t.ColumnCount > 0 && (t.CurrentCell == null || t.CurrentCell.RowIndex != focused)) FocusedRowHandle = focused;
             }
@@ -811,8 +812,30 @@ namespace DevExpress.XtraGrid.Views.Grid
     }
 
     /// <summary>A grid cell edited through the editor of its (per-cell) repository item.</summary>
-    class RepoCell : DataGridViewTextBoxCell
+    class RepoCell : DataGridViewCell
     {
+        public override Type FormattedValueType { get { return typeof(string); } }
+        public override Type ValueType { get { return typeof(object); } }
+
+        public override bool KeyEntersEditMode(KeyEventArgs e)
+        {
+            return !e.Control && !e.Alt && (e.KeyCode >= Keys.A && e.KeyCode <= Keys.Z || e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9
+                || e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.Divide || e.KeyCode >= Keys.OemSemicolon || e.KeyCode == Keys.Space);
+        }
+
+        protected override void Paint(Graphics g, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates state,
+            object value, object formattedValue, string errorText, DataGridViewCellStyle style, DataGridViewAdvancedBorderStyle border, DataGridViewPaintParts parts)
+        {
+            bool selected = (state & DataGridViewElementStates.Selected) != 0;
+            using (var b = new SolidBrush(selected ? style.SelectionBackColor : style.BackColor)) g.FillRectangle(b, cellBounds);
+            PaintBorder(g, clipBounds, cellBounds, style, border);
+            var flags = TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine;
+            var a = style.Alignment;
+            if (a == DataGridViewContentAlignment.MiddleCenter || a == DataGridViewContentAlignment.TopCenter || a == DataGridViewContentAlignment.BottomCenter) flags |= TextFormatFlags.HorizontalCenter;
+            if (a == DataGridViewContentAlignment.MiddleRight || a == DataGridViewContentAlignment.TopRight || a == DataGridViewContentAlignment.BottomRight) flags |= TextFormatFlags.Right;
+            TextRenderer.DrawText(g, Convert.ToString(formattedValue), style.Font, Rectangle.Inflate(cellBounds, -3, 0), selected ? style.SelectionForeColor : style.ForeColor, flags);
+        }
+
         GridView View { get { return DataGridView == null ? null : DataGridView.Tag as GridView; } }
         GridColumn Column { get { return DataGridView == null ? null : DataGridView.Columns[ColumnIndex].Tag as GridColumn; } }
 
