@@ -265,7 +265,6 @@ namespace DevExpress.XtraEditors
         {
             Combo.SelectedIndexChanged += (s, e) =>
             {
-                if (Showing) return;
                 UserChanged(Combo.SelectedItem ?? Combo.Text);
                 SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
             };
@@ -360,12 +359,12 @@ namespace DevExpress.XtraEditors
     {
         public CheckEdit() : base(new CheckBox(), new RepositoryItemCheckEdit())
         {
-            Box.CheckStateChanged += (s, e) =>
+            Box.CheckedChanged += (s, e) =>
             {
                 UserChanged(Box.Checked);
                 CheckedChanged?.Invoke(this, EventArgs.Empty);
-                CheckStateChanged?.Invoke(this, EventArgs.Empty);
             };
+            Box.CheckStateChanged += (s, e) => CheckStateChanged?.Invoke(this, EventArgs.Empty);
             EditValue = false;
         }
         CheckBox Box { get { return (CheckBox)Inner; } }
