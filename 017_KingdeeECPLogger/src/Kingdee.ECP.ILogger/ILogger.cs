@@ -74,15 +74,12 @@ namespace Kingdee.ECP.LogFactory
     /// </summary>
     public static class LogManager
     {
-        private static ILogger.ILogger logger;
+        private static readonly ILogger.ILogger logger = new Kingdee.ECP.Logger.DBLogger();
 
-        /// <summary>
-        /// 共用的Kingdee.ECP.Logger.DBLogger
-        /// </summary>
 
         public static ILogger.ILogger GetLogger()
         {
-            return logger ?? (logger = (ILogger.ILogger)Activator.CreateInstance(typeof(LogManager).Assembly.GetType("Kingdee.ECP.Logger.DBLogger", true)));
+            return logger;
         }
     }
 }
