@@ -241,6 +241,9 @@ namespace SqlServerStub
             foreach (var it in items)
             {
                 if (it.Count == 1 && (it[0].K == 'W' || it[0].K == 'P') && Bounds.Contains(it[0].T)) { flush(); r.Add(it[0]); continue; }
+                bool alias = it.Count == 1 && (it[0].K == 'W' || it[0].K == 'Q') && seg.Count > 0 && !seg[^1][^1].Is(".")
+                    && (seg[^1].Count > 1 || "WQSNVB".Contains(seg[^1][0].K) || seg[^1][0].Is(")"));
+                if (alias) { flush(); r.Add(it[0]); continue; }   // "expr alias" without AS
                 seg.Add(it);
             }
             flush();

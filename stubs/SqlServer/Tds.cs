@@ -148,6 +148,7 @@ namespace SqlServerStub
         public void ErrorToken(int number, string msg, int cls = 16)
         {
             Error = true;
+            if (Environment.GetEnvironmentVariable("SQLSERVER_STUB_TRACE") == "1") Console.Error.WriteLine("-> error " + number + ": " + msg);
             if (msg.Length > 4000) msg = msg.Substring(0, 4000);
             Sized(0xAA, () => { U32(number); U8(1); U8(cls); UsVar(msg); BVar("SqlServerStub"); BVar(""); U32(1); });
         }
@@ -159,15 +160,13 @@ namespace SqlServerStub
                 case 'i': U8(0x26); U8(c.Size); break;
                 case 'b': U8(0x68); U8(1); break;
                 case 'f': U8(0x6D); U8(c.Size == 4 ? 4 : 8); break;
-                case 'm': U8(0x6A); U8(DecBytes(c.Prec) + 1); U8(c.Prec); U8(c.Scale); break;
+                case 'm': U8(0x6A); U8(17); U8(c.Prec); U8(c.Scale); break;
                 case 'd': U8(0x6F); U8(8); break;
                 case 'g': U8(0x24); U8(16); break;
                 case 'x': U8(0xA5); U16(c.Size < 0 ? 0xFFFF : 8000); break;
                 default: U8(0xE7); U16(c.Size < 0 ? 0xFFFF : c.Size * 2); Bytes(Col.Collation); break;
             }
         }
-
-        static int DecBytes(int prec) => prec <= 9 ? 4 : prec <= 19 ? 8 : prec <= 28 ? 12 : 16;
 
         public void ColMetadata(List<Col> cols)
         {
@@ -203,7 +202,7 @@ namespace SqlServerStub
                     if (v == null) { U8(0); break; }
                     decimal d = Math.Round(Conv.ToDecimal(v), Math.Min(c.Scale, 28));
                     var big = BigInteger.Parse(Math.Abs(d).ToString("F" + c.Scale, CultureInfo.InvariantCulture).Replace(".", ""));
-                    int n = DecBytes(c.Prec);
+                    int n = 16;   // System.Data.SqlClient writes 16 bytes whatever the precision
                     U8(n + 1);
                     U8(d < 0 ? 0 : 1);
                     var bb = big.ToByteArray();
