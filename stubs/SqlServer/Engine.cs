@@ -46,6 +46,7 @@ namespace SqlServerStub
 
         Node Stmt()
         {
+            if (p >= t.Count) throw new SqlError("Incorrect syntax near the end of the batch: a statement is missing.", 102);
             if (At("IF") || At("WHILE"))
             {
                 var n = new Node { Kind = t[p].T.ToUpperInvariant() };
