@@ -293,7 +293,7 @@ namespace SqlServerStub
                 int max = rows.Select(r => r[i] == null ? 0 : Conv.ToStr(r[i]).Length).DefaultIfEmpty(0).Max();
                 if (max > c.Size && c.Size > 0) c.Size = max > 4000 ? -1 : 4000;
             }
-            c.Name = name;
+            c.Name = decl == null && name.Contains('(') ? "" : name;   // an expression without alias has no name in SQL Server
             return c;
         }
 
@@ -308,27 +308,32 @@ namespace SqlServerStub
 
         static bool IsText(string decl) => decl != null && (decl.ToLowerInvariant().Contains("char") || decl.ToLowerInvariant().Contains("text"));
 
-        // UPDATE a SET a.x = b.y FROM t a JOIN u b ON … WHERE … → UPDATE t AS __t SET x = b.y FROM t a JOIN u b ON … WHERE (…) AND __t.rowid = a.rowid
+        // UPDATE a SET a.x = b.y FROM t a JOIN u b ON … WHERE w → UPDATE t AS __t SET x = (SELECT b.y FROM t a JOIN u b ON … WHERE (w)
+        // AND a.rowid = __t.rowid) WHERE __t.rowid IN (SELECT a.rowid FROM …): names without a table resolve in the FROM list, as in T-SQL.
         string Update(List<Tok> t)
         {
             int set = Find(t, "SET"), from = Find(t, "FROM", set), where = Find(t, "WHERE", set);
             if (set < 0) throw new SqlError("Incorrect syntax near 'UPDATE'.", 102);
             var target = Range(t, 1, set);
-            int setEnd = from > 0 ? from : where;
-            var sets = Sql.SplitTop(Range(t, set + 1, setEnd)).Select(a =>
+            var sets = Sql.SplitTop(Range(t, set + 1, from > 0 ? from : where));
+            var cols = new List<Tok>();
+            var exprs = new List<List<Tok>>();
+            foreach (var a in sets)
             {
                 int eq = a.FindIndex(x => x.Is("="));
-                int dot = a.FindLastIndex(eq, x => x.Is("."));
-                return dot >= 0 ? a.Skip(dot + 1).ToList() : a;
-            }).ToList();
-            var setToks = new List<Tok>();
-            foreach (var s in sets) { if (setToks.Count > 0) setToks.Add(new Tok('P', ",")); setToks.AddRange(s); }
+                if (eq < 1 || a[0].K == 'V') throw new SqlError("UPDATE … SET @variable = … is not supported by the stand-in");
+                cols.Add(a[eq - 1]);
+                exprs.Add(a.Skip(eq + 1).ToList());
+            }
             if (from < 0)
-                return "UPDATE " + Tr(target) + " SET " + Tr(setToks) + (where > 0 ? " " + Tr(Range(t, where, -1)) : "");
+                return "UPDATE " + Tr(target) + " SET " + string.Join(", ", cols.Select((c, i) => c + " = " + Tr(exprs[i]))) + (where > 0 ? " " + Tr(Range(t, where, -1)) : "");
             var fromToks = Range(t, from + 1, where);
             var (table, alias) = Resolve(target, fromToks);
-            return "UPDATE " + table + " AS __t SET " + Tr(setToks) + " FROM " + Tr(fromToks) + " WHERE "
-                + (where > 0 ? "(" + Tr(Range(t, where + 1, -1)) + ") AND " : "") + "__t.rowid = " + alias + ".rowid";
+            string w = where > 0 ? "(" + Tr(Range(t, where + 1, -1)) + ")" : "1=1";
+            string src = " FROM " + Tr(fromToks) + " WHERE " + w;
+            string lhs = cols.Count == 1 ? cols[0].ToString() : "(" + string.Join(", ", cols) + ")";
+            return "UPDATE " + table + " AS __t SET " + lhs + " = (SELECT " + string.Join(", ", exprs.Select(Tr)) + src + " AND " + alias + ".rowid = __t.rowid LIMIT 1)"
+                + " WHERE __t.rowid IN (SELECT " + alias + ".rowid" + src + ")";
         }
 
         // DELETE a FROM t a JOIN … WHERE … → DELETE FROM t WHERE rowid IN (SELECT a.rowid FROM t a JOIN … WHERE …)
@@ -354,6 +359,13 @@ namespace SqlServerStub
                 int k = from[i - 1].Is("AS") ? i - 2 : i - 1;
                 if (k >= 0 && (from[k].K == 'W' || from[k].K == 'Q') && !from[k].IsAny("JOIN", "FROM", "ON", "AND", "OR", "WHERE"))
                     return (from[k].ToString(), from[i].ToString());
+            }
+            for (int i = 0; i + 1 < from.Count; i++)   // UPDATE t … FROM t a JOIN …
+            {
+                if (!string.Equals(from[i].T, name.T, StringComparison.OrdinalIgnoreCase) || (i > 0 && from[i - 1].Is("."))) continue;
+                int k = from[i + 1].Is("AS") ? i + 2 : i + 1;
+                if (k < from.Count && IsName(from[k]) && !from[k].IsAny("INNER", "LEFT", "RIGHT", "JOIN", "CROSS", "FULL", "OUTER", "ON", "WHERE"))
+                    return (name.ToString(), from[k].ToString());
             }
             return (name.ToString(), name.ToString());
         }

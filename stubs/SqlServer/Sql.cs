@@ -156,7 +156,7 @@ namespace SqlServerStub
                 {
                     switch (x.T.ToUpperInvariant())
                     {
-                        case "@@IDENTITY": r.AddRange(Tokenize("last_insert_rowid()")); break;
+                        case "@@IDENTITY": r.AddRange(Tokenize("CAST(last_insert_rowid() AS REAL)")); break;   // numeric(38,0) in SQL Server
                         case "@@ROWCOUNT": r.Add(new Tok('V', "@__rowcount")); break;
                         case "@@TRANCOUNT": r.Add(new Tok('V', "@__trancount")); break;
                         case "@@DATEFIRST": r.Add(new Tok('N', "7")); break;
@@ -166,7 +166,7 @@ namespace SqlServerStub
                     }
                     continue;
                 }
-                if (x.Is("SCOPE_IDENTITY") && i + 2 < t.Count && t[i + 1].Is("(")) { r.AddRange(Tokenize("last_insert_rowid()")); i += 2; continue; }
+                if (x.Is("SCOPE_IDENTITY") && i + 2 < t.Count && t[i + 1].Is("(")) { r.AddRange(Tokenize("CAST(last_insert_rowid() AS REAL)")); i += 2; continue; }
                 r.Add(x);
             }
             return r;
