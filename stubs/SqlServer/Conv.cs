@@ -24,6 +24,7 @@ namespace SqlServerStub
                 case string s:
                     s = s.Trim();
                     if (long.TryParse(s, NumberStyles.Integer, Inv, out var r)) return r;
+                    if (bool.TryParse(s, out var tf)) return tf ? 1 : 0;
                     if (decimal.TryParse(s, NumberStyles.Float, Inv, out var dm)) return (long)Math.Truncate(dm);
                     throw new FormatException("Conversion failed when converting the varchar value '" + s + "' to data type int.");
             }

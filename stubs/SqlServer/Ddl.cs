@@ -51,6 +51,7 @@ namespace SqlServerStub
                             outDefs.Add(ColumnDef(d, false));
                         }
                         Db.Exec("CREATE " + (name.T.StartsWith("#") ? "TEMP " : "") + "TABLE " + name + " (" + string.Join(", ", outDefs) + ")");
+                        DateTriggers(name);
                         break;
                     }
                 case "INDEX":
@@ -91,6 +92,24 @@ namespace SqlServerStub
                 default: throw new SqlError("CREATE " + what + " is not supported by the stand-in");
             }
             Done(0, 0, false);
+        }
+
+        // Triggers that write datetime values in one form (yyyy-MM-dd HH:mm:ss.fff), so that they compare as text.
+        public void DateTriggers(Tok table)
+        {
+            bool temp = table.T.StartsWith("#");
+            var cols = Db.Run("SELECT name, type FROM pragma_table_info(@t, " + (temp ? "'temp'" : "'main'") + ") WHERE lower(type) LIKE '%date%'",
+                new Dictionary<string, object> { ["@t"] = table.T }, out _);
+            foreach (var k in new[] { "i", "u" })
+            {
+                var trig = new Tok('Q', table.T + "__dates_" + k);
+                Db.Exec("DROP TRIGGER IF EXISTS " + (temp ? "temp." : "") + trig);
+                if (cols.Count == 0) continue;
+                var names = cols.Select(r => new Tok('Q', (string)r[0]).ToString()).ToList();
+                string sets = string.Join(", ", cols.Select((r, i) => names[i] + " = tsql_convert('" + r[1] + "', " + names[i] + ", -1)"));
+                Db.Exec("CREATE " + (temp ? "TEMP " : "") + "TRIGGER " + trig + " AFTER " + (k == "i" ? "INSERT" : "UPDATE OF " + string.Join(", ", names))
+                    + " ON " + table + " BEGIN UPDATE " + table + " SET " + sets + " WHERE rowid = NEW.rowid; END");
+            }
         }
 
         // One column definition of CREATE TABLE / ALTER TABLE ADD, for SQLite.
@@ -149,6 +168,7 @@ namespace SqlServerStub
             if (t.Count > 4 && t[3].Is("ADD") && !t[4].IsAny("CONSTRAINT", "PRIMARY", "UNIQUE", "FOREIGN", "CHECK", "DEFAULT"))
                 foreach (var d in Sql.SplitTop(t.Skip(4).ToList()))
                     Db.Exec("ALTER TABLE " + table + " ADD COLUMN " + ColumnDef(d[0].Is("COLUMN") ? d.Skip(1).ToList() : d, true));
+            if (t.Count > 4 && t[3].Is("ADD")) DateTriggers(table);
             else if (t.Count > 4 && t[3].Is("DROP") && t[4].Is("COLUMN"))
                 foreach (var d in Sql.SplitTop(t.Skip(5).ToList()))
                     Db.Exec("ALTER TABLE " + table + " DROP COLUMN " + d[0]);
@@ -254,9 +274,10 @@ namespace SqlServerStub
                 Assign(c, p.Name, a != null ? (Conv.ToDb(a.Value) is DBNull ? null : Conv.ToDb(a.Value)) : Eval(p.Default, c));
             }
             int saved = DoneToken;
+            bool noCount = NoCount;
             DoneToken = 0xFF;
             try { Batch(Conv.ToStr(rows[0][1]), c); }
-            finally { DoneToken = saved; }
+            finally { DoneToken = saved; NoCount = noCount; }   // SET NOCOUNT in a procedure ends with it
             foreach (var a in args.Where(x => x.Out))
             {
                 var p = a.Name != null ? proc.FirstOrDefault(x => x.Name.Equals(a.Name, StringComparison.OrdinalIgnoreCase)) : proc[args.IndexOf(a)];

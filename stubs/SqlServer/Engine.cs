@@ -268,8 +268,10 @@ namespace SqlServerStub
             var rows = Db.Run(sql, c.Vars, out var cols, this, FmtOnly);
             var meta = new List<Col>();
             for (int i = 0; i < cols.Count; i++) meta.Add(ColType(cols[i].Name, cols[i].Decl, rows, i));
-            W.ColMetadata(meta);
-            foreach (var r in rows) W.Row(meta, r);
+            var tw = new TdsWriter();   // a value that does not convert must not leave half a row in the answer
+            tw.ColMetadata(meta);
+            foreach (var r in rows) tw.Row(meta, r);
+            W.Bytes(tw.Ms.ToArray());
             c.Vars["@__rowcount"] = (long)rows.Count;
             Done(0xC1, rows.Count, true);
         }
@@ -303,6 +305,7 @@ namespace SqlServerStub
             string table = name.ToString();
             var defs = cols.Select((x, i) => "\"" + (x.Name == "" ? "col" + i : x.Name) + "\" " + (x.Decl ?? "") + (IsText(x.Decl) ? " COLLATE NOCASE" : ""));
             Db.Run("CREATE " + (name.T.StartsWith("#") ? "TEMP " : "") + "TABLE " + table + " (" + string.Join(", ", defs) + ")", c.Vars, out _, this);
+            DateTriggers(name);
             Dml("INSERT INTO " + table + " " + selectSql, 0xC3, c);
         }
 

@@ -69,6 +69,10 @@ namespace SqlServerStub
                 catch (Exception ex)
                 {
                     Console.Error.WriteLine(file + ", batch " + n + ": " + ex.Message);
+                    e.Db.Dispose();
+                    Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+                    foreach (var f in Directory.GetFiles(Db.Dir, "*.db*"))   // a database the scripts did not finish is made again next start
+                        if (!existed.Contains(Path.GetFullPath(f).Replace(".db-wal", ".db").Replace(".db-shm", ".db"))) File.Delete(f);
                     return false;
                 }
             }
