@@ -324,7 +324,8 @@ namespace SqlServerStub
             foreach (var a in sets)
             {
                 int eq = a.FindIndex(x => x.Is("="));
-                if (eq < 1 || a[0].K == 'V') throw new SqlError("UPDATE … SET @variable = … is not supported by the stand-in");
+                if (eq < 1) throw new SqlError("Incorrect syntax near 'SET'.", 102);
+                if (a[0].K == 'V') throw new SqlError("UPDATE … SET @variable = … is not supported by the stand-in");
                 cols.Add(a[eq - 1]);
                 exprs.Add(a.Skip(eq + 1).ToList());
             }
