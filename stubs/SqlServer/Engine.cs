@@ -414,7 +414,7 @@ namespace SqlServerStub
 
         public void Begin()
         {
-            if (TranCount++ == 0) Db.Exec("BEGIN");
+            if (TranCount++ == 0) Db.Exec("BEGIN IMMEDIATE");   // one writer at a time; readers go on (WAL)
             W.EnvBytes(8, BitConverter.GetBytes((long)TranCount), Array.Empty<byte>());
         }
 

@@ -182,7 +182,7 @@ namespace SqlServerStub
             var names = string.Join(", ", cols.Select(c => new Tok('Q', c.Name).ToString()));
             var sql = "INSERT INTO " + e.BulkTable + " (" + names + ") VALUES (" + string.Join(", ", cols.Select((c, i) => "@p" + i)) + ")";
             bool own = e.TranCount == 0;
-            if (own) e.Db.Exec("BEGIN");
+            if (own) e.Db.Exec("BEGIN IMMEDIATE");
             long count = 0;
             try
             {
