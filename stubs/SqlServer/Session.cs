@@ -41,7 +41,7 @@ namespace SqlServerStub
                         case 0x01: Guard(() => { var r = new TdsReader(data); r.SkipAllHeaders(); e.Batch(Encoding.Unicode.GetString(data, r.Pos, data.Length - r.Pos), new Ctx()); }); break;
                         case 0x03: Guard(() => Rpc(data)); break;
                         case 0x0E: Guard(() => Transaction(data)); break;
-                        case 0x07: if (Trace) System.IO.File.WriteAllBytes("/tmp/bulk.bin", data); Guard(() => Bulk(data)); break;
+                        case 0x07: Guard(() => Bulk(data)); break;
                         case 0x06: e.W.Done(0xFD, 0x0020, 0, 0); io.Send(0x04, e.W.Ms.ToArray()); continue;
                         default: e.W.ErrorToken(50000, "TDS message type " + type + " is not supported by the stand-in"); break;
                     }
