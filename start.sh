@@ -9,7 +9,7 @@ esac
 name=$1; shift
 exe=$(dirname "$proj")/bin/Debug/$name.exe
 if [ ! -f "$proj" ]; then echo "$name is not in the build yet" >&2; exit 1; fi
-dotnet build "$proj" -nologo -v:q -clp:NoSummary || exit 1
+out=$(dotnet build "$proj" -nologo -v:q 2>&1) || { echo "$out"; exit 1; }
 if [ ! -f "$exe" ]; then echo "$name is not in the build yet: it does not build a program" >&2; exit 1; fi
 if [ -z "$DISPLAY" ]; then
   exec xvfb-run -a mono "$exe" "$@"
