@@ -222,12 +222,12 @@ namespace Kingdee.Order100.SDK.Model
     public class Bill
     {
         public long Bid { get; set; }
-        public string AccountId { get; set; }
-        public string TradeId { get; set; }
-        public string OrderId { get; set; }
-        public string NumIid { get; set; }
-        public string TotalAmount { get; set; }
-        public string Amount { get; set; }
+        public long AccountId { get; set; }
+        public long TradeId { get; set; }
+        public long OrderId { get; set; }
+        public long NumIid { get; set; }
+        public long TotalAmount { get; set; }
+        public long Amount { get; set; }
         public string BookTime { get; set; }
         public string BizTime { get; set; }
         public string PayTime { get; set; }
@@ -236,7 +236,7 @@ namespace Kingdee.Order100.SDK.Model
         public string ObjAlipayId { get; set; }
         public string AlipayOutno { get; set; }
         public string AlipayNotice { get; set; }
-        public string Status { get; set; }
+        public long Status { get; set; }
         public string GmtCreate { get; set; }
         public string GmtModified { get; set; }
         public string AlipayId { get; set; }
@@ -245,10 +245,10 @@ namespace Kingdee.Order100.SDK.Model
 
     public class BookBill
     {
-        public string Bid { get; set; }
-        public string AccountId { get; set; }
+        public long Bid { get; set; }
+        public long AccountId { get; set; }
         public string JournalType { get; set; }
-        public string Amount { get; set; }
+        public long Amount { get; set; }
         public string BookTime { get; set; }
         public string Description { get; set; }
         public string GmtCreate { get; set; }

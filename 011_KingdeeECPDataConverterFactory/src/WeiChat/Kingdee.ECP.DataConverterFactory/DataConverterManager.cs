@@ -26,7 +26,7 @@ namespace Kingdee.ECP.DataConverterFactory
         /// <returns></returns>
         public static IDataConverter GetDataConverter(WebShopInfo ShopInfo)
         {
-            return new KODataConverter();
+            return new KODataConverter.KODataConverter();
         }
 
 

@@ -116,7 +116,7 @@ namespace Kingdee.ECP.DataDispatcher
             if (webBills != null)
             {
                 ret = financeConverter.ConvertBill(task, shopInfo,
-                    webBills, out hasNext);
+                    webBills, ref hasNext);
             }
 
             return ret;
@@ -212,7 +212,7 @@ namespace Kingdee.ECP.DataDispatcher
 
                 if (webBookBills != null)
                 {
-                    ret = financeConverter.ConvertBookBill(task, shopInfo, webBookBills, out hasNext);
+                    ret = financeConverter.ConvertBookBill(task, shopInfo, webBookBills, ref hasNext);
                 }
             }
             return ret;
