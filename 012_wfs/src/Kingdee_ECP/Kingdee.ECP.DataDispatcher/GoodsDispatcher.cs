@@ -252,7 +252,7 @@ namespace Kingdee.ECP.DataDispatcher
                         {
                             isHasnext = false;
                         }
-                        pageNo += pageSize;
+                        pageNo++;
                     }
                     else
                     {

@@ -39,7 +39,7 @@ namespace Kingdee.ECP.Resources.TPL
 {
     public enum ReturnResult
     {
-        Success = 0,
-        Error = 1,
+        Success = 1,
+        Error = 2,
     }
 }

@@ -280,7 +280,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                 TaskDAL.SetTPLProgressStatus(task.TaskId, 100, "成功：" + successnum + "，失败：" + errNum);
             }
             LogManager.GetLogger().FlowTPLRecord(task, tplInfo, RecordType.SUCCESS_MSG, string.Empty,
-                string.Format("上传成功{0}个销售订单。", sucessOrders.Count));
+                string.Format("上传成功{0}个销售订单。", successnum));
         }
 
         #endregion 通用平台单据上传
@@ -972,7 +972,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
 
                 string request = string.Empty;
 
-                if (tplInfo.FWebtplType == TPLType.优众)
+                if (tplInfo.FWebtplType == TPLType.奇门)
                 {
                     request = helper.ConvertPurchaseOrderCancelToXml(task, tplInfo, orderID, 1, 1);
                 }
@@ -1454,7 +1454,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
 
                 string request = string.Empty;
 
-                if (tplInfo.FWebtplType == TPLType.优众)
+                if (tplInfo.FWebtplType == TPLType.奇门)
                 {
                     request = helper.ConvertReturnOrderCancelToXml(task, tplInfo, orderID, 1, 1, (forderid) =>
                      {
@@ -1465,6 +1465,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                 {
                     msg = "取消退货订单还不支持除奇门以外的第三方仓储。";
                     LogManager.GetLogger().FlowTPLRecord(task, tplInfo, RecordType.SUCCESS_MSG, string.Empty, msg);
+                    return;
                 }
 
                 try

@@ -322,7 +322,7 @@ namespace Kingdee.ECP.KODataConverter
 	                            <cancelReason></cancelReason>
                             </request> ", orderID, 
                             orderInfo["FTplReturnOrderID"].ToString(), 
-                            int.Parse(orderInfo["FServiceType"].ToString()) == 2 ? "XTRK" : "HHRK");
+                            int.Parse(orderInfo["FServiceType"].ToString()) == 3 ? "HHRK" : "THRK");
                     break;
                 default:
                     throw new Exception("取消退货订单暂时不支持该第三方仓储！");
@@ -1132,8 +1132,8 @@ namespace Kingdee.ECP.KODataConverter
             {
                 sb.Append("<ReceiptDetail>");
                 sb.AppendFormat("<SKU>{0}</SKU>", dr.Field<int>("FItemID"));
-                sb.AppendFormat("<OrderQty>{0}</OrderQty>", DecimalValue(dr.Field<decimal>("FQty"), 0), dr.Field<short>("FQtyDecimal"));
-                sb.AppendFormat("<Price>{0}</Price>", DecimalValue(dr.Field<decimal>("FPrice"), 0), dr.Field<short>("FPriceDecimal"));
+                sb.AppendFormat("<OrderQty>{0}</OrderQty>", DecimalValue(dr.Field<decimal>("FQty"), dr.Field<short>("FQtyDecimal")));
+                sb.AppendFormat("<Price>{0}</Price>", DecimalValue(dr.Field<decimal>("FPrice"), dr.Field<short>("FPriceDecimal")));
                 sb.Append("<Lot></Lot>");
                 sb.Append("</ReceiptDetail>");
             }

@@ -268,7 +268,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                                         TPLInventoryQueryItem invItem;
                                         foreach (TPLInventoryQueryItem item in invres.InventoryQueryItem)
                                         {
-                                            fitemRow = ItemDt.Select("FBarCode=" + item.Sku_No);
+                                            fitemRow = ItemDt.Select("FBarCode='" + item.Sku_No + "'");
                                             invItem = new TPLInventoryQueryItem();
                                             invItem.Sku_No = fitemRow[0]["FItemID"].ToString();   //存FItemID
                                             invItem.Total_Stock = item.Total_Stock;
@@ -844,6 +844,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                 {
                     msg = "取消线下销售订单还不支持除奇门以外的第三方仓储。";                    
                     LogManager.GetLogger().FlowTPLRecord(task, tplInfo, RecordType.Normal, string.Empty, msg);
+                    return;
                 }
                 try
                 {

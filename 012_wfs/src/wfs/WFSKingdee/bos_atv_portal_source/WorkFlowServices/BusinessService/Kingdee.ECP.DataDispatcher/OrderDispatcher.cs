@@ -29,7 +29,7 @@ namespace Kingdee.ECP.DataDispatcher
             LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("开始上传SendOnline:tonodeid={5},strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, shopInfo.AppKey));
             object ksRs = oper.UpdateWebOrderStatus(task, webshop, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs);
             KisResponse ksrs = ksRs as KisResponse;
-            LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("接收上传SendOnline:Body={0}", ksrs.Body));
+            LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("接收上传SendOnline:Body={0}", ksrs != null ? ksrs.Body : null));
             if (ksrs != null && ksrs.IsError)
             {
                 errorMsg = CheckError(task, shopInfo, strOrderID, isSplit, childOrderIDs, ksrs);
@@ -55,7 +55,7 @@ namespace Kingdee.ECP.DataDispatcher
             LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("开始上传SendOffline:strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs));
             object ksRs = oper.UpdateWebOrderOfflineStatus(task, webshop, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs);
             KisResponse ksrs = ksRs as KisResponse;
-            LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("接收上传SendOffline:Body={0}", ksrs.Body));
+            LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("接收上传SendOffline:Body={0}", ksrs != null ? ksrs.Body : null));
             if (ksrs != null && ksrs.IsError)
             {
                 errorMsg = CheckError(task, shopInfo, strOrderID, isSplit, childOrderIDs, ksrs);

@@ -69,7 +69,7 @@ namespace Kingdee.ECP.DataDispatcher
             do
             {
                 PageNo++;
-                var tradePlayAPIrsp = stockOperator.GetTradePayItem(task, shopInfo, PageNo, 100, true);
+                var tradePlayAPIrsp = stockOperator.GetTradePayItem(task, shopInfo, 100, PageNo, true);
                 tradePlayRsp = tradePlayAPIrsp as TradePayItemResponse;
                 datalist.AddRange(tradePlayRsp.TradePayItems);
             } while (tradePlayRsp.HasNext); 
