@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Kingdee.Tests
 {
+    [Collection("MidData")]
     public class DalTests
     {
         [Fact]
