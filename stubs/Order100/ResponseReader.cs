@@ -1,6 +1,7 @@
 // Stand-in for the Kingdee Order100 client SDK: reads a gateway answer (JSON or XML) into the response type.
 // Member names on the wire are the snake_case form of the property names (TotalResults -> total_results);
 // an answer whose only member ends in "_response" is unwrapped; "error_response" {code, msg, sub_code, sub_msg} is an error.
+// A list may come Taobao-TOP style, wrapped in an object naming its items ({"trades":{"trade":[...]}}), or bare.
 using System;
 using System.Collections;
 using System.Linq;
@@ -16,8 +17,26 @@ namespace Kingdee.Order100.SDK
         internal static readonly DefaultContractResolver Resolver = new DefaultContractResolver { NamingStrategy = new SnakeCaseNamingStrategy() };
         private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
-            ContractResolver = Resolver, DateFormatString = "yyyy-MM-dd HH:mm:ss", NullValueHandling = NullValueHandling.Ignore
+            ContractResolver = Resolver, DateFormatString = "yyyy-MM-dd HH:mm:ss", NullValueHandling = NullValueHandling.Ignore,
+            Converters = { new WrappedListConverter() }
         });
+
+        private class WrappedListConverter : JsonConverter
+        {
+            public override bool CanConvert(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>); }
+            public override bool CanWrite { get { return false; } }
+            public override void WriteJson(JsonWriter w, object value, JsonSerializer s) { throw new NotSupportedException(); }
+
+            public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer s)
+            {
+                JToken token = JToken.Load(reader);
+                if (token.Type == JTokenType.Null) return null;
+                if (token is JObject) token = ((JObject)token).Properties().Select(p => p.Value).OfType<JArray>().FirstOrDefault() ?? new JArray();
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (var item in token) list.Add(item.ToObject(t.GetGenericArguments()[0], s));
+                return list;
+            }
+        }
 
         internal static T Read<T>(string body) where T : KisResponse
         {

@@ -134,12 +134,14 @@ namespace Kingdee.Order100.SDK.Response
 
     public class ItemsOnsaleGetResponse : KisResponse
     {
+        public List<Item> Items { get; set; }   // read by reflection (015 KOGoodsConverter.ConvertGoodsSummaryList)
         public long TotalResults { get; set; }
         public string NextToken { get; set; }
     }
 
     public class ItemsInventoryGetResponse : KisResponse
     {
+        public List<Item> Items { get; set; }
         public bool HasNext { get; set; }
     }
 
