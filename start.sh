@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# ./start.sh <program> [args]: builds the program and starts it under Mono (through xvfb-run where there is no display).
+# ./start.sh <program> [args]: builds the program and starts it under Mono (through xvfb-run where there is no display),
+# after the SQL Server stand-in (database AIS20260101 in .data/, schema db/*.sql) unless it already listens; stops it after.
 cd "$(dirname "$0")"
 case "$1" in
   Kingdee.SynchDataSrv.UI|Kingdee.UploadOrderStatus) proj=build/$1/$1.csproj ;;
@@ -11,7 +12,17 @@ exe=$(dirname "$proj")/bin/Debug/$name.exe
 if [ ! -f "$proj" ]; then echo "$name is not in the build yet" >&2; exit 1; fi
 dotnet build "$proj" -nologo -v:q -clp:NoSummary || exit 1
 if [ ! -f "$exe" ]; then echo "$name is not in the build yet: it does not build a program" >&2; exit 1; fi
-if [ -z "$DISPLAY" ]; then
-  exec xvfb-run -a mono "$exe" "$@"
+if ! (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null; then
+  dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v:q -clp:NoSummary || exit 1
+  mkdir -p .data
+  dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port 14330 --data .data --db AIS20260101 db/*.sql > .data/sqlserver.log 2>&1 &
+  sql=$!
+  trap 'kill $sql 2>/dev/null' EXIT
+  for _ in $(seq 60); do grep -q listening .data/sqlserver.log && break; sleep 0.5; done
+  grep -q listening .data/sqlserver.log || { cat .data/sqlserver.log; echo "the SQL Server stand-in did not start" >&2; exit 1; }
 fi
-exec mono "$exe" "$@"
+if [ -z "$DISPLAY" ]; then
+  xvfb-run -a mono "$exe" "$@"
+else
+  mono "$exe" "$@"
+fi

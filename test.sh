@@ -1,14 +1,20 @@
 #!/usr/bin/env bash
-# Builds Enterprise.sln and runs the xunit tests (net48, under Mono); exits non-zero on any failure.
+# Builds Enterprise.sln, starts the SQL Server stand-in on a fresh database (db/*.sql) and runs the xunit tests
+# (net48, under Mono) against it; stops the stand-in; exits non-zero on any failure.
 set -o pipefail
 cd "$(dirname "$0")"
-log=$(mktemp)
+log=$(mktemp); data=$(mktemp -d)
 dotnet build Enterprise.sln -nologo -v:q -clp:NoSummary || exit 1
+dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port 14330 --data "$data" --db AIS20260101 db/*.sql > "$data/sqlserver.log" 2>&1 &
+sql=$!
+trap 'kill $sql 2>/dev/null; wait $sql 2>/dev/null; rm -rf "$data" "$log"' EXIT
+for _ in $(seq 60); do grep -q listening "$data/sqlserver.log" && break; kill -0 $sql 2>/dev/null || break; sleep 0.5; done
+grep -q listening "$data/sqlserver.log" || { cat "$data/sqlserver.log"; echo "the SQL Server stand-in did not start" >&2; exit 1; }
+export KINGDEE_TEST_DB="Data Source=127.0.0.1,14330;Initial Catalog=AIS20260101;User ID=sa;Password=Kingdee2026"
 dotnet test Enterprise.sln --no-build -nologo 2>&1 | tee "$log"
 rc=$?
 # the plain closing line: "N passed, N failed"
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
 failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
-rm -f "$log"
 echo "$passed passed, $failed failed"
 [ "$rc" -eq 0 ] && [ "$passed" -gt 0 ] && [ "$failed" -eq 0 ]
