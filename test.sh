@@ -3,14 +3,14 @@
 # (net48, under Mono) against it; stops the stand-in; exits non-zero on any failure.
 set -o pipefail
 cd "$(dirname "$0")"
-log=$(mktemp); data=$(mktemp -d)
+log=$(mktemp); data=$(mktemp -d); port=${KINGDEE_TEST_PORT:-14330}
 dotnet build Enterprise.sln -nologo -v:q -clp:NoSummary || exit 1
-dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port 14330 --data "$data" --db AIS20260101 db/*.sql > "$data/sqlserver.log" 2>&1 &
+dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port $port --data "$data" --db AIS20260101 db/*.sql > "$data/sqlserver.log" 2>&1 &
 sql=$!
 trap 'kill $sql 2>/dev/null; wait $sql 2>/dev/null; rm -rf "$data" "$log"' EXIT
-for _ in $(seq 60); do grep -q listening "$data/sqlserver.log" && break; kill -0 $sql 2>/dev/null || break; sleep 0.5; done
+for _ in $(seq 60); do grep -qs listening "$data/sqlserver.log" && break; kill -0 $sql 2>/dev/null || break; sleep 0.5; done
 grep -q listening "$data/sqlserver.log" || { cat "$data/sqlserver.log"; echo "the SQL Server stand-in did not start" >&2; exit 1; }
-export KINGDEE_TEST_DB="Data Source=127.0.0.1,14330;Initial Catalog=AIS20260101;User ID=sa;Password=Kingdee2026"
+export KINGDEE_TEST_DB="Data Source=127.0.0.1,$port;Initial Catalog=AIS20260101;User ID=sa;Password=Kingdee2026"
 dotnet test Enterprise.sln --no-build -nologo 2>&1 | tee "$log"
 rc=$?
 # the plain closing line: "N passed, N failed"

@@ -647,8 +647,8 @@ CREATE TABLE [dbo].[IC_SynchLog] (
     [FRecordType] int NULL DEFAULT (0),
     [FTaskId] nvarchar(50) NULL,
     [FWebshopID] nvarchar(50) NULL,
-    [FLogTypeCode] nvarchar(255) NULL,
-    [FWebOrderID] int NULL DEFAULT (0)
+    [FLogTypeCode] int NULL DEFAULT (0),
+    [FWebOrderID] nvarchar(80) NULL
 )
 GO
 
@@ -681,7 +681,7 @@ CREATE TABLE [dbo].[IC_SynchTPLLog] (
     [FLogTypeCode] nvarchar(255) NULL,
     [FRecordType] int NULL DEFAULT (0),
     [FTaskId] nvarchar(50) NULL,
-    [FWebOrderID] int NULL DEFAULT (0),
+    [FWebOrderID] nvarchar(80) NULL,
     [FWebTPLFID] int NULL DEFAULT (0),
     [FWebTPLID] nvarchar(255) NULL,
     [FWebTPLType] int NULL DEFAULT (0)
@@ -1523,7 +1523,8 @@ CREATE TABLE [dbo].[IC_WebShopRecevier] (
     [FPhone] nvarchar(255) NULL,
     [FProvince] nvarchar(255) NULL,
     [FReceiverName] nvarchar(255) NULL,
-    [FZipCode] nvarchar(255) NULL
+    [FZipCode] nvarchar(255) NULL,
+    [FEntryID] int IDENTITY(1,1) NOT NULL PRIMARY KEY
 )
 GO
 

@@ -242,12 +242,13 @@ namespace SqlServerStub
                 SelectInto(name, Tr(sel), c);
                 return;
             }
-            if (t.Count > 2 && t[1].K == 'V' && t[2].Is("="))
+            int v = t.Count > 2 && t[1].Is("TOP") ? (t[2].Is("(") ? Sql.Close(t, 2) + 1 : 3) : 1;   // SELECT TOP n @x = …
+            if (t.Count > v + 1 && t[v].K == 'V' && t[v + 1].Is("="))
             {
                 int from = Find(t, "FROM");
-                var items = Sql.SplitTop(Range(t, 1, from));
+                var items = Sql.SplitTop(Range(t, v, from));
                 var names = items.Select(x => x[0].ToString()).ToList();
-                var q = new List<Tok> { t[0] };
+                var q = t.Take(v).ToList();
                 for (int i = 0; i < items.Count; i++)
                 {
                     if (i > 0) q.Add(new Tok('P', ","));

@@ -58,7 +58,7 @@ namespace SqlServerStub
         {
             try { a(); }
             catch (SqlError ex) { e.W.ErrorToken(ex.Number, ex.Message); }
-            catch (Exception ex) when (!(ex is System.IO.IOException)) { e.W.ErrorToken(50000, ex.GetBaseException().Message); }
+            catch (Exception ex) when (!(ex is System.IO.IOException)) { Console.Error.WriteLine(ex); e.W.ErrorToken(50000, ex.GetBaseException().Message); }
         }
 
         // sp_reset_connection: a pooled connection is used again.
@@ -106,7 +106,7 @@ namespace SqlServerStub
 
         void Rpc(byte[] data)
         {
-            var r = new TdsReader(data);
+            var r = new TdsReader(data) { Rpc = true };
             r.SkipAllHeaders();
             while (r.More)
             {

@@ -237,6 +237,7 @@ namespace SqlServerStub
     {
         readonly byte[] b;
         public int Pos;
+        public bool Rpc;   // RPC parameters: text/ntext/image values come without text pointer and timestamp
         public TdsReader(byte[] b, int pos = 0) { this.b = b; Pos = pos; }
         public bool More => Pos < b.Length;
         public int U8() => b[Pos++];
@@ -316,10 +317,14 @@ namespace SqlServerStub
                 byte[] data;
                 if (c.Size == -2)
                 {
-                    int tp = U8();
-                    if (tp == 0) return null;
-                    Pos += tp + 8;
-                    data = Bytes((int)U32());
+                    if (Rpc) { long n = U32(); if (n == 0xFFFFFFFF) return null; data = Bytes((int)n); }
+                    else
+                    {
+                        int tp = U8();
+                        if (tp == 0) return null;
+                        Pos += tp + 8;
+                        data = Bytes((int)U32());
+                    }
                 }
                 else if (c.Size < 0) data = Plp();
                 else { int n = U16(); if (n == 0xFFFF) return null; data = Bytes(n); }

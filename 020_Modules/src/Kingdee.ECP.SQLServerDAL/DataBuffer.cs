@@ -24,7 +24,7 @@ namespace Kingdee.ECP.SQLServerDAL
         /// </summary>
         public static DataTable GetAreaData()
         {
-            return areaData ?? (areaData = MidData.ExecuteDt("SELECT FID,FName,FParentID,FType,FZipCode FROM IC_Area"));
+            return areaData ?? (areaData = MidData.ExecuteDt("SELECT FID,FName,FName_CHT,FParentID,FType,FZipCode FROM IC_Area"));
         }
 
         public static void ReSetAreaData()

@@ -55,6 +55,8 @@ namespace Kingdee.ECP.Model
         public int ProvinceID { set; get; }
         public int CityID { set; get; }
         public int DistrictID { set; get; }
+        public string Creator { set; get; }
+        public System.DateTime CreateDate { set; get; } = System.DateTime.Now;
     }
 
     /// <summary>

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Kingdee.ECP.KException;
+using Kingdee.ECP.Model;
+using Kingdee.ECP.Resources;
+using Kingdee.ECP.SQLServerDAL;
+using Kingdee.Store;
+using Xunit;
+
+namespace Kingdee.Tests
+{
+    /// <summary>
+    /// The DAL calls the jobs rest on, against the account database (db/*.sql on the SQL Server stand-in).
+    /// </summary>
+    public class AccountDbTests : AccountDb
+    {
+        static WebShopInfo Shop() => TaoBaoDAL.GetWebshopToStorages("tb_shop1");
+
+        static Trade NewTrade(string tid, string status) => new Trade
+        {
+            WebshopID = "tb_shop1", WebShopFID = 1, WebShopType = ShopType.TaoBao, TId = tid, Status = status, BuyerNick = "buyer" + tid, ReceiverName = "李四", ReceiverState = "浙江省", ReceiverCity = "杭州市",
+            ReceiverDistrict = "西湖区", ReceiverAddress = "文三路1号", ReceiverMobile = "13900000000", Payment = 198, Num = 2,
+            CreatedTime = new DateTime(2026, 1, 2, 10, 0, 0), ModifyTime = new DateTime(2026, 1, 2, 11, 0, 0),
+            orders = new List<WebOrder> { new WebOrder { OID = tid + "1", TradeId = tid, NumIId = "520001", SkuId = "", Num = 2, Price = 99, Title = "连衣裙", Status = status } }
+        };
+
+        [Fact]
+        public void DownloadedTradeIsSavedOnceAndReadBack()
+        {
+            WebShopInfo shop = Shop();
+            var converted = new List<Trade>();
+            TaoBaoDAL.UpdateTradeAndOrdersToERP(new TaskInfo("t-save"), shop, new List<Trade> { NewTrade("3001", "WAIT_SELLER_SEND_GOODS") }, ref converted, 50);
+            TaoBaoDAL.UpdateTradeAndOrdersToERP(new TaskInfo("t-save"), shop, new List<Trade> { NewTrade("3001", "TRADE_FINISHED") }, ref converted, 50);
+
+            DataTable trade = MidData.ExecuteDt("SELECT FStatus, FPayment, FWebshopID, FReceiverCity FROM IC_Trade WHERE FTID = 3001");
+            Assert.Single(trade.Rows);
+            Assert.Equal("TRADE_FINISHED", trade.Rows[0]["FStatus"]);
+            Assert.Equal(198m, trade.Rows[0]["FPayment"]);
+            Assert.Equal("tb_shop1", trade.Rows[0]["FWebshopID"]);
+            Assert.Equal(2, Convert.ToInt32(MidData.ExecuteScalar("SELECT FNum FROM IC_Weborder WHERE FOID = 30011 AND FTradeID = 3001")));
+            DataTable receiver = MidData.ExecuteDt("SELECT r.FProvince, r.FCity, r.FDistrict FROM IC_WebShopClient c JOIN IC_WebShopRecevier r ON r.FID = c.FID WHERE c.FNick = 'buyer3001'");
+            Assert.Equal(new[] { 1, 2, 3 }, Array.ConvertAll(receiver.Rows[0].ItemArray, Convert.ToInt32));
+            Assert.Single(receiver.Rows);
+        }
+
+        [Fact]
+        public void OrderFieldValuesComeFromGetWebOrderValue()
+        {
+            var converted = new List<Trade>();
+            WebShopInfo shop = Shop();
+            TaoBaoDAL.UpdateTradeAndOrdersToERP(new TaskInfo("t-value"), shop, new List<Trade> { NewTrade("3002", "WAIT_SELLER_SEND_GOODS") }, ref converted, 50);
+            string message = null;
+
+            Assert.Equal("1", TaoBaoDAL.GetOrderValue(new TaskInfo("t-value"), shop, "3002", "FEmpID", ref message));
+            Assert.Equal("1", TaoBaoDAL.GetOrderEntryValue(new TaskInfo("t-value"), shop, "30021", "3002", "FUnitID", ref message, 1));
+            Assert.Equal("", TaoBaoDAL.GetOrderValue(new TaskInfo("t-value"), shop, "3999", "FEmpID", ref message));
+        }
+
+        [Fact]
+        public void TaskFlowStartsOnceBeatsAndCancels()
+        {
+            TaskDAL.InsertNewTask("task-1", "tb_shop1", "下载订单", 99, 1);
+
+            Assert.Equal(1, TaskDAL.TaskStatusExchange("task-1", 1));
+            Assert.Equal(0, TaskDAL.TaskStatusExchange("task-1", 1));
+            var task = new TaskInfo("task-1");
+            Assert.Equal(TaskStatus.Start, TaoBaoDAL.TaskHeartBeat(task));
+            TaskDAL.CheckTaskCancel(task, Shop());
+            TaskDAL.TaskStatusExchange("task-1", (int)TaskStatus.Canceling);
+            Assert.ThrowsAny<Exception>(() => TaskDAL.CheckTaskCancel(task, Shop()));
+        }
+
+        [Fact]
+        public void GetICMaxNumReservesABlockOfOrderIDs()
+        {
+            int first = DownLoadDAL.GetMaxWeb2ERPOrderFID(3);
+            Assert.Equal(first + 3, DownLoadDAL.GetMaxWeb2ERPOrderFID(1));
+        }
+
+        [Fact]
+        public void BllExceptionIsLoggedToSynchLog()
+        {
+            ExceptionProxy.BLLExcepiton(Shop(), new Exception("网络中断"), "DownTrades");
+
+            Assert.Equal(1, Convert.ToInt32(MidData.ExecuteScalar("SELECT COUNT(*) FROM IC_SynchLog WHERE FWebshopID = 'tb_shop1' AND FLogDesc LIKE '%DownTrades%网络中断%'")));
+        }
+
+        [Fact]
+        public void DbHelperTransactionRollsBackAndBulkCopyInserts()
+        {
+            var batch = new List<DbHelperSQL.ListSqlWithParams>
+            {
+                new DbHelperSQL.ListSqlWithParams("INSERT INTO IC_CDPSBuyItem (FPromotionID, FItemID, FQty, FDeleted) VALUES (@p, 1001, 1, 0)", new[] { new SqlParameter("@p", 71) }),
+                new DbHelperSQL.ListSqlWithParams("INSERT INTO IC_NoSuchTable (FID) VALUES (1)", null)
+            };
+            Assert.ThrowsAny<SqlException>(() => DbHelperSQL.ExecuteSqlTran(batch));
+            Assert.False(DbHelperSQL.Exists("SELECT COUNT(*) FROM IC_CDPSBuyItem WHERE FPromotionID = 71"));
+
+            var dt = new DataTable("IC_CDPSBuyItem");
+            dt.Columns.Add("FPromotionID", typeof(int));
+            dt.Columns.Add("FItemID", typeof(int));
+            dt.Columns.Add("FQty", typeof(decimal));
+            dt.Rows.Add(72, 1001, 2.5m);
+            dt.Rows.Add(72, 1002, 1m);
+            DbHelperSQL.InsertTable(dt, "IC_CDPSBuyItem", dt.Columns);
+            Assert.Equal(3.5m, Convert.ToDecimal(DbHelperSQL.GetSingle("SELECT SUM(FQty) FROM IC_CDPSBuyItem WHERE FPromotionID = @p", new SqlParameter("@p", 72))));
+        }
+    }
+}
