@@ -1,5 +1,5 @@
 -- Schema of the Kingdee KIS/K3 account database (ERP side): the K3 base-data and bill tables that the ECP jobs read and
--- write, with only the columns that the code names (plus keys). Plain T-SQL, also valid on a real SQL Server.
+-- write, with only the columns that the code names (plus keys); the report settings tables are in 20-report.sql. Plain T-SQL, also valid on a real SQL Server.
 -- The loader (./test.sh, ./start.sh) runs every db/*.sql in name order into database AIS20260101.
 -- Columns the middleware adds to ERP tables (SEOrder.FTpl*, POOrder.FTpl*, t_Item.UUID …) are part of the tables here.
 GO
@@ -60,16 +60,6 @@ CREATE TABLE [dbo].[ICMaxNum] (
     [FMaxNum] int NULL DEFAULT (0),
     [FTableName] varchar(50) NOT NULL,
     PRIMARY KEY (FTableName)
-)
-GO
-
-CREATE TABLE [dbo].[ICReportProfile] (
-    [FKey] nvarchar(255) NULL,
-    [FPlan] int NULL DEFAULT (0),
-    [FRptID] int NULL DEFAULT (0),
-    [FStatus] int NULL DEFAULT (0),
-    [FUserID] int NULL DEFAULT (0),
-    [FValue] nvarchar(255) NULL
 )
 GO
 
@@ -578,16 +568,5 @@ CREATE TABLE [dbo].[t_SystemProfile] (
     [FStockID] int NULL DEFAULT (0),
     [FValue] nvarchar(2000) NULL,
     PRIMARY KEY (FCategory, FKey)
-)
-GO
-
-CREATE TABLE [dbo].[t_UserNetReportProfile] (
-    [FFieldDisplayOrder] nvarchar(255) NULL,
-    [FHAlignment] nvarchar(255) NULL,
-    [FKey] nvarchar(255) NULL,
-    [FPlan] int NULL DEFAULT (0),
-    [FRptID] int NULL DEFAULT (0),
-    [FUserID] int NULL DEFAULT (0),
-    [FWidth] nvarchar(255) NULL
 )
 GO

@@ -1,12 +1,8 @@
 -- Schema of the middleware's own tables (订单100/ECP add-on in the KIS/K3 account database): IC_* tables, TaskFlow,
--- TPLTaskFlow, the store-promotion tables IC_CDPS*, t_Vendor, t_PackagedGoods[Entry], with the columns the code uses.
+-- TPLTaskFlow, t_Vendor, t_PackagedGoods[Entry], with the columns the code uses (the logistics-fee report's tables are in
+-- 20-report.sql, the store promotions' IC_CDPS* tables in 40-store.sql).
 -- A FID that no INSERT of the code gives is an IDENTITY. Plain T-SQL, also valid on a real SQL Server.
 GO
-CREATE TABLE [dbo].[AddGiftError] (
-    [FIDs] nvarchar(max) NULL
-)
-GO
-
 CREATE TABLE [dbo].[IC_AlipayBalance] (
     [FWebshopID] nvarchar(50) NULL,
     [FAlipayUserID] nvarchar(255) NULL,
@@ -92,100 +88,6 @@ CREATE TABLE [dbo].[IC_BranchStockRelationShip] (
     [FCp_code] nvarchar(255) NULL,
     [FSeller_id] nvarchar(255) NULL,
     [FStockID] int NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSActivity] (
-    [FActivityID] int NULL DEFAULT (0),
-    [FActivityName] nvarchar(50) NULL,
-    [FActivityType] smallint NULL DEFAULT (0),
-    [FAdvaceStopDate] datetime NULL,
-    [FAdvanceStop] smallint NULL DEFAULT (0),
-    [FCreaterID] int NULL DEFAULT (0),
-    [FCretedDate] datetime NULL,
-    [FDeleted] smallint NULL DEFAULT (0),
-    [FDeleteDate] datetime NULL,
-    [FDescription] nvarchar(2000) NULL,
-    [FEffictiveRangeByMonthDay] nvarchar(100) NULL,
-    [FEffictiveRangeByWeekDay] nvarchar(50) NULL,
-    [FEndTime] datetime NULL,
-    [FLimitTimeEnd] datetime NULL,
-    [FLimitTimeStart] datetime NULL,
-    [FModifierID] int NULL DEFAULT (0),
-    [FModifyDate] datetime NULL,
-    [FRuleBuy] smallint NULL DEFAULT (0),
-    [FRuleReach] smallint NULL DEFAULT (0),
-    [FStartTime] datetime NULL,
-    [FStoreInActivity] nvarchar(max) NULL,
-    [FVIPLevels] nvarchar(max) NULL,
-    [FWebShopInActivity] nvarchar(max) NULL
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSBuyItem] (
-    [FDeleted] smallint NULL DEFAULT (0),
-    [FItemID] int NULL DEFAULT (0),
-    [FPromotionID] int NULL DEFAULT (0),
-    [FQty] decimal(28,10) NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSDiscountGiftRule] (
-    [FPromotionID] int NULL DEFAULT (0),
-    [FVIPLevel] int NULL DEFAULT (0),
-    [FGiftDiscountType] int NULL DEFAULT (0),
-    [FGiftValue] decimal(28,10) NULL DEFAULT (0),
-    [FDeleted] smallint NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSGetSoloID] (
-    [FActivityID] int NULL DEFAULT (0),
-    [FPromotionID] int NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSGiftItem] (
-    [FAdditionBase] smallint NULL DEFAULT (0),
-    [FDeleted] smallint NULL DEFAULT (0),
-    [FIndex] int NULL DEFAULT (0),
-    [FItemID] int NULL DEFAULT (0),
-    [FPackagedGoods] nvarchar(255) NULL,
-    [FPromotionID] int NULL DEFAULT (0),
-    [FQty] decimal(28,10) NULL DEFAULT (0),
-    [FQtyRemain] decimal(28,10) NULL DEFAULT (0),
-    [FQuantity] decimal(28,10) NULL DEFAULT (0),
-    [FSum] decimal(28,10) NULL DEFAULT (0),
-    [FTtlQty] decimal(28,10) NULL DEFAULT (0),
-    [FUnitID] int NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSPromotion] (
-    [FActivityID] int NULL DEFAULT (0),
-    [FAmount] decimal(28,10) NULL DEFAULT (0),
-    [FBuyTypeCount] int NULL DEFAULT (0),
-    [FCompoundMode] smallint NULL DEFAULT (0),
-    [FDeleted] smallint NULL DEFAULT (0),
-    [FDescription] nvarchar(2000) NULL,
-    [FGiftAdditionCount] int NULL DEFAULT (0),
-    [FGiftDouble] smallint NULL DEFAULT (0),
-    [FGiftModeID] smallint NULL DEFAULT (0),
-    [FGiftPackage] smallint NULL DEFAULT (0),
-    [FGiftTypeCount] int NULL DEFAULT (0),
-    [FGiftTypeID] smallint NULL DEFAULT (0),
-    [FPointTypeCount] int NULL DEFAULT (0),
-    [FPointTypeID] smallint NULL DEFAULT (0),
-    [FPromotionID] int NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_CDPSPromotionStrategy] (
-    [FPriority] int NULL DEFAULT (0),
-    [FRemark] nvarchar(2000) NULL,
-    [FType] int NULL DEFAULT (0),
-    [FTypeID] int NULL DEFAULT (0),
-    [FActivityTypeID] int NULL DEFAULT (0)
 )
 GO
 
@@ -327,34 +229,6 @@ CREATE TABLE [dbo].[IC_LogisticsExpressOrder] (
     [FOrderID] nvarchar(255) NULL,
     [FOrderMarke] nvarchar(255) NULL,
     [FSiteOrderID] nvarchar(255) NULL
-)
-GO
-
-CREATE TABLE [dbo].[IC_LogisticsFeeBalance] (
-    [FCost] decimal(28,10) NULL DEFAULT (0),
-    [Fdate] datetime NULL,
-    [FLogisticsbalance] nvarchar(2000) NULL,
-    [FLogisticsID] int NULL DEFAULT (0),
-    [FLogisticsOrder] nvarchar(255) NULL,
-    [Fname] nvarchar(255) NULL,
-    [Fnotice] nvarchar(2000) NULL,
-    [Fuser] nvarchar(255) NULL,
-    [FWeight] decimal(28,10) NULL DEFAULT (0)
-)
-GO
-
-CREATE TABLE [dbo].[IC_LogisticsFeeBalanceTempBuffer] (
-    [FLogisticsCompany] nvarchar(255) NULL,
-    [FLogisticsOrder] nvarchar(255) NULL,
-    [FOrderID] nvarchar(255) NULL
-)
-GO
-
-CREATE TABLE [dbo].[IC_LogisticsFeeBuffer] (
-    [FCost] decimal(28,10) NULL DEFAULT (0),
-    [FLogisticsOrder] nvarchar(255) NULL,
-    [Fname] nvarchar(255) NULL,
-    [FWeight] decimal(28,10) NULL DEFAULT (0)
 )
 GO
 
@@ -930,6 +804,21 @@ CREATE TABLE [dbo].[IC_UploadWebOrderIndicator] (
     [FTaskID] nvarchar(50) NULL,
     [FUpStatus] int NULL DEFAULT (0),
     [FWebshopID] nvarchar(50) NULL
+)
+GO
+
+CREATE TABLE [dbo].[IC_UploadWebOrderIndicator_temp] (
+    [FChildIDs] nvarchar(255) NULL,
+    [FID] int NULL DEFAULT (0),
+    [FIsSplit] bit NULL DEFAULT (0),
+    [FLogisticsNumber] nvarchar(255) NULL,
+    [FLogisticsOrder] nvarchar(255) NULL,
+    [FOrderID] nvarchar(255) NULL,
+    [FSiteOrderID] nvarchar(255) NULL,
+    [FTaskID] nvarchar(50) NULL,
+    [FUpStatus] int NULL DEFAULT (0),
+    [FWebshopID] nvarchar(50) NULL,
+    [fError] nvarchar(2000) NULL
 )
 GO
 

@@ -1,5 +1,5 @@
 -- Procedures and functions of the account database that the ECP code calls (K3's GetICMaxNum and the middleware's own).
--- Plain T-SQL, also valid on a real SQL Server.
+-- P_IC_AddIndex and P_UpdateWebOrderStock (store code only) are in 40-store.sql. Plain T-SQL, also valid on a real SQL Server.
 GO
 -- K3: reserves @Count numbers for @TableName in ICMaxNum and gives the first one (FMaxNum keeps the last one used).
 CREATE PROCEDURE GetICMaxNum
@@ -112,18 +112,6 @@ BEGIN
             SET @Output = CASE WHEN @@ROWCOUNT > 0 THEN '0' ELSE '3' END
         END
     END
-END
-GO
--- Creates index @Indexname on @tablename(@Fieldname) unless the table already has it.
-CREATE PROCEDURE P_IC_AddIndex
-    @Indexname nvarchar(128),
-    @tablename nvarchar(128),
-    @Fieldname nvarchar(500),
-    @IsClustered int = 0
-AS
-BEGIN
-    IF NOT EXISTS (SELECT 1 FROM sysindexes i INNER JOIN sysobjects o ON o.id = i.id WHERE o.name = @tablename AND i.name = @Indexname)
-        EXEC('CREATE ' + CASE WHEN @IsClustered = 1 THEN 'CLUSTERED' ELSE 'NONCLUSTERED' END + ' INDEX ' + @Indexname + ' ON ' + @tablename + '(' + @Fieldname + ')')
 END
 GO
 -- Adds to @TableName each column of @Fields ('FName type' items split by @Delimeter) that it does not have yet.

@@ -92,20 +92,20 @@ namespace Kingdee.Tests
         {
             var batch = new List<DbHelperSQL.ListSqlWithParams>
             {
-                new DbHelperSQL.ListSqlWithParams("INSERT INTO IC_CDPSBuyItem (FPromotionID, FItemID, FQty, FDeleted) VALUES (@p, 1001, 1, 0)", new[] { new SqlParameter("@p", 71) }),
+                new DbHelperSQL.ListSqlWithParams("INSERT INTO IC_WebshopSyncGoods (FWebshopID, FWebshopType, FNumID, FSkuID, FReservedQty) VALUES (@shop, 1, 520001, '', 1)", new[] { new SqlParameter("@shop", "tran_shop") }),
                 new DbHelperSQL.ListSqlWithParams("INSERT INTO IC_NoSuchTable (FID) VALUES (1)", null)
             };
             Assert.ThrowsAny<SqlException>(() => DbHelperSQL.ExecuteSqlTran(batch));
-            Assert.False(DbHelperSQL.Exists("SELECT COUNT(*) FROM IC_CDPSBuyItem WHERE FPromotionID = 71"));
+            Assert.False(DbHelperSQL.Exists("SELECT COUNT(*) FROM IC_WebshopSyncGoods WHERE FWebshopID = 'tran_shop'"));
 
-            var dt = new DataTable("IC_CDPSBuyItem");
-            dt.Columns.Add("FPromotionID", typeof(int));
-            dt.Columns.Add("FItemID", typeof(int));
-            dt.Columns.Add("FQty", typeof(decimal));
-            dt.Rows.Add(72, 1001, 2.5m);
-            dt.Rows.Add(72, 1002, 1m);
-            DbHelperSQL.InsertTable(dt, "IC_CDPSBuyItem", dt.Columns);
-            Assert.Equal(3.5m, Convert.ToDecimal(DbHelperSQL.GetSingle("SELECT SUM(FQty) FROM IC_CDPSBuyItem WHERE FPromotionID = @p", new SqlParameter("@p", 72))));
+            var dt = new DataTable("IC_WebshopSyncGoods");
+            dt.Columns.Add("FWebshopID", typeof(string));
+            dt.Columns.Add("FNumID", typeof(long));
+            dt.Columns.Add("FReservedQty", typeof(decimal));
+            dt.Rows.Add("bulk_shop", 520001L, 2.5m);
+            dt.Rows.Add("bulk_shop", 520002L, 1m);
+            DbHelperSQL.InsertTable(dt, "IC_WebshopSyncGoods", dt.Columns);
+            Assert.Equal(3.5m, Convert.ToDecimal(DbHelperSQL.GetSingle("SELECT SUM(FReservedQty) FROM IC_WebshopSyncGoods WHERE FWebshopID = @shop", new SqlParameter("@shop", "bulk_shop"))));
         }
     }
 }
