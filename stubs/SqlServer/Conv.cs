@@ -228,6 +228,12 @@ namespace SqlServerStub
             c.CreateFunction("tsql_charindex", (string f, string s, long start) =>
                 f == null || s == null ? (long?)null : start > s.Length ? 0 : s.IndexOf(f, (int)Math.Max(start - 1, 0), StringComparison.OrdinalIgnoreCase) + 1);
             c.CreateFunction("tsql_right", (string s, long n) => s == null ? null : n >= s.Length ? s : s.Substring(s.Length - (int)Math.Max(n, 0)));
+            c.CreateFunction("tsql_quotename", (string s, string q) =>
+            {
+                if (s == null) return null;
+                string close = q == "[" ? "]" : q == "(" ? ")" : q == "<" ? ">" : q;
+                return q + s.Replace(close, close + close) + close;
+            });
             c.CreateFunction("tsql_replicate", (string s, long n) => s == null ? null : string.Concat(System.Linq.Enumerable.Repeat(s, (int)Math.Max(n, 0))));
             c.CreateFunction("tsql_convert", (string t, object v, long style) => Convert2(t, v, style));
             c.CreateFunction("tsql_dateadd", (string p, double n, object d) => d == null ? null : Add(p, n, ToDate(d)).ToString(DateFormat, Inv));

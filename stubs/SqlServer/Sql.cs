@@ -317,6 +317,7 @@ namespace SqlServerStub
                 case "SUBSTRING": return Call("substr", A(0), A(1), A(2));
                 case "LEFT": return Call("substr", A(0), Tokenize("1"), A(1));
                 case "RIGHT": return Call("tsql_right", A(0), A(1));
+                case "QUOTENAME": return Call("tsql_quotename", A(0), a.Count > 1 ? A(1) : Tokenize("'['"));
                 case "REPLICATE": return Call("tsql_replicate", A(0), A(1));
                 case "SPACE": return Call("tsql_replicate", Str(" "), A(0));
                 case "CEILING": return Call("tsql_ceiling", A(0));
