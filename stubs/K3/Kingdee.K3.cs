@@ -2,6 +2,8 @@
 // namespaces that the code only imports.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Kingdee.K3
 {
@@ -20,12 +22,18 @@ namespace Kingdee.K3
 
         public int Count { get { return items.Count; } }
 
+        /// <summary>Name[i]: the i-th key (1-based, in the order added).</summary>
+        public KeyList Name { get { return new KeyList(items.Keys.ToList()); } }
+
+        [IndexerName("Value")]
         public object this[object key]
         {
             get { object v; return items.TryGetValue(Key(key), out v) ? v : null; }
             set { items[Key(key)] = value; }
         }
 
+        public object Item(object key) { return this[key]; }
+        public bool Lookup(object key) { return items.ContainsKey(Key(key)); }
         public void Add(object key, object value) { items.Add(Key(key), value); }
         public void Remove(object key) { items.Remove(Key(key)); }
 
@@ -39,6 +47,13 @@ namespace Kingdee.K3
         {
             if (key is int || key is long || key is short || key is byte || key is decimal) return Convert.ToInt64(key);
             return key == null ? "" : key.ToString();
+        }
+
+        public class KeyList
+        {
+            readonly List<object> keys;
+            internal KeyList(List<object> keys) { this.keys = keys; }
+            public object this[int index] { get { return keys[index - 1]; } }
         }
 
         class KeyComparer : IEqualityComparer<object>

@@ -80,7 +80,7 @@ namespace Kingdee.CaiNiaoAdapter
 
                 foreach (dynamic dct in (IEnumerable)vctPara)//订单行
                 {
-                    vctOrder.Add(Conversions.ToString(dct.Name[1]), "");
+                    vctOrder[Conversions.ToString(dct.Name[1])] = "";
                     FItemID.Add(Conversions.ToString(dct["FLogisticsNumber"]));
                     FID.Add(Conversions.ToString(dct.Name[1]));
                 }
@@ -184,7 +184,7 @@ namespace Kingdee.CaiNiaoAdapter
                     //物流单号
                     dctRow["ali_waybill_waybill_code"] = GetFieldValue("FLogisticsOrder", 0, true);
                     //物流网点名称
-                    dctRow["ali_waybill_shipping_branch_name"] = GetFieldValue("FShippingBranchCode", 0, true);
+                    dctRow["ali_waybill_shipping_branch_name"] = GetFieldValue("FShippingBranchName", 0, true);
                     //物流网点代码
                     dctRow["ali_waybill_shipping_branch_code"] = GetFieldValue("FShippingBranchCode", 0, true);
                     //订单寄件市,邮政特有的
@@ -524,7 +524,7 @@ namespace Kingdee.CaiNiaoAdapter
             if (bPrinted)
             {
                 sUpdate = "UPDATE t1 SET t1.FIsPrintExpress=1,t1.FPrintExpressCount=t1.FPrintExpressCount+1,\r\n";
-                sUpdate += "FPrintExpressUserID=@UserName,FUpdateTime=GETDATE()" + "\r\n";
+                sUpdate += "FPrintExpressUserID=@UserID,FUpdateTime=GETDATE()" + "\r\n";
                 sUpdate += "FROM IC_PrintOrderInfo t1 INNER JOIN #{0} t2 ON t1.FID=t2.FID";
             }
             else
@@ -554,7 +554,7 @@ namespace Kingdee.CaiNiaoAdapter
                         InsertData(cnn, tran, dt);
 
                         cmd.CommandText = string.Format(sUpdate, dt.TableName);
-                        cmd.Parameters.AddWithValue("@UserName", m_UserName ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@UserID", m_UserID ?? string.Empty);
                         cmd.ExecuteNonQuery();
                         cmd.Dispose();
                         dt.Dispose();
