@@ -4,7 +4,9 @@ set -o pipefail
 cd "$(dirname "$0")"
 log=$(mktemp)
 dotnet build Enterprise.sln -nologo -v:q -clp:NoSummary || exit 1
-dotnet test Enterprise.sln --no-build -nologo 2>&1 | tee "$log"
+# WinForms code (Application.DoEvents in the CaiNiao print) needs a display: Xvfb when there is none
+xvfb=""; [ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && xvfb="xvfb-run -a"
+$xvfb dotnet test Enterprise.sln --no-build -nologo 2>&1 | tee "$log"
 rc=$?
 # the plain closing line: "N passed, N failed"
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')

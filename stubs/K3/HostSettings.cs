@@ -12,7 +12,8 @@ namespace Kingdee.K3.Com
         static readonly object gate = new object();
         static XElement root;
 
-        public static string Folder { get { return Path.GetDirectoryName(typeof(HostSettings).Assembly.Location); } }
+        /// <summary>The folder of this assembly as installed (CodeBase: test runners run a shadow copy elsewhere).</summary>
+        public static string Folder { get { return Path.GetDirectoryName(new Uri(typeof(HostSettings).Assembly.CodeBase).LocalPath); } }
 
         static XElement Root
         {
