@@ -372,7 +372,7 @@ namespace Kingdee.StockTactics
                     queryParams.Add("AND ISNULL(t4.FModel,'') LIKE @FModel", new SqlParameter("@FModel", "%" + queryValue + "%"));
                     break;
                 case "FBarCode":
-                    items.AddRange(_warehouseSettings.FindAll(p => p.FItemNumber.Contains(queryValue)));
+                    items.AddRange(_warehouseSettings.FindAll(p => p.FBarCode.Contains(queryValue)));
                     queryParams.Add("AND ISNULL(t4.FBarcode,'') LIKE @FBarcode", new SqlParameter("@FBarcode", "%" + queryValue + "%"));
                     break;
                 case "FSPNumber":

@@ -714,6 +714,7 @@ WHERE FStockID IN ({0}) AND FSPID IN ({1}) AND ISNULL(FIsByStock,0)={2}"
                         model.FSPID = model.SPID.ToString();
                         model.FSPName = Convert.ToString(dr["FSPName"]);
                         model.FSPNumber = Convert.ToString(dr["FSPNumber"]);
+                        model.FIsByStock = Convert.ToBoolean(dr["FIsByStock"]);
                         result.Add(model);
                     }
                     dt.Dispose();
