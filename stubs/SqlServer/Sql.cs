@@ -192,7 +192,7 @@ namespace SqlServerStub
                         var g = new List<Tok> { t[i] };
                         g.AddRange(Rewrite(inner));
                         g.Add(t[e]);
-                        if (fn != null) { items[^1].AddRange(g); }
+                        if (fn != null && !Bounds.Contains(fn.T)) { items[^1].AddRange(g); }   // "ELSE (…)" is no call
                         else items.Add(g);
                     }
                     i = e;
@@ -201,7 +201,30 @@ namespace SqlServerStub
                 items.Add(new List<Tok> { t[i] });
             }
             Top(items);
+            Assign(items);
             return Plus(items);
+        }
+
+        // "SELECT name = expr, …" becomes "SELECT expr AS name, …".
+        static void Assign(List<List<Tok>> items)
+        {
+            bool select = false;
+            bool one(int k, params string[] words) => k >= 0 && k < items.Count && items[k].Count == 1 && items[k][0].IsAny(words);
+            for (int i = 0; i < items.Count; i++)
+            {
+                var x = items[i];
+                if (one(i, "SELECT")) { select = true; continue; }
+                if (one(i, "FROM", "INTO", "WHERE", "SET", "UNION", "ORDER", "GROUP", "HAVING", "INSERT", "UPDATE", "DELETE", "IF")) { select = false; continue; }
+                if (!select || x.Count != 1 || !(x[0].K == 'W' || x[0].K == 'Q') || !one(i - 1, "SELECT", "DISTINCT", ",") || !one(i + 1, "=")) continue;
+                int e = i + 2;
+                while (e < items.Count && !one(e, ",", "FROM", "INTO", "WHERE", "UNION", "ORDER", "GROUP", ";")) e++;
+                var expr = items.GetRange(i + 2, e - i - 2);
+                items.RemoveRange(i, e - i);
+                items.InsertRange(i, expr);
+                items.Insert(i + expr.Count, new List<Tok> { new Tok('W', "AS") });
+                items.Insert(i + expr.Count + 1, x);
+                i += expr.Count + 1;
+            }
         }
 
         static void Top(List<List<Tok>> items)
