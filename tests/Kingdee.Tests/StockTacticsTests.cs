@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.StockTactics;
+using Kingdee.SyncStock.Common;
+using Kingdee.SyncStockSetting;
+using Xunit;
+
+namespace Kingdee.Tests
+{
+    /// <summary>
+    /// 智能选仓（021）与库存同步设置（027）的规则，对 ./test.sh 启动的 SQL Server 替身（KINGDEE_TEST_DB，db/*.sql 的样例账套：
+    /// 仓库 100 未启用仓位，地区 浙江省(1)|杭州市(2)|西湖区(3)，网店 tb_shop1 的商品 520001/520002）。
+    /// </summary>
+    [CollectionDefinition("StockTactics", DisableParallelization = true)]
+    public class StockTacticsCollection { }
+
+    /// <remarks>不与其他测试并行：MidData 的连接串是静态的。</remarks>
+    [Collection("StockTactics")]
+    public class StockTacticsTests
+    {
+        readonly TacticsBLL _bll = new TacticsBLL();
+
+        public StockTacticsTests()
+        {
+            string cs = Environment.GetEnvironmentVariable("KINGDEE_TEST_DB");
+            if (string.IsNullOrEmpty(cs))
+                throw new InvalidOperationException("KINGDEE_TEST_DB is not set: run the tests through ./test.sh, which starts the SQL Server stand-in");
+            MidData.strConnection = cs;
+        }
+
+        [Fact]
+        public void AreaAndGoodsSettingsReadBackAndTheLastSavedTacticIsActive()
+        {
+            Assert.Equal("1|2|3", _bll.GetFullAreaIDByName("浙江省|杭州市|西湖区"));
+            string[] ids = _bll.GetFullAreaIDByID(2).Split('|');
+            _bll.SaveSetting(new List<AreaToStock> { new AreaToStock { FProvince = ids[0], FCity = ids[1], FCounty = "", FStockID = 100 } }, 0);
+
+            AreaToStock area = Assert.Single(_bll.GetAreaSetting());
+            Assert.Equal("浙江省|杭州市", area.FAddress);
+            Assert.Equal("", area.FSPID);
+            Assert.Equal(TacticsType.Area, _bll.GetTacticsType());
+            Assert.Equal(0, _bll.GetWarehouseType());
+
+            _bll.SaveSetting(new List<GoodsToStock> { new GoodsToStock { FNumID = "520002", FSkuID = "", FItemID = 1002, FStockID = 100 } });
+
+            GoodsToStock goods = Assert.Single(_bll.GetGoodsSetting());
+            Assert.Equal("520002-", goods.FGoods);
+            Assert.Equal("WL002", goods.FItemNumber);
+            Assert.Equal("CK01", goods.FNumber);
+            Assert.Equal(TacticsType.Goods, _bll.GetTacticsType());
+        }
+
+        [Fact]
+        public void ByWarehouseItemsKeepTheirFlagAcrossSaveAndReload()
+        {
+            var item = new WarehouseItem { FItemID = 1001, FStockID = 100, SPID = 0, FIsByStock = true };
+            _bll.SaveWarehouseItems(new List<WarehouseItem> { item }, 0, true);
+
+            List<WarehouseItem> reloaded = _bll.GetWarehouseItems(100, 0, true);
+            Assert.True(Assert.Single(reloaded).FIsByStock);
+
+            // 界面保存时把重新加载的数据再存一次
+            _bll.SaveWarehouseItems(reloaded, 0, true);
+
+            WarehouseItem kept = Assert.Single(_bll.GetWarehouseItems(100, 0, true));
+            Assert.Equal("WL001", kept.FItemNumber);
+            Assert.Equal(2, _bll.GetWarehouseType());
+            _bll.DeleteWarehouseItems(new List<int> { kept.FID });
+        }
+
+        [Fact]
+        public void StockSyncSettingsSaveTheShopsWarehousesAndInterval()
+        {
+            var bll = new SettingBLL();
+            var context = new SaveContext { WebShopID = "tb_shop1", WebShopType = 1, WebShopFID = 1, GoodsSync = 1 };
+            context.SyncStocks.Add(100);
+
+            bll.SaveData(true, 15, new List<SaveContext> { context });
+
+            Assert.True(bll.GetEnabledAutoSyncStock());
+            Assert.Equal(15, bll.GetSyncInterval());
+            Assert.Equal(new[] { 100 }, bll.GetStockInfo("tb_shop1", 1).ToArray());
+            Assert.Contains(bll.GetGoodsSyncType().Rows.Cast<System.Data.DataRow>(),
+                r => Convert.ToString(r["FWebShopID"]) == "tb_shop1" && Convert.ToString(r["FSettingValue"]) == "1");
+        }
+    }
+}
