@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml.Linq;
 
 namespace KisHost
 {
@@ -31,8 +30,8 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                 Console.WriteLine(Usage);
                 return 2;
             }
-            string cnn = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "K3Host.xml")).Root.Element("ConnectionString").Value;
-            string props = "{Provider=SQLOLEDB.1;" + cnn + "}";
+            string cnn = Kingdee.K3.Com.HostSettings.Get("ConnectionString");
+            string props = Kingdee.K3.Com.HostSettings.PropsString;
             string[] rest = args.Skip(1).Select(a => a == "@props" ? props : a == "@cnn" ? cnn : a).ToArray();
             Application.EnableVisualStyles();
             switch (args[0])
@@ -42,17 +41,29 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                     Console.WriteLine(Call(interop, "InitConn", props));
                     return Print(Call(interop, rest[0], rest.Skip(1).ToArray()));
                 case "cainiao-print":
-                    object vector = Create("KFO.Vector");
-                    foreach (string fid in rest[0].Split(','))
-                        Call(vector, "Add", fid);
-                    return Print(Call(Create("Kingdee.CaiNiaoAdapter.CaiNiao"), "PrintBill", props, null, vector, rest.Length > 1 && rest[1] == "preview"));
+                    // the bill print menu passes the bill's DataSrv and one row (FID first, then the order and carrier) per selected order
+                    const int webOrderClassType = 1014301;
+                    dynamic dataSrv = Create("Kingdee.K3.Com.DataSrv");
+                    dataSrv.ClassTypeID = webOrderClassType;
+                    dynamic vector = Create("KFO.Vector");
+                    Kingdee.SyncStock.Common.MidData.strConnection = cnn;
+                    foreach (System.Data.DataRow order in Kingdee.SyncStock.Common.MidData.ExecuteDt("SELECT t1.FID,t1.FOrderID,t2.FNumber FROM IC_Web2ERPOrders t1 LEFT JOIN IC_Logistics t2 ON t2.FItemID=t1.FLogisticsID WHERE t1.FID IN (" + string.Join(",", rest[0].Split(',').Select(int.Parse)) + ")").Rows)
+                    {
+                        dynamic row = Create("KFO.Dictionary");
+                        row[System.Convert.ToInt32(order["FID"])] = webOrderClassType;
+                        row["FOrderID"] = order["FOrderID"].ToString();
+                        row["FLogisticsNumber"] = order["FNumber"].ToString();
+                        row["FNotePrintName"] = "";
+                        vector.Add(row);
+                    }
+                    return Print(Call(Create("Kingdee.CaiNiaoAdapter.CaiNiao"), "PrintBill", props, (object)dataSrv, (object)vector, rest.Length > 1 && rest[1] == "preview"));
                 case "report":
                     Application.Run((Form)Create("Kingdee.EC.Report.Frm_MainApp", cnn));
                     return 0;
                 case "stocktactics":
-                    Kingdee.SyncStock.Common.MidData.PropString = props;
-                    Kingdee.SyncStock.Common.MidData.strConnection = cnn;
-                    Application.Run((Form)Create("Kingdee.StockTactics.frmMain"));
+                    Form tactics = (Form)Create("Kingdee.StockTactics.frmMain");
+                    Call(tactics, "ParseConnectionString", props);
+                    Application.Run(tactics);
                     return 0;
                 case "stocksync-settings":
                     Kingdee.SyncStock.Common.MidData.strConnection = cnn;
