@@ -39,6 +39,54 @@ namespace Kingdee.ECP.SQLServerDAL
         }
 
         /// <summary>
+        /// 网上订单明细转为ERP订单分录：匹配物料（已有订单按原分录，再按商品对照表，再按商家编码），
+        /// 金额按明细计算，运费和整单优惠按明细实收金额占订单总额的比例分摊（调用方再补齐尾差）
+        /// </summary>
+        public static WebSaleOrderEntry ConvertToWebSaleOrderEntry(TaskInfo task, WebShopInfo shopInfo, Trade trade, WebOrder order, int fid, string orderId,
+            decimal totalFee, decimal discountFee, TradeDAL tradeDAL)
+        {
+            int unitId = 0;
+            string barCode = string.Empty, itemName = string.Empty;
+            int itemId = trade.IsNewInsert ? 0 : tradeDAL.GetItemByExistsOrder(order, ref itemName);
+            if (itemId == 0)
+                itemId = tradeDAL.GetMaterielItemID(order, task, shopInfo, ref unitId, ref barCode, ref itemName);
+            if (itemId == 0)
+                itemId = tradeDAL.GetMaterielItemIDByOuterID(order, task, shopInfo, ref unitId, ref barCode, ref itemName);
+            decimal afterAmount = Convert.ToDecimal(order.Num * order.Price - order.DiscountFee + order.AdjustFee);
+            WebSaleOrderEntry entry = new WebSaleOrderEntry
+            {
+                FID = fid,
+                FIndex = order.Index,
+                FSiteOrderID = trade.TId,
+                FOrderID = orderId,
+                FChildOrderID = order.OID,
+                FItemID = itemId,
+                FUnitID = unitId,
+                FBarCode = barCode,
+                FItemName = itemName,
+                FQuantity = Convert.ToDecimal(order.Num ?? 0),
+                FPrice = Convert.ToDecimal(order.Price ?? 0),
+                FAmount = Convert.ToDecimal((order.Num ?? 0) * (order.Price ?? 0)),
+                FDiscountFee = Convert.ToDecimal((order.DiscountFee ?? 0) - (order.AdjustFee ?? 0)),
+                FAfterDiscountAmount = afterAmount,
+                FStockID = shopInfo.StockID,
+                FStatus = order.Status,
+                FNumID = order.NumIId,
+                FSKUID = string.IsNullOrEmpty(order.SkuId) ? "0" : order.SkuId,
+                FMealName = order.ItemMealName,
+                FRefundStatus = ConvertRefundStatusToERP(order.RefundStatus),
+                FRefundID = order.RefundID == null ? string.Empty : order.RefundID.ToString(),
+                FInvoiceName = trade.InvoiceName
+            };
+            if (totalFee != 0)
+            {
+                entry.FBuyerFreight = Math.Round(Convert.ToDecimal(trade.PostFee ?? 0) * afterAmount / totalFee, 2);
+                entry.FEntryBillDiscountFee = Math.Round(Convert.ToDecimal(trade.DiscountFee ?? 0) * afterAmount / totalFee, 2);
+            }
+            return entry;
+        }
+
+        /// <summary>
         /// 网上退款状态转为ERP退款状态（TAORefundStatus的值，未知为0）
         /// </summary>
         public static int ConvertRefundStatusToERP(string status)

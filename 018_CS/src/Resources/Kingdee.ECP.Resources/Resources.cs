@@ -333,6 +333,18 @@ namespace Kingdee.ECP.Resources
     }
 
     /// <summary>
+    /// 物流服务类型（淘宝shipping_type大写，存于FShippingType；没有时按快递38125）
+    /// </summary>
+    public enum ShippingType
+    {
+        FREE = 38121,
+        POST = 38122,
+        EMS = 38123,
+        VIRTUAL = 38124,
+        EXPRESS = 38125,
+    }
+
+    /// <summary>
     /// 网上订单交易状态（按淘宝交易状态名称转换，存于IC_Web2ERPOrders.FTransactionStatus）
     /// </summary>
     public enum TransActionState

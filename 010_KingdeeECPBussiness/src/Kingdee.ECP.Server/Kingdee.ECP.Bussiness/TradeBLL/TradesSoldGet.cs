@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using TaskStatus = Kingdee.ECP.Model.TaskStatus;
 
 namespace Kingdee.ECP.Bussiness
 {

@@ -246,12 +246,12 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
             }
 
             List<string> tids = new List<string>();
-            trades.ForEach(item => { tids.Add(item.Tid); });
+            trades.ForEach(item => { tids.Add(item.TId); });
 
             DataTable dtAddr = CheckAddressRefund.GetTradeAddressInfo(tids, webshop);
             foreach (DataRow dr in dtAddr.Rows)
             {
-                var objTrade = trades.FirstOrDefault(item => item.Tid == dr["FSiteOrderID"].ToString());
+                var objTrade = trades.FirstOrDefault(item => item.TId == dr["FSiteOrderID"].ToString());
                 if (objTrade != null)
                 {
                     string province = Convert.ToString(dr["FDeliveryProvince"]);
@@ -279,8 +279,8 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
                     if ((objTrade.ReceiverAddress != address || okProv.ToString() != province || okCity.ToString() != city || okDistrict.ToString() != district
                         || objTrade.ReceiverName != consignee || objTrade.ReceiverZip != zipCode || objTrade.ReceiverPhone != tel || objTrade.ReceiverMobile != mobile))
                     {
-                        Kingdee.ECP.LogFactory.LogManager.GetLogger().Write(task, webshop, "修改地址", objTrade.Tid);
-                        CheckAddressRefund.UpdateTradeAddress(webshop, objTrade.Tid, okProv, okCity, okDistrict, objTrade);
+                        Kingdee.ECP.LogFactory.LogManager.GetLogger().Write(task, webshop, "修改地址", objTrade.TId);
+                        CheckAddressRefund.UpdateTradeAddress(webshop, objTrade.TId, okProv, okCity, okDistrict, objTrade);
                     }
                 }
             }

@@ -197,12 +197,12 @@ namespace Kingdee.ECP.Bussiness
                 {
                     foreach (var key in updateStatus)
                     {
-                        soldIncrement.DownData(key.Key, Convert.ToInt64(1));
+                        soldIncrement.DownData(key.Key, Convert.ToInt32(1));
                     }
                     soldIncrement.LastSaveTradeData();
                     if (shopInfo.WebShopType == ShopType.Tmall)
                     {
-                        soldIncrement.DownSellerMsg(Convert.ToInt64(1));
+                        soldIncrement.DownSellerMsg(Convert.ToInt32(1));
                     }
                 }
                 else
