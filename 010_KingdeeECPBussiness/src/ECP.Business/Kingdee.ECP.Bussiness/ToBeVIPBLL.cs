@@ -101,7 +101,7 @@ namespace Kingdee.ECP.Bussiness
                             int iCount = dt.Rows.Count;
                             string sToday = DateTime.Now.ToString("yyyyMMdd");
                             string sLastDate = "";
-                            if (dt.Rows[1].IsNull("FSendUpdateDate"))//着1行是 生前3天7天的短信，为"" 
+                            if (iCount < 2 || dt.Rows[1].IsNull("FSendUpdateDate"))//着1行是 生前3天7天的短信，为"" 
                             {
                                 sLastDate = "";
                             }
@@ -110,7 +110,7 @@ namespace Kingdee.ECP.Bussiness
                                 sLastDate = dt.Rows[1].Field<DateTime>("FSendUpdateDate").ToString("yyyyMMdd");
                             }
                             ///只有有营销配置且定时短信已开启时进入
-                            if (iCount > 0 && dt.Rows[1]["FIsStart"].ToString().Trim() == "True"
+                            if (iCount > 1 && dt.Rows[1]["FIsStart"].ToString().Trim() == "True"
                                 && sLastDate != sToday)
                             {
                                 ///发短信

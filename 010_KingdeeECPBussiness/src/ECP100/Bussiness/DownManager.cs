@@ -574,7 +574,7 @@ namespace Kingdee.ECP.Bussiness
                         finally
                         {
                             this.FinshTask(task.TaskId);
-                            if (task.TaskType == StartSyncDataMode.NORMAL_TOP_CHECK)
+                            if (fTaskType == 88)
                             {
                                 lock (lockThread)
                                 {

@@ -21,7 +21,7 @@ namespace Kingdee.ECP.Bussiness.WayBill
         /// <summary>
         /// 接口API
         /// </summary>
-        private const string APIURL = @"http://japi.zto.cn/zto/api_utf8/mark?";
+        private static string APIURL { get { string url = TaoBaoDAL.GetValueFromSystemProfile("EC", "ZTOURL"); return string.IsNullOrEmpty(url) ? @"http://japi.zto.cn/zto/api_utf8/mark?" : url; } }
 
         /// <summary>
         /// 获取中通大头笔编码

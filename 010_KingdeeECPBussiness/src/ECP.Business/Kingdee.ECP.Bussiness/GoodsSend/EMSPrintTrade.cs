@@ -15,7 +15,7 @@ namespace Kingdee.ECP.Bussiness.GoodsSend
 {
     public class EMSPrintTrade
     {
-        const string EMSURL = "http://os.ems.com.cn:8081/zkweb/bigaccount/getBigAccountDataAction.do";
+        static string EMSURL { get { string url = TaoBaoDAL.GetValueFromSystemProfile("EC", "EMSURL"); return string.IsNullOrEmpty(url) ? "http://os.ems.com.cn:8081/zkweb/bigaccount/getBigAccountDataAction.do" : url; } }
         DataTable webshopListdt;
         DataTable sendAddrInfo;
         StringBuilder resultSB;

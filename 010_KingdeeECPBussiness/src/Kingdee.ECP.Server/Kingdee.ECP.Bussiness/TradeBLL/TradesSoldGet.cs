@@ -404,7 +404,7 @@ namespace Kingdee.ECP.Bussiness
 
                     if (res.IsError)
                     {
-                        continue;
+                        return;
                     }
 
                     if (TaskStatus.Stopped == TaoBaoDAL.TaskHeartBeat(task))

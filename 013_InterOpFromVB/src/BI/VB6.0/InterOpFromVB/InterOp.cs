@@ -11,6 +11,7 @@ using Kingdee.ECP.Bussiness.Tmc;
 using Kingdee.ECP.Bussiness.TPL;
 namespace Kingdee.ECP.InterOpFromVB
 {
+    [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual)]
     public class InterOp
     {
         #region 发送消息
@@ -260,7 +261,7 @@ namespace Kingdee.ECP.InterOpFromVB
             {
                 return false;
             }
-            return OrderBLL.UpdateWebOrderOfflineStatus(strWebShopID,strOrderID,strExpressCompanyID,strExpressNo,isSplit,childOrderIDs,lFID,strJZ,ref errorMsg);
+            return OrderBLL.UpdateWebOrderStatus(strWebShopID,strOrderID,strExpressCompanyID,strExpressNo,isSplit,childOrderIDs,lFID,strJZ,ref errorMsg);
            
         }
         #endregion
