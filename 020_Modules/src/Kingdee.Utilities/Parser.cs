@@ -53,10 +53,10 @@ namespace Kingdee.Utilities
             return text == null ? (long?)null : Convert.ToInt64(Convert.ToDecimal(text));
         }
 
-        public double? NullColumnDouble(object value)
+        public double NullColumnDouble(object value)
         {
             string text = Text(value);
-            return text == null ? (double?)null : Convert.ToDouble(text);
+            return text == null ? 0 : Convert.ToDouble(text);
         }
 
         public bool? NullColumnBool(object value)
