@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using TaskStatus = Kingdee.ECP.Model.TaskStatus;
 
 namespace Kingdee.ECP.Bussiness
 {
@@ -403,7 +404,7 @@ namespace Kingdee.ECP.Bussiness
 
                     if (res.IsError)
                     {
-                        continue;
+                        return;
                     }
 
                     if (TaskStatus.Stopped == TaoBaoDAL.TaskHeartBeat(task))
