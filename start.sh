@@ -3,9 +3,13 @@
 # after the SQL Server stand-in (database AIS20260101 in .data/, schema db/*.sql) unless it already listens; stops it after.
 cd "$(dirname "$0")"
 case "$1" in
+  SynchDataSrv) set -- Kingdee.SynchDataSrv.UI "${@:2}" ;;
+  UploadOrderStatus) set -- Kingdee.UploadOrderStatus "${@:2}" ;;
+esac
+case "$1" in
   Kingdee.SynchDataSrv.UI|Kingdee.UploadOrderStatus) proj=build/$1/$1.csproj ;;
   KisHost) proj=examples/KisHost/KisHost.csproj ;;
-  *) echo "usage: ./start.sh Kingdee.SynchDataSrv.UI | Kingdee.UploadOrderStatus | KisHost [args]" >&2; exit 2 ;;
+  *) echo "usage: ./start.sh SynchDataSrv | UploadOrderStatus | KisHost [args]" >&2; exit 2 ;;
 esac
 name=$1; shift
 exe=$(dirname "$proj")/bin/Debug/$name.exe
@@ -13,13 +17,21 @@ if [ ! -f "$proj" ]; then echo "$name is not in the build yet" >&2; exit 1; fi
 out=$(dotnet build "$proj" -nologo -v:q 2>&1) || { echo "$out"; exit 1; }
 if [ ! -f "$exe" ]; then echo "$name is not in the build yet: it does not build a program" >&2; exit 1; fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null; then
-  dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v:q -clp:NoSummary || exit 1
+  dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v:q -clp:NoSummary > /dev/null || exit 1
   mkdir -p .data
   dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port 14330 --data .data --db AIS20260101 db/*.sql > .data/sqlserver.log 2>&1 &
   sql=$!
   trap 'kill $sql 2>/dev/null' EXIT
   for _ in $(seq 60); do grep -q listening .data/sqlserver.log && break; sleep 0.5; done
   grep -q listening .data/sqlserver.log || { cat .data/sqlserver.log; echo "the SQL Server stand-in did not start" >&2; exit 1; }
+fi
+if ! (exec 3<>/dev/tcp/127.0.0.1/18080) 2>/dev/null; then
+  dotnet build stubs/Order100Gateway/Order100Gateway.csproj -nologo -v:q -clp:NoSummary > /dev/null || exit 1
+  mkdir -p .data; [ -f .data/gateway.json ] || cp stubs/Order100Gateway/sample.json .data/gateway.json
+  dotnet stubs/Order100Gateway/bin/Debug/Order100Gateway.dll --port 18080 --data .data/gateway.json > .data/gateway.log 2>&1 &
+  gw=$!
+  trap 'kill $sql $gw 2>/dev/null' EXIT
+  for _ in $(seq 60); do grep -q listening .data/gateway.log && break; sleep 0.5; done
 fi
 if [ -z "$DISPLAY" ]; then
   xvfb-run -a mono "$exe" "$@"
