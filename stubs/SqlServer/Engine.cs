@@ -267,13 +267,42 @@ namespace SqlServerStub
         {
             var rows = Db.Run(sql, c.Vars, out var cols, this, FmtOnly);
             var meta = new List<Col>();
-            for (int i = 0; i < cols.Count; i++) meta.Add(ColType(cols[i].Name, cols[i].Decl, rows, i));
+            var casts = cols.Any(x => x.Decl == null) ? CastTypes(sql) : null;
+            for (int i = 0; i < cols.Count; i++)
+                meta.Add(ColType(cols[i].Name, cols[i].Decl ?? (casts.TryGetValue(cols[i].Name, out var ct) ? ct : null), rows, i));
             var tw = new TdsWriter();   // a value that does not convert must not leave half a row in the answer
             tw.ColMetadata(meta);
             foreach (var r in rows) tw.Row(meta, r);
             W.Bytes(tw.Ms.ToArray());
             c.Vars["@__rowcount"] = (long)rows.Count;
             Done(0xC1, rows.Count, true);
+        }
+
+        // Types of result columns "CAST(expression AS type) [AS] name", in the statement and in the views it reads
+        // (SQLite gives expressions no declared type; SQL Server gives CAST(0 AS bit) the type bit).
+        Dictionary<string, string> CastTypes(string sql)
+        {
+            var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var texts = new List<string> { sql };
+            foreach (System.Text.RegularExpressions.Match v in System.Text.RegularExpressions.Regex.Matches(sql, @"\b(?:FROM|JOIN)\s+""?(\w+)""?", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                foreach (var r in Db.Run("SELECT sql FROM sqlite_master WHERE type='view' AND name=@n COLLATE NOCASE", new Dictionary<string, object> { ["@n"] = v.Groups[1].Value }, out _))
+                    texts.Add((string)r[0]);
+            foreach (string text in texts)
+                for (int at = text.IndexOf("tsql_convert('", StringComparison.Ordinal); at >= 0; at = text.IndexOf("tsql_convert('", at + 1, StringComparison.Ordinal))
+                {
+                    int i = at + 14, q = text.IndexOf('\'', i), depth = 0, j = at + 12;
+                    for (; j >= 0 && j < text.Length; j++)
+                    {
+                        if (text[j] == '\'') { j = text.IndexOf('\'', j + 1); if (j < 0) break; }
+                        else if (text[j] == '(') depth++;
+                        else if (text[j] == ')' && --depth == 0) break;
+                    }
+                    if (j < 0 || j >= text.Length) continue;
+                    var m = System.Text.RegularExpressions.Regex.Match(text.Substring(j + 1), @"^\s+(?:AS\s+)?""?(\w+)""?\s*(?:,|FROM\b|$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (m.Success && !m.Groups[1].Value.Equals("FROM", StringComparison.OrdinalIgnoreCase) && !map.ContainsKey(m.Groups[1].Value))
+                        map[m.Groups[1].Value] = text.Substring(i, q - i);
+                }
+            return map;
         }
 
         // The TDS type of a result column: from its declared type, else from the values it holds.
