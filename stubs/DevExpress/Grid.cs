@@ -742,7 +742,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             t.CurrentCellChanged += (s, e) => { if (Is(t) && t.CurrentCell != null && !syncing) focused = t.CurrentCell.RowIndex; };
             t.CellClick += (s, e) =>
             {
-                if (Is(t) && e.RowIndex >= 0 && e.ColumnIndex >= 0 && !t.Columns[e.ColumnIndex].ReadOnly && t.Columns[e.ColumnIndex].CellTemplate is RepoCell)
+                if (!Is(t) || e.RowIndex < 0 || e.ColumnIndex < 0) return;
+                var c = Col(t, e.ColumnIndex);
+                t.Columns[e.ColumnIndex].ReadOnly = !Editable(c, c.ColumnEdit);   // OptionsColumn.AllowEdit may have changed since
+                if (!t.Columns[e.ColumnIndex].ReadOnly && t.Columns[e.ColumnIndex].CellTemplate is RepoCell)
                     t.BeginEdit(true);
             };
             t.CellMouseClick += (s, e) => RaiseCellClick(t, e, e.Clicks);

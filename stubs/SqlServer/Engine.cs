@@ -279,7 +279,7 @@ namespace SqlServerStub
         }
 
         // Types of result columns "CAST(expression AS type) [AS] name", in the statement and in the views it reads
-        // (SQLite gives expressions no declared type; SQL Server gives CAST(0 AS bit) the type bit).
+        // (SQLite gives expressions no declared type; SQL Server gives CAST(0 AS bit) the type bit, also to a result without rows).
         Dictionary<string, string> CastTypes(string sql)
         {
             var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -300,7 +300,10 @@ namespace SqlServerStub
                     if (j < 0 || j >= text.Length) continue;
                     var m = System.Text.RegularExpressions.Regex.Match(text.Substring(j + 1), @"^\s+(?:AS\s+)?""?(\w+)""?\s*(?:,|FROM\b|$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     if (m.Success && !m.Groups[1].Value.Equals("FROM", StringComparison.OrdinalIgnoreCase) && !map.ContainsKey(m.Groups[1].Value))
-                        map[m.Groups[1].Value] = text.Substring(i, q - i);
+                    {
+                        string type = text.Substring(i, q - i);   // decimals keep the scale of the values (a UNION widens it)
+                        map[m.Groups[1].Value] = type.StartsWith("dec", StringComparison.OrdinalIgnoreCase) || type.StartsWith("num", StringComparison.OrdinalIgnoreCase) ? "decimal(28,10)" : type;
+                    }
                 }
             return map;
         }

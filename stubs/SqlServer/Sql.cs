@@ -13,12 +13,24 @@ namespace SqlServerStub
     {
         public char K; public string T;
         public Tok(char k, string t) { K = k; T = t; }
+        // A date written as m/d/yyyy (us_english) or yyyy/m/d, with an optional h:mm[:ss], as the stored datetime text, so that
+        // it compares with datetime columns as SQL Server's conversion of the literal does.
+        static string DateText(string s)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(s, @"^(?:(\d{1,2})/(\d{1,2})/(\d{4})|(\d{4})/(\d{1,2})/(\d{1,2}))(?: (\d{1,2}):(\d{2})(?::(\d{2}))?)?$");
+            if (!m.Success) return s;
+            string G(int i) => m.Groups[i].Success ? m.Groups[i].Value : "0";
+            bool mdy = m.Groups[3].Success;
+            return string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}.000", int.Parse(mdy ? G(3) : G(4)), int.Parse(mdy ? G(1) : G(5)),
+                int.Parse(mdy ? G(2) : G(6)), int.Parse(G(7)), int.Parse(G(8)), int.Parse(G(9)));
+        }
+
         public bool Is(string w) => (K == 'W' || K == 'P') && string.Equals(T, w, StringComparison.OrdinalIgnoreCase);
         public bool IsAny(params string[] ws) => ws.Any(Is);
         public override string ToString() => K switch
         {
             'Q' => "\"" + T.Replace("\"", "\"\"") + "\"",
-            'S' => "'" + T.Replace("'", "''") + "'",
+            'S' => "'" + DateText(T).Replace("'", "''") + "'",
             'B' => "X'" + T + "'",
             'V' => "@" + T.TrimStart('@').ToLowerInvariant(),
             _ => T,
