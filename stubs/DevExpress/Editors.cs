@@ -236,7 +236,8 @@ namespace DevExpress.XtraEditors
     {
         public SpinEdit() : base(new NumericUpDown { Minimum = -1000000000, Maximum = 1000000000 }, new RepositoryItemSpinEdit())
         {
-            Inner.TextChanged += (s, e) => UserChanged(Spin.Value);
+            // the typed text, parsed here: reading Spin.Value while typing reformats the text (caret back to the start, Mono)
+            Inner.TextChanged += (s, e) => { if (decimal.TryParse(Inner.Text, out decimal d)) UserChanged(d); };
             Spin.ValueChanged += (s, e) => UserChanged(Spin.Value);
         }
         NumericUpDown Spin { get { return (NumericUpDown)Inner; } }
