@@ -38,8 +38,8 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
             {
                 case "interop":
                     object interop = Create("Kingdee.ECP.InterOpFromVB.InterOp");
-                    Console.WriteLine(Call(interop, "InitConn", props));
-                    return Print(Call(interop, rest[0], rest.Skip(1).ToArray()));
+                    Print("InitConn", Call(interop, "InitConn", props));
+                    return rest.Length == 0 || rest[0] == "InitConn" ? 0 : Print(rest[0], Call(interop, rest[0], rest.Skip(1).ToArray()));
                 case "cainiao-print":
                     // the bill print menu passes the bill's DataSrv and one row (FID first, then the order and carrier) per selected order
                     const int webOrderClassType = 1014301;
@@ -56,7 +56,7 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                         row["FNotePrintName"] = "";
                         vector.Add(row);
                     }
-                    return Print(Call(Create("Kingdee.CaiNiaoAdapter.CaiNiao"), "PrintBill", props, (object)dataSrv, (object)vector, rest.Length > 1 && rest[1] == "preview"));
+                    return Print("PrintBill", Call(Create("Kingdee.CaiNiaoAdapter.CaiNiao"), "PrintBill", props, (object)dataSrv, (object)vector, rest.Length > 1 && rest[1] == "preview"));
                 case "report":
                     Application.Run((Form)Create("Kingdee.EC.Report.Frm_MainApp", cnn));
                     return 0;
@@ -67,11 +67,11 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                     return 0;
                 case "stocksync-settings":
                     Kingdee.SyncStock.Common.MidData.strConnection = cnn;
-                    return Print(Call(Create("Kingdee.SyncStockSetting.SettingBLL"), rest[0], rest.Skip(1).ToArray()));
+                    return Print(rest[0], Call(Create("Kingdee.SyncStockSetting.SettingBLL"), rest[0], rest.Skip(1).ToArray()));
                 case "promotion":
-                    return Print(Call(Create("Kingdee.Store.InterfaceCom.PromotionSale"), rest[0], rest.Skip(1).ToArray()));
+                    return Print(rest[0], Call(Create("Kingdee.Store.InterfaceCom.PromotionSale"), rest[0], rest.Skip(1).ToArray()));
                 case "promotion-store":
-                    return Print(Call(Create("Kingdee.Store.InterfaceComForStore.PromotionSaleStore"), rest[0], rest.Skip(1).ToArray()));
+                    return Print(rest[0], Call(Create("Kingdee.Store.InterfaceComForStore.PromotionSaleStore"), rest[0], rest.Skip(1).ToArray()));
             }
             Console.WriteLine(Usage);
             return 2;
@@ -121,9 +121,12 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
             return value == null || t.IsInstanceOfType(value) ? value : System.Convert.ChangeType(value, t);
         }
 
-        private static int Print(object result)
+        /// <summary>
+        /// What the method returned, as the host shows it (an empty text means success for most calls)
+        /// </summary>
+        private static int Print(string method, object result)
         {
-            Console.WriteLine(result);
+            Console.WriteLine(method + ": \"" + result + "\"");
             return 0;
         }
     }
