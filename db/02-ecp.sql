@@ -823,17 +823,19 @@ CREATE TABLE [dbo].[IC_UploadWebOrderIndicator_temp] (
 GO
 
 CREATE TABLE [dbo].[IC_UploadWebOrderTaskFlow] (
-    [FAccount] nvarchar(255) NULL,
+    [FAccount] int NULL DEFAULT (0),
+    [Facct] nvarchar(255) NULL,
     [FCreateDate] datetime NULL,
     [FEndDate] datetime NULL,
     [FIDTableName] nvarchar(255) NULL,
     [FIP] nvarchar(255) NULL,
-    [FProcess] nvarchar(50) NULL,
-    [FRewrite] nvarchar(255) NULL,
-    [FRowID] nvarchar(255) NULL,
+    [FpaTableName] nvarchar(255) NULL,
+    [FProcess] int NULL DEFAULT (0),
+    [FRewrite] int NULL DEFAULT (0),
+    [FRowID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [FTaskID] nvarchar(50) NULL,
     [FUpStatus] int NULL DEFAULT (0),
-    [FUptype] nvarchar(255) NULL,
+    [FUptype] int NULL,
     [FUserName] nvarchar(255) NULL
 )
 GO

@@ -1,5 +1,5 @@
 -- Procedures and functions of the account database that the ECP code calls (K3's GetICMaxNum and the middleware's own).
--- P_IC_AddIndex and P_UpdateWebOrderStock (store code only) are in 40-store.sql. Plain T-SQL, also valid on a real SQL Server.
+-- P_UpdateWebOrderStock (store code only) is in 40-store.sql. Plain T-SQL, also valid on a real SQL Server.
 GO
 -- K3: reserves @Count numbers for @TableName in ICMaxNum and gives the first one (FMaxNum keeps the last one used).
 CREATE PROCEDURE GetICMaxNum
@@ -142,5 +142,25 @@ BEGIN
     IF EXISTS (SELECT 1 FROM IC_AlipayTradeBill WHERE FSiteorderID = @FSiteOrderID AND FAccountID = @Type)
         RETURN @Type
     RETURN @FAccountID
+END
+GO
+-- K3: adds index @Indexname on @tablename(@FieldName) unless the index exists (UploadUtility.SaveData: once per page).
+CREATE PROCEDURE p_IC_AddIndex
+    @Indexname varchar(255),
+    @tablename varchar(255),
+    @FieldName varchar(255),
+    @IsClustered int = 0,
+    @ret int = 0 OUTPUT
+AS
+BEGIN
+    DECLARE @sql nvarchar(1000)
+    IF NOT EXISTS (SELECT 1 FROM sysindexes WHERE name = @Indexname)
+    BEGIN
+        IF @IsClustered = 1
+            SET @sql = 'CREATE CLUSTERED INDEX ' + @Indexname + ' ON ' + @tablename + '(' + @FieldName + ')'
+        ELSE
+            SET @sql = 'CREATE NONCLUSTERED INDEX ' + @Indexname + ' ON ' + @tablename + '(' + @FieldName + ')'
+        EXEC (@sql)
+    END
 END
 GO

@@ -45,7 +45,7 @@ namespace Kingdee.UploadOrderStatus
                     return;
                 }
                 String[] arg = args[0].ToString().Split('|');
-                if ((arg.Count())>1)
+                if ((arg.Count())>2)
                 {
                     prop = arg[0];
                     UploadUtility.userName = arg[1];
