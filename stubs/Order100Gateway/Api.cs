@@ -7,7 +7,7 @@
 // trades.sold.get, trades.sold.increment.get, trade, trade.memo.update, refunds.get, refund.get, refund.refuse,
 // rp.refunds.agree, rp.returngoods.agree (ApiTrades.cs); items.onsale.get, items.inventory.get, item.get, item.skus.get,
 // item.quantity.update, skus.quantity.update, item.outer.id.update, logistics.companies.get, areas.get,
-// logistics.offline.send, logistics.online.send, logistics.dummy.send, bill.accounts.get, bill.bills.get,
+// logistics.offline.send, logistics.online.send, logistics.dummy.send, logistics.batch.send, bill.accounts.get, bill.bills.get,
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
 // topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
 using System;

@@ -122,6 +122,14 @@ static partial class Api
         Write("logistics.offline.send", r => Send(r, false));
         Write("logistics.online.send", r => Send(r, false));
         Write("logistics.dummy.send", r => Send(r, true));
+        // content <LogisticsBatchSend><LogisticsSend><tid>…</LogisticsSend>…: each sent as above, one shipping result each
+        Write("logistics.batch.send", r => new JsonObject { ["shipping"] = new JsonArray(XElement.Parse(r.Need("content")).Elements("LogisticsSend").Select(e =>
+        {
+            var one = new ApiRequest { S = r.S, BaseUrl = r.BaseUrl, P = new Dictionary<string, string>(r.P) };
+            foreach (var f in e.Elements()) one.P[f.Name.LocalName] = f.Value;
+            try { return Send(one, false)["shipping"].DeepClone(); }
+            catch (ApiError x) { return new JsonObject { ["is_success"] = false, ["tid"] = one.Get("tid"), ["out_sid"] = one.Get("out_sid"), ["send_msg"] = x.Message + " " + x.SubMsg }; }
+        }).ToArray()) });
     }
 
     // asynchronous Alipay account reports: task id -> shop and period; the file is made when it is fetched
