@@ -4,7 +4,8 @@
 cd "$(dirname "$0")"
 case "$1" in
   SynchDataSrv) set -- Kingdee.SynchDataSrv.UI "${@:2}" ;;
-  UploadOrderStatus) set -- Kingdee.UploadOrderStatus "${@:2}" ;;
+  UploadOrderStatus) [ $# -gt 1 ] || set -- "$1" "{Provider=SQLOLEDB.1;$(sed -n 's:.*<ConnectionString>\(.*\)</ConnectionString>.*:\1:p' stubs/K3/K3Host.xml)}|administrator|127.0.0.1"
+    set -- Kingdee.UploadOrderStatus "${@:2}" ;;
 esac
 case "$1" in
   Kingdee.SynchDataSrv.UI|Kingdee.UploadOrderStatus) proj=build/$1/$1.csproj ;;

@@ -394,7 +394,7 @@ namespace SqlServerStub
             ["syscolumns"] = "(SELECT m.rowid AS id, p.name AS name, p.cid + 1 AS colid FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view'))",
             ["sysobjects"] = "(SELECT rowid AS id, name, CASE type WHEN 'view' THEN 'V' WHEN 'index' THEN 'K' ELSE 'U' END AS xtype, CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS type FROM sqlite_master UNION ALL SELECT 1000000+rowid, name, 'P', 'P' FROM __proc)",
             ["sys.objects"] = "(SELECT rowid AS object_id, name, CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS type FROM sqlite_master UNION ALL SELECT 1000000+rowid, name, 'P' FROM __proc)",
-            ["sysindexes"] = "(SELECT t.rowid AS id, i.name AS name FROM sqlite_master i JOIN sqlite_master t ON t.name = i.tbl_name AND t.type = 'table' WHERE i.type = 'index')",
+            ["sysindexes"] = "(SELECT t.rowid AS id, substr(i.name, length(t.name) + 3) AS name FROM sqlite_master i JOIN sqlite_master t ON t.name = i.tbl_name AND t.type = 'table' WHERE i.type = 'index')",
             ["sys.tables"] = "(SELECT rowid AS object_id, name FROM sqlite_master WHERE type='table')",
             ["sys.columns"] = "(SELECT m.rowid AS object_id, p.name AS name, p.cid + 1 AS column_id FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view'))",
             ["INFORMATION_SCHEMA.COLUMNS"] = "(SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, lower(p.type) AS DATA_TYPE, p.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view'))",

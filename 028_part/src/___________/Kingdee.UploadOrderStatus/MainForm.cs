@@ -21,16 +21,18 @@ namespace Kingdee.UploadOrderStatus
         public MainForm()
         {
             Text = "订单状态上传";
-            Width = 900;
+            Width = 1000;
             Controls.Add(grid);
+            var heads = new Dictionary<string, string> { { "RowNo", "序号" }, { "TaskID", "任务号" }, { "Submitor", "提交人" }, { "SubmitTime", "提交时间" },
+                { "OrderCount", "订单数" }, { "Progress", "进度(%)" }, { "IP", "IP" }, { "UpType", "上传类型" }, { "UpStatus", "状态" }, { "AcctName", "账套" }, { "EndDate", "完成时间" } };
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            grid.ColumnAdded += (s, e) =>
+            {
+                e.Column.Visible = heads.ContainsKey(e.Column.DataPropertyName);
+                e.Column.HeaderText = e.Column.Visible ? heads[e.Column.DataPropertyName] : "";
+            };
             source.DataSource = tasks;
             grid.DataSource = source;
-            string[] heads = { "序号", "", "任务号", "提交人", "提交时间", "订单数", "进度(%)", "IP", "上传类型", "状态", "账套", "完成时间" };
-            for (int i = 0; i < grid.Columns.Count; i++)
-            {
-                grid.Columns[i].Visible = i < heads.Length && heads[i] != "";
-                grid.Columns[i].HeaderText = grid.Columns[i].Visible ? heads[i] : "";
-            }
             if (UploadUtility.hide == 1)
             {
                 //隐藏运行：不显示窗口，队列上传完即退出
