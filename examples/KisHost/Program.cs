@@ -58,7 +58,7 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                     }
                     return Print("PrintBill", Call(Create("Kingdee.CaiNiaoAdapter.CaiNiao"), "PrintBill", props, (object)dataSrv, (object)vector, rest.Length > 1 && rest[1] == "preview"));
                 case "report":
-                    Application.Run((Form)Create("Kingdee.EC.Report.Frm_MainApp", cnn));
+                    Application.Run((Form)Create("Kingdee.EC.Report.Frm_MainApp", props));
                     return 0;
                 case "stocktactics":
                     Form tactics = (Form)Create("Kingdee.StockTactics.frmMain");
