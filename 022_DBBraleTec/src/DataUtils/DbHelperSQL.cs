@@ -10,7 +10,14 @@ namespace Kingdee.Store
     /// </summary>
     public abstract class DbHelperSQL
     {
-        public static string connectionString;
+        /// <summary>
+        /// 连接串：即 SQLConnection.SetConectionStr 从 PropsString 解析出的连接串（宿主也可直接设置）
+        /// </summary>
+        public static string connectionString
+        {
+            get { return Kingdee.Store.PromotionBussiness.SQLConnection.ConnectionStr; }
+            set { Kingdee.Store.PromotionBussiness.SQLConnection.ConnectionStr = value; }
+        }
 
         /// <summary>
         /// 带参数的SQL语句

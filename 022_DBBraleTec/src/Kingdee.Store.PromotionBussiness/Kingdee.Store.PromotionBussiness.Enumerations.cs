@@ -31,6 +31,16 @@ namespace Kingdee.Store.PromotionBussiness
         /// 刷新
         /// </summary>
         Operation_Refresh = 0x80
+        ,
+        //024 各版本窗体使用的名称（同值别名）
+        Add = Operation_New, ADD = Operation_New, N_New = Operation_New,
+        Edit = Operation_Modify, MODIFY = Operation_Modify, N_Modify = Operation_Modify,
+        Copy = Operation_Copy, COPY = Operation_Copy,
+        Del = Operation_Del,
+        Stop = Operation_AdvanceStop,
+        Refresh = Operation_Refresh,
+        //促销策略（优先级）分配
+        OPERATION_ALLOT = 0x100
     }
     /// <summary>
     /// 单据类型
@@ -61,6 +71,14 @@ namespace Kingdee.Store.PromotionBussiness
         /// 卡券创建
         /// </summary>
         FActivityType_StrategyAdjuxt = 4
+        ,
+        //024 各版本窗体使用的名称（同值别名）
+        BuyGiving = FActivityType_RetailGift, 买就送 = FActivityType_RetailGift, M_BuyGift = FActivityType_RetailGift,
+        BuyDiscount = FActivityType_RetailDiscount,
+        BuyDisAndGifting = FActivityType_Portfolio,
+        会员日 = FActivityType_VipAdjust,
+        //促销策略（优先级）设置
+        FACTIVITYTYPE_WEB = FActivityType_StrategyAdjuxt
     }
 
     //促销活动政策枚举
@@ -132,5 +150,12 @@ namespace Kingdee.Store.PromotionBussiness
         GiftType_PortfolioByFull = 9,
         GiftType_PortfolioByBuy = 10,
         GiftType_PortfolioByReach = 11
+        ,
+        //024 各版本窗体使用的名称（同值别名）：全场=Full，买=Buy，满=Reach/Repeat
+        M_WhllyFull = GiftType_GiftByFull, FullBuyGifting = GiftType_GiftByFull,
+        M_Buy = GiftType_GiftByBuy, GiftOfBuy = GiftType_GiftByBuy,
+        M_ReachAmount = GiftType_GiftByReach, RepeatBuyGifting = GiftType_GiftByReach,
+        FullBuyDiscount = GiftType_DiscountByFull, DiscountOfBuy = GiftType_DiscountByBuy, RepeatBuyDiscount = GiftType_DiscountByReach,
+        FullBuyDisAndGifting = GiftType_PortfolioByFull, DisAndGiftingOfBuy = GiftType_PortfolioByBuy, RepeatBuyDisAndGifting = GiftType_PortfolioByReach
     }
 }

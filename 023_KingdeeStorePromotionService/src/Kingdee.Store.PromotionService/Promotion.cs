@@ -1,4 +1,3 @@
-using K3.Store.VBService.MEM.PUB.Interface;
 
 namespace Kingdee.Store.PromotionService
 {

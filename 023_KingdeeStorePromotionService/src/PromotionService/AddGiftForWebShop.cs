@@ -8,7 +8,7 @@ using System.Collections;
 
 namespace Kingdee.Store.PromotionService
 {
-    public class AddGiftForWebShop
+    public partial class AddGiftForWebShop
     {
         public delegate void WriteLogDelegate(string strLog);
         public event WriteLogDelegate WriteLogEvent;
@@ -974,11 +974,11 @@ namespace Kingdee.Store.PromotionService
                         }
                         else
                         {
-                            lstBuyEntry.ForEach(item =>
+                            foreach (var item in lstBuyEntry)
                             {
                                 if (proAmount <= 0)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 if (lstentryamount.ContainsKey(item.FItemID))
                                 {
@@ -994,7 +994,7 @@ namespace Kingdee.Store.PromotionService
                                     }
                                 }
                                    
-                            });
+                            }
                         }
                         this.WriteLog(string.Format("已经移除有效金额{0}", proAmount));
                     }

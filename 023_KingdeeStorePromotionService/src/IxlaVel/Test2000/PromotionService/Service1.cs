@@ -9,7 +9,7 @@ namespace Kingdee.Store.PromotionService
     /// <summary>
     /// 缓存实体类
     /// </summary>
-    public class CacheEntities
+    public partial class CacheEntities
     {
         private object _objlock;
         private Kingdee.Store.VBService.DBHelper _dbHelper;

@@ -135,7 +135,6 @@ namespace Kingdee.Store.SalePromotion
 
                         frm_Filter f = new frm_Filter(ds, this, _activefilter);
                         f.ShowDialog();
-                        gridView1.ActiveFilterString = MainAppDal.GetActivityFilterString(_activefilter);
 
                         break;
 
@@ -147,7 +146,7 @@ namespace Kingdee.Store.SalePromotion
 
                             VBServiceHelper.SetNetControl(netControl, _type, activityId);
 
-                            if (!ActivityDal.BeforeAdvanceStop(activityId.ToString(), ref message))
+                            if (!ActivityDal.BeforeAdvanceStop(activityId.ToString(), out message))
                             {
                                 XtraMessageBox.Show(message, "系统提示", MessageBoxButtons.OK,
                                     MessageBoxIcon.Information);

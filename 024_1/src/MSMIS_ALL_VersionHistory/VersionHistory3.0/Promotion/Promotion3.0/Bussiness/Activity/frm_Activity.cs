@@ -13,7 +13,6 @@ namespace Kingdee.Store.SalePromotion
     using Kingdee.Store.PromotionBussiness;
     using Kingdee.Store.PromotionBussiness.DAL;
     using Kingdee.Store.PromotionBussiness.Model;
-    using Kingdee.Store.PromotionService;
     using Kingdee.Store.VBService;
     using System;
     using System.Collections;
