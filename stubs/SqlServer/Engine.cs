@@ -96,6 +96,7 @@ namespace SqlServerStub
                 var prev = t[p - 1];
                 if (x.Is("SELECT") && (prev.IsAny("UNION", "ALL", "EXCEPT", "INTERSECT") || (head == "INSERT" && !seenSel))) { seenSel = true; continue; }
                 if (x.Is("SET") && head == "UPDATE" && !seenSet) { seenSet = true; continue; }
+                if (head == "WITH" && !seenSel && x.IsAny("SELECT", "INSERT", "UPDATE", "DELETE")) { seenSel = true; continue; }   // a CTE's statement
                 if (x.IsAny("DROP", "SET") && head == "ALTER") continue;
                 if (x.IsAny("DELETE", "UPDATE") && prev.Is("ON")) continue;
                 if (head == "BEGIN" || head == "COMMIT" || head == "ROLLBACK") { if (x.IsAny("TRAN", "TRANSACTION")) continue; }
@@ -189,7 +190,7 @@ namespace SqlServerStub
                     if (t.Skip(2).Any(x => x.IsAny("EXEC", "EXECUTE"))) throw new SqlError("INSERT … EXEC is not supported by the stand-in");
                     Dml(Tr(t), 0xC3, c);
                     break;
-                case "UPDATE": Dml(Update(t), 0xC5, c); break;
+                case "UPDATE": if (!RunningUpdate(t, c)) Dml(Update(t), 0xC5, c); break;
                 case "DELETE": Dml(Delete(t), 0xC4, c); break;
                 case "TRUNCATE": Dml("DELETE FROM " + Sql.Text(t.Skip(2)), 0, c); break;
                 case "CREATE": Create(t, c); break;
@@ -338,6 +339,31 @@ namespace SqlServerStub
             string lhs = cols.Count == 1 ? cols[0].ToString() : "(" + string.Join(", ", cols) + ")";
             return "UPDATE " + table + " AS __t SET " + lhs + " = (SELECT " + string.Join(", ", exprs.Select(Tr)) + src + " AND " + alias + ".rowid = __t.rowid LIMIT 1)"
                 + " WHERE __t.rowid IN (SELECT " + alias + ".rowid" + src + ")";
+        }
+
+        // UPDATE t SET @v = …, @p = col, col = @v [WHERE …] (a running value, T-SQL's "quirky update"): row by row in stored order.
+        bool RunningUpdate(List<Tok> t, Ctx c)
+        {
+            int set = Find(t, "SET"), where = Find(t, "WHERE", set);
+            if (set < 0 || Find(t, "FROM", set) > 0) return false;
+            var sets = Sql.SplitTop(Range(t, set + 1, where));
+            if (!sets.Any(a => a.Count > 0 && a[0].K == 'V')) return false;
+            string table = Tr(Range(t, 1, set));
+            var ids = Db.Run("SELECT rowid FROM " + table + (where > 0 ? " " + Tr(Range(t, where, -1)) : "") + " ORDER BY rowid", c.Vars, out _, this);
+            foreach (var id in ids)
+            {
+                c.Vars["@__row"] = id[0];
+                foreach (var a in sets)
+                {
+                    int eq = a.FindIndex(x => x.Is("="));
+                    string val = Tr(a.Skip(eq + 1).ToList());
+                    if (a[0].K == 'V') Assign(c, a[0].ToString(), Scalar("SELECT " + val + " FROM " + table + " WHERE rowid = @__row", c));
+                    else Db.Run("UPDATE " + table + " SET " + a[eq - 1] + " = " + val + " WHERE rowid = @__row", c.Vars, out _, this);
+                }
+            }
+            c.Vars["@__rowcount"] = (long)ids.Count;
+            Done(0xC5, ids.Count, true);
+            return true;
         }
 
         // DELETE a FROM t a JOIN … WHERE … → DELETE FROM t WHERE rowid IN (SELECT a.rowid FROM t a JOIN … WHERE …)

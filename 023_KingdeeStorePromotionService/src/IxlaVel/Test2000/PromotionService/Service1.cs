@@ -994,6 +994,7 @@ update {4} set FQtyRemain = {4}.FSum -
 (case when (select count(#temp1.FitemID) from #temp1 where #temp1.FPromotionID ={4}.FPromotionID and #temp1.FItemID={4}.FItemID) > 0
  then (select #temp1.FQuantity from #temp1 where #temp1.FPromotionID ={4}.FPromotionID and #temp1.FItemID={4}.FItemID)
  else 0 end)
+where exists (select 1 from #temppromotionid where #temppromotionid.FPromotionID = {4}.FPromotionID)
 
 drop table #temp
 drop table #temp1
