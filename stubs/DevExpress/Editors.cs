@@ -143,7 +143,11 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemTextEdit Properties { get { return (RepositoryItemTextEdit)base.Properties; } }
         protected TextBox Box { get { return (TextBox)Inner; } }
         public void SelectAll() { Box.SelectAll(); }
-        protected override void ApplyProperties() { Box.ReadOnly = Properties.ReadOnly; }
+        protected override void ApplyProperties()
+        {
+            Box.ReadOnly = Properties.ReadOnly;
+            if (EditValue == null && !Box.Focused) { Showing = true; try { ShowValue(null); } finally { Showing = false; } }   // NullText
+        }
         protected virtual object Parse(string text) { return Properties.RaiseParse(this, text); }
         public override void PrepareEditingControlForEdit(bool selectAll) { if (selectAll) Box.SelectAll(); }
     }
@@ -410,6 +414,7 @@ namespace DevExpress.XtraEditors
                 rb.CheckedChanged += (s, e) => { if (rb.Checked) SelectedIndex = index; };
                 Inner.Controls.Add(rb);
             }
+            if (selected < 0 && EditValue != null) { Showing = true; try { ShowValue(EditValue); } finally { Showing = false; } }   // value set before the items
             Arrange();
         }
 

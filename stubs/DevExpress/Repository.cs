@@ -124,7 +124,7 @@ namespace DevExpress.XtraEditors.Repository
         public event EventHandler DoubleClick;
         public event ConvertEditValueEventHandler ParseEditValue;
         public void BeginInit() { }
-        public void EndInit() { }
+        public void EndInit() { OnChanged(); }
         internal event Action Changed;
         internal void OnChanged() { Changed?.Invoke(); }
         internal void RaiseEditValueChanged(object editor) { EditValueChanged?.Invoke(editor, EventArgs.Empty); }
