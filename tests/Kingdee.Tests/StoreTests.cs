@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using Kingdee.Store.PromotionBussiness;
+using Kingdee.Store.PromotionBussiness.DAL;
+using Kingdee.Store.PromotionBussiness.Model;
+using AddGiftForWebShop = Kingdee.Store.PromotionService.AddGiftForWebShop;
+using Kingdee.Store.PromotionServiceForStore;
+using Kingdee.Store.SalePromotion;
+using Xunit;
+
+namespace Kingdee.Tests
+{
+    /// <summary>Store promotions: gifts on web orders, the in-store gift engine, saving an activity, and the rules they rest on.</summary>
+    public class StoreTests
+    {
+        /// <summary>Runs only when KINGDEE_TEST_DB names the SQL Server stand-in (ADO.NET connection string).</summary>
+        public sealed class DbFactAttribute : FactAttribute
+        {
+            public DbFactAttribute() { if (string.IsNullOrEmpty(Db)) Skip = "KINGDEE_TEST_DB is not set"; }
+        }
+
+        // the engine logs to "C:\K3PromotionSaleLog" relative to the current folder under Mono: keep it in the output folder
+        public StoreTests() { Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory; }
+
+        static string Db { get { return Environment.GetEnvironmentVariable("KINGDEE_TEST_DB"); } }
+        static string Props { get { return "ConnectString={Provider=SQLOLEDB.1;" + Db + "};UserID=16394;IP=127.0.0.1;MachineName=test;"; } }
+
+        static void Sql(string sql)
+        {
+            using (var c = new SqlConnection(Db)) { c.Open(); new SqlCommand(sql, c).ExecuteNonQuery(); }
+        }
+
+        static object Scalar(string sql)
+        {
+            using (var c = new SqlConnection(Db)) { c.Open(); return new SqlCommand(sql, c).ExecuteScalar(); }
+        }
+
+        // buy one 9101 get one 9201 (double: per piece), for web shop 'tshop' and store 9900, all of 2026
+        static void GiftActivity()
+        {
+            Sql(@"DELETE FROM IC_CDPSActivity WHERE FActivityID = 9001; DELETE FROM IC_CDPSPromotion WHERE FPromotionID = 9001;
+                  DELETE FROM IC_CDPSBuyItem WHERE FPromotionID = 9001; DELETE FROM IC_CDPSGiftItem WHERE FPromotionID = 9001;
+                  DELETE FROM t_ICItem WHERE FItemID IN (9101, 9201);
+                  INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FSalePrice, FBarcode, FErpClsID) VALUES (9101, 'T9101', N'洗发水', '', 50, '69101', 1);
+                  INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FSalePrice, FBarcode, FErpClsID) VALUES (9201, 'T9201', N'毛巾', '', 5, '69201', 1);
+                  INSERT INTO IC_CDPSActivity (FActivityID, FActivityType, FActivityName, FStartTime, FEndTime, FWebShopInActivity, FStoreInActivity, FVIPLevels)
+                  VALUES (9001, 11, N'买送', '2026-01-01', '2026-12-31 23:59:59', 'tshop', '9900', '');
+                  INSERT INTO IC_CDPSPromotion (FPromotionID, FActivityID, FAmount, FDescription, FGiftTypeID, FGiftModeID, FGiftDouble) VALUES (9001, 9001, 0, '', 1, 1, 1);
+                  INSERT INTO IC_CDPSBuyItem (FPromotionID, FItemID, FQty) VALUES (9001, 9101, 1);
+                  INSERT INTO IC_CDPSGiftItem (FPromotionID, FItemID, FQty, FUnitID) VALUES (9001, 9201, 1, 1);");
+        }
+
+        [DbFact]
+        public void GiftsAreAddedToAPaidWebOrderAndRemovedAgain()
+        {
+            GiftActivity();
+            Sql(@"DELETE FROM IC_Web2ERPOrders WHERE FID = 9001; DELETE FROM IC_Web2ERPOrdersEntry WHERE FID = 9001;
+                  INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FWebShopType, FSitePayDate, FAmount, FDiscountFee, FBillDiscountFee, FCheckStatus, FOrderStatus)
+                  VALUES (9001, 'WO9001', 'T9001', 'tshop', 1, '2026-06-15 10:00:00', 100, 0, 0, 1, 2);
+                  INSERT INTO IC_Web2ERPOrdersEntry (FID, FOrderID, FSiteOrderID, FItemID, FQuantity, FPrice, FDiscountFee, FPromotionID, FPackagedGoods)
+                  VALUES (9001, 'WO9001', 'T9001', 9101, 2, 50, 0, 0, 0);");
+
+            Assert.Equal("WO9001", new AddGiftForWebShop(Props).AddGift("9001"));
+            Assert.Equal(2m, Convert.ToDecimal(Scalar("SELECT FQuantity FROM IC_Web2ERPOrdersEntry WHERE FID = 9001 AND FPromotionID = 9001 AND FItemID = 9201")));
+
+            new AddGiftForWebShop(Props).CancelGift("9001");
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9001 AND FPromotionID > 0")));
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9001")));
+        }
+
+        [DbFact]
+        public void TheStoreBasketGetsTheGiftsOfTheActivitiesOfItsStoreOnly()
+        {
+            GiftActivity();
+            var store = new AddGiftForStore(Props);
+
+            store.AddItem("9101", "69101", "50", "3", "", "9900", "2026-06-15 10:00:00");
+            Assert.Equal("9001|9201|1|3|69201|5", store.GetGift());
+
+            store.AddItem("9101", "69101", "50", "3", "", "9901", "2026-06-15 10:00:00");
+            Assert.Equal("", store.GetGift());
+
+            store.AddItem("9101", "69101", "50", "3", "", "9900", "2027-01-01 10:00:00");
+            Assert.Equal("", store.GetGift());
+        }
+
+        [DbFact]
+        public void AnActivitySavedWithItsPromotionReadsBack()
+        {
+            SQLConnection.SetConectionStr(Props);
+            var activity = new ActivityModel
+            {
+                FActivityType = (int)Enum_FActivityType.FActivityType_RetailDiscount, FActivityName = "折扣" + DateTime.Now.Ticks,
+                FStartTime = new DateTime(2027, 1, 1), FEndTime = new DateTime(2027, 12, 31), FStoreInActivity = "9900", FWebShopInActivity = "",
+                FVIPLevels = "", FEffictiveRangeByWeekDay = "", FEffictiveRangeByMonthDay = "", HasContentChanged = true,
+                Promotions = new List<PromotionModel>
+                {
+                    new PromotionModel
+                    {
+                        FPromotionID = -1, FGiftTypeID = (int)Enum_GiftType.DiscountOfBuy, FGiftModeID = 5, FDescription = "买就折", HasChanged = true,
+                        BuyItems = new List<BuyItemModel> { new BuyItemModel { FItemID = 9101, FQty = 2 } },
+                        Discounts = new List<DiscountGiftRuleModel> { new DiscountGiftRuleModel { FVIPLevel = 0, FGiftDiscountType = 0, FGiftValue = 9.5m } }
+                    }
+                }
+            };
+
+            ActivityDal.Save(activity);
+            ActivityModel read = ActivityDal.GetModel(activity.FActivityID);
+
+            PromotionModel promotion = Assert.Single(read.Promotions);
+            Assert.Equal(9101, Assert.Single(promotion.BuyItems).FItemID);
+            Assert.Equal(9.5m, Assert.Single(promotion.Discounts).FGiftValue);
+        }
+
+        [Fact]
+        public void APropsStringGivesTheConnectionWithoutItsProviderAndTheUser()
+        {
+            SQLConnection.SetConectionStr("ConnectString={Provider=SQLOLEDB.1;User ID=sa;Password=pw;Data Source=127.0.0.1,14330;Initial Catalog=AIS_TEST};UserID=16394;IP=127.0.0.1;");
+
+            Assert.Equal("User ID=sa;Password=pw;Data Source=127.0.0.1,14330;Initial Catalog=AIS_TEST", Kingdee.Store.DbHelperSQL.connectionString);
+            Assert.Equal(16394, SQLConnection.UserID);
+        }
+
+        [Fact]
+        public void AnOperationTheHostDoesNotGrantIsRefused()
+        {
+            SQLConnection.SetConectionStr("ConnectString={User ID=sa;Data Source=127.0.0.1};UserID=16394;");
+
+            VBServiceHelper.CheckAccess(Enum_FActivityType.FActivityType_RetailGift, Enum_Operation.Add);
+            Assert.Throws<AccessException>(() => VBServiceHelper.CheckAccess(Enum_FActivityType.FActivityType_PromotionAdjust, Enum_Operation.Add));
+            Assert.Throws<AccessException>(() => VBServiceHelper.CheckAccess(Enum_FActivityType.FACTIVITYTYPE_WEB, Enum_Operation.Del));
+        }
+    }
+}
