@@ -54,7 +54,11 @@ namespace SqlServerStub
                         if (s[i] == '\'') { if (i + 1 < n && s[i + 1] == '\'') { sb.Append('\''); i += 2; continue; } i++; break; }
                         sb.Append(s[i++]);
                     }
-                    r.Add(new Tok('S', sb.ToString()));
+                    string lit = sb.ToString();
+                    // a date written with slashes (m/d/yyyy, yyyy/m/d, as .NET formats DateTime) compares as the stored text form
+                    if (System.Text.RegularExpressions.Regex.IsMatch(lit, @"^(\d{1,2}/\d{1,2}/\d{4}|\d{4}/\d{1,2}/\d{1,2})( \d{1,2}:\d{2}(:\d{2})?)?$") && Conv.TryDate(lit, out var date))
+                        lit = Conv.ToStr(date);
+                    r.Add(new Tok('S', lit));
                     continue;
                 }
                 if (c == '[' || c == '"')
@@ -356,7 +360,7 @@ namespace SqlServerStub
         public static readonly Dictionary<string, string> SystemViews = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             ["syscolumns"] = "(SELECT m.rowid AS id, p.name AS name, p.cid + 1 AS colid FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view'))",
-            ["sysobjects"] = "(SELECT rowid AS id, name, CASE type WHEN 'view' THEN 'V' WHEN 'index' THEN 'K' ELSE 'U' END AS xtype, CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS type FROM sqlite_master UNION ALL SELECT 1000000+rowid, name, 'P', 'P' FROM __proc)",
+            ["sysobjects"] = "(SELECT rowid AS id, name COLLATE NOCASE AS name, CASE type WHEN 'view' THEN 'V' WHEN 'index' THEN 'K' ELSE 'U' END COLLATE NOCASE AS xtype, CASE type WHEN 'view' THEN 'V' ELSE 'U' END COLLATE NOCASE AS type FROM sqlite_master UNION ALL SELECT 1000000+rowid, name, 'P', 'P' FROM __proc)",
             ["sys.objects"] = "(SELECT rowid AS object_id, name, CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS type FROM sqlite_master UNION ALL SELECT 1000000+rowid, name, 'P' FROM __proc)",
             ["sys.tables"] = "(SELECT rowid AS object_id, name FROM sqlite_master WHERE type='table')",
             ["sys.columns"] = "(SELECT m.rowid AS object_id, p.name AS name, p.cid + 1 AS column_id FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view'))",

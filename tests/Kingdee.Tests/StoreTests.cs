@@ -113,6 +113,24 @@ namespace Kingdee.Tests
             Assert.Equal(9.5m, Assert.Single(promotion.Discounts).FGiftValue);
         }
 
+        [DbFact]
+        public void OrdersHeldByOneRefreshAreRefusedToAnotherUntilReleased()
+        {
+            var first = new Kingdee.Store.VBService.NetControlPro(Db);
+            var second = new Kingdee.Store.VBService.NetControlPro(Db);
+            var fids = new List<int> { 9001, 9002 };
+            var other = new List<int> { 9002 };
+            try
+            {
+                Assert.True(first.SetNetControl(ref fids));
+                Assert.False(second.SetNetControl(ref other));
+                second.RelaseNetControl();
+                first.RelaseNetControl();
+                Assert.True(second.SetNetControl(ref other));
+            }
+            finally { first.RelaseNetControl(); second.RelaseNetControl(); }
+        }
+
         [Fact]
         public void APropsStringGivesTheConnectionWithoutItsProviderAndTheUser()
         {

@@ -64,7 +64,7 @@ namespace Kingdee.Store.SalePromotion
                     }
                 },
                 i => netControl.RelaseNetControl());
-            return string.IsNullOrEmpty(fids) ? string.Empty : "为订单[FID:" + fids + "]添加了赠品";
+            return string.IsNullOrEmpty(fids) ? string.Empty : "为订单[" + fids + "]添加了赠品";
         }
     }
 }
