@@ -15,7 +15,7 @@ namespace Kingdee.K3.Com
     public class GLView
     {
         /// <summary>Shows the picker; null when cancelled.</summary>
-        public LookUpResult ItemLookUp(int classId, object reserved, string filter, object multiData)
+        public LookUpResult ItemLookUp(int classId, [Optional] object reserved, string filter = "", object multiData = null)
         {
             var data = (Kingdee.K3.Dictionary)multiData;
             string props = Convert.ToString(data["PropsString"]);
