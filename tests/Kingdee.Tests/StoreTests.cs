@@ -20,8 +20,8 @@ namespace Kingdee.Tests
             public DbFactAttribute() { if (string.IsNullOrEmpty(Db)) Skip = "KINGDEE_TEST_DB is not set"; }
         }
 
-        // the engine logs to "C:\K3PromotionSaleLog" relative to the current folder under Mono: keep it in the output folder
-        public StoreTests() { Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory; }
+        // under Mono the engine's log folder "C:\K3PromotionSaleLog" is a name in the current folder: keep it out of the tree
+        public StoreTests() { Environment.CurrentDirectory = System.IO.Path.GetTempPath(); }
 
         static string Db { get { return Environment.GetEnvironmentVariable("KINGDEE_TEST_DB"); } }
         static string Props { get { return "ConnectString={Provider=SQLOLEDB.1;" + Db + "};UserID=16394;IP=127.0.0.1;MachineName=test;"; } }
@@ -58,8 +58,8 @@ namespace Kingdee.Tests
             Sql(@"DELETE FROM IC_Web2ERPOrders WHERE FID = 9001; DELETE FROM IC_Web2ERPOrdersEntry WHERE FID = 9001;
                   INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FWebShopType, FSitePayDate, FAmount, FDiscountFee, FBillDiscountFee, FCheckStatus, FOrderStatus)
                   VALUES (9001, 'WO9001', 'T9001', 'tshop', 1, '2026-06-15 10:00:00', 100, 0, 0, 1, 2);
-                  INSERT INTO IC_Web2ERPOrdersEntry (FID, FOrderID, FSiteOrderID, FItemID, FQuantity, FPrice, FDiscountFee, FPromotionID, FPackagedGoods)
-                  VALUES (9001, 'WO9001', 'T9001', 9101, 2, 50, 0, 0, 0);");
+                  INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FOrderID, FSiteOrderID, FItemID, FQuantity, FPrice, FDiscountFee, FPromotionID, FPackagedGoods)
+                  VALUES (9001, 1, 'WO9001', 'T9001', 9101, 2, 50, 0, 0, 0);");
 
             Assert.Equal("WO9001", new AddGiftForWebShop(Props).AddGift("9001"));
             Assert.Equal(2m, Convert.ToDecimal(Scalar("SELECT FQuantity FROM IC_Web2ERPOrdersEntry WHERE FID = 9001 AND FPromotionID = 9001 AND FItemID = 9201")));

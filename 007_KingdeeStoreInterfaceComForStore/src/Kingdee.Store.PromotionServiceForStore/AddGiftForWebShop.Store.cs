@@ -11,6 +11,18 @@ namespace Kingdee.Store.PromotionService
         /// </summary>
         internal List<GiftItem> GetStoreGift(int fid)
         {
+            try
+            {
+                return this.DoStoreGift(fid);
+            }
+            finally
+            {
+                this._cacheLog.Clear();
+            }
+        }
+
+        private List<GiftItem> DoStoreGift(int fid)
+        {
             List<GiftItem> lstGifts = new List<GiftItem>();
             List<int> lstActivityid = this._cacheEntities.GetActivityByFID(new List<int> { fid })
                 .FindAll(b => b.FActivityType == (int)Enum_Activity.MoneyAndGift).Select(c => c.FActivityID).ToList();
