@@ -258,7 +258,7 @@ namespace DevExpress.XtraBars.Docking
             {
                 if (p.DockedAsTabbedDocument) p.Dock = DockingStyle.Fill;
                 Form.Controls.Add(p);
-                p.SendToBack();
+                if (p.DockedAsTabbedDocument) p.BringToFront(); else p.SendToBack();   // the document fills what the bars leave
             }
         }
     }
