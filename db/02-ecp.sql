@@ -1022,7 +1022,7 @@ CREATE TABLE [dbo].[IC_Web2ERPOrdersEntry] (
     [FEntryBillDiscountFee] decimal(28,10) NULL DEFAULT (0),
     [FEntryID] int NULL DEFAULT (0),
     [FID] int NOT NULL,
-    [FIndex] int NOT NULL,
+    [FIndex] int NOT NULL DEFAULT (0),
     [FIs_jzservice_order] nvarchar(10) NULL,
     [FIsFree] bit NULL DEFAULT (0),
     [FIsProductMeal] bit NULL DEFAULT (0),
@@ -1086,8 +1086,7 @@ CREATE TABLE [dbo].[IC_Web2ERPOrdersEntry] (
     [FTransactionStatus] int NULL DEFAULT (0),
     [FUnitID] int NULL DEFAULT (0),
     [FUpLoadStatus] int NULL DEFAULT (0),
-    [FWebshopID] nvarchar(50) NULL,
-    PRIMARY KEY (FID, FIndex)
+    [FWebshopID] nvarchar(50) NULL
 )
 GO
 
