@@ -55,18 +55,18 @@ namespace Kingdee.Tests
         public void GiftsAreAddedToAPaidWebOrderAndRemovedAgain()
         {
             GiftActivity();
-            Sql(@"DELETE FROM IC_Web2ERPOrders WHERE FID = 9001; DELETE FROM IC_Web2ERPOrdersEntry WHERE FID = 9001;
+            Sql(@"DELETE FROM IC_Web2ERPOrders WHERE FID = 9501; DELETE FROM IC_Web2ERPOrdersEntry WHERE FID = 9501;
                   INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FWebShopType, FSitePayDate, FAmount, FDiscountFee, FBillDiscountFee, FCheckStatus, FOrderStatus)
-                  VALUES (9001, 'WO9001', 'T9001', 'tshop', 1, '2026-06-15 10:00:00', 100, 0, 0, 1, 2);
+                  VALUES (9501, 'WO9001', 'T9001', 'tshop', 1, '2026-06-15 10:00:00', 100, 0, 0, 1, 2);
                   INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FOrderID, FSiteOrderID, FItemID, FQuantity, FPrice, FDiscountFee, FPromotionID, FPackagedGoods)
-                  VALUES (9001, 1, 'WO9001', 'T9001', 9101, 2, 50, 0, 0, 0);");
+                  VALUES (9501, 1, 'WO9001', 'T9001', 9101, 2, 50, 0, 0, 0);");
 
-            Assert.Equal("WO9001", new AddGiftForWebShop(Props).AddGift("9001"));
-            Assert.Equal(2m, Convert.ToDecimal(Scalar("SELECT FQuantity FROM IC_Web2ERPOrdersEntry WHERE FID = 9001 AND FPromotionID = 9001 AND FItemID = 9201")));
+            Assert.Equal("WO9001", new AddGiftForWebShop(Props).AddGift("9501"));
+            Assert.Equal(2m, Convert.ToDecimal(Scalar("SELECT FQuantity FROM IC_Web2ERPOrdersEntry WHERE FID = 9501 AND FPromotionID = 9001 AND FItemID = 9201")));
 
-            new AddGiftForWebShop(Props).CancelGift("9001");
-            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9001 AND FPromotionID > 0")));
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9001")));
+            new AddGiftForWebShop(Props).CancelGift("9501");
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9501 AND FPromotionID > 0")));
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9501")));
         }
 
         [DbFact]
