@@ -357,6 +357,7 @@ CREATE TABLE [dbo].[t_Emp] (
     [FItemID] int NOT NULL,
     [FMobilePhone] nvarchar(255) NULL,
     [FName] nvarchar(255) NULL,
+    [FNumber] nvarchar(80) NULL,
     PRIMARY KEY (FItemID)
 )
 GO

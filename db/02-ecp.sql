@@ -60,7 +60,11 @@ GO
 
 CREATE TABLE [dbo].[IC_AreaLogistics] (
     [FAreaID] int NULL DEFAULT (0),
-    [FLogisticsID] int NULL DEFAULT (0)
+    [FLogisticsID] int NULL DEFAULT (0),
+    [FCounty] nvarchar(255) NULL,
+    [FProvince] nvarchar(255) NULL,
+    [FCity] nvarchar(255) NULL,
+    [FDistrict] nvarchar(255) NULL
 )
 GO
 
@@ -385,7 +389,8 @@ GO
 CREATE TABLE [dbo].[IC_RemarksConfig] (
     [FID] int NULL DEFAULT (0),
     [FKey] nvarchar(255) NULL,
-    [FFieldName] nvarchar(255) NULL
+    [FFieldName] nvarchar(255) NULL,
+    [FVisible] int NULL DEFAULT (0)
 )
 GO
 
@@ -893,7 +898,7 @@ CREATE TABLE [dbo].[IC_Web2ERPOrders] (
     [FClassTypeID] int NULL DEFAULT (0),
     [FConsignee] nvarchar(255) NULL,
     [FCreatedate] datetime NULL,
-    [FCurrencyID] int NULL DEFAULT (0),
+    [FCurrencyID] nvarchar(20) NULL,
     [FDelayDay] int NULL DEFAULT (0),
     [FDeliveryAddress] nvarchar(255) NULL,
     [FDeliveryCity] nvarchar(255) NULL,
@@ -901,7 +906,7 @@ CREATE TABLE [dbo].[IC_Web2ERPOrders] (
     [FDeliveryDistrict] nvarchar(255) NULL,
     [FDeliveryProvince] nvarchar(255) NULL,
     [FDeliveryRemark] nvarchar(2000) NULL,
-    [FDeliveryTime] datetime NULL,
+    [FDeliveryTime] nvarchar(50) NULL,
     [FDiscountFee] decimal(28,10) NULL DEFAULT (0),
     [FEmpID] int NULL DEFAULT (0),
     [FEMSorderType] int NULL DEFAULT (0),
@@ -1069,11 +1074,11 @@ CREATE TABLE [dbo].[IC_Web2ERPOrdersEntry] (
     [FSellerMessage] nvarchar(2000) NULL,
     [FServiceStatus] int NULL DEFAULT (0),
     [FServiceType] int NULL DEFAULT (0),
-    [FShipper] int NULL DEFAULT (0),
+    [FShipper] nvarchar(255) NULL,
     [FSiteOrderID] nvarchar(255) NULL,
     [FSkuID] nvarchar(50) NULL,
     [FSPID] int NULL DEFAULT (0),
-    [FStatus] int NULL DEFAULT (0),
+    [FStatus] nvarchar(50) NULL,
     [FStockID] int NULL DEFAULT (0),
     [FStoreCode] nvarchar(255) NULL,
     [FTplReturnFail] nvarchar(255) NULL,
@@ -1243,7 +1248,7 @@ CREATE TABLE [dbo].[IC_Weborder] (
     [FSellerNick] nvarchar(255) NULL,
     [FSellerRate] bit NULL DEFAULT (0),
     [FSellerType] nvarchar(50) NULL,
-    [FShipper] int NULL DEFAULT (0),
+    [FShipper] nvarchar(255) NULL,
     [FSkuID] nvarchar(50) NULL,
     [FSkuPropertiesName] nvarchar(255) NULL,
     [FStatus] nvarchar(50) NULL,

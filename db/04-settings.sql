@@ -42,8 +42,11 @@ INSERT INTO t_SystemProfile (FCategory, FKey, FValue, FDescription) VALUES ('VIP
 INSERT INTO t_SystemProfile (FCategory, FKey, FValue, FDescription) VALUES ('VIP', 'VIPRefreshPointsTime', '', '积分刷新时间')
 INSERT INTO t_SystemProfile (FCategory, FKey, FValue, FDescription) VALUES ('POS', 'PromotionMCGetPoint', '0', '促销会员卡积分')
 GO
--- GetToken: FSettingValue 0 not set, 1 set but not got, 2 got; FWebShopID "product code,account"; FTaskId the token.
-INSERT INTO IC_SynchSetting (FSettingName, FSettingValue, FWebShopID, FDesc, FSynchChanged, FTaskId) VALUES ('GetToken', '1', 'ECP100,AIS20260101', '金蝶测试公司', 0, '')
+-- GetToken: FSettingValue 0 not set, 1 set but not got, 2 got; FWebShopID "product code,account"; FTaskId the token
+-- (the gateway stand-in's account access_token). DownloadWebShops/DownloadWebTpls: 0 download the shop/TPL lists, 1 nothing to do.
+INSERT INTO IC_SynchSetting (FSettingName, FSettingValue, FWebShopID, FDesc, FSynchChanged, FTaskId) VALUES ('GetToken', '1', 'ECP100,AIS20260101', '金蝶测试公司', 0, 'acct-token-0001')
+INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('DownloadWebShops', '1')
+INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('DownloadWebTpls', '1')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('APIUrl', 'http://127.0.0.1:18080/router/rest')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('CloundAPIUrl', 'http://127.0.0.1:18080/router/rest')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('TmcURL', 'ws://127.0.0.1:18080/tmc')
@@ -61,9 +64,10 @@ INSERT INTO IC_SynchSetting (FSettingName, FSettingValue, FWebShopID) VALUES ('L
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue, FWebShopID, FWebShopFID) VALUES ('GoodsSyncType', '0', 'tb_shop1', 1)
 GO
 -- sample account: currency, unit, employee, warehouse, materiels, areas, one Taobao shop and its goods mapping
+-- (the shop's FLoginName/FPwd/FSessionKey are app_key/fguid/session of the gateway stand-in's shop 1, stubs/Order100Gateway/sample.json)
 INSERT INTO t_Currency (FCurrencyID, FNumber, FName, FScale, FExchangeRate) VALUES (1, 'RMB', '人民币', 2, 1)
 INSERT INTO t_MeasureUnit (FMeasureUnitID, FItemID, FNumber, FName, FUnitGroupID, FCoefficient, FConversation) VALUES (1, 1, 'PCS', '个', 1, 1, 1)
-INSERT INTO t_Emp (FItemID, FName, FMobilePhone) VALUES (1, '张三', '13800000000')
+INSERT INTO t_Emp (FItemID, FNumber, FName, FMobilePhone) VALUES (1, '001', '张三', '13800000000')
 INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted) VALUES (100, 5, 'CK01', '电商仓', '电商仓', 0, 1, 0)
 INSERT INTO t_Stock (FItemID, FNumber, FName, FTypeID, FIsStockMgr, FSPGroupID, FDeleted) VALUES (100, 'CK01', '电商仓', 500, 0, 0, 0)
 INSERT INTO t_StockPlace (FSPID, FSPGroupID, FNumber, FName, FFullName, FDetail, FDeleted) VALUES (0, 0, '', '', '', 1, 0)
@@ -77,7 +81,7 @@ INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (2, '杭州市', '杭州市', 1, 3, '310000')
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (3, '西湖区', '西湖區', 2, 4, '310012')
 INSERT INTO IC_WebshopToStorage (FWebshopID, FWebshopName, FLoginName, FPwd, FSessionKey, FWebShopType, FWebshopWebsite, FStorage, FStockID, FUnUsed, FIsSandBox, FIsTested, FIsSyncStock, FSynchType, FReservedRatio)
-    VALUES ('tb_shop1', '淘宝测试店', 'appkey1', 'appsecret1', 'session1', 1, 'http://127.0.0.1:18080/shop', 'CK01', 100, 0, 0, 1, 1, 0, 1)
+    VALUES ('tb_shop1', '淘宝测试店', 'shop1-appkey', '8f6a1c2e-0001', 'shop1-session', 1, 'http://127.0.0.1:18080/shop', 'CK01', 100, 0, 0, 1, 1, 0, 1)
 INSERT INTO IC_WebshopGoods (FWebShopFID, FWebshopID, FWebShopType, FNumIID, FTitle, FOuterID, FPrice, FNum, FIsHasSku, FApproveStatus) VALUES (1, 'tb_shop1', 1, 520001, '连衣裙', 'WL001', 99, 50, 0, 'onsale')
 INSERT INTO IC_WebshopGoods (FWebShopFID, FWebshopID, FWebShopType, FNumIID, FTitle, FOuterID, FPrice, FNum, FIsHasSku, FApproveStatus) VALUES (1, 'tb_shop1', 1, 520002, 'T恤', 'WL002', 49, 20, 0, 'onsale')
 INSERT INTO IC_GoodsToMateriel (FWebshopID, FNumIID, FSkuID, FMaterielCode, FItemID, FUnitID) VALUES ('tb_shop1', 520001, '', 'WL001', 1001, 1)

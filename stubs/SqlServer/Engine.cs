@@ -369,6 +369,10 @@ namespace SqlServerStub
             string w = where > 0 ? "(" + Tr(Range(t, where + 1, -1)) + ")" : "1=1";
             string src = " FROM " + Tr(fromToks) + " WHERE " + w;
             string lhs = cols.Count == 1 ? cols[0].ToString() : "(" + string.Join(", ", cols) + ")";
+            var name = target.Last(x => x.K == 'W' || x.K == 'Q');
+            if (!fromToks.Any(x => (x.K == 'W' || x.K == 'Q') && string.Equals(x.T, name.T, StringComparison.OrdinalIgnoreCase)))
+                // UPDATE t SET … FROM u a WHERE t.x = a.x: t (not in the FROM list) is the row being updated
+                return "UPDATE " + table + " SET " + lhs + " = (SELECT " + string.Join(", ", exprs.Select(Tr)) + src + " LIMIT 1) WHERE EXISTS (SELECT 1" + src + ")";
             return "UPDATE " + table + " AS __t SET " + lhs + " = (SELECT " + string.Join(", ", exprs.Select(Tr)) + src + " AND " + alias + ".rowid = __t.rowid LIMIT 1)"
                 + " WHERE __t.rowid IN (SELECT " + alias + ".rowid" + src + ")";
         }

@@ -273,8 +273,12 @@ namespace SqlServerStub
                 if (seg.Count > 0) r.AddRange(Additive(seg));
                 seg.Clear();
             }
+            bool over = false;
             foreach (var it in items)
             {
+                // "f() OVER (…)" is one term of a sum: "x + ROW_NUMBER() OVER (ORDER BY …)"
+                if (over) { seg[^1] = seg[^1].Concat(it).ToList(); over = false; continue; }
+                if (it.Count == 1 && it[0].Is("OVER") && seg.Count > 0) { seg[^1] = seg[^1].Concat(it).ToList(); over = true; continue; }
                 if (it.Count == 1 && (it[0].K == 'W' || it[0].K == 'P') && Bounds.Contains(it[0].T)) { flush(); r.Add(it[0]); continue; }
                 bool alias = it.Count == 1 && (it[0].K == 'W' || it[0].K == 'Q') && seg.Count > 0 && !seg[^1][^1].Is(".")
                     && (seg[^1].Count > 1 || "WQSNVB".Contains(seg[^1][0].K) || seg[^1][0].Is(")"));
