@@ -1635,3 +1635,11 @@ CREATE TABLE [dbo].[TPLTaskFlow] (
     [FWebTpltype] int NULL DEFAULT (0)
 )
 GO
+-- 会员营销配置（ToBeVIPBLL：第2行为生日前3天、7天短信）
+CREATE TABLE [dbo].[IC_VIPMarketingConfig] (
+    [FID] int NOT NULL PRIMARY KEY,
+    [FName] nvarchar(255) NULL,
+    [FIsStart] bit NULL DEFAULT (0),
+    [FSendUpdateDate] datetime NULL
+)
+GO

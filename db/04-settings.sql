@@ -90,3 +90,6 @@ INSERT INTO ICMaxNum (FTableName, FMaxNum) VALUES ('IC_Web2ERPOrders', 1000)
 INSERT INTO ICMaxNum (FTableName, FMaxNum) VALUES ('IC_WebShopClient', 1000)
 INSERT INTO ICMaxNum (FTableName, FMaxNum) VALUES ('ICStockBill', 1000)
 GO
+INSERT INTO IC_VIPMarketingConfig (FID, FName, FIsStart) VALUES (1, N'定时营销', 0)
+INSERT INTO IC_VIPMarketingConfig (FID, FName, FIsStart) VALUES (2, N'生日前3天、7天营销', 0)
+GO
