@@ -106,7 +106,6 @@ CREATE TABLE [dbo].[ICStockBill] (
     [FSkuID] nvarchar(50) NULL,
     [FSManagerID] int NULL DEFAULT (0),
     [FSourceBillNo] nvarchar(255) NULL,
-    [FSourceEntryID] int NULL DEFAULT (0),
     [FSourceInterID] int NULL DEFAULT (0),
     [FSourceTranTypeID] int NULL DEFAULT (0),
     [FStatus] int NULL DEFAULT (0),

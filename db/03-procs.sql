@@ -45,7 +45,7 @@ BEGIN
         SET @FValue = '-3'
         SELECT TOP 1 @FValue = CAST(CASE WHEN @FERPFieldName = 'FUnitID' THEN i.FUnitID ELSE i.FItemID END AS nvarchar(20))
         FROM IC_Weborder o
-        INNER JOIN IC_GoodsToMateriel g ON g.FNumIID = o.FNumIID AND ISNULL(g.FSkuID, '') = ISNULL(o.FSkuID, '') AND g.FWebshopID = @FWebshopID
+        INNER JOIN IC_GoodsToMateriel g ON g.FNumIID = o.FNumIID AND g.FSkuID = CASE WHEN ISNULL(o.FSkuID, '') = '' THEN '0' ELSE o.FSkuID END AND g.FWebshopID = @FWebshopID
         INNER JOIN t_ICItem i ON i.FNumber = g.FMaterielCode
         WHERE o.FOID = @FID
     END
