@@ -23,7 +23,7 @@ namespace Kingdee.Tests
             WebshopID = "tb_shop1", WebShopFID = 1, WebShopType = ShopType.TaoBao, TId = tid, Status = status, BuyerNick = "buyer" + tid, ReceiverName = "李四", ReceiverState = "浙江省", ReceiverCity = "杭州市",
             ReceiverDistrict = "西湖区", ReceiverAddress = "文三路1号", ReceiverMobile = "13900000000", Payment = 198, Num = 2,
             CreatedTime = new DateTime(2026, 1, 2, 10, 0, 0), ModifyTime = new DateTime(2026, 1, 2, 11, 0, 0),
-            orders = new List<WebOrder> { new WebOrder { OID = tid + "1", TradeId = tid, NumIId = "520001", SkuId = "", Num = 2, Price = 99, Title = "连衣裙", Status = status } }
+            orders = new List<WebOrder> { new WebOrder { OID = tid + "1", TradeId = tid, NumIId = "2001", SkuId = "", Num = 2, Price = 99, Title = "测试T恤", Status = status } }
         };
 
         [Fact]

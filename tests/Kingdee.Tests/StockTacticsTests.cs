@@ -10,7 +10,7 @@ namespace Kingdee.Tests
 {
     /// <summary>
     /// 智能选仓（021）与库存同步设置（027）的规则，对 ./test.sh 启动的 SQL Server 替身（KINGDEE_TEST_DB，db/*.sql 的样例账套：
-    /// 仓库 100 未启用仓位，地区 浙江省(1)|杭州市(2)|西湖区(3)，网店 tb_shop1 的商品 520001/520002）。
+    /// 仓库 100 未启用仓位，地区 浙江省(1)|杭州市(2)|西湖区(3)，网店 tb_shop1 的商品 2001、2002（SKU 30022））。
     /// </summary>
     [CollectionDefinition("StockTactics", DisableParallelization = true)]
     public class StockTacticsCollection { }
@@ -42,11 +42,11 @@ namespace Kingdee.Tests
             Assert.Equal(TacticsType.Area, _bll.GetTacticsType());
             Assert.Equal(0, _bll.GetWarehouseType());
 
-            _bll.SaveSetting(new List<GoodsToStock> { new GoodsToStock { FNumID = "520002", FSkuID = "", FItemID = 1002, FStockID = 100 } });
+            _bll.SaveSetting(new List<GoodsToStock> { new GoodsToStock { FNumID = "2001", FSkuID = "0", FItemID = 1001, FStockID = 100 } });
 
             GoodsToStock goods = Assert.Single(_bll.GetGoodsSetting());
-            Assert.Equal("520002-", goods.FGoods);
-            Assert.Equal("WL002", goods.FItemNumber);
+            Assert.Equal("2001-0", goods.FGoods);
+            Assert.Equal("WL001", goods.FItemNumber);
             Assert.Equal("CK01", goods.FNumber);
             Assert.Equal(TacticsType.Goods, _bll.GetTacticsType());
         }
