@@ -168,7 +168,7 @@ CREATE TABLE [dbo].[IC_Kuaidi100Logistics] (
 GO
 
 CREATE TABLE [dbo].[IC_Logistics] (
-    [FBigAccountDataId] int NULL DEFAULT (0),
+    [FBigAccountDataId] nvarchar(255) NULL,
     [FBigAccountDataPassWord] nvarchar(255) NULL,
     [FCODCustID] nvarchar(255) NULL,
     [FContactPhone] nvarchar(255) NULL,
@@ -327,7 +327,7 @@ CREATE TABLE [dbo].[IC_RefundInfo] (
     [FRefundCode] nvarchar(255) NULL,
     [FRefundMemo] nvarchar(2000) NULL,
     [FRefundReason] nvarchar(2000) NULL,
-    [FRefundStatus] int NULL DEFAULT (0),
+    [FRefundStatus] nvarchar(255) NULL,
     [FReturnAddress] nvarchar(255) NULL,
     [FReturnDate] datetime NULL,
     [FReturnQty] decimal(28,10) NULL DEFAULT (0),
@@ -1471,7 +1471,7 @@ CREATE TABLE [dbo].[IC_WebshopToStorage] (
     [FSessionKey] nvarchar(500) NULL,
     [FShopCategory] nvarchar(255) NULL,
     [FShopSaleMode] nvarchar(255) NULL,
-    [FStartElectronicWebShopID] int NULL DEFAULT (0),
+    [FStartElectronicWebShopID] nvarchar(50) NULL,
     [FStockID] int NULL DEFAULT (0),
     [FStorage] nvarchar(80) NULL,
     [FSynchType] int NULL DEFAULT (0),

@@ -132,10 +132,13 @@ static partial class Api
             x["modified"] = Store.Now();
             return new JsonObject { ["refund"] = new JsonObject { ["refund_id"] = Store.Str(x, "refund_id"), ["status"] = "SELLER_REFUSE_BUYER", ["modified"] = Store.Str(x, "modified") } };
         });
-        // refund_infos "refund_id|amount|version|phase,..." (the Taobao form)
+        // refund_infos "refund_id|amount|version|phase,..." (the Taobao form); without the seller's SMS code only the code is sent
+        // (msg_code SEND_CODE_SUCC), with it the refunds are agreed (OP_SUCC; Tmall: 10000 and 40000)
         Write("rp.refunds.agree", r =>
         {
             var shop = r.Shop();
+            bool tmall = Store.Str(shop, "fshop_type_name") == "TMALL";
+            if (r.Get("code") == null) return new JsonObject { ["msg_code"] = tmall ? "10000" : "SEND_CODE_SUCC", ["message"] = "", ["results"] = new JsonArray() };
             var results = new JsonArray();
             foreach (var info in r.Need("refund_infos").Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
@@ -145,7 +148,7 @@ static partial class Api
                 if (why == null) { x["status"] = "SUCCESS"; x["modified"] = Store.Now(); }
                 results.Add(new JsonObject { ["refund_id"] = id, ["succ"] = why == null, ["message"] = why ?? "退款成功" });
             }
-            return new JsonObject { ["msg_code"] = "10000", ["message"] = "", ["results"] = results };
+            return new JsonObject { ["msg_code"] = tmall ? "40000" : "OP_SUCC", ["message"] = "", ["results"] = results };
         });
         Write("rp.returngoods.agree", r =>
         {

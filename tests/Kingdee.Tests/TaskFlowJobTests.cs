@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Kingdee.ECP.Bussiness;
 using Kingdee.ECP.SQLServerDAL;
@@ -20,21 +16,8 @@ namespace Kingdee.Tests
         [Fact]
         public void IncrementDownloadTaskRunsToItsEnd()
         {
-            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
-            string data = Path.GetTempFileName();
-            File.Copy(Path.Combine(root, "stubs", "Order100Gateway", "sample.json"), data, true);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var gateway = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"",
-                Path.Combine(root, "stubs", "Order100Gateway", "bin", "Debug", "Order100Gateway.dll"), port, data))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            object apiUrl = MidData.ExecuteScalar("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'APIUrl'");
-            try
+            using (new LocalApi())
             {
-                Assert.Contains("listening", gateway.StandardOutput.ReadLine());
-                MidData.ExecuteSql(string.Format("UPDATE IC_SynchSetting SET FSettingValue = 'http://127.0.0.1:{0}/router/rest' WHERE FSettingName = 'APIUrl'", port));
                 TaskDAL.InsertNewTask("task-99", "tb_shop1", "2024-05-01 00:00:00,2024-05-07 00:00:00", 99, 99);
 
                 var downManager = new DownManager(null);
@@ -50,13 +33,6 @@ namespace Kingdee.Tests
                 Assert.Equal(1, Convert.ToInt32(MidData.ExecuteScalar("SELECT COUNT(*) FROM IC_Weborder WHERE FOID = 100201")));
                 // 币别按编码（RMB）换成 t_Currency 的内码
                 Assert.Equal("1", Convert.ToString(MidData.ExecuteScalar("SELECT FCurrencyID FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1002'")));
-            }
-            finally
-            {
-                MidData.ExecuteSql("UPDATE IC_SynchSetting SET FSettingValue = '" + apiUrl + "' WHERE FSettingName = 'APIUrl'");
-                gateway.Kill();
-                gateway.WaitForExit();
-                File.Delete(data);
             }
         }
     }

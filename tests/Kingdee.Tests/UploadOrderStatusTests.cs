@@ -1,7 +1,3 @@
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Kingdee.ECP.SQLServerDAL;
 using Kingdee.UploadOrderStatus;
 using Newtonsoft.Json.Linq;
@@ -32,20 +28,8 @@ INSERT INTO IC_UploadWebOrderTaskFlow (FTaskID, FCreateDate, FUserName, FIP, FUp
         [Fact]
         public void QueuedTask_ShipsTheTradeAtTheGatewayAndFinishes()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string root = Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(UploadOrderStatusTests).Assembly.CodeBase).LocalPath), "..", "..", "..", "..");
-            string data = Path.GetTempFileName();
-            File.Copy(Path.Combine(root, "stubs", "Order100Gateway", "sample.json"), data, true);
-            string dll = Path.Combine(root, "stubs", "Order100Gateway", "bin", "Debug", "Order100Gateway.dll");
-            var gateway = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"", dll, port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
-            object apiUrl = MidData.ExecuteScalar("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'APIUrl'");
-            try
+            using (var api = new LocalApi())
             {
-                Assert.Contains("listening", gateway.StandardOutput.ReadLine());
-                MidData.ExecuteSql(string.Format("UPDATE IC_SynchSetting SET FSettingValue = 'http://127.0.0.1:{0}/router/rest' WHERE FSettingName = 'APIUrl'", port));
                 MidData.ExecuteSql(Seed);
                 UploadUtility.userName = "administrator";
                 UploadUtility.IP = "127.0.0.1";
@@ -53,17 +37,11 @@ INSERT INTO IC_UploadWebOrderTaskFlow (FTaskID, FCreateDate, FUserName, FIP, FUp
                 using (var form = new MainForm())
                     form.UploadTasks();
 
-                var trade = JObject.Parse(File.ReadAllText(data)).SelectToken("shops[0].trades[?(@.tid == '1001')]");
+                var trade = JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')]");
                 Assert.Equal("WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
                 Assert.Equal("SF1234567890", (string)trade.SelectToken("orders[0].invoice_no"));
                 Assert.Equal(1, System.Convert.ToInt32(MidData.ExecuteScalar("SELECT FUpStatus FROM IC_UploadWebOrderTaskFlow WHERE FTaskID = 'UP9001'")));
                 Assert.Equal(1, System.Convert.ToInt32(MidData.ExecuteScalar("SELECT FUpLoadStatus FROM IC_Web2ERPOrders WHERE FID = 9001")));
-            }
-            finally
-            {
-                gateway.Kill();
-                MidData.ExecuteSql("UPDATE IC_SynchSetting SET FSettingValue = '" + apiUrl + "' WHERE FSettingName = 'APIUrl'");
-                File.Delete(data);
             }
         }
     }

@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using Kingdee.ECP.InterOpFromVB;
+using Kingdee.ECP.SQLServerDAL;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Kingdee.Tests
+{
+    /// <summary>
+    /// 宿主（VB6/KIS客户端）经 013 InterOp 调用的业务层作业：先 InitConn(账套连接串)，再调各方法；
+    /// 接口为本测试启动的订单100网关替身或测试内的 HttpListener（LocalApi），账套为 SQL Server 替身。
+    /// 各测试的订单内码用 92xx。
+    /// </summary>
+    public class InterOpJobTests : AccountDb, IDisposable
+    {
+        private readonly InterOp op = new InterOp();
+        private readonly string props = MidData.PropString;
+
+        public InterOpJobTests()
+        {
+            Assert.Equal("", op.InitConn(Environment.GetEnvironmentVariable("KINGDEE_TEST_DB")));
+        }
+
+        public void Dispose()
+        {
+            MidData.PropString = props;
+        }
+
+        private static void Sql(string sql)
+        {
+            MidData.ExecuteSql(sql);
+        }
+
+        private static object Scalar(string sql)
+        {
+            return MidData.ExecuteScalar(sql);
+        }
+
+        /// <summary>tb_shop1 的一张ERP订单（收货地址：广东省深圳市南山区）</summary>
+        private static void Order(int fid, string tid, int logisticsId, string waybill)
+        {
+            Sql(string.Format(@"IF NOT EXISTS (SELECT 1 FROM IC_Area WHERE FID = 440000)
+INSERT INTO IC_Area (FID, FName, FParentID, FType) VALUES (440000, '广东省', 0, 2)
+IF NOT EXISTS (SELECT 1 FROM IC_Area WHERE FID = 440300)
+INSERT INTO IC_Area (FID, FName, FParentID, FType) VALUES (440300, '深圳市', 440000, 3)
+INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FLogisticsID, FLogisticsOrder, FConsignee, FMobile, FDeliveryProvince, FDeliveryCity, FDeliveryAddress, FWeight, FAmount)
+VALUES ({0}, 'WO{0}', '{1}', 'tb_shop1', {2}, '{3}', '张三', '13800000001', 440000, 440300, '科技园1号', 1, 99)
+INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FItemID, FQty, FStockID) VALUES ({0}, 1, '{1}', '{1}01', 1001, 1, 100)", fid, tid, logisticsId, waybill));
+        }
+
+        [Fact]
+        public void Connection_TestsTheShopOfTheAccount()
+        {
+            Assert.Equal("", op.TestConnect("tb_shop1", "", "", ""));
+            Assert.Equal("登录失败", op.TestConnect("no_shop", "", "", ""));
+        }
+
+        [Fact]
+        public void OfflineShipment_ShipsTheTradeAtTheGateway()
+        {
+            using (var api = new LocalApi())
+            {
+                Assert.StartsWith("OK:", op.UpdateWebOrderOfflineStatus("tb_shop1", "1001", "ZTO", "700000009201", false, "", 9201, ""));
+
+                var trade = JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')]");
+                Assert.Equal("WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
+                Assert.Equal("700000009201", (string)trade.SelectToken("orders[0].invoice_no"));
+            }
+        }
+
+        [Fact]
+        public void RefundAgree_AgreesAtTheGatewayAndRecordsIt()
+        {
+            using (var api = new LocalApi())
+            {
+                api.Set("IC_WebshopToStorage", "FShopCategory", "FWebshopID = 'tb_shop1'", "淘宝");
+                Sql("INSERT INTO IC_RefundInfo (FRefundCode, FSiteOrderID, FChildOrderID, FWebShopID, FRefundAmount, FNum) VALUES ('5001', '1002', '100201', 'tb_shop1', 79, 1)");
+                object fid = Scalar("SELECT FID FROM IC_RefundInfo WHERE FRefundCode = '5001'");
+
+                string result = op.DoRefund("tb_shop1", fid.ToString(), "123456", "同意退款", "001");
+
+                Assert.StartsWith("OK:", result);
+                Assert.Equal("SUCCESS", (string)JObject.Parse(api.Data).SelectToken("shops[0].refunds[0].status"));
+                Assert.Equal("SUCCESS", Scalar("SELECT FRefundStatus FROM IC_RefundInfo WHERE FRefundCode = '5001'"));
+                Assert.Equal("001", Scalar("SELECT FRecorder FROM IC_RefundRecord WHERE FRemark = '同意退款'"));
+                // 退款后重新下载该订单（任务1101）
+                Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TaskFlow WHERE FTaskType = 1101 AND FTaskName = '1002'")));
+            }
+        }
+
+        [Fact]
+        public void RefundRefuse_RefusesAtTheGatewayAndRecordsIt()
+        {
+            using (var api = new LocalApi())
+            {
+                api.Set("IC_WebshopToStorage", "FShopCategory", "FWebshopID = 'tb_shop1'", "淘宝");
+                Sql("INSERT INTO IC_RefundInfo (FRefundCode, FSiteOrderID, FWebShopID) VALUES ('5001', '1002', 'tb_shop1')");
+                object fid = Scalar("SELECT MAX(FID) FROM IC_RefundInfo WHERE FRefundCode = '5001'");
+
+                Assert.Equal("网上订单【1002】退款单号【5001】拒绝退款成功", op.DoRefundSingle("tb_shop1", fid.ToString(), "5001", "拒绝", "已发货", "", "001", false));
+
+                Assert.Equal("SELLER_REFUSE_BUYER", (string)JObject.Parse(api.Data).SelectToken("shops[0].refunds[0].status"));
+                Assert.Equal("SELLER_REFUSE_BUYER", Scalar("SELECT FRefundStatus FROM IC_RefundInfo WHERE FID = " + fid));
+            }
+        }
+
+        [Fact]
+        public void TradeMemo_WritesTheWaybillIntoTheSellerMemo()
+        {
+            using (var api = new LocalApi())
+            {
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9202, 'SF', '顺丰速运')");
+                Order(9202, "1001", 9202, "SF9202");
+
+                Assert.Equal("", op.UpdateTradeMemo("9202,"));
+
+                Assert.Equal("顺丰速运:SF9202", (string)JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')].seller_memo"));
+            }
+        }
+
+        [Fact]
+        public void LogisticsCompanies_AreSavedFromTheGateway()
+        {
+            using (new LocalApi())
+            {
+                Assert.Equal("", op.DownLogisticsCompany("tb_shop1"));
+
+                Assert.Equal("中通快递", Scalar("SELECT FName FROM IC_Logistics WHERE FNumber = 'ZTO' AND FLogiCompanyID = 500"));
+            }
+        }
+
+        [Fact]
+        public void Kuaidi100Trace_SavesTheStepsAndState()
+        {
+            using (var api = new LocalApi())
+            {
+                api.Set("t_SystemProfile", "FValue", "FKey = 'Kuaidi100URL'", api.Url("/kuaidi100"));
+                api.Set("t_SystemProfile", "FValue", "FKey = 'Kuaidi100SecretKey'", "kd100-key");
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9203, 'SF9203', '顺丰速运')");
+                Sql("INSERT INTO IC_Kuaidi100Logistics (FNumber, FKDNumber) VALUES ('SF9203', 'shunfeng')");
+                Order(9203, "1002", 9203, "444000000000");
+
+                Assert.Equal("", op.GetLogisticsTraceInfo("9203"));
+
+                Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_LogisticsTraceInfo WHERE FID = 9203")));
+                Assert.Equal(3, Convert.ToInt32(Scalar("SELECT FLogisticsState FROM IC_Web2ERPOrdersEx WHERE FID = 9203")));
+            }
+        }
+
+        [Fact]
+        public void SfWaybill_GetsTheMailNumberFromSf()
+        {
+            using (var api = new LocalApi())
+            {
+                api.Set("t_SystemProfile", "FValue", "FKey = 'SFExpressURL'", api.Url("/sf"));
+                api.Set("IC_WebshopToStorage", "FSendProvince", "FWebshopID = 'tb_shop1'", "440000");
+                api.Set("IC_WebshopToStorage", "FSendCity", "FWebshopID = 'tb_shop1'", "440300");
+                api.Set("IC_WebshopToStorage", "FSendAddress", "FWebshopID = 'tb_shop1'", "科技园2号");
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName, FBigAccountDataId, FBigAccountDataPassWord, FPayMethod, FExpressType) VALUES (9204, 'SF', '顺丰速运', 'KD0001', 'sf-checkword', '1', '2')");
+                Order(9204, "9204", 9204, "");
+
+                Assert.Equal("", op.GetSfexpressLogisticsOrder("9204"));
+
+                Assert.Equal("444000000001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9204"));
+            }
+        }
+
+        [Fact]
+        public void ZtoMark_IsSavedForTheOrder()
+        {
+            using (var api = new LocalApi())
+            {
+                api.Set("t_SystemProfile", "FValue", "FKey = 'ZTOURL'", api.Url("/zto"));
+                api.Set("IC_WebshopToStorage", "FSendProvince", "FWebshopID = 'tb_shop1'", "440000");
+                api.Set("IC_WebshopToStorage", "FSendCity", "FWebshopID = 'tb_shop1'", "440300");
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9205, 'ZTO', '中通快递')");
+                Order(9205, "9205", 9205, "");
+
+                Assert.Equal("", op.GetZTOOrderMarke("9205"));
+
+                Assert.Equal("深圳 010-南山", Scalar("SELECT FOrderMarke FROM IC_LogisticsExpressOrder WHERE FID = 9205"));
+            }
+        }
+
+        [Fact]
+        public void ExpressTrace_ComesBackFromTheGateway()
+        {
+            using (var api = new LocalApi(p => @"{""tid"":""1001"",""company_name"":""顺丰速运"",""out_sid"":""SF1"",""status"":""在途"",""trace_list"":[{""status_time"":""2024-05-03 09:00:00"",""status_desc"":""已揽件""}]}"))
+            {
+                string trace = op.GetExpressTraceInfo("tb_shop1", "", "", "", "1001", "金蝶测试店");
+
+                Assert.Contains("已揽件", trace);
+                Assert.Equal("logistics.trace.search", api.Posts.Single()["method"]);
+                Assert.Contains("1001", api.Posts.Single().Values);
+            }
+        }
+
+        [Fact]
+        public void CaiNiaoWaybills_OldAndNewSaveTheWaybillCode()
+        {
+            using (var api = new LocalApi(p => @"{""waybill_code"":""CN" + p["method"].Length + @"""}"))
+            {
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName, FHelpCode) VALUES (9206, 'ZTO', '中通快递', 'ZTO')");
+                Order(9206, "9206", 9206, "");
+                Order(9207, "9207", 9206, "");
+
+                Assert.Equal("", op.WayBillGet("WO9206"));
+                Assert.Equal("", op.NewWayBillGet("9207"));
+
+                Assert.Equal(new[] { "waybill.get", "taobao.wlbwaybill.i.get" }, api.Posts.Select(p => p["method"]).ToArray());
+                Assert.Equal("CN" + "waybill.get".Length, Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9206"));
+                Assert.Equal("CN" + "taobao.wlbwaybill.i.get".Length, Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9207"));
+            }
+        }
+
+        [Fact]
+        public void JdEtmsWaybill_SavesTheDeliveryIds()
+        {
+            using (var api = new LocalApi(p => @"{""resultInfo"":{""deliveryIdList"":[""JD0001""]}}"))
+            {
+                Sql("INSERT INTO IC_WebshopToStorage (FWebshopID, FWebshopName, FLoginName, FSessionKey, FWebShopType, FAssignDelivery, FUnUsed) VALUES ('jd_shop1', '京东测试店', 'jd-appkey', 'jd-session', 2, 1, 0)");
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9208, 'JD', '京东物流')");
+                Order(9208, "9208", 9208, "");
+
+                Assert.Equal("", op.EtmsWayBillCodeGet("9208", "010K0001"));
+
+                Assert.Equal("010K0001", api.Posts.Single()["customer_code"]);
+                Assert.Equal("JD0001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9208"));
+            }
+        }
+
+        [Fact]
+        public void FreshFoodWaybill_SavesTheWaybillCode()
+        {
+            using (var api = new LocalApi(p => @"{""waybill_code"":""YX9209""}"))
+            {
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9209, 'YXSR-LL', '生鲜配送')");
+                Order(9209, "9209", 9209, "");
+
+                Assert.Equal("", op.GetShengXianLogisticsOrder("9209"));
+
+                Assert.Equal("taobao.wlb.way.bill.sheng.xian.get", api.Posts.Single()["method"]);
+                Assert.Contains("WO9209", api.Posts.Single()["param"]);
+                Assert.Equal("YX9209", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9209"));
+            }
+        }
+
+        [Fact]
+        public void HomeInstallation_SavesTheServiceProviders()
+        {
+            using (var api = new LocalApi(p => @"{""is_success"":""True"",""install_list"":[{""tp_code"":""AZ01"",""tp_name"":""安装商"",""is_virtual_tp"":""False"",""service_type"":""1""}],""server_list"":[{""tp_code"":""WL01"",""tp_name"":""送货商"",""is_virtual_tp"":""True"",""service_type"":""2""}]}"))
+            {
+                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9210, 'JZ', '家装物流')");
+                Order(9210, "9210", 9210, "");
+                Sql("UPDATE IC_Web2ERPOrders SET FIs_jzservice_order = 'Y' WHERE FID = 9210");
+
+                Assert.Equal("", op.Getjzservice("9210"));
+
+                Assert.Equal("9210", api.Posts.Single()["taobao_trade_id"]);
+                Assert.Equal("安装商", Scalar("SELECT FTpName FROM IC_OrderJzserviceInfo WHERE FID = 9210"));
+                Assert.Equal("送货商", Scalar("SELECT FTpName FROM IC_OrderJzserviceLogInfo WHERE FID = 9210"));
+                Assert.Equal("送货商", Scalar("SELECT FName FROM IC_Logistics WHERE FNumber = 'WL01'"));
+            }
+        }
+
+        [Fact]
+        public void CrmBaseInfo_UploadsTheCompanyName()
+        {
+            using (var api = new LocalApi(p => "{}"))
+            {
+                Assert.Equal("", op.uploadCrmBase());
+
+                Assert.Equal("acct-token-0001", api.Posts.Single()["session"]);
+                Assert.Contains("<shop><company_name>金蝶测试公司</company_name></shop>", api.Posts.Single().Values);
+            }
+        }
+    }
+}
