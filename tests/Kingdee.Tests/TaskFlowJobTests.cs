@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Kingdee.ECP.Bussiness;
 using Kingdee.ECP.SQLServerDAL;
@@ -21,6 +18,8 @@ namespace Kingdee.Tests
         [Fact]
         public void IncrementDownloadTaskRunsToItsEnd()
         {
+            MidData.ExecuteSql(@"DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID IN ('1001','1002')
+DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
             RunTaskOnGateway("task-99", "2024-05-01 00:00:00,2024-05-07 00:00:00", 99, data =>
             {
                 Assert.Equal(2, Convert.ToInt32(MidData.ExecuteScalar("SELECT FStatus FROM TaskFlow WHERE FTaskId = 'task-99'")));
@@ -43,26 +42,12 @@ namespace Kingdee.Tests
         }
 
         /// <summary>
-        /// 启动订单100网关替身（sample.json 的副本为数据文件），把 APIUrl 指向它，插入 tb_shop1 的一条任务，
-        /// 由 DownManager.StartTaskFlow() 执行到“任务结束”后调用 check(数据文件)；最后恢复 APIUrl、停掉网关。
+        /// 在网关替身上插入 tb_shop1 的一条任务，由 DownManager.StartTaskFlow() 执行到“任务结束”后调用 check(网关数据文件)
         /// </summary>
         static void RunTaskOnGateway(string taskId, string taskPara, int taskType, Action<string> check)
         {
-            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
-            string data = Path.GetTempFileName();
-            File.Copy(Path.Combine(root, "stubs", "Order100Gateway", "sample.json"), data, true);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var gateway = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"",
-                Path.Combine(root, "stubs", "Order100Gateway", "bin", "Debug", "Order100Gateway.dll"), port, data))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            object apiUrl = MidData.ExecuteScalar("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'APIUrl'");
-            try
+            using (var api = new LocalApi())
             {
-                Assert.Contains("listening", gateway.StandardOutput.ReadLine());
-                MidData.ExecuteSql(string.Format("UPDATE IC_SynchSetting SET FSettingValue = 'http://127.0.0.1:{0}/router/rest' WHERE FSettingName = 'APIUrl'", port));
                 TaskDAL.InsertNewTask(taskId, "tb_shop1", taskPara, taskType, 99);
 
                 var downManager = new DownManager(null);
@@ -72,14 +57,7 @@ namespace Kingdee.Tests
                 string ended = "SELECT COUNT(*) FROM IC_SynchLog WHERE FTaskId = '" + taskId + "' AND FLogDesc LIKE '%任务结束%'";
                 for (int i = 0; i < 120 && Convert.ToInt32(MidData.ExecuteScalar(ended)) == 0; i++)
                     Thread.Sleep(500);
-                check(data);
-            }
-            finally
-            {
-                MidData.ExecuteSql("UPDATE IC_SynchSetting SET FSettingValue = '" + apiUrl + "' WHERE FSettingName = 'APIUrl'");
-                gateway.Kill();
-                gateway.WaitForExit();
-                File.Delete(data);
+                check(api.DataFile);
             }
         }
     }
