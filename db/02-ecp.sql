@@ -1544,7 +1544,7 @@ CREATE TABLE [dbo].[IC_WEBTPLStockInventory] (
 GO
 
 CREATE TABLE [dbo].[IC_WebtplToStorage] (
-    [FIsbad] bit NULL DEFAULT (0),
+    [FIsbad] int NULL DEFAULT (0),
     [FLoginName] nvarchar(255) NULL,
     [FSessionKey] nvarchar(255) NULL,
     [FStockID] int NULL DEFAULT (0),
