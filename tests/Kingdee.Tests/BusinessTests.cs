@@ -1,14 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
-using System.Threading.Tasks;
-using System.Web;
 using Kingdee.ECP.Bussiness;
-using Kingdee.ECP.KOSDKFacade;
 using Kingdee.ECP.Model;
 using Kingdee.ECP.Resources;
 using Kingdee.ECP.SQLServerDAL;
@@ -27,54 +19,13 @@ namespace Kingdee.Tests
 
         private static readonly WebShopInfo Shop = new WebShopInfo { FID = 3, WebshopID = "shop1", WebShopType = ShopType.Tmall, AppKey = "login1", SessionKey = "sess-1" };
 
-        private static Dictionary<string, string> Serve(string answer, Action call)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/router/", port));
-            listener.Start();
-            var post = new Dictionary<string, string>();
-            Task serve = Task.Run(() =>
-            {
-                HttpListenerContext ctx = listener.GetContext();
-                var fields = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
-                foreach (string key in fields) post[key] = fields[key];
-                byte[] body = Encoding.UTF8.GetBytes(answer);
-                ctx.Response.ContentType = "application/json;charset=utf-8";
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            });
-            FieldInfo url = typeof(KOShop).GetField("URL", BindingFlags.NonPublic | BindingFlags.Static);
-            url.SetValue(null, string.Format("http://127.0.0.1:{0}/router/", port));
-            string connection = MidData.strConnection;
-            int logLevel = ECPConfig.LogLevel;
-            MidData.strConnection = "";
-            ECPConfig.LogLevel = 3;
-            try
-            {
-                call();
-                Assert.True(serve.Wait(5000));
-                return post;
-            }
-            finally
-            {
-                url.SetValue(null, "");
-                MidData.strConnection = connection;
-                ECPConfig.LogLevel = logLevel;
-                listener.Close();
-            }
-        }
-
         [Fact]
         public void OnlineShipmentUpload_SendsTheWaybillThroughTheDispatcher()
         {
             string err = null;
             bool ok = false;
 
-            var post = Serve(Shipped, () => ok = OrderBLL.UpdateWebOrderStatus(new TaskInfo(), Shop, "T100", "SF", "SF123", true, "O1,O2", ref err));
+            var post = NoDbGateway.Serve(Shipped, () => ok = OrderBLL.UpdateWebOrderStatus(new TaskInfo(), Shop, "T100", "SF", "SF123", true, "O1,O2", ref err));
 
             // 成功时返回“OK:”加回写上传状态的SQL（按子单）
             Assert.True(ok);
@@ -93,7 +44,7 @@ namespace Kingdee.Tests
         {
             string err = null;
 
-            Serve(@"{""error_response"":{""code"":15,""msg"":""Remote service error"",""sub_code"":""isv.logistics-offline-service-error:B04"",""sub_msg"":""订单状态不允许发货""}}",
+            NoDbGateway.Serve(@"{""error_response"":{""code"":15,""msg"":""Remote service error"",""sub_code"":""isv.logistics-offline-service-error:B04"",""sub_msg"":""订单状态不允许发货""}}",
                 () => OrderBLL.UpdateWebOrderStatus(new TaskInfo(), Shop, "T100", "SF", "SF123", false, "", ref err));
 
             // 失败时消息不以“OK:”开头（LogisticsSendOrders据此判断）
@@ -105,7 +56,7 @@ namespace Kingdee.Tests
         {
             var task = new TaskInfo { TaskPara = @"{""strorderid"":""T200"",""strexpresscompanyid"":""ZTO"",""strexpressno"":""ZT9"",""childorderids"":"""",""issplit"":""false""}" };
 
-            var post = Serve(Shipped, () => TaskExecute.Execute(task, Shop, StartSyncDataMode.WebOrderOnlienSend, new Dictionary<string, WebShopInfo> { { "shop1", Shop } }));
+            var post = NoDbGateway.Serve(Shipped, () => TaskExecute.Execute(task, Shop, StartSyncDataMode.WebOrderOnlienSend, new Dictionary<string, WebShopInfo> { { "shop1", Shop } }));
 
             Assert.Equal("logistics.online.send", post["method"]);
             Assert.Equal("T200", post["tid"]);

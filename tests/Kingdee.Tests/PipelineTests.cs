@@ -1,12 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
-using System.Threading.Tasks;
-using System.Web;
 using Kingdee.ECP.DataDispatcher;
 using Kingdee.ECP.KODataConverter;
 using Kingdee.ECP.KOSDKFacade;
@@ -30,48 +23,10 @@ namespace Kingdee.Tests
 
         private static List<WebshopGoods> DownloadByNumIid(string answer, List<Dictionary<string, string>> posts)
         {
-            int port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/router/", port));
-            listener.Start();
-            Task serve = Task.Run(() =>
-            {
-                HttpListenerContext ctx = listener.GetContext();
-                string form = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                var fields = HttpUtility.ParseQueryString(form);
-                var post = new Dictionary<string, string>();
-                foreach (string key in fields) post[key] = fields[key];
-                posts.Add(post);
-                byte[] body = Encoding.UTF8.GetBytes(answer);
-                ctx.Response.ContentType = "application/json;charset=utf-8";
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            });
-            // KOShop取接口地址：静态URL非空时用它，否则读IC_SynchSetting
-            FieldInfo url = typeof(KOShop).GetField("URL", BindingFlags.NonPublic | BindingFlags.Static);
-            url.SetValue(null, string.Format("http://127.0.0.1:{0}/router/", port));
-            string connection = MidData.strConnection;
-            int logLevel = ECPConfig.LogLevel;
-            MidData.strConnection = "";
-            ECPConfig.LogLevel = 3;
-            try
-            {
-                var shop = new WebShopInfo { FID = 3, WebshopID = "shop1", WebShopType = ShopType.Taobao, AppKey = "login1", SessionKey = "sess-1" };
-                List<WebshopGoods> goods = new GoodsDispatcher().DownloadGoodsByNumIID(new TaskInfo(), shop, new[] { "1001" });
-                Assert.True(serve.Wait(5000));
-                return goods;
-            }
-            finally
-            {
-                url.SetValue(null, "");
-                MidData.strConnection = connection;
-                ECPConfig.LogLevel = logLevel;
-                listener.Close();
-            }
+            List<WebshopGoods> goods = null;
+            var shop = new WebShopInfo { FID = 3, WebshopID = "shop1", WebShopType = ShopType.Taobao, AppKey = "login1", SessionKey = "sess-1" };
+            posts.Add(NoDbGateway.Serve(answer, () => goods = new GoodsDispatcher().DownloadGoodsByNumIID(new TaskInfo(), shop, new[] { "1001" })));
+            return goods;
         }
 
         [Fact]
