@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
@@ -33,20 +32,7 @@ namespace Kingdee.StockTactics
             treeArea.OptionsView.ShowCheckBoxes = true;
             treeArea.DataSource = areas;
 
-            SimpleButton btnOK = new SimpleButton { Text = "确定", Location = new Point(200, 8) };
-            SimpleButton btnCancel = new SimpleButton { Text = "取消", Location = new Point(290, 8), DialogResult = DialogResult.Cancel };
-            btnOK.Click += btnOK_Click;
-            Panel panelBottom = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-            panelBottom.Controls.Add(btnOK);
-            panelBottom.Controls.Add(btnCancel);
-
-            Text = "选择地区";
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(380, 480);
-            Controls.Add(treeArea);
-            Controls.Add(panelBottom);
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+            PickerLayout.Layout(this, "选择地区", new Size(380, 480), treeArea, btnOK_Click);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
@@ -26,38 +25,16 @@ namespace Kingdee.StockTactics
             _webGoods = TacticsDAL.GetAllWebGoods(null).FindAll(g => !string.IsNullOrEmpty(g.FNumID)
                 && !_goodsSetting.Exists(p => p.FGoods == string.Format("{0}-{1}", g.FNumID, g.FSkuID)));
 
-            GridControl gridGoods = new GridControl { Dock = DockStyle.Fill };
-            viewGoods = new GridView(gridGoods);
-            viewGoods.OptionsBehavior.Editable = false;
-            viewGoods.OptionsSelection.MultiSelect = true;
-            viewGoods.OptionsView.ShowGroupPanel = false;
-            viewGoods.Columns.AddRange(new[]
-            {
+            GridControl gridGoods;
+            viewGoods = PickerLayout.Grid(_webGoods, out gridGoods,
                 new GridColumn { FieldName = "FNumID", Caption = "商品ID", VisibleIndex = 0 },
                 new GridColumn { FieldName = "FSkuID", Caption = "SKU ID", VisibleIndex = 1 },
                 new GridColumn { FieldName = "FGoodsName", Caption = "商品标题", VisibleIndex = 2 },
                 new GridColumn { FieldName = "FSkuName", Caption = "SKU名称", VisibleIndex = 3 },
                 new GridColumn { FieldName = "FOuterID", Caption = "商家编码", VisibleIndex = 4 },
                 new GridColumn { FieldName = "FItemNumber", Caption = "物料代码", VisibleIndex = 5 },
-                new GridColumn { FieldName = "FItemName", Caption = "物料名称", VisibleIndex = 6 }
-            });
-            gridGoods.MainView = viewGoods;
-            gridGoods.DataSource = _webGoods;
-
-            SimpleButton btnOK = new SimpleButton { Text = "确定", Location = new Point(620, 8) };
-            SimpleButton btnCancel = new SimpleButton { Text = "取消", Location = new Point(710, 8), DialogResult = DialogResult.Cancel };
-            btnOK.Click += btnOK_Click;
-            Panel panelBottom = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-            panelBottom.Controls.Add(btnOK);
-            panelBottom.Controls.Add(btnCancel);
-
-            Text = "选择商品";
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(800, 480);
-            Controls.Add(gridGoods);
-            Controls.Add(panelBottom);
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+                new GridColumn { FieldName = "FItemName", Caption = "物料名称", VisibleIndex = 6 });
+            PickerLayout.Layout(this, "选择商品", new Size(800, 480), gridGoods, btnOK_Click);
         }
 
         private void btnOK_Click(object sender, EventArgs e)

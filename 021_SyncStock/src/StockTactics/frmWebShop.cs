@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
@@ -46,34 +45,12 @@ namespace Kingdee.StockTactics
                 _webShops.Rows.Add(shop.FWebshopID, shop.FWebshopName, shop.FWebShopType, typeName ?? "");
             }
 
-            GridControl gridShop = new GridControl { Dock = DockStyle.Fill };
-            viewShop = new GridView(gridShop);
-            viewShop.OptionsBehavior.Editable = false;
-            viewShop.OptionsSelection.MultiSelect = true;
-            viewShop.OptionsView.ShowGroupPanel = false;
-            viewShop.Columns.AddRange(new[]
-            {
+            GridControl gridShop;
+            viewShop = PickerLayout.Grid(_webShops, out gridShop,
                 new GridColumn { FieldName = "FTypeName", Caption = "网店类型", VisibleIndex = 0 },
                 new GridColumn { FieldName = "FWebshopID", Caption = "网店代码", VisibleIndex = 1 },
-                new GridColumn { FieldName = "FWebshopName", Caption = "网店名称", VisibleIndex = 2 }
-            });
-            gridShop.MainView = viewShop;
-            gridShop.DataSource = _webShops;
-
-            SimpleButton btnOK = new SimpleButton { Text = "确定", Location = new Point(400, 8) };
-            SimpleButton btnCancel = new SimpleButton { Text = "取消", Location = new Point(490, 8), DialogResult = DialogResult.Cancel };
-            btnOK.Click += btnOK_Click;
-            Panel panelBottom = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-            panelBottom.Controls.Add(btnOK);
-            panelBottom.Controls.Add(btnCancel);
-
-            Text = "选择网店";
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(580, 380);
-            Controls.Add(gridShop);
-            Controls.Add(panelBottom);
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+                new GridColumn { FieldName = "FWebshopName", Caption = "网店名称", VisibleIndex = 2 });
+            PickerLayout.Layout(this, "选择网店", new Size(580, 380), gridShop, btnOK_Click);
         }
 
         private void btnOK_Click(object sender, EventArgs e)
