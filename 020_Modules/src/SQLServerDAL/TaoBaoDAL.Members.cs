@@ -17,18 +17,13 @@ namespace Kingdee.ECP.SQLServerDAL
     /// </summary>
     public partial class TaoBaoDAL
     {
-        private static string SqlQuote(object value)
-        {
-            return value == null ? string.Empty : value.ToString().Replace("'", "''");
-        }
-
         #region 系统参数
         /// <summary>
         /// 系统参数（t_SystemProfile），没有时返回"0"
         /// </summary>
         public static string GetValueFromSystemProfile(string category, string key)
         {
-            object value = MidData.ExecuteScalar(string.Format("SELECT FValue FROM t_SystemProfile WHERE FCategory='{0}' AND FKey='{1}'", SqlQuote(category), SqlQuote(key)));
+            object value = MidData.ExecuteScalar(string.Format("SELECT FValue FROM t_SystemProfile WHERE FCategory='{0}' AND FKey='{1}'", EscapeSqlLiteral(category), EscapeSqlLiteral(key)));
             return value == null || value == DBNull.Value ? "0" : value.ToString();
         }
 
@@ -100,9 +95,7 @@ VALUES(@FCreateTime,@FWebshopID,@FLogDesc,@FTaskId,@FRecordType,@FLogTypeCode,@F
         /// </summary>
         public static TaskStatus TaskHeartBeat(TaskInfo task)
         {
-            object obj = MidData.ExecuteScalar(string.Format("UPDATE TaskFlow SET FRefreshTime='{1}' WHERE FTaskId='{0}'\r\nSELECT TOP 1 FStatus FROM TaskFlow WHERE FTaskId='{0}'",
-                SqlQuote(task.TaskId), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
-            return obj == null || obj == DBNull.Value ? TaskStatus.Empty : (TaskStatus)Convert.ToInt32(obj);
+            return TaskDAL.TaskHeartBeat(task.TaskId);
         }
 
         /// <summary>
@@ -149,7 +142,7 @@ VALUES(@FCreateTime,@FWebshopID,@FLogDesc,@FTaskId,@FRecordType,@FLogTypeCode,@F
         /// </summary>
         public static void GetReservedStorage(WebShopInfo shopInfo, ref decimal reservedQty, ref long orderQty, ref int thresholdState)
         {
-            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FReservedRatio,FReservedQty,FReservedMode FROM IC_WebshopToStorage WHERE FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
+            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FReservedRatio,FReservedQty,FReservedMode FROM IC_WebshopToStorage WHERE FWebshopID='{0}'", EscapeSqlLiteral(shopInfo.WebshopID)));
             if (dt.Rows.Count == 0)
                 return;
             reservedQty = Convert.ToDecimal(dt.Rows[0]["FReservedRatio"]);
@@ -171,7 +164,7 @@ VALUES(@FCreateTime,@FWebshopID,@FLogDesc,@FTaskId,@FRecordType,@FLogTypeCode,@F
 FROM t_PackagedGoods p INNER JOIN t_PackagedGoodsEntry e ON e.FID=p.FID
 INNER JOIN IC_WebshopToStorage s ON s.FWebshopID='{0}'
 LEFT JOIN ICInventory v ON v.FItemID=e.FItemID AND v.FStockID=s.FStockID
-WHERE p.FGoodsCode={1} AND e.FQty>0 GROUP BY e.FItemID,e.FQty", SqlQuote(shopInfo.WebshopID), Convert.ToInt32(itemID)));
+WHERE p.FGoodsCode={1} AND e.FQty>0 GROUP BY e.FItemID,e.FQty", EscapeSqlLiteral(shopInfo.WebshopID), Convert.ToInt32(itemID)));
         }
 
         /// <summary>
@@ -181,7 +174,7 @@ WHERE p.FGoodsCode={1} AND e.FQty>0 GROUP BY e.FItemID,e.FQty", SqlQuote(shopInf
         {
             DataTable dt = MidData.ExecuteDt(string.Format(@"SELECT s.FNumIID,s.FSkuID,s.FProperties,g.FMaterielCode FROM IC_SKU s
 INNER JOIN IC_GoodsToMateriel g ON g.FWebshopID=s.FWebshopID AND g.FNumIID=s.FNumIID AND g.FSkuID=s.FSkuID
-WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(shopInfo.WebshopID)));
+WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", EscapeSqlLiteral(shopInfo.WebshopID)));
             return dt.Rows.Cast<DataRow>().Select(r => new WebSKU
             {
                 NumIid = r["FNumIID"].ToString(),
@@ -197,7 +190,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
         /// </summary>
         public static string GetPropValuesList(string webshopID, string cid)
         {
-            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FPid FROM IC_WebAttrName WHERE FCid='{0}'", SqlQuote(cid)));
+            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FPid FROM IC_WebAttrName WHERE FCid='{0}'", EscapeSqlLiteral(cid)));
             return string.Join(",", dt.Rows.Cast<DataRow>().Select(r => r["FPid"].ToString()));
         }
 
@@ -206,7 +199,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
         /// </summary>
         public static void SetGoodsDeleted(string webshopID, string numIIDs)
         {
-            MidData.ExecuteSql(string.Format("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID IN ('{1}')\r\nDELETE FROM IC_WebshopGoods WHERE FWebshopID='{0}' AND FNumIID IN ('{1}')", SqlQuote(webshopID), numIIDs));
+            MidData.ExecuteSql(string.Format("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID IN ('{1}')\r\nDELETE FROM IC_WebshopGoods WHERE FWebshopID='{0}' AND FNumIID IN ('{1}')", EscapeSqlLiteral(webshopID), numIIDs));
         }
 
         /// <summary>
@@ -215,8 +208,8 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
         public static void SetGoodsDeleted(string webshopID, DateTime? startTime, DateTime? endTime)
         {
             string where = string.Format("FWebshopID='{0}' AND FModifiedTime>='{1:yyyy-MM-dd HH:mm:ss}' AND FModifiedTime<='{2:yyyy-MM-dd HH:mm:ss}'",
-                SqlQuote(webshopID), startTime ?? DateTime.MinValue, endTime ?? DateTime.MaxValue);
-            MidData.ExecuteSql(string.Format("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID IN (SELECT FNumIID FROM IC_WebshopGoods WHERE {1})\r\nDELETE FROM IC_WebshopGoods WHERE {1}", SqlQuote(webshopID), where));
+                EscapeSqlLiteral(webshopID), startTime ?? DateTime.MinValue, endTime ?? DateTime.MaxValue);
+            MidData.ExecuteSql(string.Format("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID IN (SELECT FNumIID FROM IC_WebshopGoods WHERE {1})\r\nDELETE FROM IC_WebshopGoods WHERE {1}", EscapeSqlLiteral(webshopID), where));
         }
 
         /// <summary>
@@ -224,7 +217,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
         /// </summary>
         public static void SetOnSaleGoodsInStock(TaskInfo task, WebShopInfo shopInfo, string fromStatus, string toStatus)
         {
-            MidData.ExecuteSql(string.Format("UPDATE IC_WebshopGoods SET FApproveStatus='{2}' WHERE FWebshopID='{0}' AND FApproveStatus='{1}'", SqlQuote(shopInfo.WebshopID), SqlQuote(fromStatus), SqlQuote(toStatus)));
+            MidData.ExecuteSql(string.Format("UPDATE IC_WebshopGoods SET FApproveStatus='{2}' WHERE FWebshopID='{0}' AND FApproveStatus='{1}'", EscapeSqlLiteral(shopInfo.WebshopID), EscapeSqlLiteral(fromStatus), EscapeSqlLiteral(toStatus)));
         }
 
         /// <summary>
@@ -236,7 +229,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
             foreach (WebshopGoods goods in goodsList)
             {
                 string skus = goods.Skus == null ? "" : string.Join(",", goods.Skus.Select(s => "'" + s.SkuId + "'"));
-                sql.AppendFormat("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID='{1}'{2}", SqlQuote(webshopID), goods.Numiid,
+                sql.AppendFormat("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID='{1}'{2}", EscapeSqlLiteral(webshopID), goods.Numiid,
                     skus.Length == 0 ? "" : " AND FSkuID NOT IN (" + skus + ")").AppendLine();
             }
             if (sql.Length > 0)
@@ -250,7 +243,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", SqlQuote(s
         {
             MidData.ExecuteSql(string.Format(@"UPDATE g SET g.FNumIID=s.FNumIID FROM IC_GoodsToMateriel g
 INNER JOIN IC_SKU s ON s.FWebshopID=g.FWebshopID AND s.FOuterID=g.FMaterielCode AND s.FSkuID=g.FSkuID
-WHERE g.FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
+WHERE g.FWebshopID='{0}'", EscapeSqlLiteral(shopInfo.WebshopID)));
         }
         #endregion
 
@@ -260,7 +253,7 @@ WHERE g.FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
         /// </summary>
         public static string GetSendID(string orderID)
         {
-            object tid = MidData.ExecuteScalar(string.Format("SELECT TOP 1 FSiteOrderID FROM IC_Web2ERPOrders WHERE FOrderID='{0}' OR FSiteOrderID='{0}'", SqlQuote(orderID)));
+            object tid = MidData.ExecuteScalar(string.Format("SELECT TOP 1 FSiteOrderID FROM IC_Web2ERPOrders WHERE FOrderID='{0}' OR FSiteOrderID='{0}'", EscapeSqlLiteral(orderID)));
             return tid == null || tid == DBNull.Value ? orderID : tid.ToString();
         }
 
@@ -275,7 +268,7 @@ WHERE g.FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
         public static Hashtable GetRefundIDByFID(string fids)
         {
             Hashtable refundIDs = new Hashtable();
-            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FID,FRefundCode FROM IC_RefundInfo WHERE FID IN ({0})", SqlQuote(fids)));
+            DataTable dt = MidData.ExecuteDt(string.Format("SELECT FID,FRefundCode FROM IC_RefundInfo WHERE FID IN ({0})", EscapeSqlLiteral(fids)));
             foreach (DataRow row in dt.Rows)
                 refundIDs[row["FID"].ToString()] = row["FRefundCode"].ToString();
             return refundIDs;
@@ -292,7 +285,7 @@ WHERE g.FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
                 return;
             StringBuilder sql = new StringBuilder("DELETE FROM IC_Area\r\n");
             foreach (Area area in areas)
-                sql.AppendFormat("INSERT INTO IC_Area(FID,FName,FParentID,FType,FZipCode) VALUES({0},'{1}',{2},{3},'{4}')\r\n", area.Id, SqlQuote(area.Name), area.ParentId, area.Type, SqlQuote(area.Zip));
+                sql.AppendFormat("INSERT INTO IC_Area(FID,FName,FParentID,FType,FZipCode) VALUES({0},'{1}',{2},{3},'{4}')\r\n", area.Id, EscapeSqlLiteral(area.Name), area.ParentId, area.Type, EscapeSqlLiteral(area.Zip));
             MidData.ExecuteSql(sql.ToString());
             DataBuffer.ReSetAreaData();
         }
@@ -310,7 +303,7 @@ WHERE g.FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
             {
                 sql.AppendFormat(@"IF NOT EXISTS(SELECT 1 FROM IC_Logistics WHERE FNumber='{0}' AND FWebShopType={2})
 INSERT INTO IC_Logistics(FNumber,FName,FLogiCompanyID,FWebShopType,FUnUsed) VALUES('{0}','{1}',{3},{2},0)
-ELSE UPDATE IC_Logistics SET FName='{1}',FLogiCompanyID={3} WHERE FNumber='{0}' AND FWebShopType={2}", SqlQuote(company.Code), SqlQuote(company.Name), shopType, company.Id).AppendLine();
+ELSE UPDATE IC_Logistics SET FName='{1}',FLogiCompanyID={3} WHERE FNumber='{0}' AND FWebShopType={2}", EscapeSqlLiteral(company.Code), EscapeSqlLiteral(company.Name), shopType, company.Id).AppendLine();
             }
             if (sql.Length > 0)
                 MidData.ExecuteSql(sql.ToString());
@@ -323,7 +316,7 @@ ELSE UPDATE IC_Logistics SET FName='{1}',FLogiCompanyID={3} WHERE FNumber='{0}' 
         /// </summary>
         public static List<string> GetAccountList(WebShopInfo shopInfo)
         {
-            DataTable dt = MidData.ExecuteDt(string.Format("SELECT DISTINCT FAccountID FROM IC_WebAccount WHERE FWebshopID='{0}'", SqlQuote(shopInfo.WebshopID)));
+            DataTable dt = MidData.ExecuteDt(string.Format("SELECT DISTINCT FAccountID FROM IC_WebAccount WHERE FWebshopID='{0}'", EscapeSqlLiteral(shopInfo.WebshopID)));
             return dt.Rows.Cast<DataRow>().Select(r => r["FAccountID"].ToString()).ToList();
         }
 
@@ -336,8 +329,8 @@ ELSE UPDATE IC_Logistics SET FName='{1}',FLogiCompanyID={3} WHERE FNumber='{0}' 
             {
                 sql.AppendFormat(@"DELETE FROM IC_WebAccount WHERE FWebshopID='{0}' AND FAccountID={1}
 INSERT INTO IC_WebAccount(FWebshopID,FAccountID,FAccountCode,FAccountName,FAccountType,FGmtCreate,FGmtModified,FRelatedOrder,FStatus)
-VALUES('{0}',{1},'{2}','{3}',{4},'{5}','{6}',{7},{8})", SqlQuote(shopInfo.WebshopID), account.AccountId, SqlQuote(account.AccountCode), SqlQuote(account.AccountName),
-                    account.AccountType, SqlQuote(account.GmtCreate), SqlQuote(account.GmtModified), account.RelatedOrder, account.Status).AppendLine();
+VALUES('{0}',{1},'{2}','{3}',{4},'{5}','{6}',{7},{8})", EscapeSqlLiteral(shopInfo.WebshopID), account.AccountId, EscapeSqlLiteral(account.AccountCode), EscapeSqlLiteral(account.AccountName),
+                    account.AccountType, EscapeSqlLiteral(account.GmtCreate), EscapeSqlLiteral(account.GmtModified), account.RelatedOrder, account.Status).AppendLine();
             }
             if (sql.Length > 0)
                 MidData.ExecuteSql(sql.ToString());
@@ -349,8 +342,8 @@ VALUES('{0}',{1},'{2}','{3}',{4},'{5}','{6}',{7},{8})", SqlQuote(shopInfo.Websho
                 return;
             MidData.ExecuteSql(string.Format(@"DELETE FROM IC_AlipayBalance WHERE FWebshopID='{0}'
 INSERT INTO IC_AlipayBalance(FWebshopID,FAlipayUserID,FFreezeAmount,FTotalAmount,FAvailableAmount,FUpdateTime)
-VALUES('{0}','{1}','{2}','{3}','{4}',GETDATE())", SqlQuote(shopInfo.WebshopID), SqlQuote(balance.Alipay_user_id), SqlQuote(balance.Alipay_freeze_amount),
-                SqlQuote(balance.Alipay_total_amount), SqlQuote(balance.Alipay_available_amount)));
+VALUES('{0}','{1}','{2}','{3}','{4}',GETDATE())", EscapeSqlLiteral(shopInfo.WebshopID), EscapeSqlLiteral(balance.Alipay_user_id), EscapeSqlLiteral(balance.Alipay_freeze_amount),
+                EscapeSqlLiteral(balance.Alipay_total_amount), EscapeSqlLiteral(balance.Alipay_available_amount)));
         }
 
         /// <summary>

@@ -254,7 +254,7 @@ SELECT TOP 1 FStatus FROM TPLTaskFlow Where FTaskId='{0}'
             }
         }
 
-        private static TaskStatus TaskHeartBeat(string taskID)
+        internal static TaskStatus TaskHeartBeat(string taskID)
         {
             int vlu = 0;
             
