@@ -426,10 +426,18 @@ namespace DevExpress.XtraTreeList.Nodes
             n.TreeNode.Text = tree.TextOf(n);
             Target.Add(n.TreeNode);
             if (n.CheckState == CheckState.Checked) tree.SetChecked(n.TreeNode, true);
+            // as the real tree list: a tree that has nodes has a focused one; the first node added gets the focus (AfterFocusNode)
+            if (owner == null && tree.FocusedNode == null) tree.FocusedNode = n;
         }
 
         public void Remove(TreeListNode n) { list.Remove(n); n.TreeNode.Remove(); }
-        public void Clear() { list.Clear(); Target.Clear(); }
+
+        public void Clear()
+        {
+            list.Clear();
+            Target.Clear();
+            if (owner == null) tree.FocusedNode = null;
+        }
         public IEnumerator<TreeListNode> GetEnumerator() { return list.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
