@@ -1,6 +1,7 @@
 // Stand-in for the KIS/K3 host's item picker (COM EBCGLView.GLView, not the product): ItemLookUp shows the account's items
 // (t_ICItem, read through the PropsString's connection) in a checked list; OK returns the checked ones as a KFO.Vector of items
-// (multi-select) or one item, each answering Properties("FItemID" | "FName" | "FModel" | "FNumber" | "FBarCode").Value.
+// (multi-select) or one item, each answering Properties("FItemID" | "FName" | "FModel" | "FNumber" | "FBarCode").Value
+// (Properties is a collection with a default member, as the COM item's: callers index it either way).
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -51,9 +52,16 @@ namespace Kingdee.K3.Com
 
     public class Item
     {
+        public Item(DataRow row) { Properties = new ItemProperties(row); }
+        /// <summary>Read as Properties("FName").Value or, through the default member, Properties.Item("FName").Value.</summary>
+        public ItemProperties Properties { get; }
+    }
+
+    public class ItemProperties
+    {
         readonly DataRow row;
-        public Item(DataRow row) { this.row = row; }
-        public ItemProperty Properties(string name) { return new ItemProperty { Value = row[name] is DBNull ? "" : row[name] }; }
+        internal ItemProperties(DataRow row) { this.row = row; }
+        public ItemProperty this[string name] { get { return new ItemProperty { Value = row[name] is DBNull ? "" : row[name] }; } }
     }
 
     public class ItemProperty
