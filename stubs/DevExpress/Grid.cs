@@ -58,7 +58,13 @@ namespace DevExpress.XtraGrid
         public object DataSource
         {
             get { return dataSource; }
-            set { dataSource = value; View?.Bind(); }
+            set
+            {
+                // as the real grid: a new data source closes the open in-place editor without posting its value
+                View?.HideEditor();
+                dataSource = value;
+                View?.Bind();
+            }
         }
 
         public BaseView MainView
@@ -352,7 +358,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         List<object> rows = new List<object>();
         IBindingList watched;
         DataView ownView;
-        bool columnsDirty = true, syncPending, syncing;
+        bool columnsDirty = true, syncPending, syncing, discarding;
         int focused = InvalidRowHandle;
         readonly RepositoryItemTextEdit plainText = new RepositoryItemTextEdit();
 
@@ -542,9 +548,20 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
 
         public bool IsFirstRow { get { return focused == 0; } }
-        public BaseEdit ActiveEditor { get { return Table == null ? null : Table.EditingControl as BaseEdit; } }
+        public BaseEdit ActiveEditor { get { return Table == null || !Table.IsCurrentCellInEditMode ? null : Table.EditingControl as BaseEdit; } }
         public object EditingValue { get { return ActiveEditor == null ? null : ActiveEditor.EditValue; } }
         public void PostEditor() { Table?.CommitEdit(DataGridViewDataErrorContexts.Commit); }
+
+        /// <summary>Closes the in-place editor and drops what was typed into it (the cell keeps its value).</summary>
+        public void HideEditor()
+        {
+            var t = Table;
+            if (t == null || !t.IsCurrentCellInEditMode) return;
+            discarding = true;
+            try { t.EndEdit(); }   // the value it pushes is dropped (CellValuePushed); Mono's CancelEdit would leave the editor drawn
+            finally { discarding = false; }
+        }
+
         public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; RefreshData(); }
 
         public int[] GetSelectedRows()
@@ -687,7 +704,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             };
             t.CellValuePushed += (s, e) =>
             {
-                if (Is(t)) SetRowCellValue(e.RowIndex, Col(t, e.ColumnIndex), e.Value);
+                if (Is(t) && !discarding) SetRowCellValue(e.RowIndex, Col(t, e.ColumnIndex), e.Value);
             };
             t.CellFormatting += (s, e) =>
             {
@@ -885,6 +902,14 @@ namespace DevExpress.XtraGrid.Views.Grid
             return e is LookUpEdit ? i is RepositoryItemLookUpEdit : e is ComboBoxEdit ? i is RepositoryItemComboBox :
                 e is DateEdit ? i is RepositoryItemDateEdit : e is TimeEdit ? i is RepositoryItemTimeEdit :
                 e is SpinEdit ? i is RepositoryItemSpinEdit : i is RepositoryItemTextEdit;
+        }
+
+        /// <summary>Hides the editor when editing ends (Mono's base cell leaves it drawn over the cell; BeginEdit shows it again).</summary>
+        public override void DetachEditingControl()
+        {
+            base.DetachEditingControl();
+            var editor = DataGridView == null ? null : DataGridView.EditingControl;
+            if (editor != null) editor.Visible = false;
         }
 
         public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
