@@ -459,11 +459,29 @@ namespace DevExpress.XtraEditors
         }
     }
 
+    /// <summary>
+    /// A WinForms button whose caption is drawn as the real SimpleButton draws it: one line centred in the whole button,
+    /// clipped at its edges (Mono's button leaves out a line that does not fit between its inner margins, so a low button
+    /// such as 68x18 in 宋体 9pt would show none).
+    /// </summary>
     public class SimpleButton : Button
     {
+        bool paintingFace;
         public SimpleButton() { Appearance = new AppearanceObject(this); }
         public new AppearanceObject Appearance { get; }
         public BorderStyles ButtonStyle { get; set; }
+
+        public override string Text { get { return paintingFace ? "" : base.Text; } set { base.Text = value; } }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            paintingFace = true;
+            try { base.OnPaint(e); }
+            finally { paintingFace = false; }
+            var flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine;
+            if (!ShowKeyboardCues) flags |= TextFormatFlags.HidePrefix;
+            TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, flags);
+        }
     }
 
     public class LabelControl : Label
