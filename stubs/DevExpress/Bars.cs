@@ -361,7 +361,7 @@ namespace DevExpress.XtraTab
 
         public XtraTabPage() { Dock = DockStyle.Fill; Visible = false; }
         public PageAppearance Appearance { get; } = new PageAppearance();
-        public bool PageVisible { get { return pageVisible; } set { pageVisible = value; Owner?.Arrange(); } }
+        public bool PageVisible { get { return pageVisible; } set { pageVisible = value; Owner?.VisibilityChanged(this); } }
         public bool PageEnabled { get; set; } = true;
         public override string Text { get { return base.Text; } set { base.Text = value; if (Header != null) Header.Text = value; } }
     }
@@ -413,6 +413,18 @@ namespace DevExpress.XtraTab
             Controls.Add(page);
             page.BringToFront();
             if (selected == null && page.PageVisible) SelectedTabPage = page;
+            Arrange();
+        }
+
+        /// <summary>As the real control: hiding the selected page selects the next visible page (else the one before it).</summary>
+        internal void VisibilityChanged(XtraTabPage page)
+        {
+            if (page == selected && !page.PageVisible)
+            {
+                int i = TabPages.IndexOf(page);
+                var other = TabPages.Skip(i + 1).FirstOrDefault(p => p.PageVisible) ?? TabPages.Take(i).Reverse().FirstOrDefault(p => p.PageVisible);
+                if (other != null) { SelectedTabPage = other; return; }
+            }
             Arrange();
         }
 
