@@ -78,6 +78,21 @@ CREATE TABLE IC_CDPSDiscountGiftRule (
     FDeleted smallint NOT NULL DEFAULT 0
 );
 
+-- 限购促销（frm_BuyLimited）：每种商品限购、所有商品共限购（0 为不限）、FRule 0 每单 / 1 每日 / 2 促销期间内（一行）
+CREATE TABLE IC_CDPSLimited (
+    FEachLimited int NOT NULL DEFAULT 0,
+    FAllLimited int NOT NULL DEFAULT 0,
+    FRule smallint NOT NULL DEFAULT 0
+);
+
+-- 限购的商品（FIndex 列表中的次序）
+CREATE TABLE IC_CDPSLimitedItem (
+    FIndex int NOT NULL DEFAULT 0,
+    FItemID int NOT NULL,
+    FQty decimal(28,10) NOT NULL DEFAULT 0,
+    FDeleted smallint NOT NULL DEFAULT 0
+);
+
 -- 活动号、方案号的最大值（一行）
 CREATE TABLE IC_CDPSGetSoloID (
     FActivityID int NULL,

@@ -114,6 +114,32 @@ namespace Kingdee.Tests
         }
 
         [DbFact]
+        public void BuyLimitsReadBackWithTheirGoodsAndASecondSaveReplacesThem()
+        {
+            SQLConnection.SetConectionStr(Props);
+            Sql(@"DELETE FROM t_Item WHERE FItemID IN (9301, 9302); DELETE FROM t_ICItem WHERE FItemID IN (9301, 9302);
+                  INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FDetail) VALUES (9301, 4, 'T9301', N'牙刷', 1);
+                  INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FDetail) VALUES (9302, 4, 'T9302', N'牙膏', 1);
+                  INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel) VALUES (9301, 'T9301', N'牙刷', N'软毛');
+                  INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel) VALUES (9302, 'T9302', N'牙膏', '');");
+
+            BuyLimitedDal.Save(new PromotionLimited { FEachLimited = 1, FRule = 2 },
+                new List<BuyItemLimited> { new BuyItemLimited { FItemID = 9301, FQty = 1 }, new BuyItemLimited { FItemID = 9302, FQty = 2 } });
+            PromotionLimited limits = BuyLimitedDal.GetModel();
+            List<BuyItemLimited> goods = BuyLimitedDal.GetItems();
+
+            Assert.Equal(new[] { 1, 0, 2 }, new[] { limits.FEachLimited, limits.FAllLimited, limits.FRule });
+            Assert.Equal(new[] { "T9301 牙刷 软毛 1", "T9302 牙膏  2" }, goods.ConvertAll(g => g.FItemNumber + " " + g.FItemName + " " + g.FModel + " " + g.FQty.ToString("0")));
+
+            BuyLimitedDal.Save(new PromotionLimited { FEachLimited = 3, FAllLimited = 5, FRule = 1 },
+                new List<BuyItemLimited> { new BuyItemLimited { FItemID = 9302, FQty = 1 } });
+            limits = BuyLimitedDal.GetModel();
+
+            Assert.Equal(new[] { 3, 5, 1 }, new[] { limits.FEachLimited, limits.FAllLimited, limits.FRule });
+            Assert.Equal(9302, Assert.Single(BuyLimitedDal.GetItems()).FItemID);
+        }
+
+        [DbFact]
         public void OrdersHeldByOneRefreshAreRefusedToAnotherUntilReleased()
         {
             var first = new Kingdee.Store.VBService.NetControlPro(Db);

@@ -11,6 +11,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using Kingdee.Store.VBService;
 using Kingdee.Store.PromotionBussiness.Model;
 using Kingdee.Store.PromotionBussiness;
+using Kingdee.Store.PromotionBussiness.DAL;
 using DevExpress.XtraGrid;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -59,6 +60,27 @@ namespace Kingdee.Store.SalePromotion
         /// </summary>
         private void InitialOtherOptions()
         {
+            _pro = BuyLimitedDal.GetModel() ?? new PromotionLimited();
+            _lstBuy = BuyLimitedDal.GetItems();
+
+            this.cEdit_EachLimited.Checked = _pro.FEachLimited > 0;
+            if (_pro.FEachLimited > 0)
+                this.txt_EachLimited.EditValue = _pro.FEachLimited;
+            this.cEdit_AllLimited.Checked = _pro.FAllLimited > 0;
+            if (_pro.FAllLimited > 0)
+                this.txt_AllLimited.EditValue = _pro.FAllLimited;
+            this.rGroup_LimitedDetail.EditValue = (short)_pro.FRule;
+
+            foreach (BuyItemLimited item in _lstBuy)
+            {
+                _dtBuy.Rows.Add(new object[] { 
+                        item.FItemID,
+                        item.FItemName,
+                        item.FModel,
+                        item.FItemNumber,
+                        item.FQty 
+                        });
+            }
         }
 
         #region 初始化购买数据集
@@ -278,6 +300,36 @@ namespace Kingdee.Store.SalePromotion
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            try
+            {
+                this.gViewBuy.PostEditor();
+
+                _pro = new PromotionLimited();
+                _pro.FEachLimited = cEdit_EachLimited.Checked ? Convert.ToInt32(txt_EachLimited.EditValue) : 0;
+                _pro.FAllLimited = cEdit_AllLimited.Checked ? Convert.ToInt32(txt_AllLimited.EditValue) : 0;
+                _pro.FRule = Convert.ToInt32(rGroup_LimitedDetail.EditValue);
+
+                //空行不保存
+                _lstBuy = new List<BuyItemLimited>();
+                foreach (DataRow dr in _dtBuy.Select("FItemID IS NOT NULL"))
+                {
+                    BuyItemLimited item = new BuyItemLimited();
+                    item.FItemID = Convert.ToInt32(dr["FItemID"]);
+                    item.FItemName = dr["FItemName"].ToString();
+                    item.FModel = dr["FModel"].ToString();
+                    item.FItemNumber = dr["FItemNumber"].ToString();
+                    item.FQty = dr.IsNull("FQty") ? 0 : Convert.ToDecimal(dr["FQty"]);
+                    _lstBuy.Add(item);
+                }
+
+                BuyLimitedDal.Save(_pro, _lstBuy);
+                this.DialogResult = DialogResult.OK;
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                XtraMessageBox.Show(ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void btnAddRow_Click(object sender, EventArgs e)
