@@ -10,6 +10,7 @@
 // logistics.offline.send, logistics.online.send, logistics.dummy.send, logistics.batch.send, bill.accounts.get, bill.bills.get,
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
 // topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
+// Express trace, home installation, fresh food, CaiNiao/JD waybills, reachability, CRM, refund sub-user: ApiWaybill.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -121,6 +122,7 @@ static partial class Api
     static Api()
     {
         Shops(); Trades(); Goods(); Logistics(); Finance(); Tpl();
+        Waybills();
     }
 
     // Items of a list for page page_no (from 1) of page_size.
