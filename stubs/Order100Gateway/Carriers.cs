@@ -1,6 +1,6 @@
 // Stand-in for the carriers' web services the code calls, each answering from the "carriers" part of the data file:
 // SF Express (010 SfexpressWayBill: form {method, xml, verifyCode = base64(MD5(xml + checkword))}, services OrderService
-// and OrderSearchService), EMS big account (010 EMSPrintTrade: form {method, xml} with base64 XML both ways), ZTO marks
+// and OrderSearchService), EMS big account (010 EMSPrintTrade: form {method, xml} with base64 XML both ways, the password as lower-case MD5), ZTO marks
 // (010 LogisticsZTO: form {msg_type=GETMARK, data=JSON}) and Kuaidi100 tracking (010 LogisticsTraceBLL: form {id, com, nu, show, muti, order}).
 using System;
 using System.Collections.Generic;
@@ -68,7 +68,9 @@ static class Carriers
         switch (p.GetValueOrDefault("method"))
         {
             case "getPrintDatas":
-                if (Store.Str(ems["accounts"], account ?? "") != (string)req.Element("passWord")) return Encode(Fail("大客户账号或密码错误"));
+                // the product sends MD5ToLower(password) (010 OrderBLL.PrintTrades)
+                string password = Store.Str(ems["accounts"], account ?? "");
+                if (password == null || Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(password))) != (string)req.Element("passWord")) return Encode(Fail("大客户账号或密码错误"));
                 foreach (var d in req.Element("printDatas")?.Elements("printData") ?? Enumerable.Empty<XElement>())
                 {
                     var row = new JsonObject { ["sys_account"] = account, ["big_account_data_id"] = (string)d.Element("bigAccountDataId"), ["customer_dn"] = "EA" + Store.NextId(ems, "next_mailno", 100000001) + "CN", ["print_time"] = Store.Now() };
