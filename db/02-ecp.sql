@@ -178,7 +178,7 @@ CREATE TABLE [dbo].[IC_Logistics] (
     [FHelpCode] nvarchar(255) NULL,
     [FInsureRate] nvarchar(255) NULL,
     [FIsShowGoods] bit NULL DEFAULT (0),
-    [FItemID] int NULL DEFAULT (0),
+    [FItemID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [FLogiCompanyID] int NULL DEFAULT (0),
     [FMobile] nvarchar(255) NULL,
     [FName] nvarchar(255) NULL,

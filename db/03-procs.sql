@@ -114,6 +114,23 @@ BEGIN
     END
 END
 GO
+-- Refreshes the points to sync to the cloud members (IC_SyncVIPPoints, by mobile) from the VIPs' points (ICVIP.FPoint):
+-- a changed or new member is queued again (FState 0); @ErrorMsg stays empty when done (CloundVIPDAL.UpdatePoints).
+CREATE PROCEDURE p_UpdateVIPPoints
+    @ErrorMsg nvarchar(500) OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET @ErrorMsg = ''
+    UPDATE t1 SET t1.FAvailablePoints = ISNULL(t2.FPoint, 0), t1.FState = 0, t1.FSyncDate = GETDATE(), t1.FSyncResult = ''
+    FROM IC_SyncVIPPoints t1 INNER JOIN ICVIP t2 ON t1.FMobile = t2.FMobile
+    WHERE t1.FAvailablePoints <> ISNULL(t2.FPoint, 0)
+    INSERT INTO IC_SyncVIPPoints (FMobile, FVIPNumber, FAvailablePoints, FCumulativePoints, FState, FSyncDate, FSyncResult)
+    SELECT t2.FMobile, t2.FMobile, ISNULL(t2.FPoint, 0), ISNULL(t2.FPoint, 0), 0, GETDATE(), ''
+    FROM ICVIP t2
+    WHERE ISNULL(t2.FMobile, '') <> '' AND NOT EXISTS (SELECT 1 FROM IC_SyncVIPPoints WHERE FMobile = t2.FMobile)
+END
+GO
 -- Adds to @TableName each column of @Fields ('FName type' items split by @Delimeter) that it does not have yet.
 CREATE PROCEDURE p_AlterTableAddColumns
     @TableName nvarchar(128),
