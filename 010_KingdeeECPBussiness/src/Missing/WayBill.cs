@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Kingdee.ECP.KOSDKFacade;
 using Kingdee.ECP.LogFactory;
 using Kingdee.ECP.Model;
@@ -46,7 +47,18 @@ namespace Kingdee.ECP.Bussiness
 
         public static JToken Parse(string body)
         {
-            return string.IsNullOrEmpty(body) || !body.TrimStart().StartsWith("{") ? new JObject() : JToken.Parse(body);
+            string text = (body ?? string.Empty).TrimStart();
+            if (text.StartsWith("<"))
+                return Xml(XElement.Parse(text));
+            return text.StartsWith("{") ? JToken.Parse(text) : new JObject();
+        }
+
+        /// <summary>XML格式的返回转为JSON：list="true"的元素为数组</summary>
+        private static JToken Xml(XElement e)
+        {
+            if ((string)e.Attribute("list") == "true")
+                return new JArray(e.Elements().Select(Xml));
+            return e.HasElements ? new JObject(e.Elements().Select(c => new JProperty(c.Name.LocalName, Xml(c)))) : (JToken)e.Value;
         }
 
         /// <summary>返回JSON中第一个名为name的值</summary>
@@ -188,6 +200,19 @@ namespace Kingdee.ECP.Bussiness.WayBill
                 SendGoodDAL.SaveExpressID(dr["FOrderID"].ToString(), code);
         }
 
+        /// <summary>新版面单号另记入IC_TradeOrderInfo（大头笔、集包地、网点、发货地址），供取消、打印、更新时查询</summary>
+        private void SaveNew(DataRow dr, JToken json)
+        {
+            Save(dr, json);
+            string code = WayBillRows.First(json, "waybill_code");
+            if (string.IsNullOrEmpty(code))
+                return;
+            var values = new[] { code, WayBillRows.Shop(dr).WebshopID, dr["FUnifiedPrint"].ToString() }.Concat(new[] { "short_address", "package_center_code", "package_center_name",
+                "shipping_branch_code", "shipping_branch_name", "seller_id", "print_config", "province", "city", "area", "town", "address_detail" }.Select(n => WayBillRows.First(json, n)));
+            MidData.ExecuteSql("DELETE FROM IC_TradeOrderInfo WHERE Fwaybill_code = '" + code.Replace("'", "''") + "' INSERT INTO IC_TradeOrderInfo (Fwaybill_code, FWebShopID, FUnifiedPrint, Fshort_address, FPackage_center_code, FPackage_center_name, FShipping_branch_code, FShipping_branch_name, FSeller_id, FPrint_config, FSendProvince, FSendCity, FSendArea, FSendTown, FSendAddress) VALUES ('"
+                + string.Join("', '", values.Select(v => v.Replace("'", "''"))) + "')");
+        }
+
         /// <summary>获取电子面单号（旧版）</summary>
         public void Get(List<string> fids)
         {
@@ -238,7 +263,7 @@ namespace Kingdee.ECP.Bussiness.WayBill
         /// <summary>批量获取电子面单号（新版）</summary>
         public void GetLogisticOrderBatch(List<string> fids)
         {
-            WayBillMsg = WayBillRows.Each(SendGoodDAL.GetNewTradesAndCpCodeBatch(fids), dr => sdk.NewWaybillGet(WayBillRows.Shop(dr), WayBillRows.Json(dr)), Save);
+            WayBillMsg = WayBillRows.Each(SendGoodDAL.GetNewTradesAndCpCodeBatch(fids), dr => sdk.NewWaybillGet(WayBillRows.Shop(dr), WayBillRows.Json(dr)), SaveNew);
         }
 
         /// <summary>取消电子面单号，成功后清空订单的物流单号</summary>
