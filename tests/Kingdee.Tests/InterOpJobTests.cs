@@ -53,6 +53,13 @@ VALUES ({0}, 'WO{0}', '{1}', 'tb_shop1', {2}, '{3}', '张三', '13800000001', 44
 INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FItemID, FQty, FStockID) VALUES ({0}, 1, '{1}', '{1}01', 1001, 1, 100)", fid, tid, logisticsId, waybill));
         }
 
+        /// <summary>一家物流公司（IC_Logistics，内码自增），返回其内码</summary>
+        private static int Logistics(string columns, string values)
+        {
+            Sql(string.Format("INSERT INTO IC_Logistics ({0}) VALUES ({1})", columns, values));
+            return Convert.ToInt32(Scalar("SELECT MAX(FItemID) FROM IC_Logistics"));
+        }
+
         /// <summary>第三方仓储账号（IC_WebtplToStorage）：仓库 stockId 对应仓储 type 的仓库代码 id</summary>
         private static void TplWarehouse(string id, int type, int stockId)
         {
@@ -91,7 +98,6 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
         {
             using (var api = new LocalApi())
             {
-                api.Set("IC_WebshopToStorage", "FShopCategory", "FWebshopID = 'tb_shop1'", "淘宝");
                 Sql("INSERT INTO IC_RefundInfo (FRefundCode, FSiteOrderID, FChildOrderID, FWebShopID, FRefundAmount, FNum) VALUES ('5001', '1002', '100201', 'tb_shop1', 79, 1)");
                 object fid = Scalar("SELECT FID FROM IC_RefundInfo WHERE FRefundCode = '5001'");
 
@@ -111,7 +117,6 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
         {
             using (var api = new LocalApi())
             {
-                api.Set("IC_WebshopToStorage", "FShopCategory", "FWebshopID = 'tb_shop1'", "淘宝");
                 Sql("INSERT INTO IC_RefundInfo (FRefundCode, FSiteOrderID, FWebShopID) VALUES ('5001', '1002', 'tb_shop1')");
                 object fid = Scalar("SELECT MAX(FID) FROM IC_RefundInfo WHERE FRefundCode = '5001'");
 
@@ -127,8 +132,8 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
         {
             using (var api = new LocalApi())
             {
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9202, 'SF', '顺丰速运')");
-                Order(9202, "1001", 9202, "SF9202");
+                int logistics = Logistics("FNumber, FName", "'SF', '顺丰速运'");
+                Order(9202, "1001", logistics, "SF9202");
 
                 Assert.Equal("", op.UpdateTradeMemo("9202,"));
 
@@ -153,10 +158,9 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
             using (var api = new LocalApi())
             {
                 api.Set("t_SystemProfile", "FValue", "FKey = 'Kuaidi100URL'", api.Url("/kuaidi100"));
-                api.Set("t_SystemProfile", "FValue", "FKey = 'Kuaidi100SecretKey'", "kd100-key");
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9203, 'SF9203', '顺丰速运')");
+                int logistics = Logistics("FNumber, FName", "'SF9203', '顺丰速运'");
                 Sql("INSERT INTO IC_Kuaidi100Logistics (FNumber, FKDNumber) VALUES ('SF9203', 'shunfeng')");
-                Order(9203, "1002", 9203, "444000000000");
+                Order(9203, "1002", logistics, "444000000000");
 
                 Assert.Equal("", op.GetLogisticsTraceInfo("9203"));
 
@@ -174,8 +178,8 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
                 api.Set("IC_WebshopToStorage", "FSendProvince", "FWebshopID = 'tb_shop1'", "440000");
                 api.Set("IC_WebshopToStorage", "FSendCity", "FWebshopID = 'tb_shop1'", "440300");
                 api.Set("IC_WebshopToStorage", "FSendAddress", "FWebshopID = 'tb_shop1'", "科技园2号");
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName, FBigAccountDataId, FBigAccountDataPassWord, FPayMethod, FExpressType) VALUES (9204, 'SF', '顺丰速运', 'KD0001', 'sf-checkword', '1', '2')");
-                Order(9204, "9204", 9204, "");
+                int logistics = Logistics("FNumber, FName, FBigAccountDataId, FBigAccountDataPassWord, FPayMethod, FExpressType", "'SF', '顺丰速运', 'KD0001', 'sf-checkword', '1', '2'");
+                Order(9204, "9204", logistics, "");
 
                 Assert.Equal("", op.GetSfexpressLogisticsOrder("9204"));
 
@@ -191,8 +195,8 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
                 api.Set("t_SystemProfile", "FValue", "FKey = 'ZTOURL'", api.Url("/zto"));
                 api.Set("IC_WebshopToStorage", "FSendProvince", "FWebshopID = 'tb_shop1'", "440000");
                 api.Set("IC_WebshopToStorage", "FSendCity", "FWebshopID = 'tb_shop1'", "440300");
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9205, 'ZTO', '中通快递')");
-                Order(9205, "9205", 9205, "");
+                int logistics = Logistics("FNumber, FName", "'ZTO', '中通快递'");
+                Order(9205, "9205", logistics, "");
 
                 Assert.Equal("", op.GetZTOOrderMarke("9205"));
 
@@ -203,93 +207,102 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
         [Fact]
         public void ExpressTrace_ComesBackFromTheGateway()
         {
-            using (var api = new LocalApi(p => @"{""tid"":""1001"",""company_name"":""顺丰速运"",""out_sid"":""SF1"",""status"":""在途"",""trace_list"":[{""status_time"":""2024-05-03 09:00:00"",""status_desc"":""已揽件""}]}"))
+            using (new LocalApi())
             {
-                string trace = op.GetExpressTraceInfo("tb_shop1", "", "", "", "1001", "金蝶测试店");
+                string trace = op.GetExpressTraceInfo("tb_shop1", "", "", "", "1002", "金蝶测试店");
 
-                Assert.Contains("已揽件", trace);
-                Assert.Equal("logistics.trace.search", api.Posts.Single()["method"]);
-                Assert.Contains("1001", api.Posts.Single().Values);
+                Assert.Contains("【物流单号】444000000000", trace);
+                Assert.Contains("2024-05-04 15:00:00   已签收", trace);
             }
         }
 
         [Fact]
-        public void CaiNiaoWaybills_OldAndNewSaveTheWaybillCode()
+        public void CaiNiaoWaybills_OldAndNewSaveTheWaybillCode_TheNewOneIsCancelled()
         {
-            using (var api = new LocalApi(p => @"{""waybill_code"":""CN" + p["method"].Length + @"""}"))
+            using (var api = new LocalApi())
             {
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName, FHelpCode) VALUES (9206, 'ZTO', '中通快递', 'ZTO')");
-                Order(9206, "9206", 9206, "");
-                Order(9207, "9207", 9206, "");
+                int logistics = Logistics("FNumber, FName, FHelpCode", "'ZTO', '中通快递', 'ZTO'");
+                Sql("IF NOT EXISTS (SELECT 1 FROM IC_SellerAddress) INSERT INTO IC_SellerAddress (FContactName, FProvince, FCity, FAddr) VALUES ('李发货', '广东省', '深圳市', '科技园2号')");
+                Order(9206, "9206", logistics, "");
+                Order(9207, "9207", logistics, "");
 
                 Assert.Equal("", op.WayBillGet("WO9206"));
                 Assert.Equal("", op.NewWayBillGet("9207"));
 
-                Assert.Equal(new[] { "waybill.get", "taobao.wlbwaybill.i.get" }, api.Posts.Select(p => p["method"]).ToArray());
-                Assert.Equal("CN" + "waybill.get".Length, Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9206"));
-                Assert.Equal("CN" + "taobao.wlbwaybill.i.get".Length, Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9207"));
+                Assert.Equal("730000000001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9206"));
+                Assert.Equal("300-01", Scalar("SELECT Fshort_address FROM IC_TradeOrderInfo WHERE Fwaybill_code = '730000000002'"));
+                // 新版面单的取消按IC_TradeOrderInfo找到面单
+                Assert.Equal("", op.NewWayBillCancel("9207"));
+                Assert.Equal("", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9207"));
+                Assert.Equal("CANCELLED", (string)JObject.Parse(api.Data).SelectToken("cainiao.waybills[?(@.order_id == 'WO9207')].status"));
             }
         }
 
         [Fact]
         public void JdEtmsWaybill_SavesTheDeliveryIds()
         {
-            using (var api = new LocalApi(p => @"{""resultInfo"":{""deliveryIdList"":[""JD0001""]}}"))
+            using (new LocalApi())
             {
                 Sql("INSERT INTO IC_WebshopToStorage (FWebshopID, FWebshopName, FLoginName, FSessionKey, FWebShopType, FAssignDelivery, FUnUsed) VALUES ('jd_shop1', '京东测试店', 'jd-appkey', 'jd-session', 2, 1, 0)");
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9208, 'JD', '京东物流')");
-                Order(9208, "9208", 9208, "");
+                int logistics = Logistics("FNumber, FName", "'JD', '京东物流'");
+                Order(9208, "9208", logistics, "");
 
                 Assert.Equal("", op.EtmsWayBillCodeGet("9208", "010K0001"));
+                Assert.Contains("010K9999", op.EtmsWayBillCodeGet("9208", "010K9999"));
 
-                Assert.Equal("010K0001", api.Posts.Single()["customer_code"]);
-                Assert.Equal("JD0001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9208"));
+                Assert.Equal("JD0000000001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9208"));
             }
         }
 
         [Fact]
-        public void FreshFoodWaybill_SavesTheWaybillCode()
+        public void FreshFood_CreatedWaybillIsSavedAndShipped()
         {
-            using (var api = new LocalApi(p => @"{""waybill_code"":""YX9209""}"))
+            using (var api = new LocalApi())
             {
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9209, 'YXSR-LL', '生鲜配送')");
-                Order(9209, "9209", 9209, "");
+                int logistics = Logistics("FNumber, FName", "'YXSR-LL', '生鲜配送'");
+                Order(9209, "1001", logistics, "");
 
+                Assert.Equal("", op.CreateShengXianLogisticsOrder("9209"));
                 Assert.Equal("", op.GetShengXianLogisticsOrder("9209"));
+                Assert.Equal("660000000001", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9209"));
 
-                Assert.Equal("taobao.wlb.way.bill.sheng.xian.get", api.Posts.Single()["method"]);
-                Assert.Contains("WO9209", api.Posts.Single()["param"]);
-                Assert.Equal("YX9209", Scalar("SELECT FLogisticsOrder FROM IC_Web2ERPOrders WHERE FID = 9209"));
+                Assert.Equal("", op.UpdateWebOrderStatus("tb_shop1", "1001", "YXSR-LL", "660000000001", false, "", 9209, ""));
+                Assert.Equal("660000000001", (string)JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')].orders[0].invoice_no"));
             }
         }
 
         [Fact]
-        public void HomeInstallation_SavesTheServiceProviders()
+        public void HomeInstallation_SavesTheProvidersAndShipsWithThem()
         {
-            using (var api = new LocalApi(p => @"{""is_success"":""True"",""install_list"":[{""tp_code"":""AZ01"",""tp_name"":""安装商"",""is_virtual_tp"":""False"",""service_type"":""1""}],""server_list"":[{""tp_code"":""WL01"",""tp_name"":""送货商"",""is_virtual_tp"":""True"",""service_type"":""2""}]}"))
+            using (var api = new LocalApi())
             {
-                Sql("INSERT INTO IC_Logistics (FItemID, FNumber, FName) VALUES (9210, 'JZ', '家装物流')");
-                Order(9210, "9210", 9210, "");
+                Order(9210, "1001", 0, "");
                 Sql("UPDATE IC_Web2ERPOrders SET FIs_jzservice_order = 'Y' WHERE FID = 9210");
 
                 Assert.Equal("", op.Getjzservice("9210"));
 
-                Assert.Equal("9210", api.Posts.Single()["taobao_trade_id"]);
-                Assert.Equal("安装商", Scalar("SELECT FTpName FROM IC_OrderJzserviceInfo WHERE FID = 9210"));
-                Assert.Equal("送货商", Scalar("SELECT FTpName FROM IC_OrderJzserviceLogInfo WHERE FID = 9210"));
-                Assert.Equal("送货商", Scalar("SELECT FName FROM IC_Logistics WHERE FNumber = 'WL01'"));
+                Assert.Equal("深圳安装服务商", Scalar("SELECT FTpName FROM IC_OrderJzserviceInfo WHERE FID = 9210"));
+                Assert.Equal("深圳家装物流", Scalar("SELECT FTpName FROM IC_OrderJzserviceLogInfo WHERE FID = 9210"));
+                // 服务商作为物流公司保存（自增内码），订单指向它后按家装发货
+                Sql("UPDATE IC_Web2ERPOrders SET FLogisticsID = (SELECT FItemID FROM IC_Logistics WHERE FNumber = 'WL01') WHERE FID = 9210");
+                Sql("INSERT INTO IC_Web2ERPOrdersEx (FID, FTpCode) VALUES (9210, 'AZ01')");
+                Assert.Equal("OK:", op.UpdateWebOrderOfflineStatus("tb_shop1", "1001", "WL01", "JZ9210", false, "", 9210, "Y"));
+                Assert.Equal("AZ01", (string)JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')].jz_consign.ins_partner"));
             }
         }
 
         [Fact]
-        public void CrmBaseInfo_UploadsTheCompanyName()
+        public void CloudVip_TakesTheCompanyNameAndThePoints()
         {
-            using (var api = new LocalApi(p => "{}"))
+            using (var api = new LocalApi())
             {
-                Assert.Equal("", op.uploadCrmBase());
+                Sql("INSERT INTO ICVIP (FMobile, FPoint) VALUES ('13800000001', 120)");
 
-                Assert.Equal("acct-token-0001", api.Posts.Single()["session"]);
-                Assert.Contains("<shop><company_name>金蝶测试公司</company_name></shop>", api.Posts.Single().Values);
+                Assert.Equal("", op.uploadCrmBase());
+                Assert.Equal("", op.UpdateVIPPoints("13800000001"));
+
+                Assert.Equal("金蝶测试公司", (string)JObject.Parse(api.Data).SelectToken("crm.shop_info.company_name"));
+                Assert.Equal(120m, Convert.ToDecimal(Scalar("SELECT FAvailablePoints FROM IC_SyncVIPPoints WHERE FMobile = '13800000001'")));
             }
         }
 
