@@ -42,6 +42,8 @@ namespace Kingdee.Tests
             Assert.Equal(TacticsType.Area, _bll.GetTacticsType());
             Assert.Equal(0, _bll.GetWarehouseType());
 
+            // 按商品设置的商品选择（frmGoods）列出的平台商品
+            Assert.Contains(TacticsDAL.GetAllWebGoods(null), g => g.FNumID == "2001" && g.FItemNumber == "WL001");
             _bll.SaveSetting(new List<GoodsToStock> { new GoodsToStock { FNumID = "2001", FSkuID = "0", FItemID = 1001, FStockID = 100 } });
 
             GoodsToStock goods = Assert.Single(_bll.GetGoodsSetting());
@@ -75,6 +77,8 @@ namespace Kingdee.Tests
             var bll = new SettingBLL();
             var context = new SaveContext { WebShopID = "tb_shop1", WebShopType = 1, WebShopFID = 1, GoodsSync = 1 };
             context.SyncStocks.Add(100);
+            context.SyncGoods.Add(new WebGoods { FNumID = "2001", FSkuID = "0", FReservedQty = 5 });
+            context.NoSyncGoods.Add(new WebGoods { FNumID = "2002", FSkuID = "30022" });
 
             bll.SaveData(true, 15, new List<SaveContext> { context });
 
@@ -83,6 +87,10 @@ namespace Kingdee.Tests
             Assert.Equal(new[] { 100 }, bll.GetStockInfo("tb_shop1", 1).ToArray());
             Assert.Contains(bll.GetGoodsSyncType().Rows.Cast<System.Data.DataRow>(),
                 r => Convert.ToString(r["FWebShopID"]) == "tb_shop1" && Convert.ToString(r["FSettingValue"]) == "1");
+            WebGoods synced = Assert.Single(bll.GetSyncWebGoods("tb_shop1", 1, 1));
+            Assert.Equal("T恤", synced.FItemName);
+            Assert.Equal(5, synced.FReservedQty);
+            Assert.Equal("30022", Assert.Single(bll.GetSyncWebGoods(0)["tb_shop1"]).FSkuID);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Kingdee.Tests
                     new PromotionModel
                     {
                         FPromotionID = -1, FGiftTypeID = (int)Enum_GiftType.DiscountOfBuy, FGiftModeID = 5, FDescription = "买就折", HasChanged = true,
-                        BuyItems = new List<BuyItemModel> { new BuyItemModel { FItemID = 9101, FQty = 2 } },
+                        BuyItems = new List<BuyItemModel> { new BuyItemModel { FItemID = 1001, FQty = 2 } },
                         Discounts = new List<DiscountGiftRuleModel> { new DiscountGiftRuleModel { FVIPLevel = 0, FGiftDiscountType = 0, FGiftValue = 9.5m } }
                     }
                 }
@@ -109,7 +109,7 @@ namespace Kingdee.Tests
             ActivityModel read = ActivityDal.GetModel(activity.FActivityID);
 
             PromotionModel promotion = Assert.Single(read.Promotions);
-            Assert.Equal(9101, Assert.Single(promotion.BuyItems).FItemID);
+            Assert.Equal("WL001 T恤", Assert.Single(promotion.BuyItems).FItemNumber + " " + promotion.BuyItems[0].FItemName);
             Assert.Equal(9.5m, Assert.Single(promotion.Discounts).FGiftValue);
         }
 
