@@ -75,12 +75,13 @@ CREATE TABLE t_UserNetReportProfile (
 GO
 -- 物流费用对账（列的类型写明）：有物流单号的网上订单与物流公司对账记录（同物流公司、同物流单号），差异 = 系统金额 - 物流公司金额；
 -- 加上系统无此物流单的对账记录。FLogisticsbalance 'Y' 已对账，FlogisticsToOrder 'Y' 有订单。
+-- 收货地址：省、市、区存地区ID（IC_Area.FID，如 SendGoodDAL、CaiNiao 所读）时显示其名称。
 CREATE VIEW vw_WeborderLogisticsFeeBalance
 AS
 SELECT CAST(o.FID AS int) AS Fid, CAST(0 AS bit) AS Fstatus, CAST(ISNULL(s.FWebshopName, '') AS nvarchar(255)) AS FWebshopName,
        CAST(l.FName AS nvarchar(255)) AS FLogisticsCompany, CAST(o.FSiteOrderDate AS datetime) AS FSiteOrderDate,
        CAST(ISNULL(o.FSiteOrderID, '') AS nvarchar(255)) AS FSiteOrderID, CAST(ISNULL(o.FOrderID, '') AS nvarchar(255)) AS FOrderID,
-       CAST(ISNULL(o.FDeliveryProvince, '') + ISNULL(o.FDeliveryCity, '') + ISNULL(o.FDeliveryDistrict, '') + ISNULL(o.FDeliveryAddress, '') AS nvarchar(1000)) AS FArea,
+       CAST(ISNULL(ap.FName, ISNULL(o.FDeliveryProvince, '')) + ISNULL(ac.FName, ISNULL(o.FDeliveryCity, '')) + ISNULL(ad.FName, ISNULL(o.FDeliveryDistrict, '')) + ISNULL(o.FDeliveryAddress, '') AS nvarchar(1000)) AS FArea,
        CAST(o.FLogisticsOrder AS nvarchar(255)) AS FLogisticsOrder, CAST(ISNULL(o.FWeight, 0) AS decimal(23,10)) AS FWeight,
        CAST(ISNULL(o.FLogisticsCost, 0) AS decimal(23,10)) AS FLogisticsCost, CAST(b.FWeight AS decimal(23,10)) AS FotherWeight,
        CAST(b.FCost AS decimal(23,10)) AS FotherCost, CAST(ISNULL(o.FLogisticsCost, 0) - ISNULL(b.FCost, 0) AS decimal(23,10)) AS FDiffAmount,
@@ -94,6 +95,9 @@ FROM IC_Web2ERPOrders o
      INNER JOIN IC_Logistics l ON l.FItemID = o.FLogisticsID
      LEFT JOIN IC_WebshopToStorage s ON s.FWebshopID = o.FWebshopID
      LEFT JOIN IC_LogisticsFeeBalance b ON b.FLogisticsID = o.FLogisticsID AND b.FLogisticsOrder = o.FLogisticsOrder
+     LEFT JOIN IC_Area ap ON CAST(ap.FID AS nvarchar(20)) = o.FDeliveryProvince
+     LEFT JOIN IC_Area ac ON CAST(ac.FID AS nvarchar(20)) = o.FDeliveryCity
+     LEFT JOIN IC_Area ad ON CAST(ad.FID AS nvarchar(20)) = o.FDeliveryDistrict
 WHERE ISNULL(o.FLogisticsOrder, '') <> ''
 UNION ALL
 SELECT 0, CAST(0 AS bit), '', b.Fname, NULL, '', '', '', b.FLogisticsOrder, 0, 0, b.FWeight, b.FCost, 0 - b.FCost,

@@ -37,8 +37,8 @@ namespace Kingdee.Tests
                 DELETE FROM IC_Web2ERPOrders WHERE FID IN (915001, 915002)
                 DELETE FROM IC_Logistics WHERE FItemID = 915
                 INSERT INTO IC_Logistics (FItemID, FName, FUnUsed) VALUES (915, '测试快递', 0)
-                INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FLogisticsID, FLogisticsOrder, FWeight, FLogisticsCost)
-                VALUES (915001, 'XSD915A', 'T915A', 915, 'T15-A', 1, 10)
+                INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FLogisticsID, FLogisticsOrder, FWeight, FLogisticsCost, FDeliveryProvince, FDeliveryCity, FDeliveryDistrict, FDeliveryAddress)
+                VALUES (915001, 'XSD915A', 'T915A', 915, 'T15-A', 1, 10, '1', '2', '3', '文三路100号')
                 INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FLogisticsID, FLogisticsOrder, FWeight, FLogisticsCost)
                 VALUES (915002, 'XSD915B', 'T915B', 915, 'T15-B', 2, 20)");
 
@@ -46,6 +46,7 @@ namespace Kingdee.Tests
             DataTable grid = Rows();
             Assert.Equal(2, grid.Rows.Count);
             Assert.All(grid.Rows.Cast<DataRow>(), r => Assert.Equal(DBNull.Value, r["FotherCost"]));
+            Assert.Equal("浙江省杭州市西湖区文三路100号", grid.Rows[0]["FArea"]);
             grid.Rows[0]["FotherWeight"] = 1m; grid.Rows[0]["FotherCost"] = 10m;
             grid.Rows[1]["FotherWeight"] = 2.5m; grid.Rows[1]["FotherCost"] = 25m; grid.Rows[1]["Fnotice"] = "超重";
             CopySave(grid, Sql("strModify") + Sql("strData"));
