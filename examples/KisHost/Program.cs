@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,8 +22,12 @@ KisHost cainiao-print <fid,fid...> [preview]
 KisHost report                              Kingdee.EC.Report.Frm_MainApp
 KisHost stocktactics                        Kingdee.StockTactics.frmMain
 KisHost stocksync-settings <method> [args]  Kingdee.SyncStockSetting.SettingBLL
+KisHost stocksync-settings SaveData <enableSync> <interval> <shop>...
+    shop: ""shopID;shopType;shopFID;goodsSync;stockID,...;numIID:skuID:reservedQty,...;numIID:skuID,..."" (synced, unsynced goods)
 KisHost promotion <method> [args]           Kingdee.Store.InterfaceCom.PromotionSale
-KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.PromotionSaleStore";
+KisHost promotion-store <Method[:arg,arg...]>...  Kingdee.Store.InterfaceComForStore.PromotionSaleStore
+    the calls in order on one object (one basket), e.g. SetAddGiftForStoreObj:@props
+    AddItem:1001,6900000000011,99,2,,501,""2026-06-15 10:00:00"" AddVipIDAndShopID:0,501, GetGift";
 
         [STAThread]
         private static int Main(string[] args)
@@ -32,7 +39,8 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
             }
             string cnn = Kingdee.K3.Com.HostSettings.Get("ConnectionString");
             string props = Kingdee.K3.Com.HostSettings.PropsString;
-            string[] rest = args.Skip(1).Select(a => a == "@props" ? props : a == "@cnn" ? cnn : a).ToArray();
+            Func<string, string> host = a => a == "@props" ? props : a == "@cnn" ? cnn : a;
+            string[] rest = args.Skip(1).Select(host).ToArray();
             Application.EnableVisualStyles();
             switch (args[0])
             {
@@ -67,14 +75,36 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
                     return 0;
                 case "stocksync-settings":
                     Kingdee.SyncStock.Common.MidData.strConnection = cnn;
-                    return Print(rest[0], Call(Create("Kingdee.SyncStockSetting.SettingBLL"), rest[0], rest.Skip(1).ToArray()));
+                    // SaveData: the settings screen's list, one SaveContext per shop
+                    object[] settingArgs = rest[0] == "SaveData" ? new object[] { rest[1], rest[2], rest.Skip(3).Select(SaveContext).ToList() } : rest.Skip(1).ToArray();
+                    return Print(rest[0], Call(Create("Kingdee.SyncStockSetting.SettingBLL"), rest[0], settingArgs));
                 case "promotion":
                     return Print(rest[0], Call(Create("Kingdee.Store.InterfaceCom.PromotionSale"), rest[0], rest.Skip(1).ToArray()));
                 case "promotion-store":
-                    return Print(rest[0], Call(Create("Kingdee.Store.InterfaceComForStore.PromotionSaleStore"), rest[0], rest.Skip(1).ToArray()));
+                    // the store application keeps one object per basket: each argument is one call "Method:arg1,arg2" on it
+                    object store = Create("Kingdee.Store.InterfaceComForStore.PromotionSaleStore");
+                    foreach (string[] call in rest.Select(a => a.Split(new[] { ':' }, 2)))
+                        Print(call[0], Call(store, call[0], call.Length < 2 ? new object[0] : call[1].Split(',').Select(host).ToArray()));
+                    return 0;
             }
             Console.WriteLine(Usage);
             return 2;
+        }
+
+        /// <summary>
+        /// One shop of the stock-sync settings: "shopID;shopType;shopFID;goodsSync;stockID,…;numIID:skuID:reservedQty,…;numIID:skuID,…"
+        /// </summary>
+        private static Kingdee.SyncStockSetting.SaveContext SaveContext(string shop)
+        {
+            string[] f = shop.Split(';');
+            Func<int, IEnumerable<string[]>> list = i => f.Length <= i ? new string[0][] : f[i].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(g => g.Split(':'));
+            Func<string[], Kingdee.SyncStock.Common.WebGoods> goods = g => new Kingdee.SyncStock.Common.WebGoods { FNumID = g[0], FSkuID = g.Length > 1 ? g[1] : "0", FReservedQty = g.Length > 2 ? int.Parse(g[2]) : 0 };
+            var context = new Kingdee.SyncStockSetting.SaveContext { WebShopID = f[0], WebShopType = int.Parse(f[1]), WebShopFID = int.Parse(f[2]), GoodsSync = int.Parse(f[3]) };
+            foreach (string[] stock in list(4))
+                context.SyncStocks.Add(int.Parse(stock[0]));
+            context.SyncGoods.AddRange(list(5).Select(goods));
+            context.NoSyncGoods.AddRange(list(6).Select(goods));
+            return context;
         }
 
         private static object Create(string typeName, params object[] args)
@@ -126,8 +156,24 @@ KisHost promotion-store <method> [args]     Kingdee.Store.InterfaceComForStore.P
         /// </summary>
         private static int Print(string method, object result)
         {
-            Console.WriteLine(method + ": \"" + result + "\"");
+            Console.WriteLine(method + ": \"" + Text(result) + "\"");
             return 0;
+        }
+
+        /// <summary>
+        /// A result's values: a table's rows, a dictionary's entries, a list's items, an object's properties
+        /// </summary>
+        private static string Text(object value)
+        {
+            if (value is DataTable)
+                return string.Join("; ", ((DataTable)value).Rows.Cast<DataRow>().Select(r => string.Join(",", r.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName + "=" + r[c]))));
+            if (value is IDictionary)
+                return string.Join("; ", ((IDictionary)value).Keys.Cast<object>().Select(k => k + ": " + Text(((IDictionary)value)[k])));
+            if (value is IEnumerable && !(value is string))
+                return "[" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Text)) + "]";
+            if (value != null && value.ToString() == value.GetType().ToString())
+                return "{" + string.Join(",", value.GetType().GetProperties().Select(p => p.Name + "=" + p.GetValue(value, null))) + "}";
+            return System.Convert.ToString(value);
         }
     }
 }
