@@ -1088,7 +1088,6 @@ CREATE TABLE [dbo].[IC_Web2ERPOrdersEntry] (
     [FTplReturnQueryStatus] int NULL DEFAULT (0),
     [FTplReturnStatus] int NULL DEFAULT (0),
     [FTplReturnStock] decimal(28,10) NULL DEFAULT (0),
-    [FTransactionStatus] int NULL DEFAULT (0),
     [FUnitID] int NULL DEFAULT (0),
     [FUpLoadStatus] int NULL DEFAULT (0),
     [FWebshopID] nvarchar(50) NULL

@@ -77,6 +77,8 @@ INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUn
     VALUES (1001, 'WL001', 'T恤', 'M', 1, 1, 1, 1, 1, 99, '6900000000011', 2, 0, 0)
 INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUnitGroupID, FStoreUnitID, FErpClsID, FSalePrice, FBarcode, FPriceDecimal, FQtyDecimal, FDeleted)
     VALUES (1002, 'WL002', '杯子', '蓝', 1, 1, 1, 1, 1, 49, '6900000000028', 2, 0, 0)
+INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted) VALUES (1001, 4, 'WL001', 'T恤', 'T恤', 0, 1, 0)
+INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted) VALUES (1002, 4, 'WL002', '杯子', '杯子', 0, 1, 0)
 INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FBatchNo, FQty, FQtyLock) VALUES ('0', 1001, 100, 0, 0, '', 50, 0)
 INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FBatchNo, FQty, FQtyLock) VALUES ('0', 1002, 100, 0, 0, '', 20, 0)
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (1, '浙江省', '浙江省', 0, 2, '')

@@ -36,11 +36,12 @@ static partial class Api
             if (found != null) nicks.Remove(found);
             return new JsonObject { ["result"] = found != null ? "true" : "false", ["is_success"] = found != null };
         });
-        // a message put on the account's TMC channel
+        // a message the account publishes on Order100's message service for its subscribers (the Alipay xiaodai topics), not
+        // for the shops' TMC group: kept in "produced"
         Write("kingdee.producemsg", r =>
         {
             r.Account();
-            Tmc.Queue(r.S, r.Need("topic"), r.Get("nick") ?? "", r.Need("content"));
+            Store.Arr(r.S.Root, "produced").Add(new JsonObject { ["topic"] = r.Need("topic"), ["content"] = r.Need("content"), ["created"] = Store.Now() });
             return new JsonObject { ["result"] = "true", ["is_success"] = true };
         });
     }

@@ -15,15 +15,6 @@ static class Tmc
 {
     static readonly HashSet<long> InFlight = new HashSet<long>();
 
-    public static void Queue(Store s, string topic, string nick, string content)
-    {
-        var tmc = s.Obj("tmc");
-        Store.Arr(tmc, "messages").Add(new JsonObject
-        {
-            ["id"] = Store.NextId(tmc, "next_id", 1), ["topic"] = topic, ["pub_time"] = Store.Now(), ["user_nick"] = nick, ["content"] = content
-        });
-    }
-
     static bool Allowed(Store s, Dictionary<string, string> p)
     {
         var shop = Store.Find(Store.Arr(s.Root, "shops"), "tmc_appkey", p.GetValueOrDefault("app_key"));

@@ -100,7 +100,11 @@ namespace Kingdee.ECP.Bussiness
         {
             MerchantInfo info = new MerchantInfo();
             foreach (var p in typeof(MerchantInfo).GetProperties())
-                p.SetValue(info, TaoBaoDAL.GetValueFromSystemProfile("XiaoDai", p.Name), null);
+            {
+                // 没有设置的项取出为"0"
+                string value = TaoBaoDAL.GetValueFromSystemProfile("XiaoDai", p.Name);
+                p.SetValue(info, value == "0" ? null : value, null);
+            }
             if (string.IsNullOrEmpty(info.company_name))
                 info.company_name = AliPayDAL.GetCompanyName();
             return info;

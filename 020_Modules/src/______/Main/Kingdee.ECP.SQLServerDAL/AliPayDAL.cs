@@ -152,7 +152,7 @@ on a.FInterID= b.FInterID where a.FDate  between '{0} 00:00:00' and '{0} 23:59:5
                 switch (keyname)
                 {
                     case "alipayTradeTime":
-                        sqlTime = " select MIN(FSendDate) from IC_Web2ERPOrders where  FTransactionStatus=38194 and FWebshopID='" + EscapeSql(webshopid) + "'";
+                        sqlTime = " select MIN(FSiteModifydate) from IC_Web2ERPOrders where  FTransactionStatus=38194 and FWebshopID='" + EscapeSql(webshopid) + "'";
                         break;
                     case "alipayServiceTime":
                         sqlTime = " select MIN(FLastModifyDate) from IC_RefundInfo where   FRefundStatus='SUCCESS' and FWebShopID ='" + EscapeSql(webshopid) + "' ";
