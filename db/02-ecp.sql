@@ -1268,6 +1268,13 @@ CREATE TABLE [dbo].[IC_WeborderField] (
 )
 GO
 
+CREATE TABLE [dbo].[IC_WebShipment] (
+    [FShipmentID] nvarchar(255) NULL,
+    [FShipmentStatus] nvarchar(50) NULL,
+    [FWebshopID] nvarchar(50) NULL
+)
+GO
+
 CREATE TABLE [dbo].[IC_WebShopAccessory] (
     [FData] nvarchar(2000) NULL,
     [FFileName] nvarchar(255) NULL,

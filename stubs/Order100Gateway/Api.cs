@@ -10,6 +10,7 @@
 // logistics.offline.send, logistics.online.send, logistics.dummy.send, logistics.batch.send, bill.accounts.get, bill.bills.get,
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
 // topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
+// logistics.address.search (a shop's "seller_addresses"), list.inbound.shipment (its "shipments") (ApiGoods.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

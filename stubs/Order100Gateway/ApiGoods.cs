@@ -130,6 +130,25 @@ static partial class Api
             try { return Send(one, false)["shipping"].DeepClone(); }
             catch (ApiError x) { return new JsonObject { ["is_success"] = false, ["tid"] = one.Get("tid"), ["out_sid"] = one.Get("out_sid"), ["send_msg"] = x.Message + " " + x.SubMsg }; }
         }).ToArray()) });
+        // the shop's seller addresses; rdef get_def / cancel_def: the default pick-up / return address, no_def: the addresses that are no default
+        Read("logistics.address.search", r =>
+        {
+            string rdef = r.Get("rdef");
+            if (rdef is not (null or "get_def" or "cancel_def" or "no_def")) throw ApiError.Arg("rdef", "取值不对: " + rdef);
+            var defs = new[] { "get_def", "send_def", "cancel_def" };
+            var all = Store.Arr(r.Shop(), "seller_addresses").Where(a => rdef == null || (rdef == "no_def" ? defs.All(k => Store.Str(a, k) != "true") : Store.Str(a, rdef) == "true"));
+            return new JsonObject { ["addresses"] = List(all) };
+        });
+        // the shop's transfer (inbound) shipments named in shipment_id_list and/or in a status of shipment_status_list
+        Read("list.inbound.shipment", r =>
+        {
+            var shop = r.Shop();
+            string ids = r.Get("shipment_id_list"), statuses = r.Get("shipment_status_list");
+            if (ids == null && statuses == null) throw new ApiError(40, "Missing required arguments:shipment_id_list", "isv.missing-parameter:shipment_id_list", "调拨单号和状态至少给一个");
+            var found = Store.Arr(shop, "shipments").Where(x => (ids == null || ids.Split(',').Contains(Store.Str(x, "shipment_id")))
+                && (statuses == null || statuses.Split(',').Contains(Store.Str(x, "shipment_status"))));
+            return new JsonObject { ["list_shipments"] = List(found) };
+        });
     }
 
     // asynchronous Alipay account reports: task id -> shop and period; the file is made when it is fetched

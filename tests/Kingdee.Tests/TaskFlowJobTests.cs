@@ -41,6 +41,23 @@ DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
             });
         }
 
+        [Fact]
+        public void SellerAddressTaskSavesTheShopsAddresses()
+        {
+            RunTaskOnGateway("task-108", "", 108, data =>
+                Assert.Equal("赵售后", MidData.ExecuteScalar("SELECT FContactName FROM IC_SellerAddress WHERE FWebshopID = 'tb_shop1' AND FContactID = 7002")));
+        }
+
+        [Fact]
+        public void TransferOrderStatusTaskUpdatesTheShipment()
+        {
+            // 任务参数：状态列表,调拨单号列表
+            MidData.ExecuteSql(@"DELETE FROM IC_WebShipment WHERE FShipmentID = 'FBA0001'
+INSERT INTO IC_WebShipment (FWebshopID, FShipmentID, FShipmentStatus) VALUES ('tb_shop1', 'FBA0001', 'WORKING')");
+            RunTaskOnGateway("task-3002", ",FBA0001", 3002, data =>
+                Assert.Equal("RECEIVING", MidData.ExecuteScalar("SELECT FShipmentStatus FROM IC_WebShipment WHERE FShipmentID = 'FBA0001'")));
+        }
+
         /// <summary>
         /// 在网关替身上插入 tb_shop1 的一条任务，由 DownManager.StartTaskFlow() 执行到“任务结束”后调用 check(网关数据文件)
         /// </summary>
