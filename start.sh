@@ -34,8 +34,13 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/18080) 2>/dev/null; then
   trap 'kill $sql $gw 2>/dev/null' EXIT
   for _ in $(seq 60); do grep -q listening .data/gateway.log && break; sleep 0.5; done
 fi
+# Mono names a process after the file it runs from (/proc/<pid>/exe), not after the program: run the program through a link
+# (or copy) of the runtime named after it in its bin/, so that its process carries the program's name as on Windows
+# (InterOp's StartSyncFromVB looks for a process "Kingdee.SynchDataSrv.UI")
+mono=$(readlink -f "$(command -v mono)"); run=${exe%.exe}
+cmp -s "$mono" "$run" || ln -f "$mono" "$run" 2>/dev/null || cp -f "$mono" "$run" || run=mono
 if [ -z "$DISPLAY" ]; then
-  xvfb-run -a mono "$exe" "$@"
+  xvfb-run -a "$run" "$exe" "$@"
 else
-  mono "$exe" "$@"
+  "$run" "$exe" "$@"
 fi
