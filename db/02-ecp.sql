@@ -1088,7 +1088,6 @@ CREATE TABLE [dbo].[IC_Web2ERPOrdersEntry] (
     [FTplReturnQueryStatus] int NULL DEFAULT (0),
     [FTplReturnStatus] int NULL DEFAULT (0),
     [FTplReturnStock] decimal(28,10) NULL DEFAULT (0),
-    [FTransactionStatus] int NULL DEFAULT (0),
     [FUnitID] int NULL DEFAULT (0),
     [FUpLoadStatus] int NULL DEFAULT (0),
     [FWebshopID] nvarchar(50) NULL
@@ -1266,6 +1265,13 @@ CREATE TABLE [dbo].[IC_WeborderField] (
     [FFieldName] nvarchar(255) NULL,
     [FFieldType] int NULL DEFAULT (0),
     [FType] int NULL DEFAULT (0)
+)
+GO
+
+CREATE TABLE [dbo].[IC_WebShipment] (
+    [FShipmentID] nvarchar(255) NULL,
+    [FShipmentStatus] nvarchar(50) NULL,
+    [FWebshopID] nvarchar(50) NULL
 )
 GO
 

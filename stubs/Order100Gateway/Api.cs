@@ -11,6 +11,7 @@
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
 // topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
 // Express trace, home installation, fresh food, CaiNiao/JD waybills, reachability, CRM, refund sub-user: ApiWaybill.cs.
+// logistics.address.search (a shop's "seller_addresses"), list.inbound.shipment (its "shipments") (ApiGoods.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
