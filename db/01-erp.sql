@@ -3,7 +3,12 @@
 -- The loader (./test.sh, ./start.sh) runs every db/*.sql in name order into database AIS20260101.
 -- Columns the middleware adds to ERP tables (SEOrder.FTpl*, POOrder.FTpl*, t_Item.UUID …) are part of the tables here.
 GO
+-- bill numbering (TPLDAL.GetNewBillID, clsBillCodeRule): the rules of a bill type in t_billcoderule (FProjectID 1 fixed text
+-- FProjectVal, 2 date, 3 serial number FProjectVal of FLength digits, other: a field of the bill; FIsBy 1 numbers by the
+-- text before the serial in t_billcodeby); ICBillNo keeps the current number; a bill type is a class type (icclasstype,
+-- icclasstableinfo, icclasstypeentry) or a transaction type whose template (ictransactiontype, ictemplate FCtlType 4) names the number field
 CREATE TABLE [dbo].[ICBillNo] (
+    [FBillID] int NULL DEFAULT (0),
     [FCurNo] nvarchar(255) NULL
 )
 GO
@@ -11,12 +16,15 @@ GO
 CREATE TABLE [dbo].[icclasstableinfo] (
     [FClassTypeID] int NULL DEFAULT (0),
     [FKey] nvarchar(255) NULL,
+    [FKeyWord] nvarchar(255) NULL,
     [FFieldName] nvarchar(255) NULL,
+    [FPage] int NULL DEFAULT (0),
     [FTableName] nvarchar(255) NULL
 )
 GO
 
 CREATE TABLE [dbo].[icclasstype] (
+    [FBillTypeID] int NULL DEFAULT (0),
     [FID] int NULL DEFAULT (0),
     [FName] nvarchar(255) NULL,
     [FTableName] nvarchar(255) NULL
@@ -25,20 +33,24 @@ GO
 
 CREATE TABLE [dbo].[icclasstypeentry] (
     [FParentID] int NULL DEFAULT (0),
+    [FIndex] int NULL DEFAULT (0),
     [FKey] nvarchar(255) NULL,
-    [FFieldName] nvarchar(255) NULL
+    [FFieldName] nvarchar(255) NULL,
+    [FTableName] nvarchar(255) NULL
 )
 GO
 
+-- ICInventory: stock by item, warehouse, place, batch, MTO number, shelf life (FKFPeriod days) and production date (FKFDate
+-- as text, '' for none), as the stock-bill jobs match them
 CREATE TABLE [dbo].[ICInventory] (
     [FAuxPropID] int NULL DEFAULT (0),
     [FBal] decimal(28,10) NULL DEFAULT (0),
     [FBatchNo] nvarchar(255) NULL,
     [FBrNo] varchar(10) NULL,
     [FItemID] int NULL DEFAULT (0),
-    [FKFDate] datetime NULL,
-    [FKFPeriod] nvarchar(255) NULL,
-    [FMTONo] nvarchar(255) NULL,
+    [FKFDate] nvarchar(255) NULL DEFAULT (''),
+    [FKFPeriod] int NULL DEFAULT (0),
+    [FMTONo] nvarchar(255) NULL DEFAULT (''),
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FQtyLock] decimal(28,10) NULL DEFAULT (0),
     [FSecQty] decimal(28,10) NULL DEFAULT (0),
@@ -142,6 +154,7 @@ CREATE TABLE [dbo].[ICStockBillEntry] (
     [FItemID_Out] nvarchar(255) NULL,
     [FKFDate] datetime NULL,
     [FKFPeriod] nvarchar(255) NULL,
+    [FMTONo] nvarchar(255) NULL DEFAULT (''),
     [FName] nvarchar(255) NULL,
     [FNote] nvarchar(255) NULL,
     [FNumber] nvarchar(255) NULL,
@@ -324,14 +337,17 @@ CREATE TABLE [dbo].[t_billcodeby] (
 GO
 
 CREATE TABLE [dbo].[t_billcoderule] (
+    [FID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [FAddChar] nvarchar(255) NULL DEFAULT (''),
     [Fbilltype] int NULL DEFAULT (0),
     [Fbilltypeid] int NULL DEFAULT (0),
     [FClassIndex] int NULL DEFAULT (0),
     [Fformatindex] int NULL DEFAULT (0),
-    [FLength] nvarchar(255) NULL,
+    [FIsBy] int NOT NULL DEFAULT (0),
+    [FLength] int NULL DEFAULT (0),
     [Fprojectid] int NULL DEFAULT (0),
     [FProjectVal] nvarchar(255) NULL,
-    [FReChar] nvarchar(255) NULL
+    [FReChar] nvarchar(255) NULL DEFAULT ('')
 )
 GO
 

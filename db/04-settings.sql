@@ -96,3 +96,33 @@ GO
 INSERT INTO IC_VIPMarketingConfig (FID, FName, FIsStart) VALUES (1, N'定时营销', 0)
 INSERT INTO IC_VIPMarketingConfig (FID, FName, FIsStart) VALUES (2, N'生日前3天、7天营销', 0)
 GO
+GO
+-- bill numbers (TPLDAL.GetNewBillID) of the stock bills the jobs write: 外购入库 (type 1, WIN000001 …) when a TPL warehouse
+-- has received a purchase order, 销售出库 (type 21, XOUT000001 …) for a TPL stock-out and the cloud-ERP outbound sync (task 9002):
+-- fixed text, then a serial number of 6 digits; both are transaction types of ICStockBill whose template names FBillNo
+INSERT INTO ictransactiontype (FID, FHeadTable, FTemplateID) VALUES (1, 'ICStockBill', 1)
+INSERT INTO ictransactiontype (FID, FHeadTable, FTemplateID) VALUES (21, 'ICStockBill', 21)
+INSERT INTO ictemplate (FID, FCtlType, FFieldName) VALUES (1, 4, 'FBillNo')
+INSERT INTO ictemplate (FID, FCtlType, FFieldName) VALUES (21, 4, 'FBillNo')
+INSERT INTO t_billcoderule (FBillTypeID, FBillType, FClassIndex, FProjectID, FProjectVal, FLength, FFormatIndex, FIsBy) VALUES (1, 1, 1, 1, 'WIN', 0, 0, 0)
+INSERT INTO t_billcoderule (FBillTypeID, FBillType, FClassIndex, FProjectID, FProjectVal, FLength, FFormatIndex, FIsBy) VALUES (1, 1, 2, 3, '1', 6, 0, 0)
+INSERT INTO t_billcoderule (FBillTypeID, FBillType, FClassIndex, FProjectID, FProjectVal, FLength, FFormatIndex, FIsBy) VALUES (21, 21, 1, 1, 'XOUT', 0, 0, 0)
+INSERT INTO t_billcoderule (FBillTypeID, FBillType, FClassIndex, FProjectID, FProjectVal, FLength, FFormatIndex, FIsBy) VALUES (21, 21, 2, 3, '1', 6, 0, 0)
+INSERT INTO ICBillNo (FBillID, FCurNo) VALUES (1, '0')
+INSERT INTO ICBillNo (FBillID, FCurNo) VALUES (21, '0')
+GO
+-- cloud ERP sync (SynchBLL, tasks 9001/9002, built-in samples): unit '01' (unit group 1) and warehouse '01' that the samples name,
+-- and the two goods of the sample outbound order, synced from the cloud ERP before (t_Item.UUID), with stock in warehouse '01'
+INSERT INTO t_MeasureUnit (FMeasureUnitID, FItemID, FParentID, FNumber, FName, FUnitGroupID, FCoefficient, FConversation) VALUES (2, 2, 1, '01', '件', 1, 1, 1)
+INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted) VALUES (101, 5, '01', '云ERP仓', '云ERP仓', 0, 1, 0)
+INSERT INTO t_Stock (FItemID, FNumber, FName, FTypeID, FIsStockMgr, FSPGroupID, FDeleted) VALUES (101, '01', '云ERP仓', 500, 0, 0, 0)
+INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted, UUID) VALUES (1011, 4, '01.01.001', '云ERP衬衫', '云ERP衬衫', 0, 1, 0, '9251371C-D297-4017-B1DE-461395485EEE')
+INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted, UUID) VALUES (1012, 4, '01.01.002', '云ERP袜子', '云ERP袜子', 0, 1, 0, '8D983940-4710-4CD0-A473-F5E785BB4139')
+INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUnitGroupID, FStoreUnitID, FErpClsID, FSalePrice, FPriceDecimal, FQtyDecimal, FDeleted)
+    VALUES (1011, '01.01.001', '云ERP衬衫', 'L', 2, 2, 1, 2, 1, 76, 2, 0, 0)
+INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUnitGroupID, FStoreUnitID, FErpClsID, FSalePrice, FPriceDecimal, FQtyDecimal, FDeleted)
+    VALUES (1012, '01.01.002', '云ERP袜子', '均码', 2, 2, 1, 2, 1, 37.8, 2, 0, 0)
+INSERT INTO t_ICItemCore (FItemID, FNumber, FName, FDeleted) VALUES (1011, '01.01.001', '云ERP衬衫', 0)
+INSERT INTO t_ICItemCore (FItemID, FNumber, FName, FDeleted) VALUES (1012, '01.01.002', '云ERP袜子', 0)
+INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FBatchNo, FMTONo, FKFPeriod, FKFDate, FQty, FSecQty, FQtyLock) VALUES ('', 1011, 101, 0, 0, '', '', 0, '', 100, 0, 0)
+INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FBatchNo, FMTONo, FKFPeriod, FKFDate, FQty, FSecQty, FQtyLock) VALUES ('', 1012, 101, 0, 0, '', '', 0, '', 50, 0, 0)

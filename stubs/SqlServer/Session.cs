@@ -65,7 +65,8 @@ namespace SqlServerStub
         void Reset()
         {
             if (e.TranCount > 0) { e.TranCount = 0; e.Db.Exec("ROLLBACK"); }
-            foreach (var r in e.Db.Run("SELECT name FROM sqlite_temp_master WHERE type = 'table'", null, out _))
+            // not SQLite's own sqlite_sequence, which a temporary table with an IDENTITY column leaves
+            foreach (var r in e.Db.Run("SELECT name FROM sqlite_temp_master WHERE type = 'table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!'", null, out _))
                 e.Db.Exec("DROP TABLE temp." + new Tok('Q', (string)r[0]));
             e.NoCount = false;
             e.FmtOnly = false;
