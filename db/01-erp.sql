@@ -171,6 +171,9 @@ CREATE TABLE [dbo].[ICStockBillEntry] (
     [FAmount] decimal(28,10) NULL DEFAULT (0),
     [FPrice] decimal(28,10) NULL DEFAULT (0),
     [FSourceBillNo] nvarchar(255) NULL,
+    [FOrderBillNo] nvarchar(255) NULL,
+    [FOrderEntryID] int NULL DEFAULT (0),
+    [FOrderInterID] int NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -217,17 +220,22 @@ GO
 CREATE TABLE [dbo].[POOrder] (
     [FBillNo] nvarchar(255) NULL,
     [FDate] datetime NULL,
+    [FDeptID] int NULL DEFAULT (0),
     [FEmpID] int NULL DEFAULT (0),
     [FExchangeRate] decimal(28,10) NULL DEFAULT (0),
     [FExplanation] nvarchar(255) NULL,
     [FInterID] int NOT NULL,
+    [FPOStyle] int NULL DEFAULT (0),
+    [FStatus] smallint NULL DEFAULT (0),
     [FSupplyID] int NULL DEFAULT (0),
     [FTplFail] nvarchar(255) NULL,
     [FTplflat] nvarchar(255) NULL,
-    [FTplIsPutIn] nvarchar(255) NULL,
+    [FTplIsPutIn] nvarchar(255) NULL DEFAULT (''),
     [FTplQueryStatus] int NULL DEFAULT (0),
     [FTplStatus] int NULL DEFAULT (0),
     [FTplStock] nvarchar(255) NULL,
+    [FTranType] int NULL DEFAULT (71),
+    [FClosed] int NULL DEFAULT (0),
     PRIMARY KEY (FInterID)
 )
 GO
@@ -242,6 +250,9 @@ CREATE TABLE [dbo].[POOrderEntry] (
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FTplEFail] nvarchar(255) NULL,
     [FTplEStatus] int NULL DEFAULT (0),
+    [FAuxQty] decimal(28,10) NULL DEFAULT (0),
+    [FMrpClosed] int NULL DEFAULT (0),
+    [FStockQty] decimal(28,10) NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -250,6 +261,7 @@ CREATE TABLE [dbo].[SEOrder] (
     [FBillNo] nvarchar(255) NULL,
     [FCustID] nvarchar(255) NULL,
     [FDate] datetime NULL,
+    [FDeliveryAddress] nvarchar(255) NULL,
     [FDeliveryCity] nvarchar(255) NULL,
     [FDeliveryDistrict] nvarchar(255) NULL,
     [FDeliveryProvince] nvarchar(255) NULL,
@@ -257,12 +269,16 @@ CREATE TABLE [dbo].[SEOrder] (
     [FExchangeRate] decimal(28,10) NULL DEFAULT (0),
     [FExplanation] nvarchar(255) NULL,
     [FInterID] int NOT NULL,
+    [FMobile] nvarchar(255) NULL,
+    [FReceiverName] nvarchar(255) NULL,
     [FTplFail] nvarchar(255) NULL,
     [FTplflat] nvarchar(255) NULL,
-    [FTplIsPutIn] nvarchar(255) NULL,
+    [FTplIsPutIn] nvarchar(255) NULL DEFAULT (''),
     [FTplStatus] int NULL DEFAULT (0),
     [Ftplstock] nvarchar(255) NULL,
     [FWDOrderBillNo] nvarchar(255) NULL,
+    [FClosed] int NULL DEFAULT (0),
+    [FStatus] smallint NULL DEFAULT (0),
     PRIMARY KEY (FInterID)
 )
 GO
@@ -277,6 +293,10 @@ CREATE TABLE [dbo].[SEOrderEntry] (
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FTplEFail] nvarchar(255) NULL,
     [FTplEStatus] int NULL DEFAULT (0),
+    [FAuxQty] decimal(28,10) NULL DEFAULT (0),
+    [FAuxStockQty] decimal(28,10) NULL DEFAULT (0),
+    [FMrpClosed] int NULL DEFAULT (0),
+    [FStockQty] decimal(28,10) NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -387,10 +407,16 @@ CREATE TABLE [dbo].[t_ICItem] (
     [FDefaultLoc] nvarchar(255) NULL,
     [FDeleted] smallint NULL DEFAULT (0),
     [FErpClsID] int NULL DEFAULT (0),
+    [FFullName] nvarchar(255) NULL,
     [FGrossWeight] decimal(28,10) NULL DEFAULT (0),
+    [FHeight] decimal(28,10) NULL DEFAULT (0),
     [FHighLimit] decimal(28,10) NULL DEFAULT (0),
+    [FIsSnManage] smallint NULL DEFAULT (0),
+    [FISKFPeriod] bit NULL DEFAULT (0),
     [FItemID] int NOT NULL,
+    [FKFPeriod] decimal(28,10) NULL DEFAULT (0),
     [FLenDecimal] int NULL DEFAULT (0),
+    [FLength] decimal(28,10) NULL DEFAULT (0),
     [FLowLimit] decimal(28,10) NULL DEFAULT (0),
     [FMaund] decimal(28,10) NULL DEFAULT (0),
     [FModel] nvarchar(255) NULL,
@@ -409,6 +435,7 @@ CREATE TABLE [dbo].[t_ICItem] (
     [FUnitGroupID] int NULL DEFAULT (0),
     [FUnitID] int NULL DEFAULT (0),
     [FWeightDecimal] int NULL DEFAULT (0),
+    [FWidth] decimal(28,10) NULL DEFAULT (0),
     [FShortNumber] nvarchar(255) NULL,
     [FTypeID] int NULL DEFAULT (0),
     PRIMARY KEY (FItemID)

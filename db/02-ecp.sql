@@ -1531,15 +1531,16 @@ CREATE TABLE [dbo].[IC_WebTPLPOOrderQueryEntry] (
 )
 GO
 
+-- columns in the order TPLDAL.SaveInventoryQueryResult inserts them (INSERT ... VALUES without a column list)
 CREATE TABLE [dbo].[IC_WEBTPLStockInventory] (
-    [expiration_date] datetime NULL,
     [FItemID] int NULL DEFAULT (0),
-    [FRefreshTime] datetime NULL,
-    [FStockNum] decimal(28,10) NULL DEFAULT (0),
-    [FWebtplID] nvarchar(255) NULL,
     [FWebTplType] int NULL DEFAULT (0),
-    [inventory_sts] nvarchar(50) NULL,
-    [on_hand_qty] decimal(28,10) NULL DEFAULT (0)
+    [FWebtplID] nvarchar(255) NULL,
+    [FStockNum] decimal(28,10) NULL DEFAULT (0),
+    [FRefreshTime] datetime NULL,
+    [on_hand_qty] decimal(28,10) NULL DEFAULT (0),
+    [expiration_date] datetime NULL,
+    [inventory_sts] nvarchar(50) NULL
 )
 GO
 
@@ -1626,12 +1627,17 @@ CREATE TABLE [dbo].[TaskFlow] (
 )
 GO
 
+-- 第三方仓储任务（DownManager.StartTPLTask 读 FTaskType、FWebtplID、FWebTplType、FTaskName）：FTaskName 是任务参数
+-- （上传商品：物料内码列表；上传采购/出库/退货单：单据内码列表；供应商：供应商内码列表），FWebtplID 为空取该类型的第一个仓库
 CREATE TABLE [dbo].[TPLTaskFlow] (
     [FprogressPer] int NULL DEFAULT (0),
     [FRefreshTime] datetime NULL,
     [FRemark] nvarchar(2000) NULL,
     [FStatus] int NULL DEFAULT (0),
     [FTaskId] nvarchar(50) NULL,
+    [FTaskName] nvarchar(2000) NULL,
+    [FTaskType] int NULL DEFAULT (0),
+    [FWebtplID] nvarchar(255) NULL,
     [FWebTpltype] int NULL DEFAULT (0)
 )
 GO

@@ -9,7 +9,8 @@
 // item.quantity.update, skus.quantity.update, item.outer.id.update, logistics.companies.get, areas.get,
 // logistics.offline.send, logistics.online.send, logistics.dummy.send, logistics.batch.send, bill.accounts.get, bill.bills.get,
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
-// topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
+// topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs); the other TPL
+// warehouse methods (ApiTpl.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -120,7 +121,7 @@ static partial class Api
 
     static Api()
     {
-        Shops(); Trades(); Goods(); Logistics(); Finance(); Tpl();
+        Shops(); Trades(); Goods(); Logistics(); Finance(); Tpl(); TplWarehouse();
     }
 
     // Items of a list for page page_no (from 1) of page_size.

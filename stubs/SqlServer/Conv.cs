@@ -55,6 +55,7 @@ namespace SqlServerStub
         public static DateTime ToDate(object v)
         {
             if (TryDate(v, out var dt)) return dt;
+            if (v is string e && e.Trim() == "") return new DateTime(1900, 1, 1);   // as SQL Server converts an empty string
             throw new FormatException("Conversion failed when converting date and/or time from character string '" + v + "'.");
         }
 

@@ -280,7 +280,7 @@ namespace SqlServerStub
             Done(0xC1, rows.Count, true);
         }
 
-        // Types of result columns "CAST(expression AS type) [AS] name", in the statement and in the views it reads
+        // Types of result columns "CAST(expression AS type) [AS] name", in the statement and in the views it reads, and of ISNULL(bit column, …)
         // (SQLite gives expressions no declared type; SQL Server gives CAST(0 AS bit) the type bit, also to a result without rows).
         Dictionary<string, string> CastTypes(string sql)
         {
@@ -289,6 +289,11 @@ namespace SqlServerStub
             foreach (System.Text.RegularExpressions.Match v in System.Text.RegularExpressions.Regex.Matches(sql, @"\b(?:FROM|JOIN)\s+""?(\w+)""?", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 foreach (var r in Db.Run("SELECT sql FROM sqlite_master WHERE type='view' AND name=@n COLLATE NOCASE", new Dictionary<string, object> { ["@n"] = v.Groups[1].Value }, out _))
                     texts.Add((string)r[0]);
+            // ISNULL(bit column, …) [AS] name is bit, as in SQL Server (its type is the first argument's): a column of a table read
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(sql, @"\bIFNULL\(\s*(?:""?\w+""?\.)?""?(\w+)""?\s*,[^()]*\)\s+(?:AS\s+)?""?(\w+)""?", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                foreach (System.Text.RegularExpressions.Match v in System.Text.RegularExpressions.Regex.Matches(sql, @"\b(?:FROM|JOIN)\s+""?(\w+)""?", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                    if (!map.ContainsKey(m.Groups[2].Value) && Db.Run("SELECT type FROM pragma_table_info(@t) WHERE name = @c COLLATE NOCASE", new Dictionary<string, object> { ["@t"] = v.Groups[1].Value, ["@c"] = m.Groups[1].Value }, out _).FirstOrDefault()?[0] is string d && d.Equals("bit", StringComparison.OrdinalIgnoreCase))
+                        map[m.Groups[2].Value] = "bit";
             foreach (string text in texts)
                 for (int at = text.IndexOf("tsql_convert('", StringComparison.Ordinal); at >= 0; at = text.IndexOf("tsql_convert('", at + 1, StringComparison.Ordinal))
                 {

@@ -13,7 +13,8 @@ namespace Kingdee.ECP.Bussiness.TPL
             LogManager.GetLogger().FlowTPLRecord(task, tplInfo, ILogger.RecordType.TaskStart, string.Empty, "开始上传第三方仓储供应商信息");
             string retMessage;
 
-            TPLVendorDispatcher.VendorUploadSelectWebtpl(task, tplInfo, out retMessage, "");
+            if (!TPLVendorDispatcher.VendorUploadSelectWebtpl(task, tplInfo, out retMessage, ""))
+                LogManager.GetLogger().FlowTPLRecord(task, tplInfo, ILogger.RecordType.INFO, string.Empty, string.Format("上传供应商{0}信息失败：{1}", task.TaskPara, retMessage));
         }
     }
 }

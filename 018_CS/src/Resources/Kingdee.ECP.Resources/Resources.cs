@@ -220,28 +220,40 @@ namespace Kingdee.ECP.Resources
     /// <summary>
     /// 第三方仓库类型（存于IC_WebtplToStorage.FWebtplType）
     /// </summary>
+    /// <remarks>
+    /// 任务队列只取 FWebtplType 2、3、4、5 的仓储任务（TaskDAL.GetTPLCanStartTask/GetTPLTaskRuning，TPLDAL.SaveWebTPL），
+    /// TaskExecute.TPLExecute 只执行 IRetail、Jushuitan、WDT、Taikang 的任务，而报文转换器（KOTPL*Converter）按
+    /// SF/BEST/YILONG/QIMEN/FINEEX 的写法生成报文：所以这四个执行名各取队列的一个值，与该值的转换器写法同值，
+    /// 队列取到的仓储都经 TPLExecute 走到分发器与转换器。WDT 与 QMT 在 TPLStockDispatcher 的同一 switch 里，不能同值。
+    /// 同一仓储的不同写法取同一值（转换器与分发器各用一种写法）；InterOp 的取消默认奇门（5）、调拨上传默认顺丰（1）。
+    /// 各值的声明次序使 ToString() 在 Mono 上得 SF/FINEEX/BEST/YILONG/QIMEN：ERP 仓库编码按 "类型名.仓库代码" 查
+    /// （TPLDAL.SaveWebTPL 以这些名建仓库，CreatePurchaseReceipt 等以 FWebtplType.ToString() 查）。
+    /// </remarks>
     public enum TPLType
     {
         None = 0,
-        // 同一仓储的不同写法取同一值（转换器与分发器各用一种写法）
         SF = 1,
         WEBTPL_SF = 1,
+        WEBTPL_FINEEX = 2,
+        FINEEX = 2,
+        FineEx = 2,
+        IRetail = 2,
         WEBTPL_BEST = 3,
-        BEST = 3,
         Best = 3,
+        Taikang = 3,
+        BEST = 3,
         WEBTPL_YILONG = 4,
-        YILONG = 4,
         YiLong = 4,
+        YILONG = 4,
+        WDT = 4,
         WEBTPL_QIMEN = 5,
         QIMEN = 5,
         Qimen = 5,
         奇门 = 5,
         QMT = 5,
-        WEBTPL_FINEEX = 6,
-        FINEEX = 6,
-        FineEx = 6,
-        BBB = 11, C4PL, CAINIAO, DKH, EC, EHONG, GD, GGOU, IRetail, JD, JL, JST, JSTERP, Jushuitan, NKE, P360BUY, RUSUN,
-        SHTYL, Taikang, U8, WDT, WHB2BSTYLE2, WMAS, Westock, YOUSUU, 万色城, 优众, 太阳神,
+        Jushuitan = 5,
+        BBB = 11, C4PL, CAINIAO, DKH, EC, EHONG, GD, GGOU, JD, JL, JST, JSTERP, NKE, P360BUY, RUSUN,
+        SHTYL, U8, WHB2BSTYLE2, WMAS, Westock, YOUSUU, 万色城, 优众, 太阳神,
     }
 
     /// <summary>

@@ -483,7 +483,8 @@ namespace Kingdee.ECP.DataDispatcher.TPL
             }
             else
             {
-                waitQueryPurchaseOrders = TPLDAL.GetWaitUploadPurchaseOrder(tplInfo, task.TaskPara);
+                //任务所列的已上传采购订单
+                waitQueryPurchaseOrders = new DataView(TPLDAL.GetWaitPurchaseOrderQueryStatus(tplInfo), "FInterID IN (" + task.TaskPara + ")", "", DataViewRowState.CurrentRows).ToTable();
             }
             if (waitQueryPurchaseOrders == null || waitQueryPurchaseOrders.Rows.Count == 0)
             {
