@@ -94,6 +94,14 @@ static partial class Api
         return new JsonObject { ["result"] = "1", ["remark"] = "已取消", ["orderid"] = code, ["delivery_code"] = code };
     }
 
+    // the bill of list that the message names, answered by answer(its number, the bill), else "not found"
+    static JsonObject Query(ApiRequest r, string list, Func<string, JsonObject, JsonObject> answer)
+    {
+        string code = Code(r);
+        var bill = Store.Find(Store.Arr(r.Tpl(), list), "code", code);
+        return bill == null ? NotFound(code) : answer(code, bill);
+    }
+
     static JsonObject StockOf(JsonObject tpl, string sku)
     {
         var stock = Store.Arr(tpl, "stock");
@@ -152,11 +160,11 @@ static partial class Api
             v["modified"] = Store.Now();
             return new JsonObject { ["result"] = "1", ["remark"] = "" };
         });
-        // an inbound order (purchase order, transfer); a vendor it names must be one of the warehouse's vendors
+        // an inbound order (purchase order, transfer); a vendor it names (0: none) must be one of the warehouse's vendors
         Write("tpl.purchase.order.upload", r => Receive(r, "purchase_orders", "asn_id", "ASN", (tpl, x) =>
         {
             string vendor = Leaf(x, VendorCodes);
-            return vendor == null || Store.Find(Store.Arr(tpl, "vendors"), "code", vendor) != null ? null : "供应商不存在 " + vendor;
+            return vendor == null || vendor == "0" || Store.Find(Store.Arr(tpl, "vendors"), "code", vendor) != null ? null : "供应商不存在 " + vendor;
         }));
         Write("tpl.purchase.order.query", r =>
         {
@@ -184,22 +192,16 @@ static partial class Api
             return new JsonObject { ["erp_order"] = Store.Str(o, "erp_order"), ["carrier"] = Store.Str(o, "express_code"), ["container_list"] = new JsonArray() };
         });
         Write("tpl.stockout.upload", r => Receive(r, "stockouts", "delivery_id", "SO"));
-        Read("tpl.stockout.query", r =>
+        Read("tpl.stockout.query", r => Query(r, "stockouts", (code, bill) => new JsonObject
         {
-            string code = Code(r);
-            var bill = Store.Find(Store.Arr(r.Tpl(), "stockouts"), "code", code);
-            if (bill == null) return NotFound(code);
-            return new JsonObject { ["result"] = 1, ["remark"] = Store.Str(bill, "status"), ["delivery_code"] = code, ["order_confirm_time"] = Store.Str(bill, "created"), ["order_lines"] = LinesOut(bill, false) };
-        });
+            ["result"] = 1, ["remark"] = Store.Str(bill, "status"), ["delivery_code"] = code, ["order_confirm_time"] = Store.Str(bill, "created"), ["order_lines"] = LinesOut(bill, false)
+        }));
         Write("tpl.stockout.cancel", r => Cancel(r, "stockouts"));
         Write("tpl.return.order.upload", r => Receive(r, "return_orders", "return_order_id", "RT"));
-        Read("tpl.return.order.query", r =>
+        Read("tpl.return.order.query", r => Query(r, "return_orders", (code, bill) => new JsonObject
         {
-            string code = Code(r);
-            var bill = Store.Find(Store.Arr(r.Tpl(), "return_orders"), "code", code);
-            if (bill == null) return NotFound(code);
-            return new JsonObject { ["result"] = 1, ["remark"] = Store.Str(bill, "status"), ["order_code"] = code, ["return_order_id"] = Store.Str(bill, "return_order_id"), ["order_lines"] = LinesOut(bill, false) };
-        });
+            ["result"] = 1, ["remark"] = Store.Str(bill, "status"), ["order_code"] = code, ["return_order_id"] = Store.Str(bill, "return_order_id"), ["order_lines"] = LinesOut(bill, false)
+        }));
         Write("tpl.returnorder.cancel", r => Cancel(r, "return_orders"));
     }
 }
