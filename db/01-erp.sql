@@ -3,7 +3,12 @@
 -- The loader (./test.sh, ./start.sh) runs every db/*.sql in name order into database AIS20260101.
 -- Columns the middleware adds to ERP tables (SEOrder.FTpl*, POOrder.FTpl*, t_Item.UUID …) are part of the tables here.
 GO
+-- bill numbering (TPLDAL.GetNewBillID, clsBillCodeRule): the rules of a bill type in t_billcoderule (FProjectID 1 fixed text
+-- FProjectVal, 2 date, 3 serial number FProjectVal of FLength digits, other: a field of the bill; FIsBy 1 numbers by the
+-- text before the serial in t_billcodeby); ICBillNo keeps the current number; a bill type is a class type (icclasstype,
+-- icclasstableinfo, icclasstypeentry) or a transaction type whose template (ictransactiontype, ictemplate FCtlType 4) names the number field
 CREATE TABLE [dbo].[ICBillNo] (
+    [FBillID] int NULL DEFAULT (0),
     [FCurNo] nvarchar(255) NULL
 )
 GO
@@ -11,12 +16,15 @@ GO
 CREATE TABLE [dbo].[icclasstableinfo] (
     [FClassTypeID] int NULL DEFAULT (0),
     [FKey] nvarchar(255) NULL,
+    [FKeyWord] nvarchar(255) NULL,
     [FFieldName] nvarchar(255) NULL,
+    [FPage] int NULL DEFAULT (0),
     [FTableName] nvarchar(255) NULL
 )
 GO
 
 CREATE TABLE [dbo].[icclasstype] (
+    [FBillTypeID] int NULL DEFAULT (0),
     [FID] int NULL DEFAULT (0),
     [FName] nvarchar(255) NULL,
     [FTableName] nvarchar(255) NULL
@@ -25,20 +33,24 @@ GO
 
 CREATE TABLE [dbo].[icclasstypeentry] (
     [FParentID] int NULL DEFAULT (0),
+    [FIndex] int NULL DEFAULT (0),
     [FKey] nvarchar(255) NULL,
-    [FFieldName] nvarchar(255) NULL
+    [FFieldName] nvarchar(255) NULL,
+    [FTableName] nvarchar(255) NULL
 )
 GO
 
+-- ICInventory: stock by item, warehouse, place, batch, MTO number, shelf life (FKFPeriod days) and production date (FKFDate
+-- as text, '' for none), as the stock-bill jobs match them
 CREATE TABLE [dbo].[ICInventory] (
     [FAuxPropID] int NULL DEFAULT (0),
     [FBal] decimal(28,10) NULL DEFAULT (0),
     [FBatchNo] nvarchar(255) NULL,
     [FBrNo] varchar(10) NULL,
     [FItemID] int NULL DEFAULT (0),
-    [FKFDate] datetime NULL,
-    [FKFPeriod] nvarchar(255) NULL,
-    [FMTONo] nvarchar(255) NULL,
+    [FKFDate] nvarchar(255) NULL DEFAULT (''),
+    [FKFPeriod] int NULL DEFAULT (0),
+    [FMTONo] nvarchar(255) NULL DEFAULT (''),
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FQtyLock] decimal(28,10) NULL DEFAULT (0),
     [FSecQty] decimal(28,10) NULL DEFAULT (0),
@@ -142,6 +154,7 @@ CREATE TABLE [dbo].[ICStockBillEntry] (
     [FItemID_Out] nvarchar(255) NULL,
     [FKFDate] datetime NULL,
     [FKFPeriod] nvarchar(255) NULL,
+    [FMTONo] nvarchar(255) NULL DEFAULT (''),
     [FName] nvarchar(255) NULL,
     [FNote] nvarchar(255) NULL,
     [FNumber] nvarchar(255) NULL,
@@ -158,6 +171,9 @@ CREATE TABLE [dbo].[ICStockBillEntry] (
     [FAmount] decimal(28,10) NULL DEFAULT (0),
     [FPrice] decimal(28,10) NULL DEFAULT (0),
     [FSourceBillNo] nvarchar(255) NULL,
+    [FOrderBillNo] nvarchar(255) NULL,
+    [FOrderEntryID] int NULL DEFAULT (0),
+    [FOrderInterID] int NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -204,17 +220,22 @@ GO
 CREATE TABLE [dbo].[POOrder] (
     [FBillNo] nvarchar(255) NULL,
     [FDate] datetime NULL,
+    [FDeptID] int NULL DEFAULT (0),
     [FEmpID] int NULL DEFAULT (0),
     [FExchangeRate] decimal(28,10) NULL DEFAULT (0),
     [FExplanation] nvarchar(255) NULL,
     [FInterID] int NOT NULL,
+    [FPOStyle] int NULL DEFAULT (0),
+    [FStatus] smallint NULL DEFAULT (0),
     [FSupplyID] int NULL DEFAULT (0),
     [FTplFail] nvarchar(255) NULL,
     [FTplflat] nvarchar(255) NULL,
-    [FTplIsPutIn] nvarchar(255) NULL,
+    [FTplIsPutIn] nvarchar(255) NULL DEFAULT (''),
     [FTplQueryStatus] int NULL DEFAULT (0),
     [FTplStatus] int NULL DEFAULT (0),
     [FTplStock] nvarchar(255) NULL,
+    [FTranType] int NULL DEFAULT (71),
+    [FClosed] int NULL DEFAULT (0),
     PRIMARY KEY (FInterID)
 )
 GO
@@ -229,6 +250,9 @@ CREATE TABLE [dbo].[POOrderEntry] (
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FTplEFail] nvarchar(255) NULL,
     [FTplEStatus] int NULL DEFAULT (0),
+    [FAuxQty] decimal(28,10) NULL DEFAULT (0),
+    [FMrpClosed] int NULL DEFAULT (0),
+    [FStockQty] decimal(28,10) NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -237,6 +261,7 @@ CREATE TABLE [dbo].[SEOrder] (
     [FBillNo] nvarchar(255) NULL,
     [FCustID] nvarchar(255) NULL,
     [FDate] datetime NULL,
+    [FDeliveryAddress] nvarchar(255) NULL,
     [FDeliveryCity] nvarchar(255) NULL,
     [FDeliveryDistrict] nvarchar(255) NULL,
     [FDeliveryProvince] nvarchar(255) NULL,
@@ -244,12 +269,16 @@ CREATE TABLE [dbo].[SEOrder] (
     [FExchangeRate] decimal(28,10) NULL DEFAULT (0),
     [FExplanation] nvarchar(255) NULL,
     [FInterID] int NOT NULL,
+    [FMobile] nvarchar(255) NULL,
+    [FReceiverName] nvarchar(255) NULL,
     [FTplFail] nvarchar(255) NULL,
     [FTplflat] nvarchar(255) NULL,
-    [FTplIsPutIn] nvarchar(255) NULL,
+    [FTplIsPutIn] nvarchar(255) NULL DEFAULT (''),
     [FTplStatus] int NULL DEFAULT (0),
     [Ftplstock] nvarchar(255) NULL,
     [FWDOrderBillNo] nvarchar(255) NULL,
+    [FClosed] int NULL DEFAULT (0),
+    [FStatus] smallint NULL DEFAULT (0),
     PRIMARY KEY (FInterID)
 )
 GO
@@ -264,6 +293,10 @@ CREATE TABLE [dbo].[SEOrderEntry] (
     [FQty] decimal(28,10) NULL DEFAULT (0),
     [FTplEFail] nvarchar(255) NULL,
     [FTplEStatus] int NULL DEFAULT (0),
+    [FAuxQty] decimal(28,10) NULL DEFAULT (0),
+    [FAuxStockQty] decimal(28,10) NULL DEFAULT (0),
+    [FMrpClosed] int NULL DEFAULT (0),
+    [FStockQty] decimal(28,10) NULL DEFAULT (0),
     PRIMARY KEY (FInterID, FEntryID)
 )
 GO
@@ -324,14 +357,17 @@ CREATE TABLE [dbo].[t_billcodeby] (
 GO
 
 CREATE TABLE [dbo].[t_billcoderule] (
+    [FID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [FAddChar] nvarchar(255) NULL DEFAULT (''),
     [Fbilltype] int NULL DEFAULT (0),
     [Fbilltypeid] int NULL DEFAULT (0),
     [FClassIndex] int NULL DEFAULT (0),
     [Fformatindex] int NULL DEFAULT (0),
-    [FLength] nvarchar(255) NULL,
+    [FIsBy] int NOT NULL DEFAULT (0),
+    [FLength] int NULL DEFAULT (0),
     [Fprojectid] int NULL DEFAULT (0),
     [FProjectVal] nvarchar(255) NULL,
-    [FReChar] nvarchar(255) NULL
+    [FReChar] nvarchar(255) NULL DEFAULT ('')
 )
 GO
 
@@ -371,10 +407,16 @@ CREATE TABLE [dbo].[t_ICItem] (
     [FDefaultLoc] nvarchar(255) NULL,
     [FDeleted] smallint NULL DEFAULT (0),
     [FErpClsID] int NULL DEFAULT (0),
+    [FFullName] nvarchar(255) NULL,
     [FGrossWeight] decimal(28,10) NULL DEFAULT (0),
+    [FHeight] decimal(28,10) NULL DEFAULT (0),
     [FHighLimit] decimal(28,10) NULL DEFAULT (0),
+    [FIsSnManage] smallint NULL DEFAULT (0),
+    [FISKFPeriod] bit NULL DEFAULT (0),
     [FItemID] int NOT NULL,
+    [FKFPeriod] decimal(28,10) NULL DEFAULT (0),
     [FLenDecimal] int NULL DEFAULT (0),
+    [FLength] decimal(28,10) NULL DEFAULT (0),
     [FLowLimit] decimal(28,10) NULL DEFAULT (0),
     [FMaund] decimal(28,10) NULL DEFAULT (0),
     [FModel] nvarchar(255) NULL,
@@ -393,6 +435,7 @@ CREATE TABLE [dbo].[t_ICItem] (
     [FUnitGroupID] int NULL DEFAULT (0),
     [FUnitID] int NULL DEFAULT (0),
     [FWeightDecimal] int NULL DEFAULT (0),
+    [FWidth] decimal(28,10) NULL DEFAULT (0),
     [FShortNumber] nvarchar(255) NULL,
     [FTypeID] int NULL DEFAULT (0),
     PRIMARY KEY (FItemID)
