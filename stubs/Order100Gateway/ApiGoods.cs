@@ -99,17 +99,17 @@ static partial class Api
                 ?? throw ApiError.Arg("company_code", "物流公司不存在: " + r.Get("company_code"));
             r.Need("out_sid");
         }
-        if (Store.Str(t, "status") != "WAIT_SELLER_SEND_GOODS" && Store.Str(t, "status") != "SELLER_CONSIGNED_PART")
+        if (Store.Str(t, "status") != "TRADE_SELLER_SEND_GOODS" && Store.Str(t, "status") != "TRADE_SELLER_CONSIGNED_PART")
             throw new ApiError(15, "Remote service error", "isv.logistics-offline-service-error:B04", "订单状态不允许发货: " + Store.Str(t, "status"));
         var subs = r.Long("is_split", 0) == 1 ? (r.Get("sub_tid") ?? "").Split(',').ToList() : null;
         foreach (JsonObject o in Store.Arr(t, "orders"))
         {
             if (subs != null && !subs.Contains(Store.Str(o, "oid"))) continue;
-            o["status"] = "WAIT_BUYER_CONFIRM_GOODS";
+            o["status"] = "TRADE_WAIT_BUYER_CONFIRM_GOODS";
             if (company != null) { o["logistics_company"] = Store.Str(company, "name"); o["invoice_no"] = r.Get("out_sid"); }
         }
-        bool all = Store.Arr(t, "orders").All(o => Store.Str(o, "status") == "WAIT_BUYER_CONFIRM_GOODS");
-        t["status"] = all ? "WAIT_BUYER_CONFIRM_GOODS" : "SELLER_CONSIGNED_PART";
+        bool all = Store.Arr(t, "orders").All(o => Store.Str(o, "status") == "TRADE_WAIT_BUYER_CONFIRM_GOODS");
+        t["status"] = all ? "TRADE_WAIT_BUYER_CONFIRM_GOODS" : "TRADE_SELLER_CONSIGNED_PART";
         t["consign_time"] = Store.Now();
         t["modified"] = Store.Now();
         return new JsonObject { ["shipping"] = new JsonObject { ["is_success"] = true, ["tid"] = Store.Str(t, "tid"), ["out_sid"] = r.Get("out_sid") } };

@@ -1,4 +1,6 @@
 // Stand-in for the Order100 gateway: account, shop, TMC registration, trade and refund methods.
+// Trade and order statuses carry the Order100 names the product asks for (OrderBLL.TopOrderStatus): TRADE_WAIT_BUYER_PAY,
+// TRADE_SELLER_SEND_GOODS (paid, to ship), TRADE_SELLER_CONSIGNED_PART, TRADE_WAIT_BUYER_CONFIRM_GOODS, TRADE_FINISHED ...
 using System;
 using System.Collections.Generic;
 using System.Linq;

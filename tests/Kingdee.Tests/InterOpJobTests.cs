@@ -81,7 +81,7 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
                 Assert.StartsWith("OK:", op.UpdateWebOrderOfflineStatus("tb_shop1", "1001", "ZTO", "700000009201", false, "", 9201, ""));
 
                 var trade = JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')]");
-                Assert.Equal("WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
+                Assert.Equal("TRADE_WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
                 Assert.Equal("700000009201", (string)trade.SelectToken("orders[0].invoice_no"));
             }
         }

@@ -38,7 +38,7 @@ INSERT INTO IC_UploadWebOrderTaskFlow (FTaskID, FCreateDate, FUserName, FIP, FUp
                     form.UploadTasks();
 
                 var trade = JObject.Parse(api.Data).SelectToken("shops[0].trades[?(@.tid == '1001')]");
-                Assert.Equal("WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
+                Assert.Equal("TRADE_WAIT_BUYER_CONFIRM_GOODS", (string)trade["status"]);
                 Assert.Equal("SF1234567890", (string)trade.SelectToken("orders[0].invoice_no"));
                 Assert.Equal(1, System.Convert.ToInt32(MidData.ExecuteScalar("SELECT FUpStatus FROM IC_UploadWebOrderTaskFlow WHERE FTaskID = 'UP9001'")));
                 Assert.Equal(1, System.Convert.ToInt32(MidData.ExecuteScalar("SELECT FUpLoadStatus FROM IC_Web2ERPOrders WHERE FID = 9001")));
