@@ -814,7 +814,7 @@ select * from #IC_Weborder as a where  not exists(select 1 from IC_Weborder with
             //原订单编号
             string numId = order.NumIId.ToString();
             //SKUID
-            string skuId = string.IsNullOrEmpty(order.SkuId.ToString()) ? "0" : order.SkuId.ToString();
+            string skuId = string.IsNullOrEmpty(order.SkuId) ? "0" : order.SkuId;
             string numidSKUID = numId + "|" + skuId;
             if (numidSkuIdList.Contains(numidSKUID))
                 return 0;
@@ -881,7 +881,7 @@ select * from #IC_Weborder as a where  not exists(select 1 from IC_Weborder with
             //物料ID
             int itemId = 0;
 
-            string outerId = string.IsNullOrEmpty(order.SkuId.ToString()) || order.SkuId == "0" ? order.OuterIID : order.OuterSkuId;
+            string outerId = string.IsNullOrEmpty(order.SkuId) || order.SkuId == "0" ? order.OuterIID : order.OuterSkuId;
             string numidSKUID = outerId;
 
             if (!string.IsNullOrEmpty(outerId) && numidSkuIdList.Contains(numidSKUID))
