@@ -43,7 +43,8 @@ static partial class Api
         Read("item.skus.get", r =>
         {
             var shop = r.Shop();
-            var skus = r.Need("num_iids").Split(',').SelectMany(id => Store.Arr(ItemOf(shop, id.Trim()), "skus").Select(s =>
+            // the product ends the list with a comma ("2001,2002,")
+            var skus = r.Need("num_iids").Split(',', StringSplitOptions.RemoveEmptyEntries).SelectMany(id => Store.Arr(ItemOf(shop, id.Trim()), "skus").Select(s =>
             {
                 var c = s.DeepClone().AsObject();
                 c["num_iid"] = id.Trim();
@@ -85,6 +86,16 @@ static partial class Api
             (r.Get("sku_id") != null ? SkuOf(item, r.Get("sku_id")) : item)["outer_id"] = r.Need("outer_id");
             Touch(item);
             return new JsonObject { ["item"] = new JsonObject { ["num_iid"] = Store.Str(item, "num_iid"), ["modified"] = Store.Str(item, "modified") } };
+        });
+        // categories of the data's "item_cats": those named in cids (comma-ended like num_iids), otherwise the children of parent_cid
+        Read("item.cats.get", r =>
+        {
+            r.Shop();
+            var cats = Store.Arr(r.S.Root, "item_cats");
+            var cids = r.Get("cids")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var found = cids != null ? cids.Select(c => (JsonNode)Store.Find(cats, "cid", c)).Where(c => c != null)
+                : cats.Where(c => (Store.Str(c, "parent_cid") ?? "0") == (r.Get("parent_cid") ?? "0"));
+            return new JsonObject { ["item_cats"] = List(found) };
         });
     }
 
