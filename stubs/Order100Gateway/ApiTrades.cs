@@ -100,6 +100,24 @@ static partial class Api
             return TradeList(r, Store.Arr(shop, "trades").Where(t => StatusIn(t, r.Get("status")) && InRange(t, "modified", from, to)));
         });
         Read("trade", r => new JsonObject { ["trade"] = Fields(TradeOf(r, r.Shop(), r.Need("tid")), r.Get("fields")) });
+        // the tids of the shop's trades in status whose modification (dateType 2; 1: creation) time lies in d1..d2,
+        // less those the caller already has (tids); result "" when there are none
+        Read("kingdee.tradecompare", r =>
+        {
+            var shop = r.Shop();
+            string field = r.Get("dateType") == "1" ? "created" : "modified";
+            DateTime? from = r.Date("d1"), to = r.Date("d2");
+            var known = (r.Get("tids") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var tids = Store.Arr(shop, "trades").Where(t => StatusIn(t, r.Get("status")) && InRange(t, field, from, to) && !known.Contains(Store.Str(t, "tid")));
+            return new JsonObject { ["result"] = string.Join(",", tids.Select(t => Store.Str(t, "tid"))), ["is_success"] = true };
+        });
+        // the shop's report of reporttype for startdate (data "reports"), its content as text
+        Read("generate.report", r =>
+        {
+            var rep = Store.Arr(r.Shop(), "reports").FirstOrDefault(x => Store.Str(x, "report_type") == r.Need("reporttype") && Store.Str(x, "start_date") == r.Need("startdate"))
+                ?? throw new ApiError(15, "Remote service error", "isv.report-not-exist", "报表不存在: " + r.Get("reporttype") + " " + r.Get("startdate"));
+            return new JsonObject { ["market_place_id"] = Store.Str(rep, "market_place_id"), ["start_date"] = Store.Str(rep, "start_date"), ["content"] = Store.Str(rep, "content") };
+        });
         Write("trade.memo.update", r =>
         {
             var t = TradeOf(r, r.Shop(), r.Need("tid"));
