@@ -1151,7 +1151,7 @@ GO
 CREATE TABLE [dbo].[IC_WebAccountSetting] (
     [FAutoDown] nvarchar(255) NULL,
     [FAutoEndModifyTime] datetime NULL,
-    [FAutoTime] datetime NULL,
+    [FAutoTime] nvarchar(5) NULL,
     [FCreateTime] datetime NULL,
     [FDownDay] int NULL DEFAULT (0),
     [FDownType] int NULL DEFAULT (0),
