@@ -278,8 +278,24 @@ namespace SqlServerStub
                 seg.Clear();
             }
             bool over = false;
-            foreach (var it in items)
+            for (int i = 0; i < items.Count; i++)
             {
+                var it = items[i];
+                // "CASE … END" is one term of a sum: "CASE … END + CONVERT(…) + N'笔'"
+                if (it.Count == 1 && it[0].Is("CASE"))
+                {
+                    int e = i, depth = 0;
+                    for (; e < items.Count; e++)
+                        if (items[e].Count == 1 && items[e][0].Is("CASE")) depth++;
+                        else if (items[e].Count == 1 && items[e][0].Is("END") && --depth == 0) break;
+                    if (e == items.Count) throw new SqlError("Incorrect syntax: CASE without END", 102);
+                    var term = new List<Tok> { it[0] };
+                    term.AddRange(Plus(items.GetRange(i + 1, e - i - 1)));
+                    term.Add(items[e][0]);
+                    seg.Add(term);
+                    i = e;
+                    continue;
+                }
                 // "f() OVER (…)" is one term of a sum: "x + ROW_NUMBER() OVER (ORDER BY …)"
                 if (over) { seg[^1] = seg[^1].Concat(it).ToList(); over = false; continue; }
                 if (it.Count == 1 && it[0].Is("OVER") && seg.Count > 0) { seg[^1] = seg[^1].Concat(it).ToList(); over = true; continue; }
