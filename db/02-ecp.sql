@@ -1269,6 +1269,16 @@ CREATE TABLE [dbo].[IC_WeborderField] (
 )
 GO
 
+-- 网店报表（报表下载任务3001：TradeSaveHelper.BuildReportSql）
+CREATE TABLE [dbo].[IC_WebReport] (
+    [FWebshopID] nvarchar(50) NULL,
+    [FMarketPlaceId] nvarchar(255) NULL,
+    [FReportType] nvarchar(255) NULL,
+    [FStartDate] nvarchar(50) NULL,
+    [FContent] nvarchar(max) NULL
+)
+GO
+
 CREATE TABLE [dbo].[IC_WebShopAccessory] (
     [FData] nvarchar(2000) NULL,
     [FFileName] nvarchar(255) NULL,

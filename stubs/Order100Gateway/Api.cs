@@ -4,9 +4,9 @@
 // the upper-case MD5 of secret+k1v1+...+secret over the sorted non-empty text fields; a shop call names the shop by
 // toid (its app_key) and must carry its session; "-1"/"1" calls and the account calls carry the account token.
 // Methods: net.shop, net.tpl, user.seller.get, shop.token.get, tmccheck, deltmc, kingdee.producemsg (ApiTrades.cs);
-// trades.sold.get, trades.sold.increment.get, trade, trade.memo.update, refunds.get, refund.get, refund.refuse,
-// rp.refunds.agree, rp.returngoods.agree (ApiTrades.cs); items.onsale.get, items.inventory.get, item.get, item.skus.get,
-// item.quantity.update, skus.quantity.update, item.outer.id.update, logistics.companies.get, areas.get,
+// trades.sold.get, trades.sold.increment.get, trade, kingdee.tradecompare, generate.report, trade.memo.update, refunds.get,
+// refund.get, refund.refuse, rp.refunds.agree, rp.returngoods.agree (ApiTrades.cs); items.onsale.get, items.inventory.get,
+// item.get, item.skus.get, item.quantity.update, skus.quantity.update, item.outer.id.update, item.cats.get, logistics.companies.get, areas.get,
 // logistics.offline.send, logistics.online.send, logistics.dummy.send, logistics.batch.send, bill.accounts.get, bill.bills.get,
 // bill.book.bills.get, alipay.user.account.report.get, alipay.user.account.get, alipay.topats.user.accountreport.get,
 // topats.result.get, tpl.inventory.query, tpl.sail.order.batch.upload, tpl.sail.order.query (ApiGoods.cs).
