@@ -20,18 +20,18 @@ CREATE TABLE [dbo].[IC_AlipayTradeBill] (
     [FAlipayOrderNO] nvarchar(255) NULL,
     [FBalance] decimal(28,10) NULL DEFAULT (0),
     [FBalanceStatus] int NULL DEFAULT (0),
-    [FBusinessType] int NULL DEFAULT (0),
+    [FBusinessType] nvarchar(255) NULL,
     [FcreateTime] datetime NULL,
     [Fid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [FInAmount] decimal(28,10) NULL DEFAULT (0),
     [FmerchantOrderNO] nvarchar(255) NULL,
-    [FOptUserID] int NULL DEFAULT (0),
+    [FOptUserID] nvarchar(255) NULL,
     [FOutAmount] decimal(28,10) NULL DEFAULT (0),
     [FRecordStatus] int NULL DEFAULT (0),
     [FSelfUserID] nvarchar(255) NULL,
     [FSiteorderID] nvarchar(255) NULL,
     [FStatus] int NULL DEFAULT (0),
-    [FType] int NULL DEFAULT (0),
+    [FType] nvarchar(255) NULL,
     [FVoucherID] nvarchar(255) NULL,
     [FWebShopFID] int NULL DEFAULT (0),
     [FWebshopID] nvarchar(50) NULL,
@@ -1150,7 +1150,7 @@ GO
 CREATE TABLE [dbo].[IC_WebAccountSetting] (
     [FAutoDown] nvarchar(255) NULL,
     [FAutoEndModifyTime] datetime NULL,
-    [FAutoTime] datetime NULL,
+    [FAutoTime] nvarchar(5) NULL,
     [FCreateTime] datetime NULL,
     [FDownDay] int NULL DEFAULT (0),
     [FDownType] int NULL DEFAULT (0),
@@ -1272,6 +1272,16 @@ CREATE TABLE [dbo].[IC_WebShipment] (
     [FShipmentID] nvarchar(255) NULL,
     [FShipmentStatus] nvarchar(50) NULL,
     [FWebshopID] nvarchar(50) NULL
+)
+GO
+
+-- 网店报表（报表下载任务3001：TradeSaveHelper.BuildReportSql）
+CREATE TABLE [dbo].[IC_WebReport] (
+    [FWebshopID] nvarchar(50) NULL,
+    [FMarketPlaceId] nvarchar(255) NULL,
+    [FReportType] nvarchar(255) NULL,
+    [FStartDate] nvarchar(50) NULL,
+    [FContent] nvarchar(max) NULL
 )
 GO
 

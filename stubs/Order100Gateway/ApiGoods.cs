@@ -43,7 +43,8 @@ static partial class Api
         Read("item.skus.get", r =>
         {
             var shop = r.Shop();
-            var skus = r.Need("num_iids").Split(',').SelectMany(id => Store.Arr(ItemOf(shop, id.Trim()), "skus").Select(s =>
+            // the product ends the list with a comma ("2001,2002,")
+            var skus = r.Need("num_iids").Split(',', StringSplitOptions.RemoveEmptyEntries).SelectMany(id => Store.Arr(ItemOf(shop, id.Trim()), "skus").Select(s =>
             {
                 var c = s.DeepClone().AsObject();
                 c["num_iid"] = id.Trim();
@@ -86,6 +87,16 @@ static partial class Api
             Touch(item);
             return new JsonObject { ["item"] = new JsonObject { ["num_iid"] = Store.Str(item, "num_iid"), ["modified"] = Store.Str(item, "modified") } };
         });
+        // categories of the data's "item_cats": those named in cids (comma-ended like num_iids), otherwise the children of parent_cid
+        Read("item.cats.get", r =>
+        {
+            r.Shop();
+            var cats = Store.Arr(r.S.Root, "item_cats");
+            var cids = r.Get("cids")?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var found = cids != null ? cids.Select(c => (JsonNode)Store.Find(cats, "cid", c)).Where(c => c != null)
+                : cats.Where(c => (Store.Str(c, "parent_cid") ?? "0") == (r.Get("parent_cid") ?? "0"));
+            return new JsonObject { ["item_cats"] = List(found) };
+        });
     }
 
     // Marks the trade (or, when split, the orders named in sub_tid) sent with the carrier and waybill number.
@@ -99,17 +110,17 @@ static partial class Api
                 ?? throw ApiError.Arg("company_code", "物流公司不存在: " + r.Get("company_code"));
             r.Need("out_sid");
         }
-        if (Store.Str(t, "status") != "WAIT_SELLER_SEND_GOODS" && Store.Str(t, "status") != "SELLER_CONSIGNED_PART")
+        if (Store.Str(t, "status") != "TRADE_SELLER_SEND_GOODS" && Store.Str(t, "status") != "TRADE_SELLER_CONSIGNED_PART")
             throw new ApiError(15, "Remote service error", "isv.logistics-offline-service-error:B04", "订单状态不允许发货: " + Store.Str(t, "status"));
         var subs = r.Long("is_split", 0) == 1 ? (r.Get("sub_tid") ?? "").Split(',').ToList() : null;
         foreach (JsonObject o in Store.Arr(t, "orders"))
         {
             if (subs != null && !subs.Contains(Store.Str(o, "oid"))) continue;
-            o["status"] = "WAIT_BUYER_CONFIRM_GOODS";
+            o["status"] = "TRADE_WAIT_BUYER_CONFIRM_GOODS";
             if (company != null) { o["logistics_company"] = Store.Str(company, "name"); o["invoice_no"] = r.Get("out_sid"); }
         }
-        bool all = Store.Arr(t, "orders").All(o => Store.Str(o, "status") == "WAIT_BUYER_CONFIRM_GOODS");
-        t["status"] = all ? "WAIT_BUYER_CONFIRM_GOODS" : "SELLER_CONSIGNED_PART";
+        bool all = Store.Arr(t, "orders").All(o => Store.Str(o, "status") == "TRADE_WAIT_BUYER_CONFIRM_GOODS");
+        t["status"] = all ? "TRADE_WAIT_BUYER_CONFIRM_GOODS" : "TRADE_SELLER_CONSIGNED_PART";
         t["consign_time"] = Store.Now();
         t["modified"] = Store.Now();
         return new JsonObject { ["shipping"] = new JsonObject { ["is_success"] = true, ["tid"] = Store.Str(t, "tid"), ["out_sid"] = r.Get("out_sid") } };
