@@ -35,15 +35,15 @@ static partial class Api
     // the trade shipped as a whole with the carrier and waybill number
     static void Consign(JsonObject t, string company, string outSid)
     {
-        if (Store.Str(t, "status") != "WAIT_SELLER_SEND_GOODS")
+        if (Store.Str(t, "status") != "TRADE_SELLER_SEND_GOODS")
             throw Fail("isv.logistics-offline-service-error:B04", "订单状态不允许发货: " + Store.Str(t, "status"));
         foreach (JsonObject o in Store.Arr(t, "orders"))
         {
-            o["status"] = "WAIT_BUYER_CONFIRM_GOODS";
+            o["status"] = "TRADE_WAIT_BUYER_CONFIRM_GOODS";
             o["logistics_company"] = company;
             o["invoice_no"] = outSid;
         }
-        t["status"] = "WAIT_BUYER_CONFIRM_GOODS";
+        t["status"] = "TRADE_WAIT_BUYER_CONFIRM_GOODS";
         t["consign_time"] = Store.Now();
         t["modified"] = Store.Now();
     }
@@ -175,7 +175,7 @@ static partial class Api
             string cp = Store.Str(row, "FNumber"), tid = Store.Str(row, "FSiteOrderID");
             var ff = r.S.Obj("fresh_food");
             string company = Store.Str(ff["cp_codes"], cp ?? "") ?? throw ApiError.Arg("param", "不是生鲜配送公司: " + cp);
-            if (Store.Str(TradeOf(r, shop, tid), "status") != "WAIT_SELLER_SEND_GOODS") throw Fail("isv.trade-status-error", "订单不是待发货: " + tid);
+            if (Store.Str(TradeOf(r, shop, tid), "status") != "TRADE_SELLER_SEND_GOODS") throw Fail("isv.trade-status-error", "订单不是待发货: " + tid);
             var o = FreshOrder(r, x => Store.Str(x, "tid") == tid && Store.Str(x, "cp_code") == cp && Store.Str(x, "status") == "CREATED");
             if (o == null)
             {
