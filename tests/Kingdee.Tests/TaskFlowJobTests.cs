@@ -71,7 +71,8 @@ DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
         {
             if (DateTime.Now.Hour > 22)
                 return;   // DownManager.AutoDown makes no task after 22:59
-            MidData.ExecuteSql("DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID = '1001' DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1001'");
+            // 未结束的自动下载任务（如其他测试取消的）使 DownManager 不再新建
+            MidData.ExecuteSql("DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID = '1001' DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1001' DELETE FROM TaskFlow WHERE FTaskType = 99 AND FStatus <> 2");
             using (var api = new LocalApi())
             {
                 RunTask("task-106", @"{""strorderid"":""1001"",""strexpresscompanyid"":""SF"",""strexpressno"":""SF1001"",""childorderids"":"""",""issplit"":""false""}", 106);
