@@ -400,7 +400,7 @@ GO
 CREATE TABLE [dbo].[t_ICItem] (
     [FAuxClassID] int NULL DEFAULT (0),
     [FBarcode] nvarchar(255) NULL,
-    [FBatchManager] nvarchar(255) NULL,
+    [FBatchManager] bit NOT NULL DEFAULT (0),
     [FComTypeID] int NULL DEFAULT (0),
     [FCubageDecimal] int NULL DEFAULT (0),
     [FCubicMeasure] decimal(28,10) NULL DEFAULT (0),
@@ -465,7 +465,7 @@ CREATE TABLE [dbo].[t_Item] (
     [FFullName] nvarchar(255) NULL,
     [FFullNumber] nvarchar(255) NULL,
     [FItemClassID] int NULL DEFAULT (0),
-    [FItemID] int NOT NULL,
+    [FItemID] int IDENTITY(1,1) NOT NULL,
     [FItemID_Out] nvarchar(255) NULL,
     [FLevel] int NULL DEFAULT (0),
     [FName] nvarchar(255) NULL,

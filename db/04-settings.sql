@@ -45,10 +45,11 @@ INSERT INTO t_SystemProfile (FCategory, FKey, FValue, FDescription) VALUES ('VIP
 INSERT INTO t_SystemProfile (FCategory, FKey, FValue, FDescription) VALUES ('POS', 'PromotionMCGetPoint', '0', '促销会员卡积分')
 GO
 -- GetToken: FSettingValue 0 not set, 1 set but not got, 2 got; FWebShopID "product code,account"; FTaskId the token
--- (the gateway stand-in's account access_token). DownloadWebShops/DownloadWebTpls: 0 download the shop/TPL lists, 1 nothing to do.
+-- (the gateway stand-in's account access_token). DownloadWebShops/DownloadWebTpls: 0 download the shop/TPL lists, 1 nothing to do
+-- (the shop is seeded; the TPL warehouses come with the service's first download).
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue, FWebShopID, FDesc, FSynchChanged, FTaskId) VALUES ('GetToken', '1', 'ECP100,AIS20260101', '金蝶测试公司', 0, 'acct-token-0001')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('DownloadWebShops', '1')
-INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('DownloadWebTpls', '1')
+INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('DownloadWebTpls', '0')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('APIUrl', 'http://127.0.0.1:18080/router/rest')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('CloundAPIUrl', 'http://127.0.0.1:18080/router/rest')
 INSERT INTO IC_SynchSetting (FSettingName, FSettingValue) VALUES ('TmcURL', 'ws://127.0.0.1:18080/tmc')
@@ -71,6 +72,7 @@ GO
 INSERT INTO t_Currency (FCurrencyID, FNumber, FName, FScale, FExchangeRate) VALUES (1, 'RMB', '人民币', 2, 1)
 INSERT INTO t_MeasureUnit (FMeasureUnitID, FItemID, FNumber, FName, FUnitGroupID, FCoefficient, FConversation) VALUES (1, 1, 'PCS', '个', 1, 1, 1)
 INSERT INTO t_Emp (FItemID, FNumber, FName, FMobilePhone) VALUES (1, '001', '张三', '13800000000')
+SET IDENTITY_INSERT t_Item ON
 INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted) VALUES (100, 5, 'CK01', '电商仓', '电商仓', 0, 1, 0)
 INSERT INTO t_Stock (FItemID, FNumber, FName, FTypeID, FIsStockMgr, FSPGroupID, FDeleted) VALUES (100, 'CK01', '电商仓', 500, 0, 0, 0)
 INSERT INTO t_StockPlace (FSPID, FSPGroupID, FNumber, FName, FFullName, FDetail, FDeleted) VALUES (0, 0, '', '', '', 1, 0)
@@ -88,6 +90,11 @@ INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FB
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (1, '浙江省', '浙江省', 0, 2, '')
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (2, '杭州市', '杭州市', 1, 3, '310000')
 INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (3, '西湖区', '西湖區', 2, 4, '310012')
+-- the area of the gateway's sample trades, country first (the trade save, DataBuffer.GetIdByName, looks a name up below its parent)
+INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (86, '中国', '中國', 0, 1, '')
+INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (440000, '广东省', '广东省', 86, 2, '')
+INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (440300, '深圳市', '深圳市', 440000, 3, '518000')
+INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (440305, '南山区', '南山區', 440300, 4, '518057')
 INSERT INTO IC_WebshopToStorage (FWebshopID, FWebshopName, FLoginName, FPwd, FSessionKey, FWebShopType, FWebshopWebsite, FStorage, FStockID, FUnUsed, FIsSandBox, FIsTested, FIsSyncStock, FSynchType, FReservedRatio, FShopCategory)
     VALUES ('tb_shop1', '淘宝测试店', 'shop1-appkey', '8f6a1c2e-0001', 'shop1-session', 1, 'http://127.0.0.1:18080/shop', 'CK01', 100, 0, 0, 1, 1, 0, 1, '淘宝')
 INSERT INTO IC_WebshopGoods (FWebShopFID, FWebshopID, FWebShopType, FNumIID, FTitle, FOuterID, FPrice, FNum, FIsHasSku, FApproveStatus, FIsDisplay) VALUES (1, 'tb_shop1', 1, 2001, '测试T恤', 'A001', 99, 50, 0, 'onsale', 1)
@@ -124,6 +131,7 @@ INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID,
 INSERT INTO t_Stock (FItemID, FNumber, FName, FTypeID, FIsStockMgr, FSPGroupID, FDeleted) VALUES (101, '01', '云ERP仓', 500, 0, 0, 0)
 INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted, UUID) VALUES (1011, 4, '01.01.001', '云ERP衬衫', '云ERP衬衫', 0, 1, 0, '9251371C-D297-4017-B1DE-461395485EEE')
 INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FFullName, FParentID, FDetail, FDeleted, UUID) VALUES (1012, 4, '01.01.002', '云ERP袜子', '云ERP袜子', 0, 1, 0, '8D983940-4710-4CD0-A473-F5E785BB4139')
+SET IDENTITY_INSERT t_Item OFF
 INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUnitGroupID, FStoreUnitID, FErpClsID, FSalePrice, FPriceDecimal, FQtyDecimal, FDeleted)
     VALUES (1011, '01.01.001', '云ERP衬衫', 'L', 2, 2, 1, 2, 1, 76, 2, 0, 0)
 INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FUnitID, FSaleUnitID, FUnitGroupID, FStoreUnitID, FErpClsID, FSalePrice, FPriceDecimal, FQtyDecimal, FDeleted)

@@ -217,6 +217,7 @@ namespace Kingdee.Order100.SDK.Response
 
     public class NetTPLResponse : KisResponse
     {
+        [Newtonsoft.Json.JsonProperty("net_tpls")]
         public List<NetTPL> NetTPLs { get; set; }
     }
 

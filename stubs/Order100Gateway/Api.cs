@@ -65,10 +65,11 @@ class ApiRequest
         return shop;
     }
 
+    // a warehouse as the service's download saved it: toid = its fid (FLoginName), session = the account token (FSessionKey)
     public JsonObject Tpl()
     {
-        var tpl = Store.Find(Store.Arr(S.Root, "tpls"), "login_name", Get("toid"));
-        if (tpl == null || Get("session") != Store.Str(tpl, "session")) throw new ApiError(27, "Invalid session", "isv.invalid-toid", "第三方仓储授权无效");
+        var tpl = Store.Arr(S.Root, "tpls").OfType<JsonObject>().FirstOrDefault(t => Store.Str(t, "fid") == Get("toid"));
+        if (tpl == null || Get("session") != Store.Str(S.Obj("account"), "access_token")) throw new ApiError(27, "Invalid session", "isv.invalid-toid", "第三方仓储授权无效");
         return tpl;
     }
 }

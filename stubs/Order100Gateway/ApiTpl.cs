@@ -1,6 +1,6 @@
 // Stand-in for the Order100 gateway: the third-party warehouse (TPL) methods that the TPL facades send (016 TPLKO*),
 // beside tpl.inventory.query, tpl.sail.order.batch.upload and tpl.sail.order.query (ApiGoods.cs). Each warehouse of "tpls"
-// (found by toid = its login_name and its session) keeps in the data file what it was sent and answers from it:
+// (found by toid = its fid, the session being the account token: ApiRequest.Tpl) keeps in the data file what it was sent and answers from it:
 //   goods [{code, name, item_id}], vendors [{code, name}], stock [{sku_no, on_hand_stock, available_stock, …}],
 //   purchase_orders / stockouts / return_orders [{code, <warehouse id>, status, created, lines [{line, sku, qty}]}].
 // req_xml is the warehouse message as each warehouse type writes it (SF, BEST, YILONG, FINEEX, QIMEN), or a bare bill number:

@@ -18,6 +18,9 @@ namespace SqlServerStub
     partial class Engine
     {
         static bool IsName(Tok x) => x.K == 'W' || x.K == 'Q';
+        // an integer IDENTITY becomes SQLite's rowid; one of another type (decimal(18,0)) keeps its type and is numbered by a trigger
+        // when a row comes without a number (NULL, or the 0 that the trade save's positional row leaves in IC_Web2ERPOrders.FUniqueCode)
+        static bool RowId(List<Tok> d) => d.Any(x => x.Is("IDENTITY")) && d.Count > 1 && d[1].IsAny("int", "integer", "bigint", "smallint", "tinyint");
 
         void Create(List<Tok> t, Ctx c)
         {
@@ -34,7 +37,7 @@ namespace SqlServerStub
                         int open = i + 2;
                         if (!t[open].Is("(")) throw new SqlError("Incorrect syntax near '" + name.T + "'.", 102);
                         var defs = Sql.SplitTop(t.GetRange(open + 1, Sql.Close(t, open) - open - 1));
-                        string identity = defs.Where(d => d.Any(x => x.Is("IDENTITY"))).Select(d => d[0].T).FirstOrDefault();
+                        string identity = defs.Where(RowId).Select(d => d[0].T).FirstOrDefault();
                         var outDefs = new List<string>();
                         foreach (var d0 in defs)
                         {
@@ -52,6 +55,9 @@ namespace SqlServerStub
                         }
                         Db.Exec("CREATE " + (name.T.StartsWith("#") ? "TEMP " : "") + "TABLE " + name + " (" + string.Join(", ", outDefs) + ")");
                         DateTriggers(name);
+                        foreach (var d in defs.Where(d => d.Any(x => x.Is("IDENTITY")) && !RowId(d)))
+                            Db.Exec("CREATE " + (name.T.StartsWith("#") ? "TEMP " : "") + "TRIGGER " + new Tok('Q', name.T + "__identity") + " AFTER INSERT ON " + name
+                                + " WHEN IFNULL(NEW." + d[0] + ", 0) = 0 BEGIN UPDATE " + name + " SET " + d[0] + " = (SELECT IFNULL(MAX(" + d[0] + "), 0) + 1 FROM " + name + ") WHERE rowid = NEW.rowid; END");
                         break;
                     }
                 case "INDEX":
@@ -126,7 +132,7 @@ namespace SqlServerStub
                 type += "(" + string.Join(",", d.GetRange(i + 1, e - i - 1).Where(x => !x.Is(",")).Select(x => x.Is("MAX") ? "1073741823" : x.T)) + ")";
                 i = e + 1;
             }
-            bool identity = d.Any(x => x.Is("IDENTITY")), hasDefault = d.Any(x => x.Is("DEFAULT"));
+            bool identity = RowId(d), numbered = !identity && d.Any(x => x.Is("IDENTITY")), hasDefault = d.Any(x => x.Is("DEFAULT"));
             r.Add(identity ? "INTEGER PRIMARY KEY AUTOINCREMENT" : type);
             if (!identity && IsText(type)) r.Add("COLLATE NOCASE");
             for (; i < d.Count; i++)
@@ -143,7 +149,7 @@ namespace SqlServerStub
                     while (i + 2 < d.Count && d[i + 1].Is("ON")) i += d[i + 3].IsAny("NO", "SET") ? 4 : 3;
                     continue;
                 }
-                if (x.Is("NOT") && adding && !hasDefault) { i++; continue; }
+                if (x.Is("NOT") && (adding && !hasDefault || numbered)) { i++; continue; }
                 if (x.Is("DEFAULT"))
                 {
                     int e = i + 1;
@@ -243,9 +249,12 @@ namespace SqlServerStub
             if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 string sql = Conv.ToStr(args.Count > 0 ? args[0].Value : null) ?? "";
+                var declared = new List<string>();
                 if (args.Count > 1 && args[1].Value != null)
                     foreach (var p in Sql.SplitTop(Sql.Tokenize(Conv.ToStr(args[1].Value))))
-                        if (p.Count > 1) c.Types[p[0].ToString()] = Sql.Text(p.Skip(1).Where(x => !x.IsAny("OUTPUT", "OUT")));
+                        if (p.Count > 1) { c.Types[p[0].ToString()] = Sql.Text(p.Skip(1).Where(x => !x.IsAny("OUTPUT", "OUT"))); declared.Add(p[0].ToString()); }
+                // values given by position (exec sp_executesql N'…', N'@P1 int,…', 5, 0, …) take the declared names in order
+                for (int k = 2; k < args.Count && k - 2 < declared.Count; k++) if (args[k].Name == null) args[k].Name = declared[k - 2];
                 foreach (var a in args.Skip(2)) { c.Vars[a.Name.ToLowerInvariant()] = Conv.ToDb(a.Value) is DBNull ? null : Conv.ToDb(a.Value); }
                 Batch(sql, c);
                 foreach (var a in args.Skip(2)) if (a.Out) a.Value = c.Vars[a.Name.ToLowerInvariant()];

@@ -36,7 +36,7 @@ DELETE FROM IC_PrintOrderInfo WHERE FID = {fid}
 DELETE FROM IC_TradeOrderInfo WHERE Fwaybill_code = 'W{fid}'
 DELETE FROM IC_LogisticsSetElectronic WHERE FNumber = '{cp}'
 INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FConsignee, FMobile, FDeliveryAddress, FLogisticsOrder, FAmount) VALUES ({fid}, 'WO{fid}', '李四', '13800000000', '天目山路2号', 'W{fid}', 100)
-INSERT INTO IC_Web2ERPOrdersEntry (FID, FEntryID, FIndex, FItemID, FQuantity) VALUES ({fid}, 1, {fid}, 0, 2)
+INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FItemID, FQuantity) VALUES ({fid}, {fid}, 0, 2)
 INSERT INTO IC_TradeOrderInfo (Fwaybill_code, FSeller_id, Fshort_address, FShipping_branch_code, FShipping_branch_name) VALUES ('W{fid}', '88001', '300-01', 'B571', '西湖网点')
 INSERT INTO IC_PrintOrderInfo (FID, FIsPrintExpress, FPrintExpressCount) VALUES ({fid}, 1, 0)");
             if (withSetting)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 using Kingdee.ECP.InterOpFromVB;
 using Kingdee.ECP.SQLServerDAL;
 using Newtonsoft.Json.Linq;
@@ -44,10 +43,6 @@ namespace Kingdee.Tests
         {
             Sql(string.Format(@"DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID = '{1}' OR FID = {0}
 DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID = '{1}' OR FID = {0}
-IF NOT EXISTS (SELECT 1 FROM IC_Area WHERE FID = 440000)
-INSERT INTO IC_Area (FID, FName, FParentID, FType) VALUES (440000, '广东省', 0, 2)
-IF NOT EXISTS (SELECT 1 FROM IC_Area WHERE FID = 440300)
-INSERT INTO IC_Area (FID, FName, FParentID, FType) VALUES (440300, '深圳市', 440000, 3)
 INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FLogisticsID, FLogisticsOrder, FConsignee, FMobile, FDeliveryProvince, FDeliveryCity, FDeliveryAddress, FWeight, FAmount)
 VALUES ({0}, 'WO{0}', '{1}', 'tb_shop1', {2}, '{3}', '张三', '13800000001', 440000, 440300, '科技园1号', 1, 99)
 INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FItemID, FQty, FStockID) VALUES ({0}, 1, '{1}', '{1}01', 1001, 1, 100)", fid, tid, logisticsId, waybill));
@@ -58,19 +53,6 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
         {
             Sql(string.Format("INSERT INTO IC_Logistics ({0}) VALUES ({1})", columns, values));
             return Convert.ToInt32(Scalar("SELECT MAX(FItemID) FROM IC_Logistics"));
-        }
-
-        /// <summary>第三方仓储账号（IC_WebtplToStorage）：仓库 stockId 对应仓储 type 的仓库代码 id</summary>
-        private static void TplWarehouse(string id, int type, int stockId)
-        {
-            Sql(string.Format("IF NOT EXISTS (SELECT 1 FROM IC_WebtplToStorage WHERE FWebtplID = '{0}') INSERT INTO IC_WebtplToStorage (FWebtplID, FWebtplName, FWebtplType, FStockID, FLoginName, FSessionKey, FUnUsed) VALUES ('{0}', '仓储{0}', {1}, {2}, 'tpl-login', 'tpl-session', 0)", id, type, stockId));
-        }
-
-        /// <summary>仓储接口的答复：取消成功，单号取自请求报文的 orderCode</summary>
-        private static string TplCancelled(Dictionary<string, string> post)
-        {
-            string code = XElement.Parse(post["req_xml"]).Element("orderCode").Value;
-            return @"{""result"":""1"",""orderid"":""" + code + @""",""delivery_code"":""" + code + @""",""remark"":""已取消""}";
         }
 
         [Fact]
@@ -303,80 +285,6 @@ INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FSiteOrderID, FChildOrderID, FIt
 
                 Assert.Equal("金蝶测试公司", (string)JObject.Parse(api.Data).SelectToken("crm.shop_info.company_name"));
                 Assert.Equal(120m, Convert.ToDecimal(Scalar("SELECT FAvailablePoints FROM IC_SyncVIPPoints WHERE FMobile = '13800000001'")));
-            }
-        }
-
-        [Fact]
-        public void TplSaleOrderCancel_MarksTheOrderCancelled()
-        {
-            using (var api = new LocalApi(TplCancelled))
-            {
-                TplWarehouse("QM01", 5, 100);
-                Order(9211, "9211", 9211, "");
-                Sql("UPDATE IC_Web2ERPOrders SET FUniqueCode = 'U9211' WHERE FID = 9211");
-                Sql("INSERT INTO IC_Web2ERPOrdersEx (FID, FTplOrderID, FTplStatus) VALUES (9211, 'QM-9211', 1)");
-
-                Assert.Equal("", op.TPLSailOrderCancel("9211", 5));
-
-                Assert.Equal("tpl.sail.order.cancel", api.Posts.Single()["method"]);
-                Assert.Contains("<orderId>QM-9211</orderId>", api.Posts.Single()["req_xml"]);
-                Assert.Equal("2", Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = 9211").ToString());
-                Assert.Equal("已取消", Scalar("SELECT FTplFail FROM IC_Web2ERPOrdersEx WHERE FID = 9211"));
-            }
-        }
-
-        [Fact]
-        public void TplPurchaseAndStockOutCancel_MarkTheBillsCancelled()
-        {
-            using (var api = new LocalApi(TplCancelled))
-            {
-                TplWarehouse("QM01", 5, 100);
-                Sql("INSERT INTO POOrder (FInterID, FBillNo, FTplStatus) VALUES (9212, 'POORD9212', 1)");
-                Sql("INSERT INTO SEOrder (FInterID, FBillNo, FTplStatus) VALUES (9212, 'SEORD9212', 1)");
-
-                Assert.Contains("POORD9212", op.CancelSiltPurOrder("9212"));
-                Assert.Contains("SEORD9212", op.CancelSiltStockOutOrder("9212"));
-
-                Assert.Equal(new[] { "tpl.purchase.order.cancel", "tpl.stockout.cancel" }, api.Posts.Select(p => p["method"]).ToArray());
-                Assert.Equal("2", Scalar("SELECT FTplStatus FROM POOrder WHERE FInterID = 9212").ToString());
-                Assert.Equal("2", Scalar("SELECT FTplStatus FROM SEOrder WHERE FInterID = 9212").ToString());
-            }
-        }
-
-        [Fact]
-        public void TplReturnOrderCancel_ClearsTheReturnRequest()
-        {
-            using (var api = new LocalApi(TplCancelled))
-            {
-                TplWarehouse("QM01", 5, 100);
-                Order(9213, "9213", 9213, "");
-                Sql("UPDATE IC_Web2ERPOrdersEntry SET FEntryID = 9213, FTplReturnStatus = 1 WHERE FID = 9213");
-                Sql("INSERT INTO IC_Web2ERPOrdersEx (FID, FTplReturnOrderID) VALUES (9213, 'QMR-9213')");
-                Sql("INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FStatus) VALUES (9213, 9213, 1)");
-
-                Assert.Contains("WO9213成功", op.CancelSiltReturnOrder("9213"));
-
-                Assert.Contains("<orderId>QMR-9213</orderId>", api.Posts.Single()["req_xml"]);
-                Assert.Equal("2", Scalar("SELECT FTplReturnStatus FROM IC_Web2ERPOrdersEntry WHERE FID = 9213").ToString());
-                Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_TPLRefundRecord WHERE FID = 9213")));
-            }
-        }
-
-        [Fact]
-        public void TplTransferUpload_MarksTheTransferUploaded()
-        {
-            using (var api = new LocalApi(p => @"{""result"":1,""orderid"":""" + XElement.Parse(p["req_xml"]).Element("header").Element("erp_order_num").Value + @"""}"))
-            {
-                TplWarehouse("SF01", 1, 101);
-                Sql("INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync) VALUES (1001, 1, 'SF01', 1)");
-                Sql("INSERT INTO ic_RemoteTransferOrder (FID, FbillNo, FDate, FDCStockID, FTplStatus) VALUES (9214, 'DB9214', '2026-01-05', 101, 0)");
-                Sql("INSERT INTO ic_RemoteTransferOrderEntry (FID, FEntryID, FIndex, FItemID, FOutQty, FDCStockID) VALUES (9214, 1, 1, 1001, 3, 101)");
-
-                Assert.Equal("", op.TPLUploadTransferOrder("9214"));
-
-                Assert.Equal("tpl.purchase.order.upload", api.Posts.Single()["method"]);
-                Assert.Contains("6900000000011", api.Posts.Single()["req_xml"]);
-                Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM ic_RemoteTransferOrder WHERE FID = 9214")));
             }
         }
     }

@@ -128,7 +128,7 @@ INSERT INTO IC_WebShipment (FWebshopID, FShipmentID, FShipmentStatus) VALUES ('t
         }
 
         /// <summary>插入任务（taskId 为 null 时不插）后由新的 DownManager（自动下载时间点 times）调度一次，等到任务结束</summary>
-        static void RunTask(string taskId, string taskPara, int taskType, Dictionary<string, List<KeyValuePair<int, string>>> times = null)
+        internal static void RunTask(string taskId, string taskPara, int taskType, Dictionary<string, List<KeyValuePair<int, string>>> times = null)
         {
             if (taskId != null)
                 TaskDAL.InsertNewTask(taskId, "tb_shop1", taskPara, taskType, 99);

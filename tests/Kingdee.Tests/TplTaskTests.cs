@@ -1,8 +1,8 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using Kingdee.ECP.Bussiness;
+using Kingdee.ECP.InterOpFromVB;
 using Kingdee.ECP.Model;
 using Kingdee.ECP.SQLServerDAL;
 using Newtonsoft.Json.Linq;
@@ -11,35 +11,35 @@ using Xunit;
 namespace Kingdee.Tests
 {
     /// <summary>
-    /// 第三方仓储任务（TPLTaskFlow 100…180）：任务按 DownManager 的做法从队列读出（TaskDAL.GetTPLCanStartTask），经
-    /// TaskExecute.TPLTaskToMakeKing/TPLExecute 走到分发器、转换器和订单100网关替身（sample.json 的奇门仓 tpl2、百世仓 tpl3，账套中为仓储账号 QM93、BS93）。
-    /// 账套：两个仓储账号、各自的 ERP 仓库（"类型名.仓库代码"，简码为仓库代码）、物料 1001/1002 的仓储商品；单据内码用 93xx。
+    /// 第三方仓储任务（TPLTaskFlow 100…180）：仓库由服务自己的下载写入（AccountBLL.DownloadWebTPLs → TPLDAL.SaveWebTPL，
+    /// 网关替身 sample.json 的奇门仓 fid 2 成为 QM0101 正品仓/QM0102 次品仓、百世仓 fid 3 成为 BS01），网上订单由订单下载任务写入；
+    /// 任务按 DownManager 的做法从队列读出（TaskDAL.GetTPLCanStartTask），经 TaskExecute.TPLTaskToMakeKing/TPLExecute 走到分发器、转换器和网关替身。
+    /// 仓储商品（IC_WebtplGoods）、采购订单、销售订单、调拨单、退货记录是 K3 客户端录入的，由测试写入；单据内码用 93xx。
+    /// 宿主（VB6/KIS客户端）经 013 InterOp 发起的取消与调拨上传在仓库收下单据之后调用。
     /// </summary>
     public class TplTaskTests : AccountDb, IDisposable
     {
         private readonly LocalApi api;
+        private readonly InterOp op = new InterOp();
+        private readonly string props = MidData.PropString;
 
         public TplTaskTests()
         {
             api = new LocalApi();
+            Assert.Equal("", op.InitConn(Environment.GetEnvironmentVariable("KINGDEE_TEST_DB")));
+            string token = Convert.ToString(Scalar("SELECT FTaskId FROM IC_SynchSetting WHERE FSettingName = 'GetToken'"));
+            TPLDAL.SaveWebTPL(AccountBLL.DownloadWebTPLs(token), token);
             Sql(@"DELETE FROM TPLTaskFlow
-IF NOT EXISTS (SELECT 1 FROM IC_WebtplToStorage WHERE FWebtplID = 'QM93')
-INSERT INTO IC_WebtplToStorage (FWebtplID, FWebtplName, FWebtplType, FStockID, FLoginName, FSessionKey, FUnUsed, FIsbad) VALUES ('QM93', '奇门仓', 5, 110, 'tpl2-login', 'tpl2-session', 0, 0)
-IF NOT EXISTS (SELECT 1 FROM IC_WebtplToStorage WHERE FWebtplID = 'BS93')
-INSERT INTO IC_WebtplToStorage (FWebtplID, FWebtplName, FWebtplType, FStockID, FLoginName, FSessionKey, FUnUsed, FIsbad) VALUES ('BS93', '百世仓', 3, 111, 'tpl3-login', 'tpl3-session', 0, 0)
-IF NOT EXISTS (SELECT 1 FROM t_Stock WHERE FItemID = 110)
-INSERT INTO t_Stock (FItemID, FNumber, FShortNumber, FName, FTypeID, FDeleted) VALUES (110, 'QIMEN.QM93', 'QM93', '奇门仓', 500, 0)
-IF NOT EXISTS (SELECT 1 FROM t_Stock WHERE FItemID = 111)
-INSERT INTO t_Stock (FItemID, FNumber, FShortNumber, FName, FTypeID, FDeleted) VALUES (111, 'BEST.BS93', 'BS93', '百世仓', 500, 0)
-DELETE FROM IC_WebtplGoods WHERE FWebtplID IN ('QM93', 'BS93')
-INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1001, 5, 'QM93', 1, 0)
-INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1002, 5, 'QM93', 1, 0)
-INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1001, 3, 'BS93', 0, 0)");
+DELETE FROM IC_WebtplGoods WHERE FWebtplID IN ('QM0101', 'BS01')
+INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1001, 5, 'QM0101', 0, 0)
+INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1002, 5, 'QM0101', 0, 0)
+INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOutbound) VALUES (1001, 3, 'BS01', 0, 0)");
         }
 
         public void Dispose()
         {
             api.Dispose();
+            MidData.PropString = props;
         }
 
         private static void Sql(string sql)
@@ -65,10 +65,10 @@ INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOu
             TaskExecute.TPLExecute(task, tpl, task.TaskTPLType, list);
         }
 
-        /// <summary>网关数据文件中登录名为 login 的仓库</summary>
-        private JToken Warehouse(string login)
+        /// <summary>网关数据文件中云端内码为 fid 的仓库</summary>
+        private JToken Warehouse(int fid)
         {
-            return JObject.Parse(api.Data)["tpls"].Single(t => (string)t["login_name"] == login);
+            return JObject.Parse(api.Data)["tpls"].Single(t => (int)t["fid"] == fid);
         }
 
         private static string Log(string taskLike)
@@ -76,15 +76,24 @@ INSERT INTO IC_WebtplGoods (FItemID, FWebTplType, FWebtplID, FHasSync, FSerialOu
             return string.Join("|", MidData.ExecuteDt("SELECT FLogDesc FROM IC_SynchTPLLog WHERE FTaskId LIKE '" + taskLike + "%'").AsEnumerable().Select(r => r[0].ToString()));
         }
 
-        /// <summary>tb_shop1（发货人地址齐全）的网上订单 fid（唯一码同 fid），一行物料 1001 由仓库 stockId 发货，分录内码 fid*10+1</summary>
-        private static void WebOrder(int fid, int stockId)
+        private static int Stock(string tplId)
         {
-            Sql(string.Format(@"DELETE FROM IC_Web2ERPOrdersEntry WHERE FID = {0} DELETE FROM IC_Web2ERPOrdersEx WHERE FID = {0} DELETE FROM IC_Web2ERPOrders WHERE FID = {0}
-UPDATE IC_WebshopToStorage SET FSender = '店主', FSenderTelphone = '13700000000', FSendProvince = 1, FSendCity = 2, FSendDistrict = 3, FSendAddress = '文三路1号' WHERE FWebshopID = 'tb_shop1'
-INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FUniqueCode, FWebshopID, FConsignee, FMobile, FDeliveryProvince, FDeliveryCity, FDeliveryDistrict, FDeliveryAddress, FOrderDate, FAmount)
-VALUES ({0}, 'WO{0}', '{0}', {0}, 'tb_shop1', '张三', '13800000001', 1, 2, 3, '文一路1号', '2026-01-05', 99)
-INSERT INTO IC_Web2ERPOrdersEx (FID, FTplStatus) VALUES ({0}, 0)
-INSERT INTO IC_Web2ERPOrdersEntry (FID, FEntryID, FIndex, FSiteOrderID, FChildOrderID, FItemID, FQty, FStockID, FPrice) VALUES ({0}, {0}1, 1, '{0}', '{0}01', 1001, 2, {1}, 99)", fid, stockId));
+            return Convert.ToInt32(Scalar("SELECT FStockID FROM IC_WebtplToStorage WHERE FWebtplID = '" + tplId + "'"));
+        }
+
+        /// <summary>订单下载任务写入的网上订单 1001（两行：物料 1001 数量 1、物料 1002 数量 2，后者的 SKU 30021
+        /// 在客户端中对应到 WL002），在客户端中指定由奇门正品仓发货（仓储状态 0），经任务 130 发到仓库；返回其内码。发货人地址为客户端中设的网店地址</summary>
+        private int UploadedOrder()
+        {
+            Sql(@"DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID = '1001' DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1001'
+INSERT INTO IC_GoodsToMateriel (FWebshopID, FNumIID, FSkuID, FMaterielCode, FItemID, FUnitID) VALUES ('tb_shop1', 2002, '30021', 'WL002', 1002, 1)
+UPDATE IC_WebshopToStorage SET FSender = '店主', FSenderTelphone = '13700000000', FSendProvince = 440000, FSendCity = 440300, FSendDistrict = 440305, FSendAddress = '科技园9号' WHERE FWebshopID = 'tb_shop1'");
+            TaskFlowJobTests.RunTask("tpl-trades-" + Guid.NewGuid().ToString("N"), "2024-05-01 00:00:00,2024-05-01 23:00:00", 99);
+            int fid = Convert.ToInt32(Scalar("SELECT FID FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1001'"));
+            Sql("DELETE FROM IC_GoodsToMateriel WHERE FNumIID = 2002 AND FSkuID = '30021' UPDATE IC_Web2ERPOrdersEntry SET FStockID = " + Stock("QM0101") + " WHERE FID = " + fid + " INSERT INTO IC_Web2ERPOrdersEx (FID, FTplStatus) VALUES (" + fid + ", 0)");
+            Run(100, "QM0101", "1001,1002");
+            Run(130, "QM0101", fid.ToString());
+            return fid;
         }
 
         /// <summary>采购订单 fid：物料 1001 数量 10</summary>
@@ -98,96 +107,126 @@ INSERT INTO POOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALU
         [Fact]
         public void UploadItems_MarksTheGoodsSynced()
         {
-            Run(100, "BS93", "1001");
+            Run(100, "BS01", "1001");
+            Run(100, "QM0101", "1001,1002");
 
-            Assert.Equal("1001", (string)Warehouse("tpl3-login")["goods"][0]["code"]);
-            Assert.True(Convert.ToBoolean(Scalar("SELECT FHasSync FROM IC_WebtplGoods WHERE FWebtplID = 'BS93' AND FItemID = 1001")));
+            Assert.Equal("1001", (string)Warehouse(3)["goods"][0]["code"]);
+            Assert.True(Convert.ToBoolean(Scalar("SELECT FHasSync FROM IC_WebtplGoods WHERE FWebtplID = 'BS01' AND FItemID = 1001")));
+            // 奇门按条码上传，答复的条码换回物料
+            Assert.Contains(Warehouse(2)["goods"], g => (string)g["code"] == "6900000000028");
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_WebtplGoods WHERE FWebtplID = 'QM0101' AND FHasSync = 1")));
         }
 
         [Fact]
         public void InventoryQuery_SavesTheWarehouseStock()
         {
-            Run(110, "QM93", "");
+            Run(100, "QM0101", "1001,1002");
+            Run(110, "QM0101", "");
 
-            Assert.Equal(30m, Convert.ToDecimal(Scalar("SELECT FStockNum FROM IC_WEBTPLStockInventory WHERE FWebtplID = 'QM93' AND FItemID = 1001")));
-        }
-        [Fact]
-        public void UploadPurchaseOrder_SendsItToTheWarehouse()
-        {
-            PurchaseOrder(9301);
-
-            Run(120, "QM93", "9301|1");
-
-            JToken po = Warehouse("tpl2-login")["purchase_orders"].Single(o => (string)o["code"] == "POORD9301");
-            Assert.Equal("6900000000011", (string)po["lines"][0]["sku"]);
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM POOrder WHERE FInterID = 9301")));
+            Assert.Equal(30m, Convert.ToDecimal(Scalar("SELECT FStockNum FROM IC_WEBTPLStockInventory WHERE FItemID = 1001")));
         }
 
         [Fact]
-        public void PurchaseOrderQuery_BooksTheReceipt()
+        public void PurchaseOrder_IsSentAndItsReceiptBooked()
         {
             PurchaseOrder(9305);
-            Run(120, "QM93", "9305|1");
+            Run(100, "QM0101", "1001,1002");
+            Run(120, "QM0101", "9305|1");
+            Assert.Equal("6900000000011", (string)Warehouse(2)["purchase_orders"].Single(o => (string)o["code"] == "POORD9305")["lines"][0]["sku"]);
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM POOrder WHERE FInterID = 9305")));
 
-            Run(140, "QM93", "9305");
-
-            Assert.Equal("FULFILLED", (string)Warehouse("tpl2-login")["purchase_orders"].Single(o => (string)o["code"] == "POORD9305")["status"]);
+            Run(140, "QM0101", "9305");
+            Assert.Equal("FULFILLED", (string)Warehouse(2)["purchase_orders"].Single(o => (string)o["code"] == "POORD9305")["status"]);
             Assert.Equal("Y", Scalar("SELECT FTplIsPutIn FROM POOrder WHERE FInterID = 9305"));
             Assert.StartsWith("WIN", Convert.ToString(Scalar("SELECT FBillNo FROM ICStockBill WHERE FTranType = 1 AND FExplanation LIKE '%POORD9305%'")));
         }
 
         [Fact]
-        public void BatchSailOrders_SendsTheOrderToItsWarehouse()
+        public void BatchSailOrders_SendsTheDownloadedOrderByItsNumber_AndInterOpCancelsIt()
         {
-            WebOrder(9302, 110);
+            int fid = UploadedOrder();
 
-            Run(130, "QM93", "9302");
+            string code = Convert.ToString(Scalar("SELECT FUniqueCode FROM IC_Web2ERPOrders WHERE FID = " + fid));
+            Assert.Contains(Warehouse(2)["orders"], o => (string)o["erp_order"] == code);
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
 
-            Assert.Contains(Warehouse("tpl2-login")["orders"], o => (string)o["erp_order"] == "9302");
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = 9302")));
+            Assert.Equal("", op.TPLSailOrderCancel(fid.ToString(), 5));
+            Assert.Equal("CANCELED", (string)Warehouse(2)["orders"].Single(o => (string)o["erp_order"] == code)["status"]);
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
         }
 
         [Fact]
         public void VendorUpload_SendsTheVendorAndReportsAnUnknownOne()
         {
-            Sql(@"DELETE FROM t_Vendor WHERE FVendorID IN (9306, 9399) DELETE FROM t_Supplier WHERE FItemID = 9306 DELETE FROM t_Item WHERE FItemID = 9306
-INSERT INTO t_Item (FItemID, FItemClassID, FNumber, FName, FDetail, FDeleted, FUnUsed) VALUES (9306, 8, 'GYS9306', '深圳供应商', 1, 0, 0)
-INSERT INTO t_Supplier (FItemID, FName, FContact, FPhone, FAddress) VALUES (9306, '深圳供应商', '王五', '0755-1234', '深圳')");
+            Sql(@"DELETE FROM t_Supplier WHERE FName = '深圳供应商' DELETE FROM t_Item WHERE FItemClassID = 8 AND FNumber = 'GYS93'
+INSERT INTO t_Item (FItemClassID, FNumber, FName, FDetail, FDeleted, FUnUsed) VALUES (8, 'GYS93', '深圳供应商', 1, 0, 0)");
+            string vendor = Convert.ToString(Scalar("SELECT FItemID FROM t_Item WHERE FItemClassID = 8 AND FNumber = 'GYS93'"));
+            Sql("DELETE FROM t_Vendor WHERE FVendorID = " + vendor + " INSERT INTO t_Supplier (FItemID, FName, FContact, FPhone, FAddress) VALUES (" + vendor + ", '深圳供应商', '王五', '0755-1234', '深圳')");
 
-            Run(150, "BS93", "9399");
-            Run(150, "BS93", "9306");
+            Run(150, "BS01", "99399");
+            Run(150, "BS01", vendor);
 
-            Assert.Contains("9399", Log("tpl-150"));
+            Assert.Contains("99399", Log("tpl-150"));
             Assert.Contains("供应商信息未找到", Log("tpl-150"));
-            Assert.Equal("深圳供应商", (string)Warehouse("tpl3-login")["vendors"].Single()["name"]);
-            Assert.True(Convert.ToBoolean(Scalar("SELECT FIsUpload FROM t_Vendor WHERE FVendorID = 9306")));
+            Assert.Equal("深圳供应商", (string)Warehouse(3)["vendors"].Single()["name"]);
+            Assert.True(Convert.ToBoolean(Scalar("SELECT FIsUpload FROM t_Vendor WHERE FVendorID = " + vendor)));
         }
 
         [Fact]
-        public void StockOutUpload_SendsTheSaleOrder()
+        public void StockOutUpload_SendsTheSaleOrder_AndInterOpCancelsItAndThePurchaseOrder()
         {
+            Run(100, "QM0101", "1001,1002");
+            PurchaseOrder(9303);
+            Run(120, "QM0101", "9303|1");
             Sql(@"DELETE FROM SEOrderEntry WHERE FInterID = 9303 DELETE FROM SEOrder WHERE FInterID = 9303
 INSERT INTO SEOrder (FInterID, FBillNo, FDate, FReceiverName, FMobile, FDeliveryAddress, FTplStatus) VALUES (9303, 'SEORD9303', '2026-01-05', '李四', '13900000000', '科技园2号', 0)
 INSERT INTO SEOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALUES (9303, 1, 1001, 3, 99, '2026-01-06')");
 
-            Run(160, "QM93", "9303|1");
+            Run(160, "QM0101", "9303|1");
 
-            Assert.Equal("3", (string)Warehouse("tpl2-login")["stockouts"].Single(o => (string)o["code"] == "SEORD9303")["lines"][0]["qty"]);
+            Assert.Equal("3", (string)Warehouse(2)["stockouts"].Single(o => (string)o["code"] == "SEORD9303")["lines"][0]["qty"]);
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM SEOrder WHERE FInterID = 9303")));
+
+            Assert.Contains("POORD9303", op.CancelSiltPurOrder("9303"));
+            Assert.Contains("SEORD9303", op.CancelSiltStockOutOrder("9303"));
+            Assert.Equal("CANCELED", (string)Warehouse(2)["purchase_orders"].Single(o => (string)o["code"] == "POORD9303")["status"]);
+            Assert.Equal("CANCELED", (string)Warehouse(2)["stockouts"].Single(o => (string)o["code"] == "SEORD9303")["status"]);
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT FTplStatus FROM POOrder WHERE FInterID = 9303")));
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT FTplStatus FROM SEOrder WHERE FInterID = 9303")));
         }
 
         [Fact]
-        public void UploadReturn_SendsTheReturnOrder()
+        public void UploadReturn_SendsEachLineWithItsQuantity_AndInterOpCancelsIt()
         {
-            WebOrder(9304, 110);
-            Sql(@"UPDATE IC_Web2ERPOrdersEx SET FTplOrderID = 'QM-9304', FTplStatus = 1 WHERE FID = 9304
-DELETE FROM IC_TPLRefundRecord WHERE FID = 9304
-INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) VALUES (9304, 93041, 1, 0, '2026-01-07')");
+            int fid = UploadedOrder();
+            Sql(string.Format(@"DELETE FROM IC_TPLRefundRecord WHERE FID = {0}
+INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) SELECT FID, FEntryID, FQuantity, 0, '2026-01-07' FROM IC_Web2ERPOrdersEntry WHERE FID = {0}", fid));
+            string entries = string.Join(",", MidData.ExecuteDt("SELECT FEntryID FROM IC_Web2ERPOrdersEntry WHERE FID = " + fid).AsEnumerable().Select(r => r[0].ToString()));
 
-            Run(180, "QM93", "93041");
+            Run(180, "QM0101", entries);
 
-            Assert.Contains(Warehouse("tpl2-login")["return_orders"], o => (string)o["code"] == "WO9304");
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplReturnStatus FROM IC_Web2ERPOrdersEntry WHERE FID = 9304")));
+            JToken ret = Warehouse(2)["return_orders"].Single();
+            Assert.Equal(new[] { "1", "2" }, ret["lines"].Select(l => (string)l["qty"]).OrderBy(q => q).ToArray());
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FTplReturnStatus = 1 AND FID = " + fid)));
+
+            Assert.Contains("成功", op.CancelSiltReturnOrder(fid.ToString()));
+            Assert.Equal("CANCELED", (string)Warehouse(2)["return_orders"].Single()["status"]);
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_TPLRefundRecord WHERE FID = " + fid)));
+        }
+
+        [Fact]
+        public void InterOpTransferUpload_SendsTheTransferToTheWarehouse()
+        {
+            Run(100, "QM0101", "1001,1002");
+            int stock = Stock("QM0101");
+            Sql(string.Format(@"DELETE FROM ic_RemoteTransferOrderEntry WHERE FID = 9314 DELETE FROM ic_RemoteTransferOrder WHERE FID = 9314
+INSERT INTO ic_RemoteTransferOrder (FID, FbillNo, FDate, FDCStockID, FTplStatus) VALUES (9314, 'DB9314', '2026-01-05', {0}, 0)
+INSERT INTO ic_RemoteTransferOrderEntry (FID, FEntryID, FIndex, FItemID, FOutQty, FDCStockID) VALUES (9314, 1, 1, 1001, 3, {0})", stock));
+
+            Assert.Equal("", op.TPLUploadTransferOrder("9314", 5));
+
+            Assert.Equal("3", (string)Warehouse(2)["purchase_orders"].Single(o => (string)o["code"] == "DB9314")["lines"][0]["qty"]);
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM ic_RemoteTransferOrder WHERE FID = 9314")));
         }
     }
 }

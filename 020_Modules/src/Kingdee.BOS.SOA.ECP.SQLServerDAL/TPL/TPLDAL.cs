@@ -147,7 +147,7 @@ namespace Kingdee.ECP.SQLServerDAL
         {
             string sql = string.Format(@"
             select t1.FID as FInterID,t1.FDate,t2.FName AS FEmpName,t2.FMobilePhone,0 as FSupplyID
-            ,10 as erp_order_type,t1.FbillNo
+            ,10 as erp_order_type,t1.FbillNo,t1.FTplStatus,'' as FSupplyName,'' as FSupplyPhone
             from ic_RemoteTransferOrder t1
             left join t_Emp t2 on t1.FEmpiD=t2.FItemID
             where t1.FID in ({0}) and t1.FTplStatus in (-1,0)", task.TaskPara);
@@ -169,10 +169,11 @@ namespace Kingdee.ECP.SQLServerDAL
         {
             string sql = string.Format(@"
             select entry.FID as FInterID,entry.FEntryID,entry.FItemID,entry.FOutQty as FQty,entry.FIndex ,entry.FBatchNo ,
-            head.FDate,stock.FWebtplID as FWebtplID,item.FBarcode 
+            head.FDate,stock.FWebtplID as FWebtplID,item.FBarcode ,item.FName,goods.FTplItemID
             from ic_RemoteTransferOrderEntry entry with(nolock)  left join ic_RemoteTransferOrder head with(nolock)  on entry.FID=head.FID
             left join IC_WebtplToStorage stock with(nolock)  on entry.FDCStockID=stock.FStockID 
             left join t_ICItem item with(nolock) on entry.FItemID=item.FItemID
+            left join IC_WebtplGoods goods with(nolock) on entry.FItemID=goods.FItemID and goods.FWebtplID=stock.FWebtplID
             where entry.FID in ({0})", orderFid);
             try
             {

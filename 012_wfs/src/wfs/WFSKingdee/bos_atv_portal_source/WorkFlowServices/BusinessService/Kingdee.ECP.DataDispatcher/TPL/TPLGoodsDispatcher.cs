@@ -112,7 +112,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                                 }
                             }
                         }
-                        else if (tpltype == TPLType.CAINIAO || tpltype == TPLType.YOUSUU || tpltype == TPLType.RUSUN)
+                        else if (tpltype == TPLType.CAINIAO || tpltype == TPLType.YOUSUU || tpltype == TPLType.RUSUN || tpltype == TPLType.QIMEN)
                         {
                             foreach (TPLUploadItem uploaditem in tplrsp.UploadItems)
                             {
@@ -147,7 +147,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                         {
                             //添加本次没有返回信息的记录到失败里
                             string fitemid = string.Empty;
-                            if (tpltype == TPLType.CAINIAO|| tpltype == TPLType.YOUSUU|| tpltype == TPLType.RUSUN)
+                            if (tpltype == TPLType.CAINIAO|| tpltype == TPLType.YOUSUU|| tpltype == TPLType.RUSUN|| tpltype == TPLType.QIMEN)
                             {
                                 fitemid = row["FBarCode"].ToString();
                             }
