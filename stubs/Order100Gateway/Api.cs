@@ -68,7 +68,7 @@ class ApiRequest
     // a warehouse as the service's download saved it: toid = its fid (FLoginName), session = the account token (FSessionKey)
     public JsonObject Tpl()
     {
-        var tpl = Store.Arr(S.Root, "tpls").OfType<JsonObject>().FirstOrDefault(t => Store.Str(t, "fid") == Get("toid"));
+        var tpl = Store.Find(Store.Arr(S.Root, "tpls"), "fid", Get("toid"));
         if (tpl == null || Get("session") != Store.Str(S.Obj("account"), "access_token")) throw new ApiError(27, "Invalid session", "isv.invalid-toid", "第三方仓储授权无效");
         return tpl;
     }
