@@ -1141,7 +1141,7 @@ namespace Kingdee.CaiNiaoAdapter
                                         dctItem[vKey] = dctItem[vKey] + "\r\n" + vValue;
                                     }
                                 }
-                                vValue = dctItem[vKey];
+                                vValue = dctItem.ContainsKey(vKey) ? dctItem[vKey] : string.Empty;
                             }
                         }
                         else
