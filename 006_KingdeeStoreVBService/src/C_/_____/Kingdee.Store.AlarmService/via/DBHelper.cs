@@ -177,7 +177,7 @@ namespace Kingdee.Store.VBService
                 commch.Transaction = ts;
                 commch.CommandText = sColumnList;
                 commch.ExecuteNonQuery();
-                sInsertColumn = sInsertColumn.Remove(123, 8);
+                sInsertColumn = sInsertColumn.Substring(0, sInsertColumn.Length - ",FTtlQty".Length);
                 SqlBulkCopy copy = new SqlBulkCopy(((SqlConnection)conn), SqlBulkCopyOptions.CheckConstraints, ((SqlTransaction)ts));
                 copy.DestinationTableName = "#" + tableName;
                 //超时时间
