@@ -119,7 +119,7 @@ namespace Kingdee.ECP.KISOpAdapter
 			}
 			catch (Exception e)
 			{
-				lRet = 0L;
+				lRet = -1L;
 			}
 			return lRet;
 		}
