@@ -30,9 +30,12 @@ namespace Microsoft.Office.Interop.Excel
         public Workbooks Workbooks { get; }
         public int SheetsInNewWorkbook { get; set; } = 1;
         public bool Visible { get; set; }
+        public bool DisplayAlerts { get; set; } = true;
         public object ActiveSheet { get { return Active == null ? null : Active.Worksheets[1]; } }
         public Range Cells { get { return ((Worksheet)ActiveSheet).Cells; } }
         public double InchesToPoints(double inches) { return inches * 72; }
+        /// <summary>Closes the workbooks unsaved; there is no Excel process to end.</summary>
+        public void Quit() { Workbooks.Close(); }
     }
 
     public class ApplicationClass : Application

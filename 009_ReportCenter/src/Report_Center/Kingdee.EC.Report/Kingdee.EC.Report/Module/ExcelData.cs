@@ -217,9 +217,10 @@ namespace Kingdee.EC.Report
         public void DoExcelExport(DataTable dt,string strExcelFileName)
         {
             string OpRange = string.Empty;
+            Excel.Application excel = null;
             try
             {
-                Excel.Application excel = new Excel.ApplicationClass();
+                excel = new Excel.ApplicationClass();
                 excel.Workbooks.Add(true);
 
                 Excel.Workbook xBk = excel.Workbooks.Add(Excel.XlWBATemplate.xlWBATWorksheet); //创建工作簿(WorkBook：即Excel文档本身)
@@ -268,6 +269,7 @@ namespace Kingdee.EC.Report
 
                 excel.Workbooks.Close();
                 excel.Visible = false;
+                excel.Quit();
                 excel = null;
                 GC.Collect();
                 DevExpress.XtraEditors.XtraMessageBox.Show("导出模板成功！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.None);
@@ -275,6 +277,10 @@ namespace Kingdee.EC.Report
             }
             catch (Exception ex)
             {
+                if (excel != null)
+                {
+                    try { excel.DisplayAlerts = false; excel.Quit(); } catch { }
+                }
                 XtraMessageBox.Show("缺少Excel组件,请先安装 Microsoft Office Excel后再试！ ", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
@@ -285,9 +291,10 @@ namespace Kingdee.EC.Report
             int rowNum = dt.Rows.Count;
             int columnNum = dt.Columns.Count;
             int colIndex = 0;
+            Excel.Application excel = null;
             try
             {
-                Excel.Application excel = new Excel.ApplicationClass();
+                excel = new Excel.ApplicationClass();
 
                 //用来设置工作表的数量
                 excel.SheetsInNewWorkbook = 1;
@@ -397,12 +404,17 @@ namespace Kingdee.EC.Report
                 excel.Workbooks.Close();
                 //关闭Excel
                 excel.Visible = false;
+                excel.Quit();
                 excel = null;
                 GC.Collect();
                 XtraMessageBox.Show("导出成功！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.None);
             }
             catch (Exception ex)
             {
+                if (excel != null)
+                {
+                    try { excel.DisplayAlerts = false; excel.Quit(); } catch { }
+                }
                 XtraMessageBox.Show("缺少Excel组件,请先安装 Microsoft Office Excel后再试！ ", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
@@ -472,6 +484,11 @@ namespace Kingdee.EC.Report
             catch (Exception error)
             {
                 MessageBox.Show(error.Message);
+            }
+            finally
+            {
+                xlApp.DisplayAlerts = false;
+                xlApp.Quit();
             }
         }
 
