@@ -291,6 +291,7 @@ namespace Kingdee.EC.Report
             {
                 chksel.EditValue = false;
                 SplashScreenManager.CloseForm(true, 0, this);
+                XtraMessageBox.Show("加载数据失败！\n错误描述：" + ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -316,6 +317,7 @@ namespace Kingdee.EC.Report
             catch (Exception ex)
             {
                 chksel.EditValue = false;
+                XtraMessageBox.Show("加载数据失败！\n错误描述：" + ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -895,15 +897,17 @@ namespace Kingdee.EC.Report
         private void gridView1_RowCellStyle(object sender, DevExpress.XtraGrid.Views.Grid.RowCellStyleEventArgs e)
         {
             #region  MyRegion
-            string FotherWeight = MyGridView.GetRowCellValue(e.RowHandle, "FotherWeight").ToString().Trim();
+            string FotherWeight = Convert.ToString(MyGridView.GetRowCellValue(e.RowHandle, "FotherWeight")).Trim();
             if (FotherWeight == string.Empty)
             {
                 MyGridView.SetRowCellValue(e.RowHandle, MyGridView.Columns["FotherWeight"], "0");
+                FotherWeight = "0";
             }
-            string FotherCost = MyGridView.GetRowCellValue(e.RowHandle, "FotherCost").ToString().Trim();
+            string FotherCost = Convert.ToString(MyGridView.GetRowCellValue(e.RowHandle, "FotherCost")).Trim();
             if (FotherCost == string.Empty)
             {
                 MyGridView.SetRowCellValue(e.RowHandle, MyGridView.Columns["FotherCost"], "0");
+                FotherCost = "0";
             }
             string FWeight = MyGridView.GetRowCellValue(e.RowHandle, "FWeight").ToString().Trim();
 
