@@ -145,7 +145,17 @@ namespace Kingdee.ECP.Bussiness.Tmc
                             if (tids.Count > 0)
                             {
                                 LogManager.GetLogger().Write(q.Key, "开始下载指定订单号：" + tids.Count);
-                                OrderBLL.DownloadWebshopOrdersByTids(task, q.Key, tids.ToArray());
+                                try
+                                {
+                                    OrderBLL.DownloadWebshopOrdersByTids(task, q.Key, tids.ToArray());
+                                }
+                                catch (Exception ex)
+                                {
+                                    foreach (string t in tids)
+                                        q.Value.Enqueue(t);
+                                    LogManager.GetLogger().Write(q.Key, "下载指定订单号出错，稍后重试：" + ex.Message);
+                                    continue;
+                                }
                                 LogManager.GetLogger().Write(q.Key, "完成下载指定订单号：" + tids.Count);
                             }
                         }
@@ -155,6 +165,7 @@ namespace Kingdee.ECP.Bussiness.Tmc
                     catch (Exception ex)
                     {
                         LogManager.GetLogger().Write("消息循环出错：" + ex.Message);
+                        Thread.Sleep(30 * 1000); //sleep 30 秒
                     }
                 }
             });
