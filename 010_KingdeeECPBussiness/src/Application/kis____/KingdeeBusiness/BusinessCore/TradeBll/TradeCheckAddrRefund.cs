@@ -127,8 +127,14 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
             this.optMinute.Add(curMinDataInt);
             //执行全天检查
 
+            DateTime lastETime = eTime;
             eTime = DateTime.Now;
             sTime = eTime.AddMinutes(-3.5); //提前3分钟半
+            //上次执行结束时间之后未检查的区间一并检查
+            if (lastETime != DateTime.MinValue && lastETime.AddMinutes(-0.5) < sTime)
+            {
+                sTime = lastETime.AddMinutes(-0.5);
+            }
 
             isDoing = true;
 
