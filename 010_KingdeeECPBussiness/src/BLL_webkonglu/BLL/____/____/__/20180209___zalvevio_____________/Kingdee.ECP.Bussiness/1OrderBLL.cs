@@ -312,7 +312,7 @@ namespace Kingdee.ECP.Bussiness
                     {
                         return false;
                     }
-                    return UpdateWebOrderOfflineStatus(strWebShopID, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, lFID, strJZ, ref errorMsg);
+                    return new OrderDispatcher().UpdateWebOrderOfflineStatus(task, shopInfo, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, ref errorMsg);
                 }
                 else
                 {
@@ -321,7 +321,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if (shopInfo.WebShopType != ShopType.TaoBao)
             {
-                return UpdateWebOrderOfflineStatus(strWebShopID, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, lFID, strJZ, ref errorMsg);
+                return new OrderDispatcher().UpdateWebOrderOfflineStatus(task, shopInfo, strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, ref errorMsg);
             }
             else
             {
