@@ -150,7 +150,7 @@ INSERT INTO POOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALU
             Assert.Contains(Warehouse(2)["orders"], o => (string)o["erp_order"] == code);
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
 
-            Assert.Equal("", op.TPLSailOrderCancel(fid.ToString(), 5));
+            Assert.Contains("成功", op.TPLSailOrderCancel(fid.ToString(), 5));
             Assert.Equal("CANCELED", (string)Warehouse(2)["orders"].Single(o => (string)o["erp_order"] == code)["status"]);
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
         }

@@ -216,6 +216,7 @@ and Exists (select 1 from IC_Web2ERPOrders with(nolock) where FID=IC_Web2ERPOrde
                         continue;
                     }
                     TPLOrderDispatcher.SailOrderCancel(task, drUploadOrder["FUniqueCode"].ToString(), webtplinfo, out strMsg);
+                    strMsgTotal += strMsg;
                 }
             }
             finally
