@@ -150,10 +150,10 @@ namespace Kingdee.ECP.Bussiness
         {
             this.lstSynTimeQueue = tList;
             this.lstWebshopInfoList = shopList;
-            lstAutoList.Clear();
-            taskList.Clear();
+            lock (lockAutoDown) { lstAutoList.Clear(); }
+            lock (this.taskList) { taskList.Clear(); }
             lstAutoListDone.Clear();
-            topSubTasks.Clear();
+            lock (lockThread) { topSubTasks.Clear(); }
         }
 
         /// <summary>
@@ -191,8 +191,8 @@ namespace Kingdee.ECP.Bussiness
                     {
                         CommDAL.ClearLog();
                         lstAutoListDone.Clear();
-                        lstAutoList.Clear();
-                        topSubTasks.Clear();
+                        lock (lockAutoDown) { lstAutoList.Clear(); }
+                        lock (lockThread) { topSubTasks.Clear(); }
                         LogManager.GetLogger().Write("清除任务表记录和下载日志结束！");
                     }
                 }
@@ -229,9 +229,12 @@ namespace Kingdee.ECP.Bussiness
         /// </summary>
         public void StopTaskFlow()
         {
-            foreach (string task in this.taskList)
+            lock (this.taskList)
             {
-                this.CancelTask(task);
+                foreach (string task in this.taskList)
+                {
+                    this.CancelTask(task);
+                }
             }
         }
 
@@ -290,7 +293,7 @@ namespace Kingdee.ECP.Bussiness
         private int StartTask(string taskID)
         {
             int result = this.TaskChangeStatus(taskID, TaskStatus.EXCUTING);
-            this.taskList.Add(taskID);
+            lock (this.taskList) { this.taskList.Add(taskID); }
             return result;
         }
 
@@ -301,7 +304,7 @@ namespace Kingdee.ECP.Bussiness
         private void FinshTask(string taskID)
         {
             this.TaskChangeStatus(taskID, TaskStatus.FINSHED);
-            this.taskList.Remove(taskID);
+            lock (this.taskList) { this.taskList.Remove(taskID); }
         }
 
         /// <summary>
@@ -330,7 +333,7 @@ namespace Kingdee.ECP.Bussiness
         private void StartTPLTask(string taskID)
         {
             this.TPLTaskChangeStatus(taskID, TaskStatus.EXCUTING);
-            this.tpltaskList.Add(taskID);
+            lock (this.tpltaskList) { this.tpltaskList.Add(taskID); }
         }
 
         /// <summary>
@@ -340,7 +343,7 @@ namespace Kingdee.ECP.Bussiness
         private void FinshTPLTask(string taskID)
         {
             this.TPLTaskChangeStatus(taskID, TaskStatus.FINSHED);
-            this.tpltaskList.Remove(taskID);
+            lock (this.tpltaskList) { this.tpltaskList.Remove(taskID); }
         }
 
         /// <summary>
@@ -363,7 +366,8 @@ namespace Kingdee.ECP.Bussiness
             foreach (DataRow dr in dt.Rows)
             {
                 string taskId = dr["FTaskId"].ToString();
-                string tid = this.tpltaskList.FirstOrDefault(s => s.Equals(taskId));
+                string tid = null;
+                lock (this.tpltaskList) { tid = this.tpltaskList.FirstOrDefault(s => s.Equals(taskId)); }
                 if (tid == null)
                 {
                     TaskDAL.TPLTaskStatusExchange(taskId, (int)TaskStatus.FINSHED);
@@ -384,7 +388,8 @@ namespace Kingdee.ECP.Bussiness
                 { continue; }
 
                 string taskId = dr["FTaskId"].ToString();
-                string tid = this.taskList.FirstOrDefault(s => s.Equals(taskId));
+                string tid = null;
+                lock (this.taskList) { tid = this.taskList.FirstOrDefault(s => s.Equals(taskId)); }
                 if (tid == null)
                 {
                     TaskDAL.TaskStatusExchange(taskId, (int)TaskStatus.FINSHED);
@@ -430,7 +435,7 @@ namespace Kingdee.ECP.Bussiness
                                 if (!this.lstAutoListDone.Contains(autoFID))
                                 {
                                     this.lstAutoListDone.Add(autoFID);//添加自动下载队列（和下载任务一一对应）
-                                    this.lstAutoList.Add(tmpinfo.FID.ToString());//FID下载完成后检查使用
+                                    lock (lockAutoDown) { this.lstAutoList.Add(tmpinfo.FID.ToString()); }//FID下载完成后检查使用
                                     //获取上次自动下载的终止时间
                                     string lastAutoModifyTime = CommDAL.GetLastAutoModifyTime(tmpinfo);
                                     if (string.IsNullOrEmpty(lastAutoModifyTime))
@@ -557,6 +562,7 @@ namespace Kingdee.ECP.Bussiness
                                 ThreadCount--;
                             }
 
+                            lock (this.taskList) { this.taskList.Remove(task.TaskId); }
                             continue;
                         }
                     }
@@ -970,15 +976,15 @@ namespace Kingdee.ECP.Bussiness
                 }
                 //插入退款的同步任务
                 TaskDAL.InsertNewTask(refundTaskId, shopinfo.WebshopID, taskPara, 4001, 0, 10);
-                topSubTasks.Add(subTask);
+                lock (lockThread) { topSubTasks.Add(subTask); }
             }
             else
             { 
                 LogManager.GetLogger().FlowRecord(shopinfo, Kingdee.ECP.ILogger.RecordType.FlowLog, string.Empty, "本修改时间段内没有订单");
                 TaskDAL.InsertNewTask(refundTaskId, shopinfo.WebshopID, taskPara, 4001, 0, 10);
-                topSubTasks.Add(subTask);
                 lock (lockThread)
                 {
+                    topSubTasks.Add(subTask);
                     FinishSubTask(shopinfo, string.Empty);
                 }
             }
