@@ -90,7 +90,7 @@ namespace Kingdee.ECP.Bussiness.TPL
                     WebTPLInfo webtpl = null;
                     foreach (DataRow dr in drInfo.Rows)
                     {
-                        string strWebtplID = drInfo.Rows[0]["FWebtplID"].ToString();
+                        string strWebtplID = dr["FWebtplID"].ToString();
                         webtpl = lstWebtpl.FirstOrDefault(a => (int)a.FWebtplType == tplType && a.FWebtplID == strWebtplID);
                         if (webtpl == null)
                         {
