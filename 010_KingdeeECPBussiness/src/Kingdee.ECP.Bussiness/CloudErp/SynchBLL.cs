@@ -371,7 +371,7 @@ namespace Kingdee.ECP.Bussiness.CloudErp
                     freight = "0";
                 }
 
-                var FDiscountRate = Convert.ToDecimal(discount) / Convert.ToDecimal(amount);
+                var FDiscountRate = Convert.ToDecimal(amount) == 0 ? 0 : Convert.ToDecimal(discount) / Convert.ToDecimal(amount);
 
                 #endregion
                 CreateBillEntry(sb, FItemID, FUnitID, qty, price, amount, discount, freight, stock, sp,
@@ -476,7 +476,7 @@ namespace Kingdee.ECP.Bussiness.CloudErp
                                                   DELETE u1  FROM ICInventory t1 
                                                  INNER JOIN #TempBill u1  ON t1.FItemID=u1.FItemID AND t1.FBatchNo=u1.FBatchNo AND t1.FMTONo=u1.FMTONo AND t1.FAuxPropID=u1.FAuxPropID     AND t1.FStockID=u1.FStockID AND t1.FStockPlaceID=u1.FStockPlaceID      AND t1.FKFPeriod=u1.FKFPeriod AND t1.FKFDate=u1.FKFDate    
  
-                                                 INSERT INTO ICInventory(FBrNo,FItemID,FBatchNo,FMTONo,FAuxPropID,FStockID,FStockPlaceID,FKFPeriod,FKFDate,FQty,FSecQty)  SELECT '',FItemID,FBatchNo,FMTONo,FAuxPropID,FStockID,FStockPlaceID,FKFPeriod,FKFDate,         SUM(FQty) AS FQty,SUM(FSecQty) AS FSecQty  FROM #TempBill  
+                                                 INSERT INTO ICInventory(FBrNo,FItemID,FBatchNo,FMTONo,FAuxPropID,FStockID,FStockPlaceID,FKFPeriod,FKFDate,FQty,FSecQty)  SELECT '',FItemID,FBatchNo,FMTONo,FAuxPropID,FStockID,FStockPlaceID,FKFPeriod,FKFDate,         -SUM(FQty) AS FQty,-SUM(FSecQty) AS FSecQty  FROM #TempBill  
                                                  GROUP BY FItemID,FBatchNo,FMTONo,FAuxPropID,FStockID,FStockPlaceID,FKFPeriod,FKFDate    
  
  
