@@ -516,15 +516,15 @@ FROM IC_LogisticsAddService t1 INNER JOIN #{1} t2 ON t1.FID = t2.FID";
         /// <param name="dr"></param>
         private void SetReviInfo(StringBuilder sb, DataRow dr)
         {
-            sb.AppendFormat(" d_contact=\"{0}\"", Convert.ToString(dr["FConsignee"]));
-            sb.AppendFormat(" d_tel=\"{0}\"", Convert.ToString(dr["FTelephone"]));
-            sb.AppendFormat(" d_mobile=\"{0}\"", Convert.ToString(dr["FMobile"]));
-            string province = Convert.ToString(dr["Province"]);
-            string city = Convert.ToString(dr["City"]);
+            sb.AppendFormat(" d_contact=\"{0}\"", System.Security.SecurityElement.Escape(Convert.ToString(dr["FConsignee"])));
+            sb.AppendFormat(" d_tel=\"{0}\"", System.Security.SecurityElement.Escape(Convert.ToString(dr["FTelephone"])));
+            sb.AppendFormat(" d_mobile=\"{0}\"", System.Security.SecurityElement.Escape(Convert.ToString(dr["FMobile"])));
+            string province = System.Security.SecurityElement.Escape(Convert.ToString(dr["Province"]));
+            string city = System.Security.SecurityElement.Escape(Convert.ToString(dr["City"]));
             sb.AppendFormat(" d_province=\"{0}\"", province);
             sb.AppendFormat(" d_city=\"{0}\"", city);
             sb.AppendFormat(" d_address=\"{0}{1}{2}{3}\">",
-                province, city, Convert.ToString(dr["District"]), Convert.ToString(dr["FDeliveryAddress"]));
+                province, city, System.Security.SecurityElement.Escape(Convert.ToString(dr["District"])), System.Security.SecurityElement.Escape(Convert.ToString(dr["FDeliveryAddress"])));
             sb.AppendLine();
         }
 
