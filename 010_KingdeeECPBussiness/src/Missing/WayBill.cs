@@ -64,7 +64,7 @@ namespace Kingdee.ECP.Bussiness
         /// <summary>返回JSON中第一个名为name的值</summary>
         public static string First(JToken json, string name)
         {
-            JToken t = json.SelectToken("$.." + name);
+            JToken t = json.SelectTokens("$.." + name).FirstOrDefault();
             return t == null ? string.Empty : t.ToString();
         }
 
