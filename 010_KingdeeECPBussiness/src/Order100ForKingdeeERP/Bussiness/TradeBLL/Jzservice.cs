@@ -61,6 +61,7 @@ namespace Kingdee.ECP.Bussiness
                 { 
                     sTid = Convert.ToString(dr["FSiteOrderID"].ToString());
                     orderFID = Convert.ToString(dr["FID"].ToString());
+                    strSQL.Remove(0, strSQL.Length);
                     m_WebShopInfo = TaoBaoDAL.GetWebshopToStorages(Convert.ToString(dr["FWebshopID"].ToString()));
                     try
                     {
@@ -224,7 +225,7 @@ namespace Kingdee.ECP.Bussiness
             tmsPartner = sb.ToString();
             sb.Remove(0, sb.Length);
             if (Convert.ToString(dr["FTpCode"])=="")
-            { insPartner = ""; }
+            { insPartner = ""; sb.Append("{"); }
             else
             {
                 sb.Append("{");
