@@ -389,6 +389,7 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
             int index = 1;
             int orderIndex = 0;
             int tmpindex = 0;
+            int matchedNum = 0;
 
 
             #region 处理整单和差价金额平摊
@@ -462,6 +463,10 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
                     Convert.ToDecimal(totalFee),
                     Convert.ToDecimal(dDiscountFee),
                     this.tradeDAL);
+                if (webOrderEntry.FItemID > 0)
+                {
+                    matchedNum++;
+                }
 
                 //平摊差价 除了一行以外的分录差价金额都直接传到递延收入中，保证分录的差价和TID中的差价一致
                 if (totalNum > 1 && isaddlast == false && webOrderEntry.FAfterDiscountAmount == maxBillTotalPrice)
@@ -664,7 +669,7 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
             switch (this.isNoGoodsNoSave)
             {
                 case "1":
-                    return totalNum == trade.orders.Count;
+                    return matchedNum == orderIndex;
                 case "2":
                     return totalNum > 0;
             }
