@@ -129,7 +129,14 @@ namespace Kingdee.ECP.Bussiness.XiaoDai
 
             string jsonData = JsonConvert.SerializeObject(minfo);
             //发送消息
-            SendData("alipay_xiaodai_MerchantInfo", jsonData);
+            try
+            {
+                SendData("alipay_xiaodai_MerchantInfo", jsonData);
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetLogger().Write("发送总公司信息出错：" + ex.ToString());
+            }
         }
 
         //2.发送网店信息
