@@ -42,9 +42,11 @@ namespace Kingdee.ECP.DataConverterFactory
             ShopKey sptkey = default(ShopKey);
             sptkey.shopType = ShopInfo.WebShopType;
             sptkey.saleMode = ShopInfo.SaleMode;
-            sptkey.IsSandBox = ShopInfo.IsSandbox;
+            sptkey.IsSandBox = isSandBox;
             sptkey.WebShopID = ShopInfo.WebshopID;
 
+            lock (obj)
+            {
             if (!shopDct.ContainsKey(sptkey))
             {
                 lock (obj)
@@ -68,6 +70,7 @@ namespace Kingdee.ECP.DataConverterFactory
             }
 
             dataConverter_Current = shopDct[sptkey];
+            }
 
             return dataConverter_Current;
         }
