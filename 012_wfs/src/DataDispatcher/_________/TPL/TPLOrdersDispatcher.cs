@@ -215,11 +215,11 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                                 if (response.UploadOrders != null)
                                 {
                                     var find = response.UploadOrders.Find(a => a.Erp_order == tplUpload.Erp_order);
-                                    tplUpload.Remark = "上传失败:" + find.Remark;
+                                    tplUpload.Remark = "上传失败:" + find?.Remark;
                                 }
                                 failOrders.Add(tplUpload);
                             }
-                            foreach (TPLUploadOrder uploadResult in response.UploadOrders)
+                            foreach (TPLUploadOrder uploadResult in response.UploadOrders ?? Enumerable.Empty<TPLUploadOrder>())
                             {
                                 strError = strError + uploadResult.Erp_order + ":" + uploadResult.Remark + ";";
                             }
