@@ -691,10 +691,10 @@ namespace Kingdee.ECP.DataDispatcher
             IWebShop webShop = SDKDispatcher.GetWebShop(shopInfo);
             IDataConverter dataConverter = DataConverterManager.GetDataConverter(shopInfo);
 
-            IGoodsOperator goodsOperator = webShop.GetGoodsOperator();
+            IGoodsOperator goodsOperator = webShop == null ? null : webShop.GetGoodsOperator();
             IGoodsConverter goodsConverter = dataConverter.GetGoodsConverter();
 
-            if (shopInfo.WebShopType == ShopType.MSH)
+            if (shopInfo.WebShopType == ShopType.MSH && webShop != null)
             {
                 if (m_lstWebGoods.Count > 0)
                 {
@@ -963,7 +963,7 @@ namespace Kingdee.ECP.DataDispatcher
                 }
             }
 
-            TaoBaoDAL.SetSkusDeleted(webShop.WebShopInfo.WebshopID, goodsList);
+            TaoBaoDAL.SetSkusDeleted(webShop.WebShopInfo.WebshopID, goodsList.GetRange(start, end - start));
             TaoBaoDAL.SaveSku(webShop.WebShopInfo, webSkus);
             return webSkus;
         }
