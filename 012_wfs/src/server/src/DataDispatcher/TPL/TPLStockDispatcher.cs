@@ -75,7 +75,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                 int start = pageSize * (curpage - 1) + 1;
                 int end = pageSize * curpage;
 
-                DataRow[] drs = ItemDt.Select("FID>=" + start + "And FID<=" + end);
+                DataRow[] drs = tplInfo.FWebtplType == TPLType.WDT ? ItemDt.Select() : ItemDt.Select("FID>=" + start + "And FID<=" + end);
                 
                 try
                 {
@@ -106,8 +106,9 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                         {
                             StockElement element = new StockElement();
                             string fitemid = dr["FitemID"].ToString();
+                            string skuNo = (tplInfo.FWebtplType == TPLType.DKH || tplInfo.FWebtplType == TPLType.QMT || tplInfo.FWebtplType == TPLType.U8) ? dr["FBarCode"].ToString() : fitemid;
 
-                            TPLInventoryQueryItem stockInfo = invres.InventoryQueryItem.Find(it => it.Sku_No == fitemid);
+                            TPLInventoryQueryItem stockInfo = invres.InventoryQueryItem.Find(it => it.Sku_No == skuNo);
                             if (stockInfo != null)
                             {
                                 element.FItemID = Convert.ToInt32(fitemid);
@@ -137,9 +138,10 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                         foreach (DataRow dr in drs)
                         {
                             string fitemid = dr["FitemID"].ToString();
+                            string skuNo = (tplInfo.FWebtplType == TPLType.DKH || tplInfo.FWebtplType == TPLType.QMT || tplInfo.FWebtplType == TPLType.U8) ? dr["FBarCode"].ToString() : fitemid;
 
                             StockElement element = new StockElement();
-                            TPLInventoryQueryItem stockInfo = invres.InventoryQueryItem.Find(it => it.Sku_No == fitemid);
+                            TPLInventoryQueryItem stockInfo = invres.InventoryQueryItem.Find(it => it.Sku_No == skuNo);
                             if (stockInfo != null)
                             {
                                 element.FItemID = Convert.ToInt32(fitemid);
