@@ -40,7 +40,7 @@ namespace Kingdee.ECP.DataDispatcher
             }
             if (errorMsg.StartsWith("OK:"))
             {
-                LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("完成上传SendOnline:strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4},body={5}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, (ksRs as KisResponse).Body)); 
+                LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("完成上传SendOnline:strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4},body={5}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, ksrs != null ? ksrs.Body : null)); 
             }
             return true;
         }
@@ -66,7 +66,7 @@ namespace Kingdee.ECP.DataDispatcher
             }
             if (errorMsg.StartsWith("OK:"))
             {
-                LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("完成上传SendOffline:strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4},body={5}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, (ksRs as KisResponse).Body));
+                LogProxy.Logger().FlowRecord(task, shopInfo, RecordType.RUN, "", string.Format("完成上传SendOffline:strOrderID={0},strExpressCompanyID={1},strExpressNo={2},isSplit={3},childOrderIDs={4},body={5}", strOrderID, strExpressCompanyID, strExpressNo, isSplit, childOrderIDs, ksrs != null ? ksrs.Body : null));
             }
 
             return true;
@@ -142,7 +142,7 @@ namespace Kingdee.ECP.DataDispatcher
         private string SendStatus(TaskInfo task, string strOrderID, bool isSplit, string childOrderIDs, KisResponse ksRs,int status)
         {
             StringBuilder sb = new StringBuilder();
-            string errmsg = ksRs.ErrMsg + " " + ksRs.SubErrMsg;
+            string errmsg = ksRs != null ? ksRs.ErrMsg + " " + ksRs.SubErrMsg : string.Empty;
             string FReasonsForFailure = string.Format("{0}:{1}", strOrderID, errmsg);
 
             if (isSplit)
