@@ -164,6 +164,17 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                             }
                         }
                         //添加返回的失败记录到失败里
+                        if (tpltype == TPLType.CAINIAO || tpltype == TPLType.YOUSUU || tpltype == TPLType.RUSUN || tpltype == TPLType.QIMEN)
+                        {
+                            foreach (TPLUploadItem uploaditem in tplrsp.UploadItems)
+                            {
+                                DataRow[] drs = dt.Select("FBarCode='" + uploaditem.ItemID + "'");
+                                if (drs.Length > 0)
+                                {
+                                    uploaditem.ItemID = drs[0]["FItemID"].ToString();
+                                }
+                            }
+                        }
                         errItems.AddRange(tplrsp.UploadItems);
                     }
                 }
