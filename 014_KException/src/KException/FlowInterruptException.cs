@@ -16,6 +16,7 @@ namespace Kingdee.ECP.KException
         /// </summary>
         /// <param name="strException"></param>
         public DetailLogException(string strException)
+            : base(strException)
         {
             KLogInfo logInfo = new KLogInfo();
             logInfo.Desc = (TargetSite != null ? TargetSite.Name : string.Empty) + " 发现预期外的异常： "+strException;
