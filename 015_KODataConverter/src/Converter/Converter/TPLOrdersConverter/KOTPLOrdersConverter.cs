@@ -552,11 +552,11 @@ namespace Kingdee.ECP.KODataConverter
                 sb.Append(@"<ShipmentType>销售订单</ShipmentType>");
                 sb.Append(@"<brand></brand>");
                 sb.Append(@"<CID></CID>");
-                sb.AppendFormat("<Address>{0}</Address>", row.Field<string>("FDeliveryAddress"));
+                sb.AppendFormat("<Address>{0}</Address>", TPLConverterTools.XmlStrConvert(row["FDeliveryAddress"].ToString()));
                 sb.AppendFormat("<Province>{0}</Province>", row.Field<string>("FProvinceName"));
                 sb.AppendFormat("<City>{0}</City>", row.Field<string>("FCityName"));
                 sb.AppendFormat("<District>{0}</District>", row.Field<string>("FDistrictName"));
-                sb.AppendFormat("<CName>{0}</CName>", row.Field<string>("FConsignee"));
+                sb.AppendFormat("<CName>{0}</CName>", TPLConverterTools.XmlStrConvert(row["FConsignee"].ToString()));
                 sb.AppendFormat("<CPhone>{0}</CPhone>", row.Field<string>("FTelephone"));
                 sb.AppendFormat("<CMobile>{0}</CMobile>", row.Field<string>("FMobile"));
                 sb.Append(@"<Freight></Freight>");
@@ -567,7 +567,7 @@ namespace Kingdee.ECP.KODataConverter
                 }
                 sb.AppendFormat("<ShipType>{0}</ShipType>", row.Field<string>("FHelpCode"));
                 sb.AppendFormat("<BNote>{0}</BNote>", row.Field<string>("FSellerMessage"));
-                sb.AppendFormat("<CNote>{0}</CNote>", row.Field<string>("FBuyerMessage"));
+                sb.AppendFormat("<CNote>{0}</CNote>", TPLConverterTools.XmlStrConvert(row["FBuyerMessage"].ToString()));
                 sb.Append("<ShipDate></ShipDate>");
                 //表体
                 var entrys = getorderentry.Invoke(row["FID"].ToString());
@@ -608,14 +608,14 @@ namespace Kingdee.ECP.KODataConverter
                 sb.AppendFormat(@"<SaleOrderCode>{0}</SaleOrderCode>", row.Field<decimal?>("FUniqueCode"));
                 sb.AppendFormat(@"<ExpressCode>{0}</ExpressCode>", row.Field<string>("FHelpCode"));
                 sb.Append(@"<Receiver>");
-                sb.AppendFormat(@"<Name>{0}</Name>", row.Field<string>("FConsignee"));
+                sb.AppendFormat(@"<Name>{0}</Name>", TPLConverterTools.XmlStrConvert(row["FConsignee"].ToString()));
                 sb.AppendFormat(@"<PostCode>{0}</PostCode>", row.Field<string>("FZipCode"));
                 sb.AppendFormat(@"<Phone>{0}</Phone>", row.Field<string>("FTelephone"));
                 sb.AppendFormat(@"<MobilePhone>{0}</MobilePhone>", row.Field<string>("FMobile"));
                 sb.AppendFormat(@"<Province>{0}</Province>", row.Field<string>("FProvinceName"));
                 sb.AppendFormat(@"<city>{0}</city>", row.Field<string>("FCityName"));
                 sb.AppendFormat(@"<County>{0}</County>", row.Field<string>("FDistrictName"));
-                sb.AppendFormat(@"<Address>{0}</Address>", row.Field<string>("FDeliveryAddress"));
+                sb.AppendFormat(@"<Address>{0}</Address>", TPLConverterTools.XmlStrConvert(row["FDeliveryAddress"].ToString()));
                 sb.Append("</Receiver>");
                 //货价
                 if (row["TplIsSendPrice"].ToString() == "1")
@@ -975,13 +975,13 @@ namespace Kingdee.ECP.KODataConverter
                 itembuilder.Append("</senderInfo>");
 
                 itembuilder.Append("<receiverInfo>");
-                itembuilder.AppendFormat(@"<name>{0}</name>", header["FConsignee"].ToString());
+                itembuilder.AppendFormat(@"<name>{0}</name>", TPLConverterTools.XmlStrConvert(header["FConsignee"].ToString()));
                 itembuilder.AppendFormat(@"<zipCode>{0}</zipCode>", System.DBNull.Value.Equals(header["FZipCode"]) ? "" : header["FZipCode"].ToString());
                 itembuilder.AppendFormat(@"<mobile>{0}</mobile>", header["FMobile"].ToString());
                 itembuilder.AppendFormat(@"<province>{0}</province>", header["FProvinceName"].ToString());
                 itembuilder.AppendFormat(@"<city>{0}</city>", header["FCityName"].ToString());
                 itembuilder.AppendFormat(@"<area>{0}</area>", System.DBNull.Value.Equals(header["FDistrictName"]) ? "" : header["FDistrictName"].ToString());
-                itembuilder.AppendFormat(@"<detailAddress>{0}</detailAddress>", header["FDeliveryAddress"].ToString());
+                itembuilder.AppendFormat(@"<detailAddress>{0}</detailAddress>", TPLConverterTools.XmlStrConvert(header["FDeliveryAddress"].ToString()));
                 itembuilder.Append("</receiverInfo>");
 
                 itembuilder.Append(@"<isUrgency>N</isUrgency>");
@@ -1296,7 +1296,7 @@ namespace Kingdee.ECP.KODataConverter
             Func<DataRow, string> letLogisticsCode = (item) =>
             {
                 string logisticsCode = string.Empty;
-                logisticsCode = item["FLogisticsNumber"].ToString().ToUpper();
+                logisticsCode = item["FReturnLogisticsCompanyNumber"].ToString().ToUpper();
                 return logisticsCode;
             };
             StringBuilder orderbuilder = new StringBuilder();
@@ -1325,13 +1325,13 @@ namespace Kingdee.ECP.KODataConverter
             orderbuilder.AppendFormat(@"<returnReason>{0}</returnReason>", IsDBNullOrEmpty(orderentry.Rows[0]["FrefundReason"]) ? "" : orderentry.Rows[0]["FrefundReason"].ToString());
             orderbuilder.AppendFormat(@"<buyerNick>{0}</buyerNick>", IsDBNullOrEmpty(orderentry.Rows[0]["FBuyerNick"]) ? "" : orderentry.Rows[0]["FBuyerNick"].ToString());
             orderbuilder.Append("<senderInfo>");
-            orderbuilder.AppendFormat(@"<name>{0}</name>", IsDBNullOrEmpty(orderentry.Rows[0]["FConsignee"]) ? "" : orderentry.Rows[0]["FConsignee"].ToString());
+            orderbuilder.AppendFormat(@"<name>{0}</name>", IsDBNullOrEmpty(orderentry.Rows[0]["FConsignee"]) ? "" : TPLConverterTools.XmlStrConvert(orderentry.Rows[0]["FConsignee"].ToString()));
             orderbuilder.AppendFormat(@"<zipCode>{0}</zipCode>", IsDBNullOrEmpty(orderentry.Rows[0]["FZipCode"]) ? "" : orderentry.Rows[0]["FZipCode"].ToString());
             orderbuilder.AppendFormat(@"<mobile>{0}</mobile>", IsDBNullOrEmpty(orderentry.Rows[0]["FMobile"]) ? "" : orderentry.Rows[0]["FMobile"].ToString());
             orderbuilder.AppendFormat(@"<province>{0}</province>", IsDBNullOrEmpty(orderentry.Rows[0]["FDeliveryProvinceName"]) ? "" : orderentry.Rows[0]["FDeliveryProvinceName"].ToString());
             orderbuilder.AppendFormat(@"<city>{0}</city>", IsDBNullOrEmpty(orderentry.Rows[0]["FDeliveryCityName"]) ? "" : orderentry.Rows[0]["FDeliveryCityName"].ToString());
             orderbuilder.AppendFormat(@"<area>{0}</area>", IsDBNullOrEmpty(orderentry.Rows[0]["FDeliveryDistrictName"]) ? "" : orderentry.Rows[0]["FDeliveryDistrictName"].ToString());
-            orderbuilder.AppendFormat(@"<detailAddress>{0}</detailAddress>", IsDBNullOrEmpty(orderentry.Rows[0]["FDeliveryAddress"]) ? "" : orderentry.Rows[0]["FDeliveryAddress"].ToString());
+            orderbuilder.AppendFormat(@"<detailAddress>{0}</detailAddress>", IsDBNullOrEmpty(orderentry.Rows[0]["FDeliveryAddress"]) ? "" : TPLConverterTools.XmlStrConvert(orderentry.Rows[0]["FDeliveryAddress"].ToString()));
             orderbuilder.Append("</senderInfo>");
             orderbuilder.Append("</returnOrder>");
             orderbuilder.Append(@"<orderLines>");
