@@ -31,7 +31,8 @@ namespace Kingdee.ECP.KODataConverter
                 return lstTrades;
             }
 
-            var jaTrade = json.First.First["trades"]["trade"] as JArray;
+            JToken jtTrades = json.First != null && json.First.First != null ? json.First.First["trades"] : null;
+            var jaTrade = jtTrades != null ? jtTrades["trade"] as JArray : null;
             if (jaTrade == null)
             {
                 // 如果解析的 JSON 为空，或是没有订单信息则不处理
