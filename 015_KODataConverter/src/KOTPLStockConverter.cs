@@ -331,7 +331,7 @@ namespace Kingdee.ECP.KODataConverter
 
             strXml.Append("<receiverInfo>");
             //收件人名称
-            strXml.AppendFormat("<name>{0}</name>", TPLConverterTools.XmlStrConvert(order.Field<string>("FReceiverName").ToString()));
+            strXml.AppendFormat("<name>{0}</name>", TPLConverterTools.XmlStrConvert(order["FReceiverName"].ToString()));
             //邮编
             strXml.AppendFormat("<zipCode>{0}</zipCode>", "");
             //手机号码
