@@ -177,9 +177,9 @@ namespace Kingdee.ECP.KODataConverter
                 result.Append("<UPC></UPC>");
                 description = row.Field<string>("FName");
                 description = (description.Length) <= 30 ? description : description.Substring(0, 30);
-                result.AppendFormat("<Description>{0}</Description>", description);
+                result.AppendFormat("<Description>{0}</Description>", TPLConverterTools.XmlStrConvert(description));
                 result.AppendFormat("<Size>{0}</Size>", DecimalValue(row.Field<decimal?>("FSize"), row.Field<int>("FLenDecimal")));
-                result.AppendFormat("<Style>{0}</Style>", row.Field<string>("FModel"));
+                result.AppendFormat("<Style>{0}</Style>", TPLConverterTools.XmlStrConvert(row["FModel"].ToString()));
                 result.Append("<Color></Color>");
                 result.Append("<Cube></Cube>");
                 result.AppendFormat("<Weight>{0}</Weight>", DecimalValue(row.Field<decimal?>("FGrossWeight"), row.Field<int>("FWeightDecimal")));
@@ -232,7 +232,7 @@ namespace Kingdee.ECP.KODataConverter
                     {
                         result.AppendFormat("<actionType>MODIFY</actionType>");
                     }
-                    result.AppendFormat("<name>{0}</name>", row.Field<string>("FName"));
+                    result.AppendFormat("<name>{0}</name>", TPLConverterTools.XmlStrConvert(row["FName"].ToString()));
                     result.Append("<property/>");
                     result.AppendFormat("<volume>{0}</volume>", DecimalValue(row.Field<decimal?>("FSize"), row.Field<int>("FLenDecimal")));
                     result.AppendFormat("<weight>{0}</weight>", DecimalValue(row.Field<decimal?>("FGrossWeight"), row.Field<int>("FWeightDecimal")));
@@ -339,10 +339,10 @@ namespace Kingdee.ECP.KODataConverter
                     result.Append("<item>");
                     result.AppendFormat("<itemCode>{0}</itemCode>", row.Field<string>("FBarcode"));
                     result.AppendFormat("<itemId>{0}</itemId>", row.Field<string>("FTplItemID"));
-                    result.AppendFormat("<itemName>{0}</itemName>", row.Field<string>("FName"));
-                    result.AppendFormat("<shortName>{0}</shortName>", row.Field<string>("FName"));
+                    result.AppendFormat("<itemName>{0}</itemName>", TPLConverterTools.XmlStrConvert(row["FName"].ToString()));
+                    result.AppendFormat("<shortName>{0}</shortName>", TPLConverterTools.XmlStrConvert(row["FName"].ToString()));
                     result.AppendFormat("<barCode>{0}</barCode>", row.Field<string>("FBarCode"));
-                    result.AppendFormat("<skuProperty>{0}</skuProperty>", row.Field<string>("FModel"));
+                    result.AppendFormat("<skuProperty>{0}</skuProperty>", TPLConverterTools.XmlStrConvert(row["FModel"].ToString()));
                     result.AppendFormat("<stockUnit>{0}</stockUnit>", row.Field<string>("MeasureName"));
                     result.AppendFormat("<volume>{0}</volume>", DecimalValue(row.Field<decimal?>("FSize"), row.Field<int>("FLenDecimal")));
                     result.AppendFormat("<grossWeight>{0}</grossWeight>", DecimalValue(row.Field<decimal?>("FGrossWeight"), row.Field<int>("FWeightDecimal")));
