@@ -86,8 +86,9 @@ namespace Kingdee.ECP.KOSDKFacade
             if (shopInfo.WebShopType == ShopType.Tmall)
             {
                 string[] strSkus = skuid_quantities.Split(new char[] { ';' });
-                foreach (string tmp in strSkus)
+                for (int i = 0; i < strSkus.Length; i++)
                 {
+                    string tmp = strSkus[i];
                     if (string.IsNullOrEmpty(tmp))
                         continue;
 
@@ -96,7 +97,7 @@ namespace Kingdee.ECP.KOSDKFacade
                     object obj = MidData.ExecuteScalar(sql);
                     if (obj != null && obj != System.DBNull.Value && obj != null)
                     {
-                        skuid_quantities = skuid_quantities.Replace(strTemt[0], obj.ToString());
+                        strSkus[i] = obj.ToString() + tmp.Substring(strTemt[0].Length);
                     }
                     else
                     {
@@ -104,11 +105,12 @@ namespace Kingdee.ECP.KOSDKFacade
                         obj = MidData.ExecuteScalar(sql);
                         if (obj != null && obj != System.DBNull.Value && obj != null)
                         {
-                            skuid_quantities = skuid_quantities.Replace(strTemt[0], obj.ToString());
+                            strSkus[i] = obj.ToString() + tmp.Substring(strTemt[0].Length);
                         }
                     }
 
                 }
+                skuid_quantities = string.Join(";", strSkus);
             }
 
             request.SkuidQuantities = skuid_quantities;
