@@ -245,7 +245,7 @@ namespace Kingdee.ECP.SQLServerDAL
 
                     //更新入库的销售订单
                     FBillNO = order.DeliveryCode;
-                    IEnumerable<string> orderLineNos = order.OrderLines.Select(o => o.OrderLineNo);
+                    IEnumerable<string> orderLineNos = order.OrderLines.Select(o => int.Parse(o.OrderLineNo).ToString());
                     string FEntryIDS = string.Join(",", orderLineNos.ToArray());
                     string new_sql = string.Format(@"select se.FItemID,/*Null as FBatchNo,Null as FKFDate,Null as FPeriodDate,Null as Fqty,*/
                     sh.FBillNo,81 FClassTypeID ,se.FInterID ,se.FEntryID ,se.FQty as FAuxQtyMust,
@@ -283,7 +283,7 @@ namespace Kingdee.ECP.SQLServerDAL
                         Dictionary<string, object> fildlist = new Dictionary<string, object>();
                         DataRow orderRow = orderdt.Select("FEntryID=" + entryorder.OrderLineNo)[0];
                         fildlist.Add("FEntryID", entryorder.OrderLineNo);
-                        fildlist.Add("FItemID", entryorder.Sku_no);
+                        fildlist.Add("FItemID", int.Parse(entryorder.Sku_no));
                         fildlist.Add("FStock", tplInfo.FWebtplType != TPLType.WHB2BSTYLE2 ? FSTockID : entryorder.Status.ToUpper()=="NORMAL"? FSTockID : FNGTockID);
                         fildlist.Add("FBatchNo", EscapeSql(entryorder.Lot));
                         fildlist.Add("FKFDate", string.IsNullOrEmpty(entryorder.ProductDate) ? null : EscapeSql(entryorder.ProductDate));
@@ -318,6 +318,12 @@ namespace Kingdee.ECP.SQLServerDAL
                     if (FEntryIDS.Length > 0)
                     {
                         FEntryIDS = FEntryIDS.TrimEnd(',');
+                    }
+                    if (dic.Count == 0)
+                    {
+                        LogProxy.Logger().FlowTPLRecord(task, tplInfo, Kingdee.ECP.ILogger.RecordType.MESSAGE, string.Empty,
+                            string.Format("销售订单{0}生成销售出库单失败：{1}", FBillNO, "无出库分录"));
+                        continue;
                     }
                     string resultsql = CreateSalesDeliverySQL(dic, out err);
                     if (string.IsNullOrEmpty(resultsql))
