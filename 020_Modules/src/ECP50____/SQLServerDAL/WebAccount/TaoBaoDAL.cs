@@ -91,7 +91,7 @@ namespace Kingdee.ECP.SQLServerDAL
         private static string GetWebshopGoodsStrSql()
         {
             StringBuilder sqlStr = new StringBuilder();
-            sqlStr.Append("SET ANSI_WARNINGS OFF");
+            sqlStr.Append("SET ANSI_WARNINGS OFF ");
             sqlStr.Append("IF NOT EXISTS (SELECT TOP 1 1 FROM [IC_WebshopGoods] WHERE  [FCID2]=@cID2 AND [FNumIID]=@numiid and [FWebshopID]=@webshopID) ");
             sqlStr.Append(@" BEGIN ");
             sqlStr.Append(@" INSERT INTO [IC_WebshopGoods]([FDetailURL],[FNumIID],[FTitle],[FNick],[FType],[FPropsName],[FPromotedService],[FCID2],
@@ -125,7 +125,7 @@ namespace Kingdee.ECP.SQLServerDAL
 
             sqlStr.Append(@" END");
 
-            sqlStr.Append("SET ANSI_WARNINGS ON");
+            sqlStr.Append(" SET ANSI_WARNINGS ON");
             return sqlStr.ToString();
         }
 
