@@ -161,7 +161,7 @@ namespace Kingdee.ECP.SQLServerDAL
 			strBul.AppendLine(@" FTime datetime not null ");
 			strBul.AppendLine(@") ");
 
-			strBul.AppendLine(@"insert into #IC_UnDownOrders (FTid,FWebShopID,FTime) values ");
+			strBul.AppendLine(@"insert into #IC_UnDownOrders (FTid,FWebShopID,FTime) select distinct FTid,FWebShopID,FTime from (values ");
 
 			foreach (string tid in lstTids)
 			{
@@ -169,6 +169,7 @@ namespace Kingdee.ECP.SQLServerDAL
 			}
 
 			strBul.Remove(strBul.ToString().LastIndexOf(','), 1);
+			strBul.AppendLine(@") as v (FTid,FWebShopID,FTime) ");
 
 			strBul.AppendLine(@"insert into IC_UnDownOrders (FTid,FWebShopID,FTime) select FTid,FWebShopID,FTime from #IC_UnDownOrders ");
 			strBul.AppendLine(@"where not exists (select 1 from IC_UnDownOrders with(nolock) where IC_UnDownOrders.FTid = #IC_UnDownOrders.FTid) ");
