@@ -371,7 +371,14 @@ VALUES(@productid,@outerid,@tsc,@name,@createdtime,@modifiedtime,@cid,@catname,@
                      WHERE [FProductId] = @productid";
 
                     string sql = @"IF NOT EXISTS (SELECT 1 FROM [IC_WebshopProduct] WHERE FProductId=@productid) BEGIN {0} END ELSE BEGIN IF EXISTS(SELECT 1 FROM [IC_WebshopProduct] WHERE FProductId=@productid AND DATEDIFF(MINUTE,FLastSynchTime,@modifiedtime) > 0) BEGIN {1} END END";
-                    MidData.ExecuteSql(string.Format(sql, inserSql, updateSql), parser.ConvertToParams(wp));
+                    try
+                    {
+                        MidData.ExecuteSql(string.Format(sql, inserSql, updateSql), parser.ConvertToParams(wp));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogProxy.Logger().Write(shopInfo, "UpdateProductsToERP 异常：" + ex.Message);
+                    }
                 }
             }
             catch (Exception ex)
@@ -434,7 +441,14 @@ VALUES(@productid,@outerid,@tsc,@name,@createdtime,@modifiedtime,@cid,@catname,@
                         {
                             product.Nick = shopInfo.SellerAccount;
                         }
-                        MidData.ExecuteSql(string.Format(sqlVerifty, strInsertSql, strUpdateSql), parser.ConvertToParams(product));
+                        try
+                        {
+                            MidData.ExecuteSql(string.Format(sqlVerifty, strInsertSql, strUpdateSql), parser.ConvertToParams(product));
+                        }
+                        catch (Exception ex)
+                        {
+                            LogProxy.Logger().Write(shopInfo, "GetOnSaleWebshopGoods 异常：" + ex.Message);
+                        }
                     }
 
                 }
@@ -455,6 +469,8 @@ VALUES(@productid,@outerid,@tsc,@name,@createdtime,@modifiedtime,@cid,@catname,@
                 {
                     foreach (Sku sku in lstSku)
                     {
+                      try
+                      {
                         string strSkuInfo = TransSkuIDToSkuName(shopInfo, sku.Properties);
                         string strInsertSql = string.Format(@"INSERT INTO [IC_Sku]( 
 [FWebShopType],[FWebShopFID],[FWebshopID],
@@ -471,6 +487,11 @@ VALUES (
                                                                             BEGIN {0} END ELSE BEGIN {1} END";
 
                         MidData.ExecuteSql(string.Format(strSqlVerify, strInsertSql, strUpdateSql), parser.ConvertToParams(sku));
+                      }
+                      catch (Exception ex)
+                      {
+                          LogProxy.Logger().Write(shopInfo, "GetSku 异常：" + ex.Message);
+                      }
                     }
                 }
 
