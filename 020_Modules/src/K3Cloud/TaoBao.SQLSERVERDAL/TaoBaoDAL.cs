@@ -403,6 +403,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     {
                         // 获取辅助属性是否全部都设置映射
                         DataTable dtMutilAux = GetMutilAuxTable(iAuxItemClassID, strSearch.ToString());
+                        bool bHasFilter = false;
                         StringBuilder strSqlMutilAux = new StringBuilder();
                         string strTblName = "t_Item_" + iAuxItemClassID.ToString();
                         strSqlMutilAux.Append("SELECT FItemID FROM " + strTblName);
@@ -417,12 +418,13 @@ namespace Kingdee.ECP.SQLServerDAL
                                 {
                                     strSqlMutilAux.Append(" AND " + strColumnName + "='" +
                                         EscapeSqlText(GetRelationAuxName(lNumIID, strFTID, strAttrCode, iEntryid)) + "'");
+                                    bHasFilter = true;
                                 }
                             }
                         }
 
                         DataTable dtExist = new DataTable();
-                        dtExist = MidData.ExecuteDt(strSqlMutilAux.ToString());
+                        dtExist = bHasFilter ? MidData.ExecuteDt(strSqlMutilAux.ToString()) : null;
                         if (dtExist != null && dtExist.Rows.Count > 0)
                         {
                             iAuxPropID = int.Parse(dtExist.Rows[0]["FItemID"].ToString());
@@ -607,11 +609,11 @@ namespace Kingdee.ECP.SQLServerDAL
                         dtTempName.Rows.Add(newRow);
                     }
 
-                    strSearch.Append(iAuxType.ToString());
-                    if (i != arrProp.Length - 1)
+                    if (strSearch.Length > 0)
                     {
                         strSearch.Append(",");
                     }
+                    strSearch.Append(iAuxType.ToString());
                 }
                 #endregion
 
@@ -622,6 +624,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     if (dtTempName.Rows.Count == 1)
                     {
                         iAuxPropID = GetSingleAuxID(iAuxType, strSingleAttrCode);
+                        bHaveRelationAuxID = iAuxPropID > 0;
                     }
                     else
                     {
@@ -642,10 +645,11 @@ namespace Kingdee.ECP.SQLServerDAL
                         }
 
                         DataTable dtExist = new DataTable();
-                        dtExist = MidData.ExecuteDt(strSqlMutilAux.ToString());
+                        dtExist = (dtMutilAux != null && dtMutilAux.Rows.Count > 0) ? MidData.ExecuteDt(strSqlMutilAux.ToString()) : null;
                         if (dtExist != null && dtExist.Rows.Count > 0)
                         {
                             iAuxPropID = int.Parse(dtExist.Rows[0]["FItemID"].ToString());
+                            bHaveRelationAuxID = true;
                         }
                     }
                 }
@@ -695,8 +699,16 @@ namespace Kingdee.ECP.SQLServerDAL
                         param.Add(new SqlParameter("@pid", propName.Pid));
                         param.Add(new SqlParameter("@prop_name", propName.Prop_name));
 
-                        MidData.ExecuteSql(
-                            string.Format(strSql,strSqlInsert,strSqlUpdate),param.ToArray());
+                        try
+                        {
+                            MidData.ExecuteSql(
+                                string.Format(strSql,strSqlInsert,strSqlUpdate),param.ToArray());
+                        }
+                        catch (Exception ex)
+                        {
+                            if (ECPConfig.LogLevel > 3)
+                                LogProxy.Logger().Write("GetWebAttrName 异常：" + ex.Message);
+                        }
                     }
                 }
             }
@@ -782,6 +794,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     {
                         if (ECPConfig.LogLevel > 3)
                             LogProxy.Logger().Write("SaveWebAttrValue 异常：" + ex.Message);
+                        sql.Clear();
                     }
                 }
             }
