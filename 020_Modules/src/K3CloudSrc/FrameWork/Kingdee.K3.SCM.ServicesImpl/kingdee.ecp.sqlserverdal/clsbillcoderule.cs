@@ -88,7 +88,7 @@ namespace Kingdee.ECP.SQLServerDAL
                         break;
                     case 2://分割符
                         //得到对应分割符的当前日期
-                        DateTime dt = (DateTime)vDict.GetValue("FDate", null);
+                        DateTime dt = (DateTime)vDict.GetValue("FDate", DateTime.Now);
                         string strPro = ProjectVal;
                         strPro = strPro.Replace('m', 'M');
                         if (strPro.IndexOf("|") > 0)
@@ -129,7 +129,7 @@ namespace Kingdee.ECP.SQLServerDAL
                         {
                             if (blnUpdateMaxNo && UpdateSeqNoByBillType(FBillType, blnUseInterface))
                             {
-                                blDict.Add(i, "003" + "|" + ProjectVal.PadLeft(iLength, '0'));
+                                blDict.Add(i, "003" + "|" + ProjectVal.PadLeft(iLength, '0') + "|");
                             }
                             else
                             {
@@ -189,7 +189,7 @@ namespace Kingdee.ECP.SQLServerDAL
                                 {
                                     strFormatChar = strFormatChar + strTemp.Substring(4, strTemp.Length - 4);
                                 }
-                                long lngIdx = (long)blDict.GetValue("ClassIndex",0);
+                                long lngIdx = long.Parse((string)drdict.GetValue("ClassIndex", "0"));
                                 if (i == lngIdx)
                                 {
                                     strFormatChar = strFormatChar + strTemp.Substring(4, strTemp.Length - 4);
@@ -246,7 +246,7 @@ namespace Kingdee.ECP.SQLServerDAL
                 strTemp = (string)blDict.GetValue(i, "");
                 if (strTemp.Length > 3)
                 {
-                    if (strTemp.Substring(0, 3) == "003")
+                    if (strTemp.Substring(0, 3) != "003")
                     {
                         strFormatChar = strFormatChar + strTemp.Substring(4, strTemp.Length - 4);
                     }
@@ -293,9 +293,9 @@ namespace Kingdee.ECP.SQLServerDAL
                 strBillNo = strBillNo.Replace("|", "");
                 Dictionary dictNo = new Dictionary();
                 k = lCurSeq;
-                for (k = lCurSeq; k < lCurSeq + lBillNumber - 1; k++)
+                for (k = lCurSeq; k < lCurSeq + lBillNumber; k++)
                 {
-                    dictNo[k - lCurSeq + 1] = strBillNo.Replace("$$$", k.ToString().PadLeft(iLength));
+                    dictNo[k - lCurSeq + 1] = strBillNo.Replace("$$$", k.ToString().PadLeft(iLength, '0'));
                 }
                 if (bAutoUpdateCurNo)
                 {
@@ -390,8 +390,9 @@ namespace Kingdee.ECP.SQLServerDAL
                         sSql += @"insert into t_billcodeby(FBillTypeID,FFormatChar,FProjectVal,FNumMax) values ('"
                             + Environment.NewLine
                             + EscapeSql((string)vDict.GetValue("BillTypeID", "")) + "','" + EscapeSql((string)vDict
-                            .GetValue("FormatChar", "")) + "','" + EscapeSql((string)vDict.GetValue("ProjectVal", "")) + "'," + vSeqNo
-                            .ToString() + "1)";
+                            .GetValue("FormatChar", "")) + "','" + EscapeSql((string)vDict.GetValue("ProjectVal", "")) + "'," + (vSeqNo + 1)
+                            .ToString() + ")";
+                        bIsInsert = false;
                     }
                     else
                     {
@@ -422,7 +423,7 @@ namespace Kingdee.ECP.SQLServerDAL
                 {
                     if (bIsInsert)
                     {
-                        sSql = sSql + "insert into t_billcodeby(FBillTypeID,FFormatChar,FProjectVal,FNumMax) values ('" + EscapeSql((string)vDict.GetValue("BillTypeID")) + "','" + EscapeSql((string)vDict.GetValue("FormatChar")) + "','" + EscapeSql((string)vDict.GetValue("ProjectVal")) + "'," + vSeqNo.ToString() + "1)";
+                        sSql = sSql + "insert into t_billcodeby(FBillTypeID,FFormatChar,FProjectVal,FNumMax) values ('" + EscapeSql((string)vDict.GetValue("BillTypeID")) + "','" + EscapeSql((string)vDict.GetValue("FormatChar")) + "','" + EscapeSql((string)vDict.GetValue("ProjectVal")) + "'," + (vSeqNo + 1).ToString() + ")";
                     }
                     else
                     {
