@@ -228,7 +228,7 @@ namespace Kingdee.ECP.SQLServerDAL
                             sql += string.Format(@"UPDATE ic_RemoteTransferOrderEntry set FInQty ={2},FBadQty ={3}
                         ,FDiffQty =FOutQty -{2}-{3}
                         where FID in (select FID from ic_RemoteTransferOrder where FbillNo ='{0}')
-                        and FEntryID ={1}", (order.Orderid ?? string.Empty).Replace("'", "''"), entry.Erp_order_line_num,
+                        and FEntryID ='{1}'", (order.Orderid ?? string.Empty).Replace("'", "''"), (entry.Erp_order_line_num ?? string.Empty).Replace("'", "''"),
                                                                  order.DetailList.Where(m => m.Erp_order_line_num == entry.Erp_order_line_num && Int32.Parse(m.Inventory_sts) == 10)
                                                                      .Sum(n => Convert.ToDecimal(n.Qty)),
                                                                 order.DetailList.Where(m => m.Erp_order_line_num == entry.Erp_order_line_num && Int32.Parse(m.Inventory_sts) == 20)
@@ -289,7 +289,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     if (conditions == null || conditions.Rows.Count == 0)
                     {
                         LogManager.GetLogger().FlowTPLRecord(task, tplInfo, RecordType.Normal, string.Empty, "异地调拨单：" + FBillNo + "获取单据数据失败！");
-                        return;
+                        continue;
                     }
                     var FBillTypeID = conditions.Rows[0]["FBillTypeID"];
                     var FDeptId = !string.IsNullOrEmpty(conditions.Rows[0]["FDeptID"].ToString()) ? conditions.Rows[0]["FDeptID"] : 0;
@@ -312,8 +312,8 @@ namespace Kingdee.ECP.SQLServerDAL
                         if (orderStatus != null && orderStatus.Qty != "0")
                         {
                             var FDCSPID = string.IsNullOrEmpty(conditions.Rows[i]["FDCSPID"].ToString()) ? "0" : conditions.Rows[i]["FDCSPID"];
-                            sql.Append(string.Format(Insert_ICStockBillEntry_Sql + "\r\n", sid, orderStatus.Qty, conditions.Rows[i]["FItemID"].ToString(), (i + 1), conditions.Rows[i]["FDCStockID"].ToString(), conditions.Rows[i]["FSourceBillNo"].ToString(), conditions.Rows[i]["FSourceTranTypeID"].ToString(), conditions.Rows[i]["FSourceInterID"].ToString(), conditions.Rows[i]["FSourceEntryID"].ToString(), FDCSPID, conditions.Rows[i]["FAuxQtyMust"].ToString(), orderStatus.Lot, "'" + conditions.Rows[i]["FKFDate"].ToString() + "'"
-                                , "'" + orderStatus.Expiration_date + "'", (System.DBNull.Value.Equals(conditions.Rows[i]["FAuxPlanPrice"]) ? "0" : conditions.Rows[i]["FAuxPlanPrice"].ToString()), 0));
+                            sql.Append(string.Format(Insert_ICStockBillEntry_Sql + "\r\n", sid, Convert.ToDecimal(orderStatus.Qty), conditions.Rows[i]["FItemID"].ToString(), (i + 1), conditions.Rows[i]["FDCStockID"].ToString(), conditions.Rows[i]["FSourceBillNo"].ToString(), conditions.Rows[i]["FSourceTranTypeID"].ToString(), conditions.Rows[i]["FSourceInterID"].ToString(), conditions.Rows[i]["FSourceEntryID"].ToString(), FDCSPID, conditions.Rows[i]["FAuxQtyMust"].ToString(), (orderStatus.Lot ?? string.Empty).Replace("'", "''"), "'" + conditions.Rows[i]["FKFDate"].ToString() + "'"
+                                , "'" + (orderStatus.Expiration_date ?? string.Empty).Replace("'", "''") + "'", (System.DBNull.Value.Equals(conditions.Rows[i]["FAuxPlanPrice"]) ? "0" : conditions.Rows[i]["FAuxPlanPrice"].ToString()), 0));
                         }
                     }
 
