@@ -52,7 +52,7 @@ namespace Kingdee.ECP.SQLServerDAL
                 itemId = tradeDAL.GetMaterielItemID(order, task, shopInfo, ref unitId, ref barCode, ref itemName);
             if (itemId == 0)
                 itemId = tradeDAL.GetMaterielItemIDByOuterID(order, task, shopInfo, ref unitId, ref barCode, ref itemName);
-            decimal afterAmount = Convert.ToDecimal(order.Num * order.Price - order.DiscountFee + order.AdjustFee);
+            decimal afterAmount = Convert.ToDecimal((order.Num ?? 0) * (order.Price ?? 0) - (order.DiscountFee ?? 0) + (order.AdjustFee ?? 0));
             WebSaleOrderEntry entry = new WebSaleOrderEntry
             {
                 FID = fid,

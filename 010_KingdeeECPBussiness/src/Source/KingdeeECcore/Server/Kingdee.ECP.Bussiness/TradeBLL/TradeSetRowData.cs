@@ -418,20 +418,20 @@ namespace Kingdee.ECP.Bussiness.TradeBLL
             #region 生成分录
             if (totalNum > 1 && (trade.PostFee > 0 || trade.DiscountFee > 0))
             {
-                maxBillTotalPrice = System.Convert.ToDecimal(trade.orders.Max(or => or.Num * or.Price - or.DiscountFee + or.AdjustFee));
-                totalFee = trade.orders.Sum(or => or.Num * or.Price - or.DiscountFee + or.AdjustFee);
+                maxBillTotalPrice = System.Convert.ToDecimal(trade.orders.Max(or => (or.Num ?? 0) * (or.Price ?? 0) - (or.DiscountFee ?? 0) + (or.AdjustFee ?? 0)));
+                totalFee = trade.orders.Sum(or => (or.Num ?? 0) * (or.Price ?? 0) - (or.DiscountFee ?? 0) + (or.AdjustFee ?? 0));
             }
             //平摊物流费
             if (totalNum > 1 && totalFee != 0 && trade.PostFee > 0)
             {
-                maxPostFeeIndex = trade.orders.Sum(or => Convert.ToDecimal(Convert.ToDecimal(trade.PostFee * (or.Num * or.Price - or.DiscountFee + or.AdjustFee) / totalFee).ToString("0.00")));
+                maxPostFeeIndex = trade.orders.Sum(or => Convert.ToDecimal(Convert.ToDecimal(trade.PostFee * ((or.Num ?? 0) * (or.Price ?? 0) - (or.DiscountFee ?? 0) + (or.AdjustFee ?? 0)) / totalFee).ToString("0.00")));
                 billPostFee = Convert.ToDecimal(trade.PostFee) - maxPostFeeIndex;
             }
 
             //平摊订单优惠金额
             if (totalNum > 1 && totalFee != 0 && trade.DiscountFee > 0)
             {
-                maxBillDiscountFeeIndex = trade.orders.Sum(or => Convert.ToDecimal(Convert.ToDecimal(trade.DiscountFee * (or.Num * or.Price - or.DiscountFee + or.AdjustFee) / totalFee).ToString("0.00")));
+                maxBillDiscountFeeIndex = trade.orders.Sum(or => Convert.ToDecimal(Convert.ToDecimal(trade.DiscountFee * ((or.Num ?? 0) * (or.Price ?? 0) - (or.DiscountFee ?? 0) + (or.AdjustFee ?? 0)) / totalFee).ToString("0.00")));
                 billDiscountFee = Convert.ToDecimal(trade.DiscountFee) - maxBillDiscountFeeIndex;
             }
 
