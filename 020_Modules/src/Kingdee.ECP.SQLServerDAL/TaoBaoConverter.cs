@@ -70,7 +70,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     if (type.IsEnum)
                         value = Enum.ToObject(type, Convert.ToInt32(value));
                     else if (type == typeof(bool) && value is string)
-                        value = (string)value == "1" || bool.Parse((string)value);
+                        value = (string)value == "1" || ((string)value != "0" && bool.Parse((string)value));
                     else
                         value = Convert.ChangeType(value, type);
                     property.SetValue(item, value, null);
