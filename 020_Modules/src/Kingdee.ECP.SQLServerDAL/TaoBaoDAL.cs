@@ -113,7 +113,7 @@ ORDER BY t1.FWebShopFID";
             {
                 string strSql = string.Empty; 
 
-                strSql = string.Format(@"SELECT FSettingValue FROM   IC_SynchSetting WHERE FSettingName='LastSyncTime'", strWebShopID);
+                strSql = string.Format(@"SELECT FSettingValue FROM   IC_SynchSetting WHERE FSettingName='LastSyncTime' and FWebShopID='{0}'", EscapeSql(strWebShopID));
 
                 dt = MidData.ExecuteDt(strSql);
                 if (dt != null && dt.Rows.Count > 0)
