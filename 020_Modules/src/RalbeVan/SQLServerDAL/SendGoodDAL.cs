@@ -459,7 +459,7 @@ left join IC_WebshopToStorage d on a.FWebshopID=d.FWebshopID
 left join IC_Logistics e on a.Flogisticsid=e.FItemID 
 left join IC_TradeOrderInfo f on a.FLogisticsOrder=f.fwaybill_code
 left join IC_WaybillOrderID g on g.FID=a.FID
-AND isnull(f.fwaybill_code,'')<>''
+WHERE isnull(f.fwaybill_code,'')<>''
 order by f.FWebShopID,d.FStartElectronicWebShopID,d.FWebshopID,e.FNumber
 
 DROP TABLE #DATA{guid}
