@@ -194,14 +194,15 @@ CREATE TABLE #{0}
 	FSenderPhone NVARCHAR(100) NOT NULL,		--发货人电话
 	FSenderMobilePhone NVARCHAR(100) NOT NULL,	--发货人手机号码
 	FIsElectronic BIT NOT NULL,		            --是否电子面单
-    FSellerID NVARCHAR(500) NOT NULL			--地址库ID
+    FSellerID NVARCHAR(500) NOT NULL,			--地址库ID
+    FBizCode NVARCHAR(100) NULL				--业务编码
 )
 
 CREATE INDEX IDX_{0}_ID ON #{0}(FID)";
 
         private const string UpdateSQL = @"--更新数据
 UPDATE t1
-SET t1.FBizCode = t2.FBizCode,t1.FTradeId = t2.FTradeId,t1.FLogisType = t2.FLogisType,
+SET t1.FBizCode = ISNULL(t2.FBizCode,t1.FBizCode),t1.FTradeId = t2.FTradeId,t1.FLogisType = t2.FLogisType,
 t1.FDeliveryType = t2.FDeliveryType,t1.FWaybillCode = t2.FWaybillCode,t1.FShortAddress = t2.FShortAddress,
 t1.FAlias = t2.FAlias,t1.FTime = t2.FTime,t1.FSenderAddress = t2.FSenderAddress,
 t1.FSenderName = t2.FSenderName,t1.FSenderPhone = t2.FSenderPhone,
