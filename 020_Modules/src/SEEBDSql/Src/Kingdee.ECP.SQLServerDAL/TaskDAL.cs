@@ -57,8 +57,8 @@ namespace Kingdee.ECP.SQLServerDAL
                 {
                     ddd.AppendLine(string.Format("if exists(select top 1 1 from TaskFlow where FTaskId = '{0}' and FStatus = 0)", EscapeSql(taskId)));
                     ddd.AppendLine("   begin");
-                    ddd.AppendLine(string.Format("       UPDATE TaskFlow SET FStatus={1},FRefreshTime=getdate(),FUserName='{2}' where FTaskId='{0}'", EscapeSql(taskId), status, EscapeSql(Environment.MachineName)));
-                    ddd.AppendLine("       select 1");
+                    ddd.AppendLine(string.Format("       UPDATE TaskFlow SET FStatus={1},FRefreshTime=getdate(),FUserName='{2}' where FTaskId='{0}' and FStatus = 0", EscapeSql(taskId), status, EscapeSql(Environment.MachineName)));
+                    ddd.AppendLine("       select @@ROWCOUNT");
                     ddd.AppendLine("   end");
                     ddd.AppendLine("else");
                     ddd.AppendLine("   select 0");
@@ -215,7 +215,7 @@ namespace Kingdee.ECP.SQLServerDAL
             string sql = string.Format(@"
 UPDATE TPLTaskFlow SET FRefreshTime='{1}' Where FTaskId='{0}'
 SELECT TOP 1 FStatus FROM TPLTaskFlow Where FTaskId='{0}'
-", EscapeSql(taskID), DateTime.Now.ToString());
+", EscapeSql(taskID), DateTime.Now.ToString("s"));
             object obj = MidData.ExecuteScalar(sql);
             if (obj != DBNull.Value && obj != null)
             {
@@ -261,7 +261,7 @@ SELECT TOP 1 FStatus FROM TPLTaskFlow Where FTaskId='{0}'
           string sql = string.Format(@"
 UPDATE TaskFlow SET FRefreshTime='{1}' Where FTaskId='{0}'
 SELECT TOP 1 FStatus FROM TaskFlow Where FTaskId='{0}'
-", EscapeSql(taskID), DateTime.Now.ToString());
+", EscapeSql(taskID), DateTime.Now.ToString("s"));
             object obj = MidData.ExecuteScalar(sql);
             if (obj != DBNull.Value && obj != null)
             {
