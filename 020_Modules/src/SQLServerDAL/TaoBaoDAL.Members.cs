@@ -208,7 +208,7 @@ WHERE s.FWebshopID='{0}' AND ISNULL(s.FOuterID,'')<>g.FMaterielCode", EscapeSqlL
         public static void SetGoodsDeleted(string webshopID, DateTime? startTime, DateTime? endTime)
         {
             string where = string.Format("FWebshopID='{0}' AND FModifiedTime>='{1:yyyy-MM-dd HH:mm:ss}' AND FModifiedTime<='{2:yyyy-MM-dd HH:mm:ss}'",
-                EscapeSqlLiteral(webshopID), startTime ?? DateTime.MinValue, endTime ?? DateTime.MaxValue);
+                EscapeSqlLiteral(webshopID), startTime ?? System.Data.SqlTypes.SqlDateTime.MinValue.Value, endTime ?? DateTime.MaxValue);
             MidData.ExecuteSql(string.Format("DELETE FROM IC_SKU WHERE FWebshopID='{0}' AND FNumIID IN (SELECT FNumIID FROM IC_WebshopGoods WHERE {1})\r\nDELETE FROM IC_WebshopGoods WHERE {1}", EscapeSqlLiteral(webshopID), where));
         }
 
