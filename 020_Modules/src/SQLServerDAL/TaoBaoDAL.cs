@@ -23,6 +23,7 @@ namespace Kingdee.ECP.SQLServerDAL
         /// <param name="lstConvertTrades"></param>
         public static void UpdateTradeAndOrdersToERP(TaskInfo task,WebShopInfo shopInfo, List<Trade> lstTrades,ref List<Trade> lstConvertTrades,int iPageSize)
         {
+            List<Trade> lstSavedTrades = new List<Trade>();
             try
             {
                 int iResult = 0;
@@ -300,6 +301,7 @@ END
                         {
                             //更新订单编码为已存在
 
+                            lstSavedTrades.Add(trade);
                             UpdateCurBillNO(webclient.ClassTypeID.ToString());
                         }
                 }
@@ -309,10 +311,8 @@ END
             }
             catch (Exception ex)
             {
-                if (ECPConfig.LogLevel>3)
-                {
-                    LogProxy.Logger().Write(task, shopInfo, "UpdateTradeAndOrdersToERP 异常：" + ex.Message, LogType.Task);                
-                }
+                LogProxy.Logger().Write(task, shopInfo, "UpdateTradeAndOrdersToERP 异常：" + ex.Message, LogType.Task);
+                lstConvertTrades = lstSavedTrades;
 
             }
 
