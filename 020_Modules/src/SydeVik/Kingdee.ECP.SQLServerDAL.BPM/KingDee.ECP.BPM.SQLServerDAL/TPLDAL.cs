@@ -63,6 +63,7 @@ namespace Kingdee.ECP.SQLServerDAL
 
                             case 10://自定义字符串                           
                             case 100://自定义字符串
+                                dicBillNo[lngClassIndex] = string.Format("{0:000}", Convert.ToInt32(item["FProjectID"])) + item["fprojectval"].ToString();
                                 break;
                             case 1://单据编号
                                 dicBillNo[lngClassIndex] = "001" + item["fprojectval"].ToString();
