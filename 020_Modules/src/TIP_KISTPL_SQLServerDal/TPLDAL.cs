@@ -473,7 +473,7 @@ VALUES( @FWebTPLType,@FWebTPLFID,@FWebTPLID,@FCreateTime ,@FTaskId,@FRecordType 
                         sql = sql + String.Format(@"update IC_WebtplGoods set FSyncStatus=3,FHasSync=0,FSyncResult='{2}' 
                         where FWebTplType={0} and FItemID={1} {3}",
                                             Convert.ToInt32(tplInfo.FWebtplType),
-                                       item.ItemID ,
+                                       "'" + EscapeSql(item.ItemID) + "'",
                                             item.Remark.Replace("'","''").Substring(0, item.Remark.Length > 400 ? 400 : item.Remark.Length),
                                              String.Format("and (case FWebtplID  when '' then '{0}' else FWebtplID end )='{0}'",EscapeSql(tplInfo.FWebtplID))
                                 ) + " \r\n";
@@ -545,7 +545,7 @@ VALUES( @FWebTPLType,@FWebTPLFID,@FWebTPLID,@FCreateTime ,@FTaskId,@FRecordType 
                                     ",
                             EscapeSql(item.Sku_No),
                             Convert.ToInt32(tplInfo.FWebtplType),EscapeSql(tplInfo.FWebtplID),
-                       string.IsNullOrEmpty(item.Total_Stock)?"0":item.Total_Stock, Convert.ToDouble((tplInfo.FWebtplType!=TPLType.Qimen || string.IsNullOrEmpty(item.Inventory_Sts))?
+                       string.IsNullOrEmpty(item.Total_Stock)?"0":"'" + EscapeSql(item.Total_Stock) + "'", Convert.ToDouble((tplInfo.FWebtplType!=TPLType.Qimen || string.IsNullOrEmpty(item.Inventory_Sts))?
                         item.On_hand_Stock:(item.Inventory_Sts.ToUpper()=="NORMAL"?item.On_hand_Stock:item.Defective_Qty)).ToString("f0"),
                         String.IsNullOrEmpty(item.Expiration_Date) ? "NULL" : "'" + EscapeSql(item.Expiration_Date) + "'", EscapeSql(item.Inventory_Sts)) + "\r\n";
                 }
