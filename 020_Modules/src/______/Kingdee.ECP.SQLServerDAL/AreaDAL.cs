@@ -228,6 +228,7 @@ namespace Kingdee.ECP.SQLServerDAL
 
                     //缓存取值
                     DataRow dr = _dtUnion.AsEnumerable().FirstOrDefault(item => item.Field<int>("FType") == type
+                                                                            && item.Field<int>("FParentID").ToString() == parentid
                                                                             && (item.Field<string>("FName") == name
                                                                                || item.Field<string>("FName_CHT") == name));
                     if (dr != null)
