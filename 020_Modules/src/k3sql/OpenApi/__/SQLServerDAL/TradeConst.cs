@@ -248,7 +248,7 @@ update o set FTransactionStatus =
 		(
 			case when (s.FStatus='TRADE_SELLER_SEND_GOODS') then 
 			(
-				case when (s.FStatus='TRADE_WAIT_BUYER_CONFIRM_GOODS') then 38197 else o.FTransactionStatus  end
+				case when (Exists (select 1 from IC_Web2ERPOrdersEntry with(nolock) where FID=o.FID and FStatus='TRADE_WAIT_BUYER_CONFIRM_GOODS')) then 38197 else o.FTransactionStatus  end
 			) else o.FTransactionStatus  end
 		) end
 	) end
