@@ -163,7 +163,7 @@ SELECT row_number() OVER(ORDER BY t1.FID) AS FFID,T1.FID,t5.FWebshopName,t1.FUni
             string sql = string.Format(@"select FTPlorderID,FTplReturnOrderID
             from IC_Web2erpordersEx 
             where FID in (select FID from IC_Web2ERPOrders where FUniqueCode in ('{0}'))
-                ", orderFid);
+                ", ToSqlLiteral(orderFid));
             try
             {
                 DataTable dt = MidData.ExecuteDt(sql);
