@@ -712,8 +712,9 @@ namespace Kingdee.StockTactics
                     _licenseManager.ReleaseLicense(@"wd");
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, @"系统提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
 
             if (splashMain.IsSplashFormVisible)
