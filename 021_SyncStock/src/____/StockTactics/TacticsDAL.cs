@@ -546,12 +546,10 @@ WHERE NOT EXISTS(SELECT 1 FROM IC_ItemToStock WHERE FStockID=t.FStockID AND FSPI
                         cmd.ExecuteNonQuery();
                         if (stocks.Count > 0)
                         {
-                            var stockIDs = stocks.Select(p => p.FStockID).Distinct();
-                            var spids = stocks.Select(p => p.SPID).Distinct();
+                            var pairs = stocks.Select(p => string.Format("(FStockID={0} AND FSPID={1})", p.FStockID, p.SPID)).Distinct();
                             string delSql = string.Format(@"DELETE FROM IC_ItemToStock 
-WHERE FStockID IN ({0}) AND FSPID IN ({1}) AND ISNULL(FIsByStock,0)={2}"
-                                , string.Join(",", stockIDs)
-                                , string.Join(",", spids)
+WHERE ({0}) AND ISNULL(FIsByStock,0)={1}"
+                                , string.Join(" OR ", pairs)
                                 , isByStock ? 1 : 0);
                             cmd.CommandText = delSql;
                             cmd.ExecuteNonQuery();
