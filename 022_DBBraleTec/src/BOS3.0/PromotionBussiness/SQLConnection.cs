@@ -37,7 +37,7 @@ namespace Kingdee.Store.PromotionBussiness
                 {
                     user = connString.IndexOf("Integrated Security");
                 }
-                return connString.Remove(provider,user - provider );
+                return connString.Remove(provider, connString.IndexOf(";", provider) + 1 - provider);
             }
 
             return connString;

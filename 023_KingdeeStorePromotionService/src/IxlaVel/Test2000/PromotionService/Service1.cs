@@ -110,7 +110,7 @@ namespace Kingdee.Store.PromotionService
                 {
                     endIndex = output.IndexOf("Integrated Security");
                 }
-                result = output.Remove(index, endIndex - index);
+                result = output.Remove(index, output.IndexOf(";", index) + 1 - index);
             }
             else
             {
