@@ -338,9 +338,9 @@ namespace Kingdee.Store.PromotionBussiness.Model
             if (x == null || y == null) return false;
 
             if (x.Count() != y.Count()) return false;
-            foreach (PromotionModel p in x)
+            for (int i = 0; i < x.Count; i++)
             {
-                if (p.HasChanged)
+                if (x[i].HasChanged || !ReferenceEquals(x[i], y[i]))
                 {
                     return false;
                 }
