@@ -112,7 +112,7 @@ namespace Kingdee.Store.PromotionBussiness.Model
                 {
                     _hasChanged = true;
                     _fdescription =
-                        value.Length > 1000 ? value.Substring(0, 995) + "..." : value;
+                        value != null && value.Length > 1000 ? value.Substring(0, 995) + "..." : value;
                 }
             }
         }
