@@ -66,14 +66,14 @@ namespace Kingdee.Store.PromotionBussiness
                     {
                         foreach (var key in item.Keys)
                         {
-                            dt.Columns.Add(key, item[key].GetType());
+                            dt.Columns.Add(key, item[key] == null ? typeof(object) : item[key].GetType());
                         }
                     }
                     //从json中插入数据
                     var row = dt.NewRow();
                     foreach (var key in item.Keys)
                     {
-                        row[key] = item[key];
+                        row[key] = item[key] ?? DBNull.Value;
                     }
                     dt.Rows.Add(row);
                 }
