@@ -292,7 +292,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
                         SQLStringList.Add(new DbHelperSQL.ListSqlWithParams(strsql, T_parameter));
                     }
                 }
-                if (promotion.GiftItems != null && promotion.GiftItems.Count > 0)
+                if (promotion.GiftItems != null && promotion.GiftItems.Count >= 0)
                 {
                     GiftItemDal.GetDeleteSQL(promotion.FPromotionID, out strsql, out T_parameter);
                     SQLStringList.Add(new DbHelperSQL.ListSqlWithParams(strsql, T_parameter));
@@ -305,7 +305,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
                     }
                 }
 
-                if (promotion.Discounts != null && promotion.Discounts.Count > 0)
+                if (promotion.Discounts != null && promotion.Discounts.Count >= 0)
                 {
                     DiscountGiftRuleDal.GetDeleteSQL(promotion.FPromotionID, out strsql, out T_parameter);
                     SQLStringList.Add(new DbHelperSQL.ListSqlWithParams(strsql, T_parameter));
