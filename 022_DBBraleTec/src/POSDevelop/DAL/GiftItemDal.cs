@@ -387,7 +387,7 @@ inner join t_PackagedGoods t2 on t1.fid =t2.fid
 where t2.FGoodsCode ={1}) b
 on a.FPackagedGoods =b.FGoodsCode and a.FItemID =b.FItemID)
 select gift.FSum - isnull(@qty,0) from IC_CDPSGiftItem gift 
-where gift.FPromotionID = {0} and gift.FItemID = {1}", pid.ToString(), itemID);
+where gift.FPromotionID = {0} and gift.FItemID = {1} and gift.FSum is not null", pid.ToString(), itemID);
             }
             else
             {
