@@ -313,7 +313,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
                 }
             }
 
-            if (_filtermodel.dStartBeg != null && _filtermodel.dStartBeg.ToString() != "0001-01-01 00:00:00")
+            if (_filtermodel.dStartBeg != null && _filtermodel.dStartBeg != DateTime.MinValue)
             {
                 if (sFilter.Length > 0)
                 {
@@ -324,7 +324,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
                     sFilter += "[FStartTime]>='" + _filtermodel.dStartBeg + "'";
                 }
             }
-            if (_filtermodel.dStartEnd != null && _filtermodel.dStartEnd.ToString() != "0001-01-01 00:00:00")
+            if (_filtermodel.dStartEnd != null && _filtermodel.dStartEnd != DateTime.MinValue)
             {
                 if (sFilter.Length > 0)
                 {
@@ -337,7 +337,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
             }
 
 
-            if (_filtermodel.dEndBeg != null && _filtermodel.dEndBeg.ToString() != "0001-01-01 00:00:00")
+            if (_filtermodel.dEndBeg != null && _filtermodel.dEndBeg != DateTime.MinValue)
             {
                 if (sFilter.Length > 0)
                 {
@@ -348,7 +348,7 @@ namespace Kingdee.Store.PromotionBussiness.DAL
                     sFilter += "[FEndTime]>='" + _filtermodel.dEndBeg + "'";
                 }
             }
-            if (_filtermodel.dEndEnd != null && _filtermodel.dEndEnd.ToString() != "0001-01-01 00:00:00")
+            if (_filtermodel.dEndEnd != null && _filtermodel.dEndEnd != DateTime.MinValue)
             {
                 if (sFilter.Length > 0)
                 {
