@@ -139,7 +139,7 @@ namespace Kingdee.Store.PromotionService
                 else
                 {
                     GetActivityByActivityIdFormDB(activityid);
-                    return _actactivities[activityid];
+                    return _actactivities.ContainsKey(activityid) ? _actactivities[activityid] : null;
                 }
             }
         }
@@ -533,6 +533,7 @@ order by FActivityID asc
                         var pgCode = p.FPackagedGoods;
                         Dictionary<int, decimal> dicRate;
                         List<PackageGoods> pgs = GetPackageGoods(pgCode);
+                        if (pgs == null) { p.FPackagedGoods = 0; lst.Add(p); return; }
                         if (dicPGRate.ContainsKey(pgCode))
                         {
                             dicRate = dicPGRate[pgCode];
@@ -584,7 +585,7 @@ order by FActivityID asc
                                 FID = a,
                                 FItemID = item.Key,
                                 FPackagedGoods = item.Key,
-                                FPrice = l.FindAll(o => o.FPackagedGoods == item.Key).Sum(p=>p.FPrice*times),
+                                FPrice = l.FindAll(o => o.FPackagedGoods == item.Key).Sum(p=>p.FPrice*GetPackageGoods(item.Key).Where(PG => PG.FItemID == p.FItemID).Sum(PG => PG.FQtyScrap)),
                                 FQuantity = times
                             });
 
@@ -911,7 +912,7 @@ where f.{3} in ({4}) and f.{5} =0", "IC_CDPSGiftItem", "t_ICItem", "FItemID", "F
                 else
                 {
                     GetItemInfoFormDB(itemid);
-                    return _iteminfo[itemid];
+                    return _iteminfo.ContainsKey(itemid) ? _iteminfo[itemid] : null;
                 }
             }
         }
@@ -1039,7 +1040,7 @@ where ((act.FStartTime >= @earliest and act.FStartTime<=@latest) or (act.FEndTim
                     _giftQtyRemain.Add(fpromotionid, bb);
                 }
                 else
-                    fitemqty.Add(fitemid, fqtyremain);
+                    fitemqty[fitemid] = fqtyremain;
             }
         }
     }
