@@ -71,7 +71,7 @@ namespace Kingdee.Store.PromotionService
             {
                 T t;
 
-                this._Queue.TryDequeue(out t);
+                if (!this._Queue.TryDequeue(out t)) break;
                 list.Add(t);
             }
             return list;
