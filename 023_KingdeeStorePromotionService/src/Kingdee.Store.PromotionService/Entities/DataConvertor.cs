@@ -169,7 +169,7 @@ namespace Kingdee.Store.PromotionService
 
         public int GetHashCode(T obj)
         {
-            return obj.ToString().GetHashCode();
+            return 0;
         }
     }
 }
