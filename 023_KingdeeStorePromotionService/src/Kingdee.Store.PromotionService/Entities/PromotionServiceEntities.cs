@@ -354,6 +354,7 @@ namespace Kingdee.Store.PromotionService
              FQuantity = FQuantity,
              FPackagedGoods = FPackagedGoods,
              FPrice = FPrice,
+             FDiscountFee = FDiscountFee,
     };
 
            }
