@@ -492,7 +492,7 @@ namespace Kingdee.Store.SalePromotion
             int rowHandle = view.FocusedRowHandle;
             DataRow row = view.GetDataRow(rowHandle);
             DataTable dt = ds.Tables["Activities"];
-            if (dt.Rows.Count > 0)
+            if (row != null && dt.Rows.Count > 0)
             {
                 int index = dt.Rows.IndexOf(dt.Select("FActivityID" + "=" + row["FActivityID"])[0]);
                 index = gridView1.GetRowHandle(index);
