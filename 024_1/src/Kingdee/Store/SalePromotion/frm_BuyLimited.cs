@@ -204,7 +204,7 @@ namespace Kingdee.Store.SalePromotion
                 DataTable dt = null;
                 StringBuilder strMsg = new StringBuilder();
                 dt = _dtBuy.Copy();
-                string filter = this.gViewBuy.EditingValue.ToString();
+                string filter = Convert.ToString(this.gViewBuy.EditingValue);
                 #region 多选
 
                 GLView _glView = new GLView();
