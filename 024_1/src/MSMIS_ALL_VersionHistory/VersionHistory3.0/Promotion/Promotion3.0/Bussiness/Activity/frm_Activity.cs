@@ -2208,14 +2208,20 @@ namespace Kingdee.Store.SalePromotion
                     if (num == 0)
                     {
                         e.Cancel = true;
-                        this._ThisActivity = this._OldActivity.Clone();
+                        if (this._OldActivity != null)
+                        {
+                            this._ThisActivity = this._OldActivity.Clone();
+                        }
                         return;
                     }
                 }
                 else if (result != DialogResult.No)
                 {
                     e.Cancel = true;
-                    this._ThisActivity = this._OldActivity.Clone();
+                    if (this._OldActivity != null)
+                    {
+                        this._ThisActivity = this._OldActivity.Clone();
+                    }
                     return;
                 }
             }
