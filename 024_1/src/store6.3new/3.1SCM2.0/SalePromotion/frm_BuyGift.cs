@@ -547,7 +547,7 @@ namespace Kingdee.Store.SalePromotion
                 {
                     for (int i = ds.Rows.Count - 1; i >= 0; i--)
                     {
-                        if (ds.Rows[i]["FItemID"].ToString() == "")
+                        if (ds.Rows[i].RowState == DataRowState.Deleted || ds.Rows[i]["FItemID"].ToString() == "")
                             ds.Rows.RemoveAt(i);
                     }
                     if (gridView.Name.ToLower() == "gridviewbuy")
