@@ -66,6 +66,7 @@ namespace Kingdee.SynchDataSrv.UI
             if (kisApp != null && !fTitle.Equals(mutexTile))
             {
                 kisApp.Close();
+                mutexTile = "";
             }
             //如果已有相同的标题则返回错
             bool isMutexApp;
