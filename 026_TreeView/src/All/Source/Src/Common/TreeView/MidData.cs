@@ -241,6 +241,7 @@ namespace Kingdee.SyncStock.Common
             using (SqlConnection con = new SqlConnection(strConnection))
             {
                 SqlCommand cmd = CreateCommand(procName, null);
+                cmd.Parameters.Add(MakeParam("ReturnValue", SqlDbType.Int, 4, ParameterDirection.ReturnValue, null));
                 cmd.ExecuteNonQuery();
                 return (int)cmd.Parameters["ReturnValue"].Value;
             }
