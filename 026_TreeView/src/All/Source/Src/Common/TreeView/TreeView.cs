@@ -54,6 +54,7 @@ namespace Kingdee.SyncStock.Common
                     {
                         _selectedCount++;
                         _selectedNodes.Add(node);
+                        break;
                     }
                 }
             }
