@@ -296,6 +296,10 @@ DROP TABLE #IC_WebshopNoSyncGoods";
                     sb.AppendFormat("VALUES ('{0}',{1},{2})", EscapeSql(webShopID), webShopType, stockID).AppendLine();
                 }
 
+                if (!context.SyncGoods.Any())
+                {
+                    sb.AppendFormat("DELETE FROM IC_WebshopSyncGoods WHERE FWebshopID='{0}' AND FWebshopType={1}", EscapeSql(webShopID), webShopType).AppendLine();
+                }
                 foreach (var goods in context.SyncGoods)
                 {
                     tradeSaveDS.Tables[0].Rows.Add(new object[] { webShopID, webShopType, goods.FNumID, goods.FSkuID, goods.FReservedQty });
@@ -305,6 +309,10 @@ DROP TABLE #IC_WebshopNoSyncGoods";
                     LastSave(tradeSaveDS);
                 }
 
+                if (!context.NoSyncGoods.Any())
+                {
+                    sb.AppendFormat("DELETE FROM IC_WebshopNoSyncGoods WHERE FWebshopID='{0}' AND FWebshopType={1}", EscapeSql(webShopID), webShopType).AppendLine();
+                }
                 foreach (var goods in context.NoSyncGoods)
                 {
                     tradeSaveDS.Tables[1].Rows.Add(new object[] { webShopID, webShopType, goods.FNumID, goods.FSkuID });
