@@ -569,6 +569,7 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
                     strSql.AppendLine("FROM  IC_Web2ERPOrders t1 WITH(NOLOCK)  INNER JOIN IC_Web2ERPOrdersEntry t2 WITH(NOLOCK)  ON t1.FID = t2.FID ");
                     strSql.AppendLine("INNER JOIN IC_Trade t3 WITH(NOLOCK)  on t2.FSiteOrderID = t3.FTID ");
                     strSql.AppendFormat("WHERE t2.FSiteOrderID <> '' AND t1.FID In ( select fid from  {0} ) ", pageTable);
+                    strSql.AppendLine(" ORDER BY t2.FSiteOrderID");
 
 
                     DataTable dtAll = MidData.ExecuteDt(strSql.ToString());
@@ -647,6 +648,7 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
                     dt2.Columns.Add("FLogisticsOrder", System.Type.GetType("System.String"));
                     dt2.Columns.Add("FOrderID", System.Type.GetType("System.String"));
                     dt2.Columns.Add("FID", System.Type.GetType("System.Int32"));
+                    dt2.Columns.Add("FIs_jzservice_order", System.Type.GetType("System.String")).DefaultValue = "";
                     dt2.Columns.Add("FUpStatus", System.Type.GetType("System.Int32"));
                     dt2.Columns.Add("FError", System.Type.GetType("System.String"));
 
