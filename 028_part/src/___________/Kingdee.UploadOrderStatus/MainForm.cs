@@ -39,7 +39,14 @@ namespace Kingdee.UploadOrderStatus
                 ShowInTaskbar = false;
                 WindowState = FormWindowState.Minimized;
             }
-            timer.Tick += (s, e) => { timer.Stop(); UploadTasks(); if (!IsDisposed) timer.Start(); };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                //出错时记入upload.txt（同未处理异常），下次定时再试
+                try { UploadTasks(); }
+                catch (Exception ex) { System.IO.File.AppendAllText("upload.txt", DateTime.Now + " " + ex + Environment.NewLine); }
+                if (!IsDisposed) timer.Start();
+            };
             timer.Start();
         }
 
