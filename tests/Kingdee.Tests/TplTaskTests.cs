@@ -215,6 +215,22 @@ INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) SELEC
         }
 
         [Fact]
+        public void UploadReturn_SendsAReturnThatHasAReturnCarrier()
+        {
+            Assert.Equal("", op.DownLogisticsCompany("tb_shop1"));
+            int fid = UploadedOrder();
+            Sql(string.Format(@"UPDATE IC_Web2ERPOrdersEntry SET FReturnLogisticsCompany = '500', FReturnLogisticsOrder = '730000000001' WHERE FID = {0}
+DELETE FROM IC_TPLRefundRecord WHERE FID = {0}
+INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) SELECT FID, FEntryID, FQuantity, 0, '2026-01-07' FROM IC_Web2ERPOrdersEntry WHERE FID = {0}", fid));
+            string entries = string.Join(",", MidData.ExecuteDt("SELECT FEntryID FROM IC_Web2ERPOrdersEntry WHERE FID = " + fid).AsEnumerable().Select(r => r[0].ToString()));
+
+            Run(180, "QM0101", entries);
+
+            Assert.Equal(2, Assert.Single(Warehouse(2)["return_orders"])["lines"].Count());
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FTplReturnStatus = 1 AND FID = " + fid)));
+        }
+
+        [Fact]
         public void InterOpTransferUpload_SendsTheTransferToTheWarehouse()
         {
             Run(100, "QM0101", "1001,1002");
