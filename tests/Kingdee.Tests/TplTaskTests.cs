@@ -196,6 +196,20 @@ INSERT INTO SEOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALU
         }
 
         [Fact]
+        public void StockOutUpload_SendsASaleOrderWithoutAReceiverName()
+        {
+            Run(100, "QM0101", "1001,1002");
+            Sql(@"DELETE FROM SEOrderEntry WHERE FInterID = 9306 DELETE FROM SEOrder WHERE FInterID = 9306
+INSERT INTO SEOrder (FInterID, FBillNo, FDate, FMobile, FDeliveryAddress, FTplStatus) VALUES (9306, 'SEORD9306', '2026-01-05', '13900000000', '科技园2号', 0)
+INSERT INTO SEOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALUES (9306, 1, 1001, 2, 99, '2026-01-06')");
+
+            Run(160, "QM0101", "9306|1");
+
+            Assert.Contains(Warehouse(2)["stockouts"], o => (string)o["code"] == "SEORD9306");
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM SEOrder WHERE FInterID = 9306")));
+        }
+
+        [Fact]
         public void UploadReturn_SendsEachLineWithItsQuantity_AndInterOpCancelsIt()
         {
             int fid = UploadedOrder();
