@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Kingdee.ECP.Bussiness;
 using Kingdee.ECP.Model;
 using Kingdee.ECP.Resources;
@@ -47,6 +48,24 @@ namespace Kingdee.Tests
             Assert.Equal(1, Convert.ToInt32(bill["FStatus"]));
             Assert.Equal(2, Convert.ToInt32(MidData.ExecuteScalar("SELECT COUNT(*) FROM ICStockBillEntry WHERE FInterID = " + bill["FInterID"])));
             Assert.Equal(95m, Convert.ToDecimal(MidData.ExecuteScalar("SELECT FQty FROM ICInventory WHERE FItemID = 1011 AND FStockID = 101")));
+        }
+
+        [Fact]
+        public void OutboundSync_TakesTheQuantityOutOfAStockWithNoInventoryRow()
+        {
+            object shirts = MidData.ExecuteScalar("SELECT FQty FROM ICInventory WHERE FItemID = 1011 AND FStockID = 101");
+            MidData.ExecuteSql("DELETE FROM ICInventory WHERE FItemID = 1012 AND FStockID = 101");
+            try
+            {
+                Run(StartSyncDataMode.SyncOutStorageCldERP);
+
+                Assert.Equal(-3m, Convert.ToDecimal(MidData.ExecuteScalar("SELECT FQty FROM ICInventory WHERE FItemID = 1012 AND FStockID = 101")));
+            }
+            finally
+            {
+                MidData.ExecuteSql("UPDATE ICInventory SET FQty = " + Convert.ToString(shirts, CultureInfo.InvariantCulture) + " WHERE FItemID = 1011 AND FStockID = 101 DELETE FROM ICInventory WHERE FItemID = 1012 AND FStockID = 101"
+                    + " INSERT INTO ICInventory (FBrNo, FItemID, FStockID, FStockPlaceID, FAuxPropID, FBatchNo, FMTONo, FKFPeriod, FKFDate, FQty, FSecQty, FQtyLock) VALUES ('', 1012, 101, 0, 0, '', '', 0, '', 50, 0, 0)");
+            }
         }
     }
 }
