@@ -72,6 +72,19 @@ namespace Kingdee.Tests
         }
 
         [Fact]
+        public void WarehouseItemsSavedForTwoPlacesKeepTheOtherPairsSettings()
+        {
+            string count = "SELECT COUNT(*) FROM IC_ItemToStock WHERE FStockID = 101 AND FSPID = 0 AND FItemID = 1002";
+            _bll.SaveWarehouseItems(new List<WarehouseItem> { new WarehouseItem { FItemID = 1002, FStockID = 101, SPID = 0 } });
+            // 仓库 100 的仓位 0 与仓库 101 的仓位 1 一起保存：仓库 101 仓位 0 的设置不在其中
+            _bll.SaveWarehouseItems(new List<WarehouseItem> { new WarehouseItem { FItemID = 1001, FStockID = 100, SPID = 0 }, new WarehouseItem { FItemID = 1001, FStockID = 101, SPID = 1 } });
+
+            int kept = Convert.ToInt32(MidData.ExecuteScalar(count));
+            MidData.ExecuteSql("DELETE FROM IC_ItemToStock WHERE FStockID IN (100, 101) AND ISNULL(FIsByStock,0) = 0");
+            Assert.Equal(1, kept);
+        }
+
+        [Fact]
         public void StockSyncSettingsSaveTheShopsWarehousesAndInterval()
         {
             var bll = new SettingBLL();
