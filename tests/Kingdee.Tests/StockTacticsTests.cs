@@ -105,5 +105,23 @@ namespace Kingdee.Tests
             Assert.Equal(5, synced.FReservedQty);
             Assert.Equal("30022", Assert.Single(bll.GetSyncWebGoods(0)["tb_shop1"]).FSkuID);
         }
+
+        [Fact]
+        public void StockSyncSettingsSavedWithoutSyncedGoodsDropTheShopsOldOnes()
+        {
+            var bll = new SettingBLL();
+            var context = new SaveContext { WebShopID = "tb_shop1", WebShopType = 1, WebShopFID = 1, GoodsSync = 1 };
+            context.SyncStocks.Add(100);
+            context.SyncGoods.Add(new WebGoods { FNumID = "2001", FSkuID = "0", FReservedQty = 5 });
+            context.NoSyncGoods.Add(new WebGoods { FNumID = "2002", FSkuID = "30022" });
+            bll.SaveData(true, 15, new List<SaveContext> { context });
+            Assert.Single(bll.GetSyncWebGoods("tb_shop1", 1, 1));
+
+            // 界面上把同步的商品全部移除后再保存
+            context.SyncGoods.Clear();
+            bll.SaveData(true, 15, new List<SaveContext> { context });
+
+            Assert.Empty(bll.GetSyncWebGoods("tb_shop1", 1, 1));
+        }
     }
 }
