@@ -34,6 +34,21 @@ DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
         }
 
         [Fact]
+        public void DownloadWithNoGoodsNoSaveSkipsATradeWithAnUnmatchedLine()
+        {
+            MidData.ExecuteSql(@"DELETE FROM IC_Web2ERPOrdersEntry WHERE FSiteOrderID IN ('1001','1002')
+DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
+            using (var api = new LocalApi())
+            {
+                // 1001 的明细 100102（SKU 30021）无对应物料
+                api.Set("t_SystemProfile", "FValue", "FKey = 'isNoGoodsNoSave'", "1");
+                RunTask("task-99-nogoods", "2024-05-01 00:00:00,2024-05-07 00:00:00", 99);
+                Assert.Equal(1, Convert.ToInt32(MidData.ExecuteScalar("SELECT COUNT(*) FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1002'")));
+                Assert.Equal(0, Convert.ToInt32(MidData.ExecuteScalar("SELECT COUNT(*) FROM IC_Web2ERPOrders WHERE FSiteOrderID = '1001'")));
+            }
+        }
+
+        [Fact]
         public void GoodsDownloadTaskBringsTheItemsSkus()
         {
             MidData.ExecuteSql("DELETE FROM IC_SKU WHERE FSkuID = '30021'");
