@@ -72,6 +72,19 @@ namespace Kingdee.Tests
         }
 
         [Fact]
+        public void WarehouseItemsSavedForTwoPlacesKeepTheOtherPairsSettings()
+        {
+            string count = "SELECT COUNT(*) FROM IC_ItemToStock WHERE FStockID = 101 AND FSPID = 0 AND FItemID = 1002";
+            _bll.SaveWarehouseItems(new List<WarehouseItem> { new WarehouseItem { FItemID = 1002, FStockID = 101, SPID = 0 } });
+            // 仓库 100 的仓位 0 与仓库 101 的仓位 1 一起保存：仓库 101 仓位 0 的设置不在其中
+            _bll.SaveWarehouseItems(new List<WarehouseItem> { new WarehouseItem { FItemID = 1001, FStockID = 100, SPID = 0 }, new WarehouseItem { FItemID = 1001, FStockID = 101, SPID = 1 } });
+
+            int kept = Convert.ToInt32(MidData.ExecuteScalar(count));
+            MidData.ExecuteSql("DELETE FROM IC_ItemToStock WHERE FStockID IN (100, 101) AND ISNULL(FIsByStock,0) = 0");
+            Assert.Equal(1, kept);
+        }
+
+        [Fact]
         public void StockSyncSettingsSaveTheShopsWarehousesAndInterval()
         {
             var bll = new SettingBLL();
@@ -91,6 +104,24 @@ namespace Kingdee.Tests
             Assert.Equal("T恤", synced.FItemName);
             Assert.Equal(5, synced.FReservedQty);
             Assert.Equal("30022", Assert.Single(bll.GetSyncWebGoods(0)["tb_shop1"]).FSkuID);
+        }
+
+        [Fact]
+        public void StockSyncSettingsSavedWithoutSyncedGoodsDropTheShopsOldOnes()
+        {
+            var bll = new SettingBLL();
+            var context = new SaveContext { WebShopID = "tb_shop1", WebShopType = 1, WebShopFID = 1, GoodsSync = 1 };
+            context.SyncStocks.Add(100);
+            context.SyncGoods.Add(new WebGoods { FNumID = "2001", FSkuID = "0", FReservedQty = 5 });
+            context.NoSyncGoods.Add(new WebGoods { FNumID = "2002", FSkuID = "30022" });
+            bll.SaveData(true, 15, new List<SaveContext> { context });
+            Assert.Single(bll.GetSyncWebGoods("tb_shop1", 1, 1));
+
+            // 界面上把同步的商品全部移除后再保存
+            context.SyncGoods.Clear();
+            bll.SaveData(true, 15, new List<SaveContext> { context });
+
+            Assert.Empty(bll.GetSyncWebGoods("tb_shop1", 1, 1));
         }
     }
 }

@@ -150,7 +150,7 @@ INSERT INTO POOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALU
             Assert.Contains(Warehouse(2)["orders"], o => (string)o["erp_order"] == code);
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
 
-            Assert.Equal("", op.TPLSailOrderCancel(fid.ToString(), 5));
+            Assert.Contains("成功", op.TPLSailOrderCancel(fid.ToString(), 5));
             Assert.Equal("CANCELED", (string)Warehouse(2)["orders"].Single(o => (string)o["erp_order"] == code)["status"]);
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT FTplStatus FROM IC_Web2ERPOrdersEx WHERE FID = " + fid)));
         }
@@ -196,6 +196,20 @@ INSERT INTO SEOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALU
         }
 
         [Fact]
+        public void StockOutUpload_SendsASaleOrderWithoutAReceiverName()
+        {
+            Run(100, "QM0101", "1001,1002");
+            Sql(@"DELETE FROM SEOrderEntry WHERE FInterID = 9306 DELETE FROM SEOrder WHERE FInterID = 9306
+INSERT INTO SEOrder (FInterID, FBillNo, FDate, FMobile, FDeliveryAddress, FTplStatus) VALUES (9306, 'SEORD9306', '2026-01-05', '13900000000', '科技园2号', 0)
+INSERT INTO SEOrderEntry (FInterID, FEntryID, FItemID, FQty, FPrice, FDate) VALUES (9306, 1, 1001, 2, 99, '2026-01-06')");
+
+            Run(160, "QM0101", "9306|1");
+
+            Assert.Contains(Warehouse(2)["stockouts"], o => (string)o["code"] == "SEORD9306");
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT FTplStatus FROM SEOrder WHERE FInterID = 9306")));
+        }
+
+        [Fact]
         public void UploadReturn_SendsEachLineWithItsQuantity_AndInterOpCancelsIt()
         {
             int fid = UploadedOrder();
@@ -212,6 +226,22 @@ INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) SELEC
             Assert.Contains("成功", op.CancelSiltReturnOrder(fid.ToString()));
             Assert.Equal("CANCELED", (string)Warehouse(2)["return_orders"].Single()["status"]);
             Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_TPLRefundRecord WHERE FID = " + fid)));
+        }
+
+        [Fact]
+        public void UploadReturn_SendsAReturnThatHasAReturnCarrier()
+        {
+            Assert.Equal("", op.DownLogisticsCompany("tb_shop1"));
+            int fid = UploadedOrder();
+            Sql(string.Format(@"UPDATE IC_Web2ERPOrdersEntry SET FReturnLogisticsCompany = '500', FReturnLogisticsOrder = '730000000001' WHERE FID = {0}
+DELETE FROM IC_TPLRefundRecord WHERE FID = {0}
+INSERT INTO IC_TPLRefundRecord (FID, FEntryID, FNum, FStatus, FCreateDate) SELECT FID, FEntryID, FQuantity, 0, '2026-01-07' FROM IC_Web2ERPOrdersEntry WHERE FID = {0}", fid));
+            string entries = string.Join(",", MidData.ExecuteDt("SELECT FEntryID FROM IC_Web2ERPOrdersEntry WHERE FID = " + fid).AsEnumerable().Select(r => r[0].ToString()));
+
+            Run(180, "QM0101", entries);
+
+            Assert.Equal(2, Assert.Single(Warehouse(2)["return_orders"])["lines"].Count());
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FTplReturnStatus = 1 AND FID = " + fid)));
         }
 
         [Fact]
