@@ -1191,73 +1191,73 @@ namespace Kingdee.ECP.Bussiness
         private static void TopOrderStatus(WebShopInfo shopInfo, OrderState state, Dictionary<string, string> lstStatus)
         {
             string name = string.Empty;
-            bool order01 = true;
-            bool order02 = true;
-            bool order03 = true;
-            bool order08 = true;
-            bool order16 = true;
-            bool order32 = true;
+            bool includeWaitBuyerPay = true;
+            bool includeSellerSendGoods = true;
+            bool includeWaitBuyerConfirm = true;
+            bool includeAutoClosed = true;
+            bool includeFinished = true;
+            bool includeConsignedPart = true;
             if (shopInfo.WebShopType == ShopType.Jing)
             {
-                order01 = false;
+                includeWaitBuyerPay = false;
             }
             if (shopInfo.WebShopType == ShopType.Pinduoduo)
             {
-                order32 = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.MT)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.JIT)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.ZhiHuiFu)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.ShangYuHui)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.Kdian)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.KDN)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.YHD)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.JuTuanCn || shopInfo.WebShopType == ShopType.Meitun)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.GPetal)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if (shopInfo.WebShopType == ShopType.TuCao)
             {
-                order01 = false;
-                order32 = false;
+                includeWaitBuyerPay = false;
+                includeConsignedPart = false;
             }
             if ((state & OrderState.等待买家付款) == OrderState.等待买家付款)
             {
-                if (order01)
+                if (includeWaitBuyerPay)
                 {
                     name = "TRADE_WAIT_BUYER_PAY";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
@@ -1270,7 +1270,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if ((state & OrderState.买家已付款) == OrderState.买家已付款)
             {
-                if (order02)
+                if (includeSellerSendGoods)
                 {
                     name = "TRADE_SELLER_SEND_GOODS";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
@@ -1278,7 +1278,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if ((state & OrderState.已发货) == OrderState.已发货)
             {
-                if (order03)
+                if (includeWaitBuyerConfirm)
                 {
                     name = "TRADE_WAIT_BUYER_CONFIRM_GOODS";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
@@ -1290,7 +1290,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if ((state & OrderState.交易退款) == OrderState.交易退款)
             {
-                if (order08)
+                if (includeAutoClosed)
                 {
                     name = "TRADE_AUTOMATIC_CLOSED";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
@@ -1304,7 +1304,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if ((state & OrderState.交易成功) == OrderState.交易成功)
             {
-                if (order16)
+                if (includeFinished)
                 {
                     name = "TRADE_FINISHED";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
@@ -1312,7 +1312,7 @@ namespace Kingdee.ECP.Bussiness
             }
             if ((state & OrderState.部分发货) == OrderState.部分发货)
             {
-                if (order32)
+                if (includeConsignedPart)
                 {
                     name = "TRADE_SELLER_CONSIGNED_PART";
                     lstStatus.Add(name, ShopTypeAttribute.GetName(typeof(OrderState), name));
