@@ -149,9 +149,9 @@ namespace Kingdee.Store.SalePromotion
                 this.dateEdit_EndTime.Focus();
                 return false;
             }
-            DateTime time = Convert.ToDateTime(this.dateEdit_StartTime.EditValue.ToString());
-            DateTime time2 = Convert.ToDateTime(this.dateEdit_EndTime.EditValue.ToString());
-            if (time >= time2)
+            DateTime startTime = Convert.ToDateTime(this.dateEdit_StartTime.EditValue.ToString());
+            DateTime endTime = Convert.ToDateTime(this.dateEdit_EndTime.EditValue.ToString());
+            if (startTime >= endTime)
             {
                 unvalidmsg = "指定的活动生效结束时间必须大于开始时间！";
                 this.dateEdit_EndTime.Focus();
@@ -165,9 +165,9 @@ namespace Kingdee.Store.SalePromotion
             }
             if (this.checkEdit2.Checked)
             {
-                DateTime time3 = Convert.ToDateTime(this.timeEdit_LimitTimeStart.EditValue.ToString());
-                DateTime time4 = Convert.ToDateTime(this.timeEdit_LimitTimeEnd.EditValue.ToString());
-                if (time3 >= time4)
+                DateTime limitStart = Convert.ToDateTime(this.timeEdit_LimitTimeStart.EditValue.ToString());
+                DateTime limitEnd = Convert.ToDateTime(this.timeEdit_LimitTimeEnd.EditValue.ToString());
+                if (limitStart >= limitEnd)
                 {
                     unvalidmsg = "指定活动期限内生效时点结束时点必须大于开始时点！";
                     this.timeEdit_LimitTimeEnd.Focus();
@@ -192,22 +192,22 @@ namespace Kingdee.Store.SalePromotion
                 foreach (PromotionModel model in this._promotions)
                 {
                     List<DiscountGiftRuleModel> list = new List<DiscountGiftRuleModel>();
-                    foreach (DiscountGiftRuleModel model2 in model.Discounts)
+                    foreach (DiscountGiftRuleModel rule in model.Discounts)
                     {
-                        if (model2.FGiftValue == 0M)
+                        if (rule.FGiftValue == 0M)
                         {
                             unvalidmsg = "当前活动指定了参与活动的等级，不允许存在折扣率或折扣额为零的详细折扣信息！";
                             this.gridControl1.Focus();
                             return false;
                         }
-                        if (!selectedLevels.ContainsValue(model2.FVIPLevel))
+                        if (!selectedLevels.ContainsValue(rule.FVIPLevel))
                         {
-                            list.Add(model2);
+                            list.Add(rule);
                         }
                     }
-                    foreach (DiscountGiftRuleModel model3 in list)
+                    foreach (DiscountGiftRuleModel rule in list)
                     {
-                        model.Discounts.Remove(model3);
+                        model.Discounts.Remove(rule);
                     }
                 }
             }
@@ -981,37 +981,35 @@ namespace Kingdee.Store.SalePromotion
             this.RefreshWebShopList();
             this._dtRealShopWait = ActivityDal.GetAllRealShopList().Tables[0];
             this._dtRealShopWait_All = this._dtRealShopWait.Copy();
-            DataColumn[] columnArray = new DataColumn[] { this._dtRealShopWait.Columns["ID"] };
-            this._dtRealShopWait.PrimaryKey = columnArray;
+            this._dtRealShopWait.PrimaryKey = new DataColumn[] { this._dtRealShopWait.Columns["ID"] };
             this._dtRealShopVerify = new DataTable();
-            DataColumn column = new DataColumn {
+            DataColumn idColumn = new DataColumn {
                 DataType = Type.GetType("System.Int32"),
                 ColumnName = "ID",
                 AutoIncrement = true
             };
-            this._dtRealShopVerify.Columns.Add(column);
-            DataColumn column2 = new DataColumn {
+            this._dtRealShopVerify.Columns.Add(idColumn);
+            DataColumn nameColumn = new DataColumn {
                 DataType = Type.GetType("System.String"),
                 ColumnName = "FName"
             };
-            this._dtRealShopVerify.Columns.Add(column2);
-            DataColumn column3 = new DataColumn {
+            this._dtRealShopVerify.Columns.Add(nameColumn);
+            DataColumn parentIDColumn = new DataColumn {
                 DataType = Type.GetType("System.Int32"),
                 ColumnName = "ParentID"
             };
-            this._dtRealShopVerify.Columns.Add(column3);
-            DataColumn column4 = new DataColumn {
+            this._dtRealShopVerify.Columns.Add(parentIDColumn);
+            DataColumn detailColumn = new DataColumn {
                 DataType = Type.GetType("System.Int32"),
                 ColumnName = "FDetail"
             };
-            this._dtRealShopVerify.Columns.Add(column4);
-            DataColumn column5 = new DataColumn {
+            this._dtRealShopVerify.Columns.Add(detailColumn);
+            DataColumn itemIDColumn = new DataColumn {
                 DataType = Type.GetType("System.Int32"),
                 ColumnName = "FItemID"
             };
-            this._dtRealShopVerify.Columns.Add(column5);
-            DataColumn[] columnArray2 = new DataColumn[] { column };
-            this._dtRealShopVerify.PrimaryKey = columnArray2;
+            this._dtRealShopVerify.Columns.Add(itemIDColumn);
+            this._dtRealShopVerify.PrimaryKey = new DataColumn[] { idColumn };
             this.RefreshRealShopList();
             this.simpleButton_AddRow_Click(null, null);
             this.textEdit_ActivityName.Text = "";
@@ -1130,9 +1128,9 @@ namespace Kingdee.Store.SalePromotion
                     }
                 }
                 this._dt.AcceptChanges();
-                foreach (PromotionModel model2 in list)
+                foreach (PromotionModel promotion in list)
                 {
-                    this._promotions.Remove(model2);
+                    this._promotions.Remove(promotion);
                 }
             }
             catch (Exception exception)
@@ -1144,12 +1142,12 @@ namespace Kingdee.Store.SalePromotion
         private void simpleButton_Save_Click(object sender, EventArgs e)
         {
             this.simpleButton_Save.Enabled = false;
-            int num = this.Save(0);
-            if (num > 0)
+            int activityID = this.Save(0);
+            if (activityID > 0)
             {
                 this._operationType = Enum_Operation.MODIFY;
                 this.Text = ActivityDal.TransferActivityType(this._activityType) + "-修改";
-                this.LoadData(num, false);
+                this.LoadData(activityID, false);
             }
             else if (this._OldActivity != null)
             {
@@ -1178,11 +1176,11 @@ namespace Kingdee.Store.SalePromotion
                             }
                             else
                             {
-                                PromotionModel model = new PromotionModel {
+                                PromotionModel promotion = new PromotionModel {
                                     FPromotionID = (int) dr["FPromotionID"]
                                 };
-                                gift.Promotion = model;
-                                dr["FPromotionID"] = model.FPromotionID;
+                                gift.Promotion = promotion;
+                                dr["FPromotionID"] = promotion.FPromotionID;
                             }
                         }
                         else
@@ -1202,11 +1200,11 @@ namespace Kingdee.Store.SalePromotion
                             }
                             else
                             {
-                                PromotionModel model2 = new PromotionModel {
+                                PromotionModel promotion = new PromotionModel {
                                     FPromotionID = (int) dr["FPromotionID"]
                                 };
-                                discount.Promotion = model2;
-                                dr["FPromotionID"] = model2.FPromotionID;
+                                discount.Promotion = promotion;
+                                dr["FPromotionID"] = promotion.FPromotionID;
                             }
                         }
                         else
@@ -1226,11 +1224,11 @@ namespace Kingdee.Store.SalePromotion
                             }
                             else
                             {
-                                PromotionModel model3 = new PromotionModel {
+                                PromotionModel promotion = new PromotionModel {
                                     FPromotionID = (int) dr["FPromotionID"]
                                 };
-                                portfolio.Promotion = model3;
-                                dr["FPromotionID"] = model3.FPromotionID;
+                                portfolio.Promotion = promotion;
+                                dr["FPromotionID"] = promotion.FPromotionID;
                             }
                         }
                         else
@@ -1252,10 +1250,10 @@ namespace Kingdee.Store.SalePromotion
             try
             {
                 this._dt.AcceptChanges();
-                string str;
-                if (!this.CheckValid(out str))
+                string message;
+                if (!this.CheckValid(out message))
                 {
-                    XtraMessageBox.Show(str, "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    XtraMessageBox.Show(message, "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return 0;
                 }
                 if (iFlag == 0)
@@ -1264,17 +1262,17 @@ namespace Kingdee.Store.SalePromotion
                 }
                 if ((this._ThisActivity.HasDateTimeChanged || this._ThisActivity.HasContentChanged) && ((this._operationType == Enum_Operation.MODIFY) && (this._activityType == Enum_FActivityType.BuyGiving)))
                 {
-                    int num;
+                    int handleResult;
                     DateTime now = ActivityDal.GetNowTime();
                     DateTime? fStartTime = this._ThisActivity.FStartTime;
                     if (now >= fStartTime)
                     {
-                        num = this.SaveHandleWhenTimeRangeChanged(this._ThisActivity, true);
-                        if (num == -1)
+                        handleResult = this.SaveHandleWhenTimeRangeChanged(this._ThisActivity, true);
+                        if (handleResult == -1)
                         {
                             return 0;
                         }
-                        if (num == 0)
+                        if (handleResult == 0)
                         {
                             XtraMessageBox.Show("保存成功！", "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             this._isvalidsaved = true;
@@ -1294,15 +1292,15 @@ namespace Kingdee.Store.SalePromotion
                 }
                 SplashScreenManager.ShowForm(this, typeof(frm_Waiter), true, true, false);
                 SplashScreenManager.Default.SetWaitFormCaption("正在保存方案,请稍候...");
-                int num2 = ActivityDal.Save(this._ThisActivity);
-                if (num2 == 0)
+                int saveResult = ActivityDal.Save(this._ThisActivity);
+                if (saveResult == 0)
                 {
                     this._isvalidsaved = true;
                     VBServiceHelper.WriteLog(this._activityType, "对促销活动[名称：" + this._ThisActivity.FActivityName.Replace("'", "＇") + ";编号：" + this._ThisActivity.FActivityID.ToString() + "]执行操作[" + ((this._operationType == Enum_Operation.MODIFY) ? "修改" : "保存") + "]成功！", "", "");
                     SplashScreenManager.CloseForm(false, 0, this);
                     XtraMessageBox.Show("保存成功！", "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
-                else if (num2 == 1)
+                else if (saveResult == 1)
                 {
                     SplashScreenManager.CloseForm(false, 0, this);
                     XtraMessageBox.Show("保存成功！", "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -1315,11 +1313,11 @@ namespace Kingdee.Store.SalePromotion
                 XtraMessageBox.Show("保存失败！" + exception.Message, "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return 0;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
                 SplashScreenManager.CloseForm(false, 0, this);
-                XtraMessageBox.Show("保存失败！" + exception2.Message, "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                VBServiceHelper.WriteLog(this._activityType, "对促销活动[名称：" + this._ThisActivity.FActivityName + ";编号：" + this._ThisActivity.FActivityID.ToString() + "]执行操作[保存]失败！" + exception2.Message, "", "");
+                XtraMessageBox.Show("保存失败！" + exception.Message, "云帆提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                VBServiceHelper.WriteLog(this._activityType, "对促销活动[名称：" + this._ThisActivity.FActivityName + ";编号：" + this._ThisActivity.FActivityID.ToString() + "]执行操作[保存]失败！" + exception.Message, "", "");
                 return 0;
             }
         }
@@ -1388,29 +1386,29 @@ namespace Kingdee.Store.SalePromotion
             this._ThisActivity.FRuleReach = this.radioGroup_Rule_Reach.SelectedIndex;
             if (this.checkEdit1.Checked)
             {
-                string str = "";
+                string rangeDays = "";
                 foreach (CheckEdit edit in this.cKLB_ActivityRange.Items)
                 {
                     if (edit.CheckState == CheckState.Checked)
                     {
-                        if (str == "")
+                        if (rangeDays == "")
                         {
-                            str = edit.Tag.ToString();
+                            rangeDays = edit.Tag.ToString();
                         }
                         else
                         {
-                            str = str + "|" + edit.Tag.ToString();
+                            rangeDays = rangeDays + "|" + edit.Tag.ToString();
                         }
                     }
                 }
                 if (this.cbBE_EffictiveRange.SelectedIndex == 0)
                 {
-                    this._ThisActivity.FEffictiveRangeByWeekDay = str;
+                    this._ThisActivity.FEffictiveRangeByWeekDay = rangeDays;
                     this._ThisActivity.FEffictiveRangeByMonthDay = "";
                 }
                 else if (this.cbBE_EffictiveRange.SelectedIndex == 1)
                 {
-                    this._ThisActivity.FEffictiveRangeByMonthDay = str;
+                    this._ThisActivity.FEffictiveRangeByMonthDay = rangeDays;
                     this._ThisActivity.FEffictiveRangeByWeekDay = "";
                 }
             }
@@ -1438,18 +1436,17 @@ namespace Kingdee.Store.SalePromotion
             string fVIPLevels = string.Empty;
             if (this.checkEdit_VipLevel.Checked)
             {
-                foreach (CheckEdit edit2 in this.cKLB_VIPType.Items)
+                foreach (CheckEdit levelEdit in this.cKLB_VIPType.Items)
                 {
-                    if (edit2.CheckState == CheckState.Checked)
+                    if (levelEdit.CheckState == CheckState.Checked)
                     {
                         if (fVIPLevels == "")
                         {
-                            int num = this._dictLevels[edit2.Text.ToString()];
-                            fVIPLevels = num.ToString();
+                            fVIPLevels = this._dictLevels[levelEdit.Text.ToString()].ToString();
                         }
                         else
                         {
-                            fVIPLevels = fVIPLevels + "|" + this._dictLevels[edit2.Text.ToString()].ToString();
+                            fVIPLevels = fVIPLevels + "|" + this._dictLevels[levelEdit.Text.ToString()].ToString();
                         }
                     }
                 }
@@ -1457,26 +1454,26 @@ namespace Kingdee.Store.SalePromotion
             this._ThisActivity.FVIPLevels = fVIPLevels;
             if ((((this._activityType == Enum_FActivityType.BuyGiving) || (this._activityType == Enum_FActivityType.BuyDiscount)) || (this._activityType == Enum_FActivityType.BuyDisAndGifting)))
             {
-                int num2;
-                string str3 = "";
-                for (num2 = 0; num2 < this._dtWebShopVerify.Rows.Count; num2++)
+                int i;
+                string webShopIds = "";
+                for (i = 0; i < this._dtWebShopVerify.Rows.Count; i++)
                 {
-                    str3 = str3 + this._dtWebShopVerify.Rows[num2]["FWebShopID"].ToString() + "|";
+                    webShopIds = webShopIds + this._dtWebShopVerify.Rows[i]["FWebShopID"].ToString() + "|";
                 }
-                this._ThisActivity.FWebShopInActivity = (str3.Length > 0) ? str3.Substring(0, str3.Length - 1) : "";
-                string str2 = "";
+                this._ThisActivity.FWebShopInActivity = (webShopIds.Length > 0) ? webShopIds.Substring(0, webShopIds.Length - 1) : "";
+                string storeIds = "";
                 foreach (DataRow row in this._dtRealShopVerify.Select("FDetail=1"))
                 {
-                    if (str2 == "")
+                    if (storeIds == "")
                     {
-                        str2 = row["FItemID"].ToString();
+                        storeIds = row["FItemID"].ToString();
                     }
                     else
                     {
-                        str2 = str2 + "|" + row["FItemID"].ToString();
+                        storeIds = storeIds + "|" + row["FItemID"].ToString();
                     }
                 }
-                this._ThisActivity.FStoreInActivity = str2;
+                this._ThisActivity.FStoreInActivity = storeIds;
             }
             if (this._promotions != null)
             {
@@ -1491,12 +1488,12 @@ namespace Kingdee.Store.SalePromotion
                 }
                 if (this._ThisActivity.FRuleBuy == 0)
                 {
-                    foreach (PromotionModel model2 in this._promotions)
+                    foreach (PromotionModel promotion in this._promotions)
                     {
-                        if ((model2.FGiftTypeID == 1) && (model2.FGiftDouble == 1))
+                        if ((promotion.FGiftTypeID == 1) && (promotion.FGiftDouble == 1))
                         {
-                            model2.FGiftDouble = 1;
-                            model2.FCompoundMode = 0;
+                            promotion.FGiftDouble = 1;
+                            promotion.FCompoundMode = 0;
                         }
                     }
                 }
@@ -1540,24 +1537,24 @@ namespace Kingdee.Store.SalePromotion
                     this.richTextBox_Description.Text = this._ThisActivity.FDescription;
                     if ((this._ThisActivity.FEffictiveRangeByWeekDay.Length > 0) || (this._ThisActivity.FEffictiveRangeByMonthDay.Length > 0))
                     {
-                        string[] strArray;
+                        string[] rangeDays;
                         this.checkEdit1.Checked = true;
                         if (this._ThisActivity.FEffictiveRangeByWeekDay.Length > 0)
                         {
                             this.cbBE_EffictiveRange.SelectedIndex = 0;
-                            strArray = this._ThisActivity.FEffictiveRangeByWeekDay.Split(new char[] { '|' });
+                            rangeDays = this._ThisActivity.FEffictiveRangeByWeekDay.Split(new char[] { '|' });
                         }
                         else
                         {
                             this.cbBE_EffictiveRange.SelectedIndex = 1;
-                            strArray = this._ThisActivity.FEffictiveRangeByMonthDay.Split(new char[] { '|' });
+                            rangeDays = this._ThisActivity.FEffictiveRangeByMonthDay.Split(new char[] { '|' });
                         }
                         this.cKLB_ActivityRange.UnCheckAll();
-                        foreach (string str in strArray)
+                        foreach (string day in rangeDays)
                         {
                             foreach (CheckEdit edit in this.cKLB_ActivityRange.Items)
                             {
-                                if (edit.Tag.ToString() == str)
+                                if (edit.Tag.ToString() == day)
                                 {
                                     edit.CheckState = CheckState.Checked;
                                 }
@@ -1573,26 +1570,26 @@ namespace Kingdee.Store.SalePromotion
                     if (this._ThisActivity.FVIPLevels.Length > 0)
                     {
                         this.checkEdit_VipLevel.Checked = true;
-                        string[] strArray2 = this._ThisActivity.FVIPLevels.Split(new char[] { '|' });
+                        string[] vipLevels = this._ThisActivity.FVIPLevels.Split(new char[] { '|' });
                         this.cKLB_VIPType.UnCheckAll();
-                        foreach (string str2 in strArray2)
+                        foreach (string vipLevel in vipLevels)
                         {
                             foreach (KeyValuePair<string, int> pair in this._dictLevels)
                             {
-                                this.cKLB_VIPType.SetChecked(Convert.ToInt32(str2), CheckState.Checked);
+                                this.cKLB_VIPType.SetChecked(Convert.ToInt32(vipLevel), CheckState.Checked);
                                 break;
                             }
                         }
                     }
                     if ((((this._activityType == Enum_FActivityType.BuyGiving) || (this._activityType == Enum_FActivityType.BuyDiscount)) || (this._activityType == Enum_FActivityType.BuyDisAndGifting)))
                     {
-                        string[] strArray3 = this._ThisActivity.FWebShopInActivity.Split(new char[] { '|' });
+                        string[] shopIds = this._ThisActivity.FWebShopInActivity.Split(new char[] { '|' });
                         this._dtWebShopVerify.Clear();
-                        foreach (string str3 in strArray3)
+                        foreach (string webShopId in shopIds)
                         {
-                            if (str3.Length > 0)
+                            if (webShopId.Length > 0)
                             {
-                                DataRow row = (from dr in this._dtWebShopWait.AsEnumerable() where dr["FWebShopID"].ToString() == str3 select dr).FirstOrDefault<DataRow>();
+                                DataRow row = (from dr in this._dtWebShopWait.AsEnumerable() where dr["FWebShopID"].ToString() == webShopId select dr).FirstOrDefault<DataRow>();
                                 try
                                 {
                                     this._dtWebShopVerify.ImportRow(row);
@@ -1604,8 +1601,8 @@ namespace Kingdee.Store.SalePromotion
                             }
                         }
                         this.RefreshWebShopList();
-                        strArray3 = this._ThisActivity.FStoreInActivity.Split(new char[] { '|' });
-                        List<string> checkedIDList = new List<string>(strArray3);
+                        shopIds = this._ThisActivity.FStoreInActivity.Split(new char[] { '|' });
+                        List<string> checkedIDList = new List<string>(shopIds);
                         this.MoveDtList(this._dtRealShopWait, this._dtRealShopVerify, checkedIDList);
                         this.RefreshRealShopList();
                     }
@@ -1620,9 +1617,9 @@ namespace Kingdee.Store.SalePromotion
                     }
                     this.gridView1.RefreshData();
                     this._promotions = this._ThisActivity.Promotions;
-                    foreach (PromotionModel model2 in this._promotions)
+                    foreach (PromotionModel promotion in this._promotions)
                     {
-                        model2.HasChanged = false;
+                        promotion.HasChanged = false;
                     }
                     if (this._operationType == Enum_Operation.COPY)
                     {
@@ -1768,23 +1765,23 @@ namespace Kingdee.Store.SalePromotion
         {
             DataRow[] rowArray = this._dtWebShopWait_All.Select(string.Format("FWebshopName like '%{0}%' ", this.txtWebShopKeyWord.Text.Replace("'", "''")));
             this._dtWebShopWait.Rows.Clear();
-            foreach (DataRow row in rowArray)
+            foreach (DataRow matchRow in rowArray)
             {
-                bool flag = false;
-                foreach (DataRow row2 in this._dtWebShopVerify.Rows)
+                bool found = false;
+                foreach (DataRow verifiedRow in this._dtWebShopVerify.Rows)
                 {
-                    if (row2["FWebShopID"].ToString() == row["FWebShopID"].ToString())
+                    if (verifiedRow["FWebShopID"].ToString() == matchRow["FWebShopID"].ToString())
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
-                    DataRow row3 = this._dtWebShopWait.NewRow();
-                    row3["FWebShopName"] = row["FWebShopName"];
-                    row3["FWebShopID"] = row["FWebShopID"];
-                    this._dtWebShopWait.Rows.Add(row3);
+                    DataRow waitRow = this._dtWebShopWait.NewRow();
+                    waitRow["FWebShopName"] = matchRow["FWebShopName"];
+                    waitRow["FWebShopID"] = matchRow["FWebShopID"];
+                    this._dtWebShopWait.Rows.Add(waitRow);
                 }
             }
             this.RefreshWebShopList();
@@ -1794,101 +1791,101 @@ namespace Kingdee.Store.SalePromotion
         {
             DataRow[] rowArray = this._dtRealShopWait_All.Select(string.Format("FName like '%{0}%' ", this.txtRealShopKey.Text.Replace("'", "''")));
             this._dtRealShopWait.Rows.Clear();
-            foreach (DataRow row in rowArray)
+            foreach (DataRow matchRow in rowArray)
             {
-                bool flag = false;
-                foreach (DataRow row2 in this._dtRealShopVerify.Rows)
+                bool found = false;
+                foreach (DataRow verifiedRow in this._dtRealShopVerify.Rows)
                 {
-                    if (row2["ID"].ToString() == row["ID"].ToString())
+                    if (verifiedRow["ID"].ToString() == matchRow["ID"].ToString())
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag || (row["parentID"].ToString() == "0"))
+                if (!found || (matchRow["parentID"].ToString() == "0"))
                 {
-                    DataRow row3 = this._dtRealShopWait.NewRow();
-                    row3["ID"] = row["ID"];
-                    row3["FName"] = row["FName"];
-                    row3["parentID"] = row["parentID"];
-                    row3["FDetail"] = row["FDetail"];
-                    row3["FItemID"] = row["FItemID"];
-                    this._dtRealShopWait.Rows.Add(row3);
+                    DataRow waitRow = this._dtRealShopWait.NewRow();
+                    waitRow["ID"] = matchRow["ID"];
+                    waitRow["FName"] = matchRow["FName"];
+                    waitRow["parentID"] = matchRow["parentID"];
+                    waitRow["FDetail"] = matchRow["FDetail"];
+                    waitRow["FItemID"] = matchRow["FItemID"];
+                    this._dtRealShopWait.Rows.Add(waitRow);
                 }
             }
-            foreach (DataRow row4 in rowArray)
+            foreach (DataRow matchRow in rowArray)
             {
-                foreach (DataRow row5 in this._dtRealShopWait_All.Rows)
+                foreach (DataRow childRow in this._dtRealShopWait_All.Rows)
                 {
-                    if ((!row4["ID"].ToString().Equals(row5["ID"].ToString()) && row4["ID"].ToString().Equals(row5["parentID"].ToString())) && !rowArray.Contains<DataRow>(row5))
+                    if ((!matchRow["ID"].ToString().Equals(childRow["ID"].ToString()) && matchRow["ID"].ToString().Equals(childRow["parentID"].ToString())) && !rowArray.Contains<DataRow>(childRow))
                     {
-                        bool flag2 = false;
-                        foreach (DataRow row6 in this._dtRealShopVerify.Rows)
+                        bool found = false;
+                        foreach (DataRow verifiedRow in this._dtRealShopVerify.Rows)
                         {
-                            if (row6["ID"].ToString() == row5["ID"].ToString())
+                            if (verifiedRow["ID"].ToString() == childRow["ID"].ToString())
                             {
-                                flag2 = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!flag2)
+                        if (!found)
                         {
-                            DataRow row7 = this._dtRealShopWait.NewRow();
-                            row7["ID"] = row5["ID"];
-                            row7["FName"] = row5["FName"];
-                            row7["parentID"] = row5["parentID"];
-                            row7["FDetail"] = row5["FDetail"];
-                            row7["FItemID"] = row5["FItemID"];
-                            this._dtRealShopWait.Rows.Add(row7);
+                            DataRow waitRow = this._dtRealShopWait.NewRow();
+                            waitRow["ID"] = childRow["ID"];
+                            waitRow["FName"] = childRow["FName"];
+                            waitRow["parentID"] = childRow["parentID"];
+                            waitRow["FDetail"] = childRow["FDetail"];
+                            waitRow["FItemID"] = childRow["FItemID"];
+                            this._dtRealShopWait.Rows.Add(waitRow);
                         }
                     }
                 }
             }
-            foreach (DataRow row8 in rowArray)
+            foreach (DataRow matchRow in rowArray)
             {
-                foreach (DataRow row9 in this._dtRealShopWait_All.Rows)
+                foreach (DataRow parentRow in this._dtRealShopWait_All.Rows)
                 {
-                    if ((!row8["ID"].ToString().Equals(row9["ID"].ToString()) && row8["parentID"].ToString().Equals(row9["ID"].ToString())) && !rowArray.Contains<DataRow>(row9))
+                    if ((!matchRow["ID"].ToString().Equals(parentRow["ID"].ToString()) && matchRow["parentID"].ToString().Equals(parentRow["ID"].ToString())) && !rowArray.Contains<DataRow>(parentRow))
                     {
-                        DataRow row10 = this._dtRealShopWait.NewRow();
-                        row10["ID"] = row9["ID"];
-                        row10["FName"] = row9["FName"];
-                        row10["parentID"] = row9["parentID"];
-                        row10["FDetail"] = row9["FDetail"];
-                        row10["FItemID"] = row9["FItemID"];
-                        this._dtRealShopWait.Rows.Add(row10);
+                        DataRow waitRow = this._dtRealShopWait.NewRow();
+                        waitRow["ID"] = parentRow["ID"];
+                        waitRow["FName"] = parentRow["FName"];
+                        waitRow["parentID"] = parentRow["parentID"];
+                        waitRow["FDetail"] = parentRow["FDetail"];
+                        waitRow["FItemID"] = parentRow["FItemID"];
+                        this._dtRealShopWait.Rows.Add(waitRow);
                     }
                 }
             }
             DataTable table = this._dtRealShopWait.Copy();
-            foreach (DataRow row11 in table.Rows)
+            foreach (DataRow topRow in table.Rows)
             {
-                if (row11["parentID"].ToString() == "0")
+                if (topRow["parentID"].ToString() == "0")
                 {
-                    int num = 0;
-                    int num2 = 0;
-                    foreach (DataRow row12 in table.Rows)
+                    int waitChildCount = 0;
+                    int allChildCount = 0;
+                    foreach (DataRow childRow in table.Rows)
                     {
-                        if (row12["parentID"].ToString() == row11["ID"].ToString())
+                        if (childRow["parentID"].ToString() == topRow["ID"].ToString())
                         {
-                            num++;
+                            waitChildCount++;
                         }
                     }
-                    foreach (DataRow row13 in this._dtRealShopWait_All.Rows)
+                    foreach (DataRow childRow in this._dtRealShopWait_All.Rows)
                     {
-                        if (row13["parentID"].ToString() == row11["ID"].ToString())
+                        if (childRow["parentID"].ToString() == topRow["ID"].ToString())
                         {
-                            num2++;
+                            allChildCount++;
                         }
                     }
-                    if (num == 0)
+                    if (waitChildCount == 0)
                     {
-                        if (num2 != 0)
+                        if (allChildCount != 0)
                         {
                             int index = -1;
                             for (int i = 0; i < this._dtRealShopWait.Rows.Count; i++)
                             {
-                                if (this._dtRealShopWait.Rows[i]["ID"].ToString() == row11["ID"].ToString())
+                                if (this._dtRealShopWait.Rows[i]["ID"].ToString() == topRow["ID"].ToString())
                                 {
                                     index = i;
                                 }
@@ -1900,21 +1897,21 @@ namespace Kingdee.Store.SalePromotion
                         }
                         else
                         {
-                            int num5 = -1;
-                            foreach (DataRow row14 in this._dtRealShopVerify.Rows)
+                            int index = -1;
+                            foreach (DataRow verifiedRow in this._dtRealShopVerify.Rows)
                             {
-                                if (row14["ID"].ToString() == row11["ID"].ToString())
+                                if (verifiedRow["ID"].ToString() == topRow["ID"].ToString())
                                 {
                                     for (int j = 0; j < this._dtRealShopWait.Rows.Count; j++)
                                     {
-                                        if (this._dtRealShopWait.Rows[j]["ID"].ToString() == row11["ID"].ToString())
+                                        if (this._dtRealShopWait.Rows[j]["ID"].ToString() == topRow["ID"].ToString())
                                         {
-                                            num5 = j;
+                                            index = j;
                                         }
                                     }
-                                    if (num5 >= 0)
+                                    if (index >= 0)
                                     {
-                                        this._dtRealShopWait.Rows.RemoveAt(num5);
+                                        this._dtRealShopWait.Rows.RemoveAt(index);
                                     }
                                 }
                             }
@@ -2021,12 +2018,12 @@ namespace Kingdee.Store.SalePromotion
 
         private void RefreshRealShopList()
         {
-            DataView defaultView = this._dtRealShopWait.DefaultView;
-            DataView view2 = this._dtRealShopVerify.DefaultView;
-            defaultView.Sort = "ID";
-            view2.Sort = "ID";
-            this.Tree_RealShopWait.DataSource = defaultView;
-            this.Tree_RealShopVerify.DataSource = view2;
+            DataView waitView = this._dtRealShopWait.DefaultView;
+            DataView verifyView = this._dtRealShopVerify.DefaultView;
+            waitView.Sort = "ID";
+            verifyView.Sort = "ID";
+            this.Tree_RealShopWait.DataSource = waitView;
+            this.Tree_RealShopVerify.DataSource = verifyView;
             this.Tree_RealShopWait.UncheckAll();
             this.Tree_RealShopVerify.UncheckAll();
             this.Tree_RealShopWait.Columns["FDetail"].Visible = false;
@@ -2097,76 +2094,76 @@ namespace Kingdee.Store.SalePromotion
         {
             List<string> parentIDList = new List<string>();
             this.GetParentID(dtSource, checkedIDList, parentIDList);
-            foreach (string str in checkedIDList)
+            foreach (string checkedID in checkedIDList)
             {
-                if (str.Length > 0)
+                if (checkedID.Length > 0)
                 {
-                    if (parentIDList.Exists(x => x == str))
+                    if (parentIDList.Exists(x => x == checkedID))
                     {
-                        parentIDList.Remove(str);
+                        parentIDList.Remove(checkedID);
                     }
                 }
             }
-            foreach (string str2 in parentIDList)
+            foreach (string parentID in parentIDList)
             {
-                if (str2.Length > 0)
+                if (parentID.Length > 0)
                 {
-                    foreach (DataRow row in dtSource.Select("ID =" + str2.ToString()))
+                    foreach (DataRow sourceRow in dtSource.Select("ID =" + parentID.ToString()))
                     {
-                        DataRow[] rowArray3 = dtTarget.Select("ID=" + str2.ToString());
-                        if (rowArray3.Length == 0)
+                        DataRow[] targetRows = dtTarget.Select("ID=" + parentID.ToString());
+                        if (targetRows.Length == 0)
                         {
-                            DataRow row2 = dtTarget.NewRow();
-                            row2["Id"] = str2;
-                            row2["ParentId"] = row["ParentID"];
-                            row2["FName"] = row["FName"];
-                            row2["FDetail"] = row["FDetail"];
-                            row2["FItemID"] = row["FItemID"];
-                            dtTarget.Rows.Add(row2);
+                            DataRow targetRow = dtTarget.NewRow();
+                            targetRow["Id"] = parentID;
+                            targetRow["ParentId"] = sourceRow["ParentID"];
+                            targetRow["FName"] = sourceRow["FName"];
+                            targetRow["FDetail"] = sourceRow["FDetail"];
+                            targetRow["FItemID"] = sourceRow["FItemID"];
+                            dtTarget.Rows.Add(targetRow);
                         }
                     }
                 }
             }
-            foreach (string str3 in checkedIDList)
+            foreach (string checkedID in checkedIDList)
             {
-                if (str3.Length > 0)
+                if (checkedID.Length > 0)
                 {
-                    foreach (DataRow row3 in dtSource.Select("ID =" + str3.ToString()))
+                    foreach (DataRow sourceRow in dtSource.Select("ID =" + checkedID.ToString()))
                     {
-                        DataRow[] rowArray4 = dtTarget.Select("ID=" + str3.ToString());
-                        if (rowArray4.Length == 0)
+                        DataRow[] targetRows = dtTarget.Select("ID=" + checkedID.ToString());
+                        if (targetRows.Length == 0)
                         {
-                            DataRow row4 = dtTarget.NewRow();
-                            row4["Id"] = str3;
-                            row4["ParentId"] = row3["ParentID"];
-                            row4["FName"] = row3["FName"];
-                            row4["FDetail"] = row3["FDetail"];
-                            row4["FItemID"] = row3["FItemID"];
-                            dtTarget.Rows.Add(row4);
+                            DataRow targetRow = dtTarget.NewRow();
+                            targetRow["Id"] = checkedID;
+                            targetRow["ParentId"] = sourceRow["ParentID"];
+                            targetRow["FName"] = sourceRow["FName"];
+                            targetRow["FDetail"] = sourceRow["FDetail"];
+                            targetRow["FItemID"] = sourceRow["FItemID"];
+                            dtTarget.Rows.Add(targetRow);
                         }
                     }
                 }
             }
-            foreach (string str4 in checkedIDList)
+            foreach (string checkedID in checkedIDList)
             {
-                if (str4.Length > 0)
+                if (checkedID.Length > 0)
                 {
-                    foreach (DataRow row5 in dtSource.Select("ID =" + str4.ToString()))
+                    foreach (DataRow sourceRow in dtSource.Select("ID =" + checkedID.ToString()))
                     {
-                        row5.Delete();
+                        sourceRow.Delete();
                     }
                 }
             }
-            foreach (string str5 in parentIDList)
+            foreach (string parentID in parentIDList)
             {
-                if (str5.Length > 0)
+                if (parentID.Length > 0)
                 {
-                    DataRow[] rowArray5 = dtSource.Select("ParentID =" + str5.ToString());
-                    if (rowArray5.Length == 0)
+                    DataRow[] childRows = dtSource.Select("ParentID =" + parentID.ToString());
+                    if (childRows.Length == 0)
                     {
-                        foreach (DataRow row6 in dtSource.Select("ID =" + str5.ToString()))
+                        foreach (DataRow sourceRow in dtSource.Select("ID =" + parentID.ToString()))
                         {
-                            row6.Delete();
+                            sourceRow.Delete();
                         }
                     }
                 }
