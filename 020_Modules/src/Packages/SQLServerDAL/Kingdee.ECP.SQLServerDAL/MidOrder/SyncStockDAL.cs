@@ -29,14 +29,14 @@ namespace Kingdee.ECP.SQLServerDAL
 
         public static void CreateTempleTable(DataSet ds)
         {
-            DataTable table = CreateResultTable("IC_SyncStockResult");
-            ds.Tables.Add(table);
-            DataTable table2 = CreateInventoryTable("IC_GoodsInventory");
-            ds.Tables.Add(table2);
-            DataTable table3 = CreateGoodsTable("IC_WebShopGoodsTEMP");
-            ds.Tables.Add(table3);
-            DataTable table4 = CreateSKUTable("IC_SKUTEMP");
-            ds.Tables.Add(table4);
+            DataTable resultTable = CreateResultTable("IC_SyncStockResult");
+            ds.Tables.Add(resultTable);
+            DataTable inventoryTable = CreateInventoryTable("IC_GoodsInventory");
+            ds.Tables.Add(inventoryTable);
+            DataTable goodsTable = CreateGoodsTable("IC_WebShopGoodsTEMP");
+            ds.Tables.Add(goodsTable);
+            DataTable skuTable = CreateSKUTable("IC_SKUTEMP");
+            ds.Tables.Add(skuTable);
         }
 
         private static DataTable CreateGoodsTable(string tableName)
@@ -153,44 +153,44 @@ namespace Kingdee.ECP.SQLServerDAL
 
         private static bool GetFlagISFZ()
         {
-            bool flag = false;
+            bool isFZ = false;
             DataTable table = MidData.ExecuteDt("SELECT * FROM t_SystemProfile WHERE FCategory ='EC' AND FKey='KISEC2FZ' AND FValue='1'");
             if ((table != null) && (table.Rows.Count > 0))
             {
-                flag = true;
+                isFZ = true;
             }
-            return flag;
+            return isFZ;
         }
 
         public static long GetMinCount(WebShopInfo shopInfo, DataTable dtStock, out long intimeQty, out long lockQty)
         {
-            long num;
+            long minCount;
             try
             {
                 intimeQty = 0L;
                 lockQty = 0L;
-                long num2 = 0x7fffffffffffffffL;
+                long minAvailable = 0x7fffffffffffffffL;
                 foreach (DataRow row in dtStock.Rows)
                 {
-                    long num3 = (long) Math.Floor(Convert.ToDecimal(row["FBNum"]));
-                    long num4 = (long) Math.Ceiling(Convert.ToDecimal(row["FOrderQty"]));
-                    long num5 = num3 - num4;
-                    num5 = (num5 > 0L) ? num5 : 0L;
-                    if (num2 > num5)
+                    long stockQty = (long) Math.Floor(Convert.ToDecimal(row["FBNum"]));
+                    long orderQty = (long) Math.Ceiling(Convert.ToDecimal(row["FOrderQty"]));
+                    long available = stockQty - orderQty;
+                    available = (available > 0L) ? available : 0L;
+                    if (minAvailable > available)
                     {
-                        num2 = num5;
-                        lockQty = num4;
-                        intimeQty = num3;
+                        minAvailable = available;
+                        lockQty = orderQty;
+                        intimeQty = stockQty;
                     }
                 }
-                num = num2;
+                minCount = minAvailable;
             }
             catch (Exception exception)
             {
                 LogManager.GetLogger().Write(shopInfo, "GetMinCount:" + exception.Message);
                 throw exception;
             }
-            return num;
+            return minCount;
         }
 
         public static DataTable GetPackagedStock(WebShopInfo shopInfo, int itemID, int unitID)
@@ -381,24 +381,24 @@ namespace Kingdee.ECP.SQLServerDAL
 
         public static int GetGoodsSyncType(WebShopInfo shopInfo)
         {
-            int num = 0;
+            int goodsSyncType = 0;
             string strSql = string.Format("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'GoodsSyncType' AND FWebShopID = @WebshopID AND FWebShopFID = {0}", shopInfo.FID);
             DataTable table = ExecuteShopQuery(strSql, shopInfo.WebshopID);
             if ((table.Rows.Count > 0) && !table.Rows[0].IsNull(0))
             {
-                num = Convert.ToInt32(table.Rows[0]["FSettingValue"]);
+                goodsSyncType = Convert.ToInt32(table.Rows[0]["FSettingValue"]);
             }
-            return num;
+            return goodsSyncType;
         }
 
         private static int InsertFZInventory()
         {
-            string str = RegistryGetInstallPath() + "Kingdee.Order100.Plugins.Integration.dll";
-            Assembly assembly = Assembly.LoadFile(str);
+            string dllPath = RegistryGetInstallPath() + "Kingdee.Order100.Plugins.Integration.dll";
+            Assembly assembly = Assembly.LoadFile(dllPath);
             Type type = assembly.GetType("Kingdee.Order100.Plugins.Integration.SynchInventoryHandler");
-            object obj2 = assembly.CreateInstance("Kingdee.Order100.Plugins.Integration.SynchInventoryHandler");
-            object obj3 = type.GetMethod("SynchFZInventory").Invoke(obj2, null);
-            return Convert.ToInt32(obj3);
+            object handler = assembly.CreateInstance("Kingdee.Order100.Plugins.Integration.SynchInventoryHandler");
+            object result = type.GetMethod("SynchFZInventory").Invoke(handler, null);
+            return Convert.ToInt32(result);
         }
 
         private static DataTable ExecuteShopQuery(string sql, string webshopID)
@@ -453,7 +453,7 @@ namespace Kingdee.ECP.SQLServerDAL
                 }
                 StringBuilder builder = new StringBuilder();
                 string webshopID = shopInfo.WebshopID;
-                int num = (int)shopInfo.WebShopType;
+                int shopType = (int)shopInfo.WebShopType;
                 builder.AppendLine(" SET NOCOUNT ON SET ANSI_WARNINGS OFF");
                 if (goodsSyncType == 1)
                 {
@@ -464,7 +464,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     builder.AppendLine(" INNER JOIN t_ICItem t3 ON t1.FMaterielCode = t3.FNumber");
                     builder.AppendLine(" LEFT JOIN (SELECT FNumIID,FSkuID,FStatus FROM IC_SKU WHERE FWebshopID = @WebshopID) t4 ON t4.FNumIID = t1.FNumIID AND t4.FSkuID = t1.FSkuID --AND ISNULL(t4.FStatus,'') <> 'delete'");
                     builder.AppendFormat(" INNER JOIN (SELECT FItemID,SUM(FQty) AS FQty FROM ICInventory WHERE FStockID IN ({0}) GROUP BY FItemID) t5 ON t3.FItemID = t5.FItemID", stocks).AppendLine();
-                    builder.AppendFormat(" INNER JOIN IC_WebShopSyncGoods t6 ON t6.FSkuID = t1.FSkuID AND t6.FNumID = t1.FNumIID  AND t6.FWebshopID=@WebshopID AND t6.FWebShopType={0}", num).AppendLine();
+                    builder.AppendFormat(" INNER JOIN IC_WebShopSyncGoods t6 ON t6.FSkuID = t1.FSkuID AND t6.FNumID = t1.FNumIID  AND t6.FWebshopID=@WebshopID AND t6.FWebShopType={0}", shopType).AppendLine();
                     builder.AppendLine(" LEFT JOIN t_PackagedGoods t7 ON t3.FItemID = t7.FGoodsCode  --AND 0 = ISNULL(t7.FGoodsCode, 0) ");
                     builder.AppendLine(" WHERE  t1.FWebshopID=@WebshopID AND ISNULL(t4.FStatus,'') <> 'delete' AND 0 = ISNULL(t7.FGoodsCode, 0) ");
                     builder.AppendLine(" AND (t1.FSkuID = '0' OR (t1.FSkuID <> '0' AND EXISTS(SELECT 1 FROM IC_SKU WHERE FSkuID = t1.FSkuID AND FWebshopID = t1.FWebshopID)))");
@@ -480,7 +480,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     builder.AppendFormat(" INNER JOIN (SELECT FItemID,SUM(FQty) AS FQty FROM ICInventory WHERE FStockID IN ({0}) GROUP BY FItemID) t5 ON t3.FItemID = t5.FItemID", stocks).AppendLine();
                     builder.AppendLine(" LEFT JOIN t_PackagedGoods t6 ON t3.FItemID = t6.FGoodsCode  --AND 0 = ISNULL(t6.FGoodsCode, 0) ");
                     builder.AppendLine(" WHERE  t1.FWebshopID = @WebshopID AND ISNULL(t4.FStatus,'') <> 'delete' AND 0 = ISNULL(t6.FGoodsCode, 0)");
-                    builder.AppendFormat(" AND NOT EXISTS(SELECT 1 FROM IC_WebShopNoSyncGoods WHERE FWebShopID = @WebshopID AND FWebShopType = {0} AND FNumID = t1.FNumIID AND FSkuID = t1.FSkuID)", num).AppendLine();
+                    builder.AppendFormat(" AND NOT EXISTS(SELECT 1 FROM IC_WebShopNoSyncGoods WHERE FWebShopID = @WebshopID AND FWebShopType = {0} AND FNumID = t1.FNumIID AND FSkuID = t1.FSkuID)", shopType).AppendLine();
                     builder.AppendLine(" AND (t1.FSkuID = '0' OR (t1.FSkuID <> '0' AND EXISTS(SELECT 1 FROM IC_SKU WHERE FSkuID = t1.FSkuID AND FWebshopID = t1.FWebshopID)))");
                 }
                 builder.AppendLine(" UPDATE t1");
@@ -531,8 +531,8 @@ namespace Kingdee.ECP.SQLServerDAL
                 errorMsg = null;
                 StringBuilder builder = new StringBuilder();
                 string webshopID = shopInfo.WebshopID;
-                int num = (int)shopInfo.WebShopType;
-                string str2 = "'TRADE_WAIT_BUYER_CONFIRM_GOODS','TRADE_FINISHED','TRADE_CLOSED','38193','38194','38195'";
+                int shopType = (int)shopInfo.WebShopType;
+                string excludedStatuses = "'TRADE_WAIT_BUYER_CONFIRM_GOODS','TRADE_FINISHED','TRADE_CLOSED','38193','38194','38195'";
                 builder.AppendLine(" SET NOCOUNT ON SET ANSI_WARNINGS OFF");
                 if (goodsSyncType == 1)
                 {
@@ -552,7 +552,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     builder.AppendLine("        and aux.FzAux3003=t1.FAuxID_3003 ");
                     builder.AppendLine("        and aux.FzAux3004=t1.FAuxID_3004 ");
                     builder.AppendLine("        and aux.FzAux3005=t1.FAuxID_3005 ");
-                    builder.AppendFormat(" WHERE t2.FApproveStatus = 'onsale' AND t2.FWebshopID=@WebshopID AND t1.FWebshopID=@WebshopID AND t6.FWebshopID=@WebshopID AND t6.FWebShopType={0} ", num).AppendLine();
+                    builder.AppendFormat(" WHERE t2.FApproveStatus = 'onsale' AND t2.FWebshopID=@WebshopID AND t1.FWebshopID=@WebshopID AND t6.FWebshopID=@WebshopID AND t6.FWebShopType={0} ", shopType).AppendLine();
                     builder.AppendFormat(" AND SC.FItemID IN ({0}) AND 0 = ISNULL(t7.FGoodsCode, 0) AND ISNULL(t4.FStatus,'') <> 'delete'", stocks).AppendLine();
                     builder.AppendLine(" GROUP BY t3.FItemID,t1.FNumIID,t1.FSkuID,t3.FName,t1.FWebshopID,t6.FReservedQty");
                 }
@@ -574,7 +574,7 @@ namespace Kingdee.ECP.SQLServerDAL
                     builder.AppendLine("        and aux.FzAux3004=t1.FAuxID_3004 ");
                     builder.AppendLine("        and aux.FzAux3005=t1.FAuxID_3005 ");
                     builder.AppendLine(" WHERE t2.FApproveStatus = 'onsale' AND t2.FWebshopID=@WebshopID AND t1.FWebshopID = @WebshopID");
-                    builder.AppendFormat(" AND NOT EXISTS(SELECT 1 FROM IC_WebShopNoSyncGoods WHERE FWebShopID = @WebshopID AND FWebShopType = {0} AND FNumID = t1.FNumIID AND FSkuID = t1.FSkuID)", num).AppendLine();
+                    builder.AppendFormat(" AND NOT EXISTS(SELECT 1 FROM IC_WebShopNoSyncGoods WHERE FWebShopID = @WebshopID AND FWebShopType = {0} AND FNumID = t1.FNumIID AND FSkuID = t1.FSkuID)", shopType).AppendLine();
                     builder.AppendFormat(" AND SC.FItemID IN ({0}) AND 0 = ISNULL(t6.FGoodsCode, 0) AND ISNULL(t4.FStatus,'') <> 'delete'", stocks).AppendLine();
                     builder.AppendLine(" GROUP BY t3.FItemID,t1.FNumIID,t1.FSkuID,t3.FName,t1.FWebshopID");
                 }
@@ -586,7 +586,7 @@ namespace Kingdee.ECP.SQLServerDAL
                 builder.AppendLine(" INNER JOIN IC_Web2ERPOrders t2 ON t1.FId = t2.FID");
                 builder.AppendLine(" WHERE t2.FOrderStatus & 8 <> 8 AND t1.FIsRowClose = 0 ");
                 builder.AppendFormat(" AND t1.FStockID IN ({0})", stocks).AppendLine();
-                builder.AppendLine(" AND (CASE WHEN t1.FStatus = '' THEN CAST(t2.FTransactionStatus AS VARCHAR) ELSE t1.FStatus END) NOT IN (" + str2 + ")");
+                builder.AppendLine(" AND (CASE WHEN t1.FStatus = '' THEN CAST(t2.FTransactionStatus AS VARCHAR) ELSE t1.FStatus END) NOT IN (" + excludedStatuses + ")");
                 builder.AppendLine(" AND t1.FEntryID NOT IN");
                 builder.AppendLine(" (SELECT FSourceEntryId from ICStockBillEntry t3 INNER JOIN ICStockBill t4 ON t3.FInterID = t4.FInterID WHERE t4.FUpStockWhenSave + t4.FStatus > 0 AND t3.FSourceTranType = 1014301)");
                 builder.AppendLine(" AND (t2.FPreChkMan > 0 OR t2.FCheckStatus = 1 OR ");
@@ -624,8 +624,8 @@ namespace Kingdee.ECP.SQLServerDAL
 
         public static bool IsEnableAutoSyncStock()
         {
-            object obj2 = MidData.ExecuteScalar("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'EnableAutoSyncStock'");
-            return ((obj2 != null) && (Convert.ToInt32(obj2) == 1));
+            object settingValue = MidData.ExecuteScalar("SELECT FSettingValue FROM IC_SynchSetting WHERE FSettingName = 'EnableAutoSyncStock'");
+            return ((settingValue != null) && (Convert.ToInt32(settingValue) == 1));
         }
 
         private static string RegistryGetInstallPath()
