@@ -12,7 +12,6 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 object obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3MWebOrder.K3MWebOrderUpdate", ""));
-                object obj2 = obj;
                 string name = "SetWebOrderStatusForNet";
                 object[] args = new object[]
                 {
@@ -24,7 +23,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 flags[0] = true;
                 flags[1] = true;
                 flags[2] = true;
-                object obj3 = NewLateBinding.LateGet(obj2, null, name, args, null, null, flags);
+                object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                 if (flags[0])
                 {
                     iOrderStatus = Conversions.ToShort(RuntimeHelpers.GetObjectValue(args[0]));
@@ -37,7 +36,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 {
                     sFID = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[2]));
                 }
-                bool result = Conversions.ToBoolean(obj3);
+                bool result = Conversions.ToBoolean(value);
                 obj = null;
                 return result;
             }
@@ -55,7 +54,6 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 object obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3MWebOrder.K3MWebOrderUpdate", ""));
-                object obj2 = obj;
                 string name = "MergeDownloadedOrders";
                 object[] args = new object[]
                 {
@@ -73,7 +71,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 flags[3] = true;
                 flags[4] = true;
                 flags[5] = true;
-                NewLateBinding.LateCall(obj2, null, name, args, null, null, flags, true);
+                NewLateBinding.LateCall(obj, null, name, args, null, null, flags, true);
                 if (flags[0])
                 {
                     sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
@@ -117,7 +115,6 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3Delivery.SaveData", ""));
-                object obj2 = obj;
                 string name = "DeliveryImmediatelyNew";
                 object[] args = new object[]
                 {
@@ -127,7 +124,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 bool[] flags = new bool[2];
                 flags[0] = true;
                 flags[1] = true;
-                object obj3 = NewLateBinding.LateGet(obj2, null, name, args, null, null, flags);
+                object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                 if (flags[0])
                 {
                     sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
@@ -136,7 +133,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 {
                     lPerCount = Conversions.ToInteger(RuntimeHelpers.GetObjectValue(args[1]));
                 }
-                result = Conversions.ToString(obj3);
+                result = Conversions.ToString(value);
                 obj = null;
             }
             catch (Exception ex)
@@ -155,7 +152,6 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3Delivery.SaveData", ""));
-                object obj2 = obj;
                 string name = "WebTplDelivery";
                 object[] args = new object[]
                 {
@@ -165,7 +161,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 bool[] flags = new bool[2];
                 flags[0] = true;
                 flags[1] = true;
-                object obj3 = NewLateBinding.LateGet(obj2, null, name, args, null, null, flags);
+                object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                 if (flags[0])
                 {
                     sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
@@ -174,7 +170,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 {
                     sFID = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[1]));
                 }
-                result = Conversions.ToString(obj3);
+                result = Conversions.ToString(value);
                 obj = null;
             }
             catch (Exception ex)
@@ -193,7 +189,6 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3Delivery.SaveData", ""));
-                object obj2 = obj;
                 string name = "SyncUploadStatus";
                 object[] args = new object[]
                 {
@@ -203,7 +198,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 bool[] flags = new bool[2];
                 flags[0] = true;
                 flags[1] = true;
-                object obj3 = NewLateBinding.LateGet(obj2, null, name, args, null, null, flags);
+                object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                 if (flags[0])
                 {
                     sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
@@ -212,7 +207,7 @@ namespace Kingdee.ECP.KISOpAdapter
                 {
                     sFID = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[1]));
                 }
-                result = Conversions.ToString(obj3);
+                result = Conversions.ToString(value);
                 obj = null;
             }
             catch (Exception ex)
@@ -231,41 +226,39 @@ namespace Kingdee.ECP.KISOpAdapter
             try
             {
                 obj = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("K3Delivery.SaveData", ""));
-                object[] array;
+                object[] args;
                 bool[] flags;
                 if (Operators.CompareString(MessageType, "1", false) == 0)
                 {
-                    object obj2 = obj;
                     string name = "SyncVIPMarkIngMessage";
-                    array = new object[]
+                    args = new object[]
                     {
                         sDsn
                     };
                     flags = new bool[1];
                     flags[0] = true;
-                    object obj3 = NewLateBinding.LateGet(obj2, null, name, array, null, null, flags);
+                    object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                     if (flags[0])
                     {
-                        sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(array[0]));
+                        sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
                     }
-                    result = Conversions.ToString(obj3);
+                    result = Conversions.ToString(value);
                 }
                 else
                 {
-                    object obj4 = obj;
-                    string name2 = "SyncDayVIPMarkIngMessage";
-                    array = new object[]
+                    string name = "SyncDayVIPMarkIngMessage";
+                    args = new object[]
                     {
                         sDsn
                     };
                     flags = new bool[1];
                     flags[0] = true;
-                    object obj5 = NewLateBinding.LateGet(obj4, null, name2, array, null, null, flags);
+                    object value = NewLateBinding.LateGet(obj, null, name, args, null, null, flags);
                     if (flags[0])
                     {
-                        sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(array[0]));
+                        sDsn = Conversions.ToString(RuntimeHelpers.GetObjectValue(args[0]));
                     }
-                    result = Conversions.ToString(obj5);
+                    result = Conversions.ToString(value);
                 }
                 obj = null;
             }
