@@ -23,7 +23,7 @@ namespace Kingdee.ECP.KODataConverter
 		{
 			XmlDocument xmlDocument = new XmlDocument();
 			xmlDocument.XmlResolver = null;
-			bool flag = true;
+			bool noError = true;
 			xmlDocument.LoadXml(xmlStr);
 			if (xmlDocument.SelectNodes("error_response").Count != 0)
 			{
@@ -45,19 +45,19 @@ namespace Kingdee.ECP.KODataConverter
 				}
 				if (xmlDocument.SelectSingleNode("error_response/args").InnerXml.Contains("taobao.item.update") || xmlDocument.SelectSingleNode("error_response/args").InnerXml.Contains("taobao.item.sku.update"))
 				{
-					XmlNodeList elementsByTagName2 = xmlDocument.GetElementsByTagName("arg");
+					XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("arg");
 					int i;
-					for (i = 0; i < elementsByTagName2.Count; i++)
+					for (i = 0; i < elementsByTagName.Count; i++)
 					{
-						if (elementsByTagName2[i].FirstChild.InnerText.Equals("num_iid", StringComparison.OrdinalIgnoreCase))
+						if (elementsByTagName[i].FirstChild.InnerText.Equals("num_iid", StringComparison.OrdinalIgnoreCase))
 						{
 							break;
 						}
 					}
 				}
-				flag = false;
+				noError = false;
 			}
-			return flag;
+			return noError;
 		}
 
 		/// <summary>
@@ -393,35 +393,35 @@ namespace Kingdee.ECP.KODataConverter
 			int num = xElement.Elements().Count();
 			if (num > 0)
 			{
-				List<XElement> list2 = (from r in xElement.Element("trades").Elements()
+				List<XElement> trades = (from r in xElement.Element("trades").Elements()
 					select r).ToList();
-				if (list2 != null && list2.Count > 0)
+				if (trades != null && trades.Count > 0)
 				{
-					foreach (XElement item in list2)
+					foreach (XElement trade in trades)
 					{
-						if (item.Element("orders") != null && item.Element("orders").Elements().Count() >= 1)
+						if (trade.Element("orders") != null && trade.Element("orders").Elements().Count() >= 1)
 						{
-							int num2 = CheckHaveToSave(item.Element("tid").Value.ToString(), Convert.ToDateTime(item.Element("modified").Value.ToString()));
-							List<XElement> list3 = (from r in item.Element("orders").Elements()
+							int existingTradeId = CheckHaveToSave(trade.Element("tid").Value.ToString(), Convert.ToDateTime(trade.Element("modified").Value.ToString()));
+							List<XElement> orders = (from r in trade.Element("orders").Elements()
 								select r).ToList();
-							if (num2 < 0)
+							if (existingTradeId < 0)
 							{
-								foreach (XElement item2 in list3)
+								foreach (XElement order in orders)
 								{
-									if (item2.Elements("refund_id").Count() > 0 && !string.IsNullOrEmpty(item2.Element("refund_id").Value))
+									if (order.Elements("refund_id").Count() > 0 && !string.IsNullOrEmpty(order.Element("refund_id").Value))
 									{
-										num2 = CheckHaveToSave(item.Element("tid").Value.ToString(), new DateTime(3099, 1, 1));
+										existingTradeId = CheckHaveToSave(trade.Element("tid").Value.ToString(), new DateTime(3099, 1, 1));
 									}
 								}
 							}
-							if (num2 < 0)
+							if (existingTradeId < 0)
 							{
 								continue;
 							}
-							Kingdee.ECP.Model.Trade tradeInfo = ItemXmlToTrade(storage, item, num2 == 0);
-							if (num2 == 0)
+							Kingdee.ECP.Model.Trade tradeInfo = ItemXmlToTrade(storage, trade, existingTradeId == 0);
+							if (existingTradeId == 0)
 							{
-								if (!lstState.Contains("TRADE_ALL") && (item.Element("status") == null || !lstState.Contains(item.Element("status").Value.ToString())))
+								if (!lstState.Contains("TRADE_ALL") && (trade.Element("status") == null || !lstState.Contains(trade.Element("status").Value.ToString())))
 								{
 									continue;
 								}
@@ -431,8 +431,8 @@ namespace Kingdee.ECP.KODataConverter
 							else
 							{
 								tradeInfo.IsNewInsert = false;
-								tradeInfo.Id = num2;
-								tradeInfo.IsUpdateAmount = CheckIsUpdateAmount(item.Element("tid").Value.ToString());
+								tradeInfo.Id = existingTradeId;
+								tradeInfo.IsUpdateAmount = CheckIsUpdateAmount(trade.Element("tid").Value.ToString());
 							}
 							lstTrades.Add(tradeInfo);
 						}
