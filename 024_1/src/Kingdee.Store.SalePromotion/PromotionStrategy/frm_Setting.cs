@@ -129,36 +129,36 @@ namespace Kingdee.Store.SalePromotion
 				this.dtSet.Columns.Add("FType", typeof(string));
 				this.dtSet.Columns.Add("FPriority", typeof(int));
 				this.dtSet.Columns.Add("FRemark", typeof(string));
-				DataRow dataRow = this.dtSet.NewRow();
-				dataRow["FTypeID"] = 30;
-				dataRow["FType"] = "组合促销";
-				dataRow["FPriority"] = 1;
-				dataRow["FRemark"] = "";
-				this.dtSet.Rows.Add(dataRow);
-				DataRow dataRow2 = this.dtSet.NewRow();
-				dataRow2["FTypeID"] = 11;
-				dataRow2["FType"] = "赠品促销";
-				dataRow2["FPriority"] = 2;
-				dataRow2["FRemark"] = "";
-				this.dtSet.Rows.Add(dataRow2);
-				DataRow dataRow3 = this.dtSet.NewRow();
-				dataRow3["FTypeID"] = 12;
-				dataRow3["FType"] = "折扣促销";
-				dataRow3["FPriority"] = 3;
-				dataRow3["FRemark"] = "";
-				this.dtSet.Rows.Add(dataRow3);
-				DataRow dataRow4 = this.dtSet.NewRow();
-				dataRow4["FTypeID"] = 1005350;
-				dataRow4["FType"] = "商品调售价单-促销调售价";
-				dataRow4["FPriority"] = 4;
-				dataRow4["FRemark"] = "";
-				this.dtSet.Rows.Add(dataRow4);
-				DataRow dataRow5 = this.dtSet.NewRow();
-				dataRow5["FTypeID"] = 1005354;
-				dataRow5["FType"] = "会员价调价单-促销调会员价";
-				dataRow5["FPriority"] = 5;
-				dataRow5["FRemark"] = "";
-				this.dtSet.Rows.Add(dataRow5);
+				DataRow comboRow = this.dtSet.NewRow();
+				comboRow["FTypeID"] = 30;
+				comboRow["FType"] = "组合促销";
+				comboRow["FPriority"] = 1;
+				comboRow["FRemark"] = "";
+				this.dtSet.Rows.Add(comboRow);
+				DataRow giftRow = this.dtSet.NewRow();
+				giftRow["FTypeID"] = 11;
+				giftRow["FType"] = "赠品促销";
+				giftRow["FPriority"] = 2;
+				giftRow["FRemark"] = "";
+				this.dtSet.Rows.Add(giftRow);
+				DataRow discountRow = this.dtSet.NewRow();
+				discountRow["FTypeID"] = 12;
+				discountRow["FType"] = "折扣促销";
+				discountRow["FPriority"] = 3;
+				discountRow["FRemark"] = "";
+				this.dtSet.Rows.Add(discountRow);
+				DataRow salePriceRow = this.dtSet.NewRow();
+				salePriceRow["FTypeID"] = 1005350;
+				salePriceRow["FType"] = "商品调售价单-促销调售价";
+				salePriceRow["FPriority"] = 4;
+				salePriceRow["FRemark"] = "";
+				this.dtSet.Rows.Add(salePriceRow);
+				DataRow vipPriceRow = this.dtSet.NewRow();
+				vipPriceRow["FTypeID"] = 1005354;
+				vipPriceRow["FType"] = "会员价调价单-促销调会员价";
+				vipPriceRow["FPriority"] = 5;
+				vipPriceRow["FRemark"] = "";
+				this.dtSet.Rows.Add(vipPriceRow);
 			}
 			this.dtOld = this.dtSet.Copy();
 			this.dtSet.Columns["FType"].Caption = "促销类型";
@@ -221,24 +221,24 @@ namespace Kingdee.Store.SalePromotion
 
 		private void MoveUpAndDown(int iFocusedRowHandle, bool bBigger)
 		{
-			DataRow dataRow = this.gridView1.GetDataRow(iFocusedRowHandle);
-			int num = (int)dataRow["FPriority"];
+			DataRow focusedRow = this.gridView1.GetDataRow(iFocusedRowHandle);
+			int priority = (int)focusedRow["FPriority"];
 			if (!bBigger)
 			{
-				DataRow dataRow2 = this.dtSet.Select(" FPriority >" + num).AsEnumerable<DataRow>().OrderBy((DataRow dr) => dr["FPriority"]).FirstOrDefault<DataRow>();
-				if (dataRow2 != null)
+				DataRow nextRow = this.dtSet.Select(" FPriority >" + priority).AsEnumerable<DataRow>().OrderBy((DataRow dr) => dr["FPriority"]).FirstOrDefault<DataRow>();
+				if (nextRow != null)
 				{
-					dataRow["FPriority"] = dataRow2["FPriority"];
-					dataRow2["FPriority"] = num;
+					focusedRow["FPriority"] = nextRow["FPriority"];
+					nextRow["FPriority"] = priority;
 				}
 			}
 			else
 			{
-				DataRow dataRow3 = this.dtSet.Select(" FPriority <" + num).AsEnumerable<DataRow>().OrderBy((DataRow dr) => dr["FPriority"]).LastOrDefault<DataRow>();
-				if (dataRow3 != null)
+				DataRow previousRow = this.dtSet.Select(" FPriority <" + priority).AsEnumerable<DataRow>().OrderBy((DataRow dr) => dr["FPriority"]).LastOrDefault<DataRow>();
+				if (previousRow != null)
 				{
-					dataRow["FPriority"] = dataRow3["FPriority"];
-					dataRow3["FPriority"] = num;
+					focusedRow["FPriority"] = previousRow["FPriority"];
+					previousRow["FPriority"] = priority;
 				}
 			}
 			this.dtSet.AcceptChanges();
