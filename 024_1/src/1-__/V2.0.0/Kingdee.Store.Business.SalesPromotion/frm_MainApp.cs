@@ -232,49 +232,49 @@ namespace Kingdee.Store.SalePromotion
             gridView1.PopulateColumns(ds.Tables["Activities"]);
             gridView1.Click += gridView_Click;
 
-            DataColumn parent1 = ds.Tables["Activities"].Columns["FActivityID"];
-            DataColumn childA = ds.Tables["Promotions"].Columns["FPromotionID"];
-            DataColumn parentA = ds.Tables["Promotions"].Columns["FActivityID"];
-            DataColumn parentA1 = ds.Tables["BuyGiftDt"].Columns["FPromotionID"];
-            DataColumn parentA3 = ds.Tables["OtherGiftDt"].Columns["FPromotionID"];
+            DataColumn activityIdColumn = ds.Tables["Activities"].Columns["FActivityID"];
+            DataColumn promotionIdColumn = ds.Tables["Promotions"].Columns["FPromotionID"];
+            DataColumn promotionActivityIdColumn = ds.Tables["Promotions"].Columns["FActivityID"];
+            DataColumn buyGiftPromotionIdColumn = ds.Tables["BuyGiftDt"].Columns["FPromotionID"];
+            DataColumn otherGiftPromotionIdColumn = ds.Tables["OtherGiftDt"].Columns["FPromotionID"];
 
-            ds.Relations.Add("活动明细", parent1, parentA);
-            ds.Relations.Add("买就送明细", childA, parentA1);
-            ds.Relations.Add("满就送明细", childA, parentA3);
-            GridView gridV1 = new GridView(gridControl1);
-            GridView gridV2 = new GridView(gridControl1);
-            GridView gridV3 = new GridView(gridControl1);
-            gridV1.Name = "promotion";
-            gridV2.Name = "buyGiftDetail";
-            gridV3.Name = "otherGiftDetail";
-            gridV1.Click += gridView_Click;
-            gridV2.Click += gridView_Click;
-            gridV3.Click += gridView_Click;
+            ds.Relations.Add("活动明细", activityIdColumn, promotionActivityIdColumn);
+            ds.Relations.Add("买就送明细", promotionIdColumn, buyGiftPromotionIdColumn);
+            ds.Relations.Add("满就送明细", promotionIdColumn, otherGiftPromotionIdColumn);
+            GridView promotionView = new GridView(gridControl1);
+            GridView buyGiftDetailView = new GridView(gridControl1);
+            GridView otherGiftDetailView = new GridView(gridControl1);
+            promotionView.Name = "promotion";
+            buyGiftDetailView.Name = "buyGiftDetail";
+            otherGiftDetailView.Name = "otherGiftDetail";
+            promotionView.Click += gridView_Click;
+            buyGiftDetailView.Click += gridView_Click;
+            otherGiftDetailView.Click += gridView_Click;
 
 
-            GridLevelNode node1 = gridControl1.LevelTree.Nodes.Add("活动明细", gridV1);
-            node1.Nodes.Add("买就送明细", gridV2);
-            node1.Nodes.Add("满就送明细", gridV3);
-            gridV1.PopulateColumns(ds.Tables["Promotions"]);
-            gridV2.PopulateColumns(ds.Tables["BuyGiftDt"]);
-            gridV3.PopulateColumns(ds.Tables["OtherGiftDt"]);
+            GridLevelNode promotionNode = gridControl1.LevelTree.Nodes.Add("活动明细", promotionView);
+            promotionNode.Nodes.Add("买就送明细", buyGiftDetailView);
+            promotionNode.Nodes.Add("满就送明细", otherGiftDetailView);
+            promotionView.PopulateColumns(ds.Tables["Promotions"]);
+            buyGiftDetailView.PopulateColumns(ds.Tables["BuyGiftDt"]);
+            otherGiftDetailView.PopulateColumns(ds.Tables["OtherGiftDt"]);
            
             gridView1.OptionsView.ShowColumnHeaders = false;
-            gridV2.OptionsView.ShowColumnHeaders = false;
-            gridV3.OptionsView.ShowColumnHeaders = false;
+            buyGiftDetailView.OptionsView.ShowColumnHeaders = false;
+            otherGiftDetailView.OptionsView.ShowColumnHeaders = false;
 
 
-            gridV1.Columns["FAmount"].DisplayFormat.FormatType = DevExpress.Utils.FormatType.Custom;
-            gridV1.Columns["FAmount"].DisplayFormat.FormatString = "N2";
+            promotionView.Columns["FAmount"].DisplayFormat.FormatType = DevExpress.Utils.FormatType.Custom;
+            promotionView.Columns["FAmount"].DisplayFormat.FormatString = "N2";
 
             gridView1.RowHeight = 40;
-            gridV1.RowHeight = 30;
-            gridV2.RowHeight = 30;
-            gridV3.RowHeight = 30;
+            promotionView.RowHeight = 30;
+            buyGiftDetailView.RowHeight = 30;
+            otherGiftDetailView.RowHeight = 30;
             gridView1.OptionsSelection.EnableAppearanceFocusedCell = false;
-            gridV1.OptionsSelection.EnableAppearanceFocusedCell = false;
-            gridV2.OptionsSelection.EnableAppearanceFocusedCell = false;
-            gridV3.OptionsSelection.EnableAppearanceFocusedCell = false;
+            promotionView.OptionsSelection.EnableAppearanceFocusedCell = false;
+            buyGiftDetailView.OptionsSelection.EnableAppearanceFocusedCell = false;
+            otherGiftDetailView.OptionsSelection.EnableAppearanceFocusedCell = false;
             Font objFont = new Font("宋体", 10, FontStyle.Bold);
             Font objFont2 = new Font("宋体", 10, FontStyle.Bold);
             gridView1.Columns["FActivityName"].AppearanceCell.Font = objFont;
@@ -297,55 +297,55 @@ namespace Kingdee.Store.SalePromotion
             gridView1.Columns["FVIPLevels"].VisibleIndex = -1;
             gridView1.Columns["FStartTime"].VisibleIndex = -1;
             gridView1.Columns["FEndTime"].VisibleIndex = -1;
-            gridV1.Columns["FActivityID"].VisibleIndex = -1;
-            gridV1.Columns["FPromotionID"].VisibleIndex = -1;
-            gridV1.Columns["FGiftDouble"].VisibleIndex = -1;
-            gridV1.Columns["FGiftModeID"].VisibleIndex = -1;
-            gridV1.Columns["FGiftTypeID"].VisibleIndex = -1;
-            gridV1.Columns["FGiftPackage"].VisibleIndex = -1;
-            gridV1.Columns["FBuyTypeCount"].VisibleIndex = -1;
-            gridV2.Columns["FItemID"].VisibleIndex = -1;
+            promotionView.Columns["FActivityID"].VisibleIndex = -1;
+            promotionView.Columns["FPromotionID"].VisibleIndex = -1;
+            promotionView.Columns["FGiftDouble"].VisibleIndex = -1;
+            promotionView.Columns["FGiftModeID"].VisibleIndex = -1;
+            promotionView.Columns["FGiftTypeID"].VisibleIndex = -1;
+            promotionView.Columns["FGiftPackage"].VisibleIndex = -1;
+            promotionView.Columns["FBuyTypeCount"].VisibleIndex = -1;
+            buyGiftDetailView.Columns["FItemID"].VisibleIndex = -1;
             if (_type == Enum_FActivityType.买就送)
             {
-                gridV1.Columns["FGiftDoubleCH"].VisibleIndex = -1;
-                gridV1.Columns["FGiftPackageCH"].VisibleIndex = -1;
+                promotionView.Columns["FGiftDoubleCH"].VisibleIndex = -1;
+                promotionView.Columns["FGiftPackageCH"].VisibleIndex = -1;
             }
 
-            gridV3.Columns["FActivityID"].VisibleIndex = -1;
-            gridV2.Columns["FActivityID"].VisibleIndex = -1;
+            otherGiftDetailView.Columns["FActivityID"].VisibleIndex = -1;
+            buyGiftDetailView.Columns["FActivityID"].VisibleIndex = -1;
 
-            gridV3.Columns["FPromotionID"].VisibleIndex = -1;
-            gridV2.Columns["FPromotionID"].VisibleIndex = -1;
+            otherGiftDetailView.Columns["FPromotionID"].VisibleIndex = -1;
+            buyGiftDetailView.Columns["FPromotionID"].VisibleIndex = -1;
 
             gridView1.Columns["FActivityName"].Width = 400;
             gridView1.Columns["datetimerange"].Width = 330;
             gridView1.Columns["FActivityState"].Width = 60;
 
-            gridV1.Columns["FGiftPackageCH"].Width = 40;
-            gridV1.Columns["FGiftDoubleCH"].Width = 40;
-            gridV1.Columns["FGiftTypeCH"].Width = 50;
-            gridV1.Columns["FAmount"].Width = 50;
-            gridV1.Columns["FDescription"].Width = 200;
-            gridV1.Columns["FGiftModeCH"].Width = 60;
+            promotionView.Columns["FGiftPackageCH"].Width = 40;
+            promotionView.Columns["FGiftDoubleCH"].Width = 40;
+            promotionView.Columns["FGiftTypeCH"].Width = 50;
+            promotionView.Columns["FAmount"].Width = 50;
+            promotionView.Columns["FDescription"].Width = 200;
+            promotionView.Columns["FGiftModeCH"].Width = 60;
 
-            gridV2.OptionsView.ShowVerticalLines = DevExpress.Utils.DefaultBoolean.False;
-            gridV3.OptionsView.ShowVerticalLines = DevExpress.Utils.DefaultBoolean.False;
-            gridV2.OptionsView.ShowHorizontalLines = DevExpress.Utils.DefaultBoolean.False;
-            gridV3.OptionsView.ShowHorizontalLines = DevExpress.Utils.DefaultBoolean.False;
-            gridV1.OptionsView.ShowGroupPanel = false;
-            gridV2.OptionsView.ShowGroupPanel = false;
-            gridV3.OptionsView.ShowGroupPanel = false;
-            gridV1.OptionsView.ShowIndicator = false;
-            gridV2.OptionsView.ShowIndicator = false;
-            gridV3.OptionsView.ShowIndicator = false;
+            buyGiftDetailView.OptionsView.ShowVerticalLines = DevExpress.Utils.DefaultBoolean.False;
+            otherGiftDetailView.OptionsView.ShowVerticalLines = DevExpress.Utils.DefaultBoolean.False;
+            buyGiftDetailView.OptionsView.ShowHorizontalLines = DevExpress.Utils.DefaultBoolean.False;
+            otherGiftDetailView.OptionsView.ShowHorizontalLines = DevExpress.Utils.DefaultBoolean.False;
+            promotionView.OptionsView.ShowGroupPanel = false;
+            buyGiftDetailView.OptionsView.ShowGroupPanel = false;
+            otherGiftDetailView.OptionsView.ShowGroupPanel = false;
+            promotionView.OptionsView.ShowIndicator = false;
+            buyGiftDetailView.OptionsView.ShowIndicator = false;
+            otherGiftDetailView.OptionsView.ShowIndicator = false;
             gridView1.LevelIndent = 0;
             gridView1.OptionsView.ShowFilterPanelMode = DevExpress.XtraGrid.Views.Base.ShowFilterPanelMode.Never;
             gridView1.OptionsDetail.ShowDetailTabs = false;
-            gridV1.OptionsDetail.ShowDetailTabs = false;
+            promotionView.OptionsDetail.ShowDetailTabs = false;
             gridView1.OptionsBehavior.Editable = false;
-            gridV1.OptionsBehavior.Editable = false;
-            gridV2.OptionsBehavior.Editable = false;
-            gridV3.OptionsBehavior.Editable = false;
+            promotionView.OptionsBehavior.Editable = false;
+            buyGiftDetailView.OptionsBehavior.Editable = false;
+            otherGiftDetailView.OptionsBehavior.Editable = false;
         }
 
         //按勾选项过滤所有活动
