@@ -56,20 +56,20 @@ namespace Kingdee.Store.PromotionBussiness
 
 		private void simpleButton1_Click(object sender, EventArgs e)
 		{
-			string str = string.Empty;
+			string message = string.Empty;
 			try
 			{
 				if (this.radioButton1.Checked)
 				{
 					SplashScreenManager.ShowForm(this, typeof(frm_Waiter), true, true, false);
 					SplashScreenManager.Default.SetWaitFormCaption("正在保存方案,请稍候...");
-					str = PromotionServerHelper.CancelGift(this._owner.ThisActivity, this);
+					message = PromotionServerHelper.CancelGift(this._owner.ThisActivity, this);
 					ActivityDal.Save(this._owner.ThisActivity);
 					VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称：", this._owner.ThisActivity.FActivityName, ";编号：", this._owner.ThisActivity.FActivityID, "]执行操作[修改]成功！" }), "", "");
-					str = PromotionServerHelper.AddGiftForWebShop(this._owner.ThisActivity, this);
-					if (((str != null) && (str != "")))
+					message = PromotionServerHelper.AddGiftForWebShop(this._owner.ThisActivity, this);
+					if (((message != null) && (message != "")))
 					{
-						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", this._owner.ThisActivity.FActivityName, ";编号:", this._owner.ThisActivity.FActivityID, "]执行操作[修改]时,", str }), "", "");
+						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", this._owner.ThisActivity.FActivityName, ";编号:", this._owner.ThisActivity.FActivityID, "]执行操作[修改]时,", message }), "", "");
 					}
 					SplashScreenManager.CloseForm(false, 0, this);
 				}
@@ -80,44 +80,44 @@ namespace Kingdee.Store.PromotionBussiness
 						XtraMessageBox.Show("刷新赠品时间不能为空！", "海川提示", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
 						return;
 					}
-					DateTime time = Convert.ToDateTime(this.dateEdit1.EditValue);
-					DateTime? nullable = this._owner.OldActivity.FEndTime;
-					if (((nullable.HasValue ? (time > nullable.GetValueOrDefault()) : false) || (Convert.ToDateTime(this.dateEdit1.EditValue) < this._owner.OldActivity.FStartTime)))
+					DateTime refreshTime = Convert.ToDateTime(this.dateEdit1.EditValue);
+					DateTime? oldEndTime = this._owner.OldActivity.FEndTime;
+					if (((oldEndTime.HasValue ? (refreshTime > oldEndTime.GetValueOrDefault()) : false) || (Convert.ToDateTime(this.dateEdit1.EditValue) < this._owner.OldActivity.FStartTime)))
 					{
 						XtraMessageBox.Show("刷新时间点只能在活动的开始时间和结束时间段之间", "海川提示！", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						return;
 					}
 					SplashScreenManager.ShowForm(this, typeof(frm_Waiter), true, true, false);
 					SplashScreenManager.Default.SetWaitFormCaption("正在保存方案,请稍候...");
-					str = PromotionServerHelper.CancelGift(this._owner.OldActivity, this);
-					if ((str != null && (str != "")))
+					message = PromotionServerHelper.CancelGift(this._owner.OldActivity, this);
+					if ((message != null && (message != "")))
 					{
-						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", this._owner.OldActivity.FActivityName, ";编号:", this._owner.OldActivity.FActivityID, "]执行操作[修改]时,", str }), "", "");
+						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", this._owner.OldActivity.FActivityName, ";编号:", this._owner.OldActivity.FActivityID, "]执行操作[修改]时,", message }), "", "");
 					}
 					ActivityModel activity = this._owner.OldActivity.Clone();
 					activity.FEndTime = new DateTime?(Convert.ToDateTime(this.dateEdit1.EditValue));
 					ActivityDal.Save(activity);
 					VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称：", activity.FActivityName, ";编号：", activity.FActivityID, "]执行操作[修改]时，拆分的第一个活动[名称：", activity.FActivityName, ";编号：", activity.FActivityID, "保存成功！" }), "", "");
-					str = PromotionServerHelper.AddGiftForWebShop(activity, this);
-					if ((str != null && (str != "")))
+					message = PromotionServerHelper.AddGiftForWebShop(activity, this);
+					if ((message != null && (message != "")))
 					{
-						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", activity.FActivityName, ";编号:", activity.FActivityID, "]执行操作[修改]时,", str }), "", "");
+						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", activity.FActivityName, ";编号:", activity.FActivityID, "]执行操作[修改]时,", message }), "", "");
 					}
 					ActivityModel thisActivity = this._owner.ThisActivity.Clone();
 					thisActivity.FStartTime = new DateTime?(Convert.ToDateTime(this.dateEdit1.EditValue));
 					thisActivity.FActivityID = 0;
-					int num2 = 1;
+					int tempId = 1;
 					foreach (PromotionModel model in thisActivity.Promotions)
 					{
-						model.FPromotionID = -num2;
-						num2++;
+						model.FPromotionID = -tempId;
+						tempId++;
 					}
 					ActivityDal.Save(thisActivity);
 					VBServiceHelper.WriteLog(this._owner.ActivityType, "对促销活动[名称：" + this._owner.ThisActivity.FActivityName + ";编号：" + this._owner.ThisActivity.FActivityID.ToString() + "]执行操作[修改]时，拆分的第二个活动[名称：" + thisActivity.FActivityName + ";编号：" + thisActivity.FActivityID.ToString() + "保存成功！", "", "");
-					str = PromotionServerHelper.AddGiftForWebShop(thisActivity, this);
-					if ((str != null && (str != "")))
+					message = PromotionServerHelper.AddGiftForWebShop(thisActivity, this);
+					if ((message != null && (message != "")))
 					{
-						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", thisActivity.FActivityName, ";编号:", thisActivity.FActivityID, "]执行操作[修改]时,", str }), "", "");
+						VBServiceHelper.WriteLog(this._owner.ActivityType, string.Concat(new object[] { "对促销活动[名称:", thisActivity.FActivityName, ";编号:", thisActivity.FActivityID, "]执行操作[修改]时,", message }), "", "");
 					}
 					SplashScreenManager.CloseForm(false, 0, this);
 				}
@@ -129,10 +129,10 @@ namespace Kingdee.Store.PromotionBussiness
 				SplashScreenManager.CloseForm(false, 0, this);
 				XtraMessageBox.Show(exception.Message, "海川提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
-			catch (Exception exception2)
+			catch (Exception exception)
 			{
 				SplashScreenManager.CloseForm(false, 0, this);
-				XtraMessageBox.Show(exception2.Message, "海川提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				XtraMessageBox.Show(exception.Message, "海川提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
