@@ -246,14 +246,14 @@ namespace Kingdee.ECP.KOSDKFacade
                 if (strExpressCompanyID == "WXWL")
                 {
                     LogManager.GetLogger().Write("LogisticsDummySendRequest");
-                    LogisticsDummySendRequest req = null;
+                    LogisticsDummySendRequest dummySendReq = null;
                     try
                     {
                         AutoRetryClient client = _kokernel.GetInstance();
-                        req = new LogisticsDummySendRequest();
-                        LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + req.GetApiName(), LogType.BaseType);
-                        req.SellerIp = shopinfo.AppKey;
-                        req.Tid = Convert.ToString(strOrderID);
+                        dummySendReq = new LogisticsDummySendRequest();
+                        LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + dummySendReq.GetApiName(), LogType.BaseType);
+                        dummySendReq.SellerIp = shopinfo.AppKey;
+                        dummySendReq.Tid = Convert.ToString(strOrderID);
 
                         if (shopinfo.WebShopType == ShopType.ALBB)
                         {
@@ -277,14 +277,14 @@ namespace Kingdee.ECP.KOSDKFacade
                                 rsp.ErrMsg = "发货人电话为空，请在网店管理中填写发货人信息.";
                                 return rsp;
                             }
-                            req.DeliveryName = shopinfo.sender;
-                            req.DeliveryPhone = shopinfo.senderTelphone;
-                            req.SubTid = childOrderIDs;
+                            dummySendReq.DeliveryName = shopinfo.sender;
+                            dummySendReq.DeliveryPhone = shopinfo.senderTelphone;
+                            dummySendReq.SubTid = childOrderIDs;
                         }
 
-                        rsp = client.Execute<LogisticsDummySendResponse>(req, shopinfo.SessionKey, shopinfo.AppKey);
+                        rsp = client.Execute<LogisticsDummySendResponse>(dummySendReq, shopinfo.SessionKey, shopinfo.AppKey);
 
-                        LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + req.GetApiName(), LogType.BaseType);
+                        LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + dummySendReq.GetApiName(), LogType.BaseType);
                     }
                     catch (Exception e)
                     {
@@ -302,20 +302,20 @@ namespace Kingdee.ECP.KOSDKFacade
             }
 
 
-            LogisticsOnlineSendRequest req2 = null;
+            LogisticsOnlineSendRequest onlineSendReq = null;
             try
             {
                 AutoRetryClient client = _kokernel.GetInstance();
-                req2 = new LogisticsOnlineSendRequest();
-                LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + req2.GetApiName(), LogType.BaseType);
-                req2.Tid = strOrderID;
-                req2.CompanyCode = strExpressCompanyID;
-                req2.OutSid = strExpressNo;
-                req2.IsSplit = Convert.ToInt64(isSplit);
-                req2.SubTid = childOrderIDs;
+                onlineSendReq = new LogisticsOnlineSendRequest();
+                LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + onlineSendReq.GetApiName(), LogType.BaseType);
+                onlineSendReq.Tid = strOrderID;
+                onlineSendReq.CompanyCode = strExpressCompanyID;
+                onlineSendReq.OutSid = strExpressNo;
+                onlineSendReq.IsSplit = Convert.ToInt64(isSplit);
+                onlineSendReq.SubTid = childOrderIDs;
 
-                rsp = client.Execute<LogisticsOnlineSendResponse>(req2, shopinfo.SessionKey, shopinfo.AppKey);
-                LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + req2.GetApiName(), LogType.BaseType);
+                rsp = client.Execute<LogisticsOnlineSendResponse>(onlineSendReq, shopinfo.SessionKey, shopinfo.AppKey);
+                LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + onlineSendReq.GetApiName(), LogType.BaseType);
             }
             catch (Exception e)
             {
@@ -350,13 +350,13 @@ namespace Kingdee.ECP.KOSDKFacade
                     if (strExpressCompanyID == "WXWL")
                     {
                         LogManager.GetLogger().Write("LogisticsDummySendRequest");
-                        LogisticsDummySendRequest req3 = null;
+                        LogisticsDummySendRequest dummySendReq = null;
                         try
                         {
-                            req3 = new LogisticsDummySendRequest();
-                            LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + req3.GetApiName(), LogType.BaseType);
-                            req3.SellerIp = shopinfo.AppKey;
-                            req3.Tid = Convert.ToString(strOrderID);
+                            dummySendReq = new LogisticsDummySendRequest();
+                            LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + dummySendReq.GetApiName(), LogType.BaseType);
+                            dummySendReq.SellerIp = shopinfo.AppKey;
+                            dummySendReq.Tid = Convert.ToString(strOrderID);
                             if (shopinfo.WebShopType == ShopType.ALBB)
                             {
                                 if (shopinfo.sender == "")
@@ -379,12 +379,12 @@ namespace Kingdee.ECP.KOSDKFacade
                                     rsp.ErrMsg = "发货人电话为空，请在网店管理中填写发货人信息.";
                                     return rsp;
                                 }
-                                req3.DeliveryName = shopinfo.sender;
-                                req3.DeliveryPhone = shopinfo.senderTelphone;
-                                req3.SubTid = childOrderIDs;
+                                dummySendReq.DeliveryName = shopinfo.sender;
+                                dummySendReq.DeliveryPhone = shopinfo.senderTelphone;
+                                dummySendReq.SubTid = childOrderIDs;
                             }
-                            rsp = client.Execute<LogisticsDummySendResponse>(req3, shopinfo.SessionKey, shopinfo.AppKey);
-                            LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + req3.GetApiName(), LogType.BaseType);
+                            rsp = client.Execute<LogisticsDummySendResponse>(dummySendReq, shopinfo.SessionKey, shopinfo.AppKey);
+                            LogProxy.Logger().FunctionEnd(task, shopinfo, FunName + " - " + dummySendReq.GetApiName(), LogType.BaseType);
                         }
                         catch (Exception e)
                         {
@@ -785,13 +785,13 @@ namespace Kingdee.ECP.KOSDKFacade
             }
             DataTable dt = MidData.ExecuteDt(sql);
 
-            DataTable dt1 = MidData.ExecuteDt("select FName,FContactPhone from IC_Logistics where FNumber='" + SqlText(strExpressCompanyID) + "'");
-            if (dt1.Rows.Count < 1)
+            DataTable logisticsTable = MidData.ExecuteDt("select FName,FContactPhone from IC_Logistics where FNumber='" + SqlText(strExpressCompanyID) + "'");
+            if (logisticsTable.Rows.Count < 1)
             {
                 throw new Exception("找不到物流公司");
             }
 
-            if (string.IsNullOrEmpty(Convert.ToString(dt1.Rows[0][1])))
+            if (string.IsNullOrEmpty(Convert.ToString(logisticsTable.Rows[0][1])))
             {
                 throw new Exception("物流公司电话号码不能为空，请在物流公司中添加电话号码");
             }
@@ -802,8 +802,8 @@ namespace Kingdee.ECP.KOSDKFacade
             sb.AppendFormat("<time>{0}</time>", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             sb.Append(@"<OrdersList><OrderInfo>");
             sb.AppendFormat("<orderID>{0}</orderID>", strOrderID);
-            sb.AppendFormat("<logisticsName>{0}</logisticsName>", dt1.Rows[0][0].ToString());
-            sb.AppendFormat("<logisticsTel>{0}</logisticsTel>", dt1.Rows[0][1].ToString());
+            sb.AppendFormat("<logisticsName>{0}</logisticsName>", logisticsTable.Rows[0][0].ToString());
+            sb.AppendFormat("<logisticsTel>{0}</logisticsTel>", logisticsTable.Rows[0][1].ToString());
             sb.AppendFormat("<logisticsOrderID>{0}</logisticsOrderID>", strExpressNO);
             sb.Append(@"<SendGoodsList>");
             foreach (DataRow row in dt.Rows)
