@@ -127,9 +127,9 @@ namespace Kingdee.Store.PromotionService
                     //begin foreach
 
                     // 逐条执行判断单个方案，再非常满足的情况下，计算赠品。
-                    foreach (Promotion curPro1 in curPros)
+                    foreach (Promotion candidatePro in curPros)
                     {
-                        if (TryGetNextMaxPro_GiftByBuy(fid, ref entries, ref packages, new List<Promotion> { curPro1 }, out curPro, out times, actById.FRuleBuy, ref Qtys))
+                        if (TryGetNextMaxPro_GiftByBuy(fid, ref entries, ref packages, new List<Promotion> { candidatePro }, out curPro, out times, actById.FRuleBuy, ref Qtys))
                         {
                             lstGifts.AddRange(GetGift(times, curPro, fid, Qtys));
                         }
@@ -210,8 +210,8 @@ namespace Kingdee.Store.PromotionService
 
                         if (pGoods != null)
                         {
-                            List<PackageGoods> pGoods1 = packages.FindAll(p => p.FItemID == item.FItemID);
-                            pGoods1.ForEach(a => orderentryqty += a.FQtyScrap);
+                            List<PackageGoods> itemPackages = packages.FindAll(p => p.FItemID == item.FItemID);
+                            itemPackages.ForEach(a => orderentryqty += a.FQtyScrap);
                         }
 
                         qty = orderentryqty / Convert.ToInt32(item.FQty);
@@ -225,8 +225,8 @@ namespace Kingdee.Store.PromotionService
                             }
                             else if (pGoods != null)
                             {
-                                List<PackageGoods> pGoods1 = packages.FindAll(p => p.FItemID == item.FItemID);
-                                pGoods1.ForEach(a => buyItemAmount += item.FQty * a.FPrice);
+                                List<PackageGoods> itemPackages = packages.FindAll(p => p.FItemID == item.FItemID);
+                                itemPackages.ForEach(a => buyItemAmount += item.FQty * a.FPrice);
                             }
 
 
@@ -236,8 +236,8 @@ namespace Kingdee.Store.PromotionService
                             }
                             if (pGoods != null)
                             {
-                                List<PackageGoods> pGoods1 = packages.FindAll(p => p.FItemID == item.FItemID);
-                                pGoods1.ForEach(a => buyQty += a.FQtyScrap);
+                                List<PackageGoods> itemPackages = packages.FindAll(p => p.FItemID == item.FItemID);
+                                itemPackages.ForEach(a => buyQty += a.FQtyScrap);
                             }
 
                             if (qty < leastsum)
@@ -507,10 +507,10 @@ namespace Kingdee.Store.PromotionService
 
                         if (orderentry.FPackagedGoods > 0)
                         {
-                            List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
-                            foreach (var pGoods2 in pGoods1)
+                            List<PackageGoods> components = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
+                            foreach (var component in components)
                             {
-                                packages.FindAll(a => a.FItemID == pGoods2.FItemID && a.FGoodsCode == pGoods2.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(pGoods2.FQtyScrap * actqty);
+                                packages.FindAll(a => a.FItemID == component.FItemID && a.FGoodsCode == component.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(component.FQtyScrap * actqty);
                             }
                         }
                         actqty = 0;
@@ -524,8 +524,8 @@ namespace Kingdee.Store.PromotionService
 
                         //订单明细里找到虚拟组装的套装，并且减去套装分销总数
                         OrderEntry tmporderentry = entries.FirstOrDefault(a => a.FItemID == pGoods.FGoodsCode);
-                        List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
-                        PackageGoods pg = pGoods1.Find(a => a.FItemID == item.FItemID);
+                        List<PackageGoods> components = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
+                        PackageGoods pg = components.Find(a => a.FItemID == item.FItemID);
                         tmporderentry.FQuantity -= actqty / pg.FQtyScrap;
                         actqty = 0;
                     }
@@ -535,8 +535,8 @@ namespace Kingdee.Store.PromotionService
                     pGoods.FQtyScrap -= (int)actqty;
                     //订单明细里找到虚拟组装的套装，并且减去套装分销总数
                     OrderEntry tmporderentry = entries.FirstOrDefault(a => a.FItemID == pGoods.FGoodsCode);
-                    List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
-                    PackageGoods pg = pGoods1.Find(a => a.FItemID == item.FItemID);
+                    List<PackageGoods> components = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
+                    PackageGoods pg = components.Find(a => a.FItemID == item.FItemID);
                     tmporderentry.FQuantity -= actqty / pg.FQtyScrap;
                     actqty = 0;
                 }
@@ -624,7 +624,7 @@ namespace Kingdee.Store.PromotionService
 
             else//可以多次满足方案的情况
             {
-                decimal times1 = pro.FBuyTypeCount * times;
+                decimal remainingQty = pro.FBuyTypeCount * times;
                 foreach (var item in items)
                 {
 
@@ -632,34 +632,34 @@ namespace Kingdee.Store.PromotionService
                     //BOM子件情况:防止和单品项上共享
                     var pGoods = packages.FirstOrDefault(p => p.FItemID == item.FItemID);
 
-                    if (times1 > 0)
+                    if (remainingQty > 0)
                     {
 
                         if (orderentry != null)
                         {
-                            if (orderentry.FQuantity >= times1)
+                            if (orderentry.FQuantity >= remainingQty)
                             {
-                                orderentry.FQuantity -= times1;
+                                orderentry.FQuantity -= remainingQty;
 
                                 if (orderentry.FPackagedGoods > 0)
                                 {
-                                    List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
-                                    foreach (var pgoods2 in pGoods1)
+                                    List<PackageGoods> components = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
+                                    foreach (var component in components)
                                     {
-                                        packages.FindAll(a => a.FItemID == pgoods2.FItemID && a.FGoodsCode == pgoods2.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(pgoods2.FQtyScrap * times1);
+                                        packages.FindAll(a => a.FItemID == component.FItemID && a.FGoodsCode == component.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(component.FQtyScrap * remainingQty);
                                     }
                                 }
-                                times1 = 0;
+                                remainingQty = 0;
                             }
                             else
                             {
-                                times1 -= orderentry.FQuantity;
+                                remainingQty -= orderentry.FQuantity;
                                 if (orderentry.FPackagedGoods > 0)
                                 {
-                                    List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
-                                    foreach (var pgoods2 in pGoods1)
+                                    List<PackageGoods> components = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
+                                    foreach (var component in components)
                                     {
-                                        packages.FindAll(a => a.FItemID == pgoods2.FItemID && a.FGoodsCode == pgoods2.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(pgoods2.FQtyScrap * orderentry.FQuantity);
+                                        packages.FindAll(a => a.FItemID == component.FItemID && a.FGoodsCode == component.FGoodsCode).FirstOrDefault().FQtyScrap -= (int)(component.FQtyScrap * orderentry.FQuantity);
                                     }
                                 }
                                 orderentry.FQuantity = 0;
@@ -667,22 +667,22 @@ namespace Kingdee.Store.PromotionService
                         }
 
                         //此时要按照BOM计算数量，BOM信息的数量决定是否满足方案，计数操作就跟着变化
-                        if (times1 > 0 && pGoods != null && pro.FGiftPackage == (int)Enum_GiftPackage.GiftPackage_N)
+                        if (remainingQty > 0 && pGoods != null && pro.FGiftPackage == (int)Enum_GiftPackage.GiftPackage_N)
                         {
-                            if (pGoods.FQtyScrap >= times1)
+                            if (pGoods.FQtyScrap >= remainingQty)
                             {
-                                pGoods.FQtyScrap -= (int)times1;
+                                pGoods.FQtyScrap -= (int)remainingQty;
                                 int goodcode = pGoods.FGoodsCode;
                                 OrderEntry entry = entries.FirstOrDefault(a => a.FItemID == goodcode);
-                                List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(goodcode);
-                                PackageGoods pGoods2 = pGoods1.Find(a => a.FItemID == item.FItemID);
-                                entry.FQuantity -= times1 / pGoods2.FQtyScrap;
+                                List<PackageGoods> components = this._cacheEntities.GetPackageGoods(goodcode);
+                                PackageGoods itemComponent = components.Find(a => a.FItemID == item.FItemID);
+                                entry.FQuantity -= remainingQty / itemComponent.FQtyScrap;
 
-                                times1 = 0;
+                                remainingQty = 0;
                             }
                             else
                             {
-                                times1 -= pGoods.FQtyScrap;
+                                remainingQty -= pGoods.FQtyScrap;
                                 pGoods.FQtyScrap = 0;
 
                                 int goodcode = pGoods.FGoodsCode;
@@ -795,8 +795,8 @@ namespace Kingdee.Store.PromotionService
                             removed++;
                             if (orderentry.FPackagedGoods > 0)
                             {
-                                List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
-                                foreach (PackageGoods pg in pGoods1)
+                                List<PackageGoods> components = this._cacheEntities.GetPackageGoods(orderentry.FPackagedGoods);
+                                foreach (PackageGoods pg in components)
                                 {
                                     packages.FindAll(a => a.FItemID == pg.FItemID && a.FGoodsCode == pg.FGoodsCode).FirstOrDefault().FQtyScrap = (int)(pg.FQtyScrap * remainqty);
                                 }
@@ -809,8 +809,8 @@ namespace Kingdee.Store.PromotionService
                             orderentry.FQuantity = 0;
                             //订单明细里找到虚拟组装的套装，并且减去套装分销总数
                             OrderEntry tmporderentry = entries.FirstOrDefault(a => a.FItemID == pGoods.FGoodsCode);
-                            List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
-                            PackageGoods pg = pGoods1.Find(a => a.FItemID == ti.fItemid);
+                            List<PackageGoods> components = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
+                            PackageGoods pg = components.Find(a => a.FItemID == ti.fItemid);
                             tmporderentry.FQuantity -= lackqty / pg.FQtyScrap;
                             removed++;
                         }
@@ -819,8 +819,8 @@ namespace Kingdee.Store.PromotionService
                     {
                         pGoods.FQtyScrap -= (int)(buy.FQty * curTimes);
                         OrderEntry tmporderentry = entries.FirstOrDefault(a => a.FItemID == pGoods.FGoodsCode);
-                        List<PackageGoods> pGoods1 = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
-                        PackageGoods pg = pGoods1.Find(a => a.FItemID == ti.fItemid);
+                        List<PackageGoods> components = this._cacheEntities.GetPackageGoods(pGoods.FGoodsCode);
+                        PackageGoods pg = components.Find(a => a.FItemID == ti.fItemid);
                         tmporderentry.FQuantity -= buy.FQty * curTimes / pg.FQtyScrap;
                         removed++;
                     }
@@ -1843,8 +1843,8 @@ drop table #temp";
             }
             catch
             {
-                string updatesql1 = string.Format("insert into AddGiftError values ('{0}')", string.Join(",", lstFids));
-                this._cacheEntities.GetDBHelper().ExecuteSql(updatesql1);
+                string errorSql = string.Format("insert into AddGiftError values ('{0}')", string.Join(",", lstFids));
+                this._cacheEntities.GetDBHelper().ExecuteSql(errorSql);
                 return "";
             }
             finally
@@ -1912,14 +1912,14 @@ drop table #temp";
                 {
                     var tmpfids = dt.AsEnumerable().Select(dtr => { return dtr.Field<Int32>("FID"); });
                     ids = "(" + string.Join(",", tmpfids) + ")";
-                    var sql1 = "DELETE IC_Web2ERPOrdersEntry WHERE FID IN " + ids;
+                    var deleteSql = "DELETE IC_Web2ERPOrdersEntry WHERE FID IN " + ids;
                     if (iActivityID > 0)
                     {
-                        sql1 += @" And Exists (select 1 from IC_CDPSPromotion where IC_Web2ERPOrdersEntry.FPromotionID=FPromotionID and FActivityID =" + iActivityID + ")";
+                        deleteSql += @" And Exists (select 1 from IC_CDPSPromotion where IC_Web2ERPOrdersEntry.FPromotionID=FPromotionID and FActivityID =" + iActivityID + ")";
                     }
                     else
                     {
-                        sql1 += "AND FPromotionID > 0";
+                        deleteSql += "AND FPromotionID > 0";
                     }
 
                     int counter = 1;
@@ -1927,11 +1927,11 @@ drop table #temp";
                     {
                         try
                         {
-                            this._cacheEntities.GetDBHelper().ExecuteSql(sql1.ToString());
+                            this._cacheEntities.GetDBHelper().ExecuteSql(deleteSql.ToString());
                         }
                         catch (Exception ex)
                         {
-                            this.WriteLog("第" + counter + "次" + "删除赠品出错： " + ex.ToString() + "\r\n" + "执行的脚本(SQL)：" + sql1.ToString());
+                            this.WriteLog("第" + counter + "次" + "删除赠品出错： " + ex.ToString() + "\r\n" + "执行的脚本(SQL)：" + deleteSql.ToString());
                             if (counter < 4)
                             {
                                 counter++;
