@@ -587,76 +587,76 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
 
                     foreach (DataRow row in dtOrderNumber.Rows)
                     {
-                        DataRow row1 = dtResult.NewRow();
+                        DataRow countRow = dtResult.NewRow();
 
                         arrRow = dtAll.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(row["FSiteOrderID"])));
                         if (arrRow != null)
                         {
-                            row1["FSiteOrderID"] = row["FSiteOrderID"];
-                            row1["Num"] = arrRow.Count();
+                            countRow["FSiteOrderID"] = row["FSiteOrderID"];
+                            countRow["Num"] = arrRow.Count();
                             //插入数据
-                            dtResult.Rows.Add(row1);
+                            dtResult.Rows.Add(countRow);
                         }
                     }
 
 
-                    DataTable dt1 = new DataTable("Table_SiteID2Expr");
-                    dt1.Columns.Add("FSiteOrderID", System.Type.GetType("System.String"));
-                    dt1.Columns.Add("FLogisticsOrders", System.Type.GetType("System.String"));
+                    DataTable dtSiteLogistics = new DataTable("Table_SiteID2Expr");
+                    dtSiteLogistics.Columns.Add("FSiteOrderID", System.Type.GetType("System.String"));
+                    dtSiteLogistics.Columns.Add("FLogisticsOrders", System.Type.GetType("System.String"));
 
                     string strSiteOrderID = string.Empty;
-                    DataRow dr1;
+                    DataRow siteRow;
                     DataRow[] allDataRows;
                     //按销售单号汇总物流单号
-                    foreach (DataRow row2 in dtAll.Rows)
+                    foreach (DataRow row in dtAll.Rows)
                     {
-                        if (strSiteOrderID.Equals(Convert.ToString(Convert.ToString(row2["FSiteOrderID"]))) == false)
+                        if (strSiteOrderID.Equals(Convert.ToString(Convert.ToString(row["FSiteOrderID"]))) == false)
                         {
-                            strSiteOrderID = Convert.ToString(row2["FSiteOrderID"]);
-                            dr1 = dt1.NewRow();
-                            dr1["FSiteOrderID"] = Convert.ToString(row2["FSiteOrderID"]);
-                            dr1["FLogisticsOrders"] = ',' + Convert.ToString(row2["FLogisticsOrder"]);
+                            strSiteOrderID = Convert.ToString(row["FSiteOrderID"]);
+                            siteRow = dtSiteLogistics.NewRow();
+                            siteRow["FSiteOrderID"] = Convert.ToString(row["FSiteOrderID"]);
+                            siteRow["FLogisticsOrders"] = ',' + Convert.ToString(row["FLogisticsOrder"]);
 
-                            dt1.Rows.Add(dr1);
+                            dtSiteLogistics.Rows.Add(siteRow);
                         }
                         else
                         {
 
-                            allDataRows = dt1.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
+                            allDataRows = dtSiteLogistics.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
 
-                            if (allDataRows[0]["FLogisticsOrders"].Equals(',' + Convert.ToString(row2["FLogisticsOrder"])) == false)
+                            if (allDataRows[0]["FLogisticsOrders"].Equals(',' + Convert.ToString(row["FLogisticsOrder"])) == false)
                             {
-                                DataRow dr2 = dt1.NewRow();
-                                dr2["FSiteOrderID"] = strSiteOrderID;
-                                dr2["FLogisticsOrders"] = allDataRows[0]["FLogisticsOrders"].ToString() + ',' + Convert.ToString(row2["FLogisticsOrder"]);
+                                DataRow mergedRow = dtSiteLogistics.NewRow();
+                                mergedRow["FSiteOrderID"] = strSiteOrderID;
+                                mergedRow["FLogisticsOrders"] = allDataRows[0]["FLogisticsOrders"].ToString() + ',' + Convert.ToString(row["FLogisticsOrder"]);
 
-                                dt1.Rows.Remove(allDataRows[0]);
-                                dt1.Rows.Add(dr2);
+                                dtSiteLogistics.Rows.Remove(allDataRows[0]);
+                                dtSiteLogistics.Rows.Add(mergedRow);
                             }
 
                         }
                     }
 
-                    DataTable dt2 = new DataTable("Table_Result");
+                    DataTable dtUpload = new DataTable("Table_Result");
 
-                    dt2.Columns.Add("FTaskID", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FSiteOrderID", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FChildIDs", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FIsSplit", System.Type.GetType("System.Boolean"));
-                    dt2.Columns.Add("FWebshopID", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FLogisticsNumber", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FLogisticsOrder", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FOrderID", System.Type.GetType("System.String"));
-                    dt2.Columns.Add("FID", System.Type.GetType("System.Int32"));
-                    dt2.Columns.Add("FIs_jzservice_order", System.Type.GetType("System.String")).DefaultValue = "";
-                    dt2.Columns.Add("FUpStatus", System.Type.GetType("System.Int32"));
-                    dt2.Columns.Add("FError", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FTaskID", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FSiteOrderID", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FChildIDs", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FIsSplit", System.Type.GetType("System.Boolean"));
+                    dtUpload.Columns.Add("FWebshopID", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FLogisticsNumber", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FLogisticsOrder", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FOrderID", System.Type.GetType("System.String"));
+                    dtUpload.Columns.Add("FID", System.Type.GetType("System.Int32"));
+                    dtUpload.Columns.Add("FIs_jzservice_order", System.Type.GetType("System.String")).DefaultValue = "";
+                    dtUpload.Columns.Add("FUpStatus", System.Type.GetType("System.Int32"));
+                    dtUpload.Columns.Add("FError", System.Type.GetType("System.String"));
 
                     //根据拆单情况插入数据
                     foreach (DataRow row in dtAll.Rows)
                     {
                         strSiteOrderID = Convert.ToString(row["FSiteOrderID"]);
-                        allDataRows = dt1.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
+                        allDataRows = dtSiteLogistics.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
 
                         //查找当前订单的物流单号的个数
                         string[] aryLOrders = Convert.ToString(allDataRows[0]["FLogisticsOrders"]).Substring(1).Split(',');
@@ -668,54 +668,54 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
 
                         if (numFromOrder > actualnum || aryLOrders.Length > 1)
                         {
-                            DataRow dr = dt2.NewRow();
-                            dr["FTaskID"] = sNewID;
-                            dr["FSiteOrderID"] = strSiteOrderID;
-                            dr["FChildIDs"] = Convert.ToString(row["FChildOrderID"]);
-                            dr["FIsSplit"] = true;
-                            dr["FWebshopID"] = Convert.ToString(row["FWebShopID"]);
+                            DataRow uploadRow = dtUpload.NewRow();
+                            uploadRow["FTaskID"] = sNewID;
+                            uploadRow["FSiteOrderID"] = strSiteOrderID;
+                            uploadRow["FChildIDs"] = Convert.ToString(row["FChildOrderID"]);
+                            uploadRow["FIsSplit"] = true;
+                            uploadRow["FWebshopID"] = Convert.ToString(row["FWebShopID"]);
                             allDataRows = dtLogistice.Select(String.Format(" FItemID = {0}", row["FLogisticsID"]));
-                            dr["FLogisticsNumber"] = allDataRows.Count() > 0 ? Convert.ToString(allDataRows[0]["FNumber"]) : "";
-                            dr["FLogisticsOrder"] = Convert.ToString(row["FLogisticsOrder"]);
-                            dr["FOrderID"] = Convert.ToString(row["FChildOrderID"]);
-                            dr["FID"] = Convert.ToInt32(row["FID"]);
-                            if ("".Equals(Convert.ToString(dr["FLogisticsNumber"])) || "".Equals(Convert.ToString(dr["FLogisticsOrder"])) && Convert.ToString(dr["FLogisticsNumber"]).ToUpper() != "WXWL")
+                            uploadRow["FLogisticsNumber"] = allDataRows.Count() > 0 ? Convert.ToString(allDataRows[0]["FNumber"]) : "";
+                            uploadRow["FLogisticsOrder"] = Convert.ToString(row["FLogisticsOrder"]);
+                            uploadRow["FOrderID"] = Convert.ToString(row["FChildOrderID"]);
+                            uploadRow["FID"] = Convert.ToInt32(row["FID"]);
+                            if ("".Equals(Convert.ToString(uploadRow["FLogisticsNumber"])) || "".Equals(Convert.ToString(uploadRow["FLogisticsOrder"])) && Convert.ToString(uploadRow["FLogisticsNumber"]).ToUpper() != "WXWL")
                             {
-                                dr["FUpStatus"] = 2;
+                                uploadRow["FUpStatus"] = 2;
                             }
                             else
                             {
-                                dr["FUpStatus"] = 0;
+                                uploadRow["FUpStatus"] = 0;
                             }
-                            dr["FError"] = Convert.ToInt32(dr["FUpStatus"]) == 0 ? "" : "物流公司，物流单号不可为空";
-                            dt2.Rows.Add(dr);
+                            uploadRow["FError"] = Convert.ToInt32(uploadRow["FUpStatus"]) == 0 ? "" : "物流公司，物流单号不可为空";
+                            dtUpload.Rows.Add(uploadRow);
                         }
                         else
                         {
-                            allDataRows = dt2.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
+                            allDataRows = dtUpload.Select(String.Format(" FSiteOrderID = '{0}'", EscapeFilterValue(strSiteOrderID)));
                             if (allDataRows.Count() == 0)
                             {
-                                DataRow node = dt2.NewRow();
-                                node["FTaskID"] = sNewID;
-                                node["FSiteOrderID"] = strSiteOrderID;
-                                node["FChildIDs"] = "";
-                                node["FIsSplit"] = false;
-                                node["FWebshopID"] = Convert.ToString(row["FWebShopID"]);
+                                DataRow uploadRow = dtUpload.NewRow();
+                                uploadRow["FTaskID"] = sNewID;
+                                uploadRow["FSiteOrderID"] = strSiteOrderID;
+                                uploadRow["FChildIDs"] = "";
+                                uploadRow["FIsSplit"] = false;
+                                uploadRow["FWebshopID"] = Convert.ToString(row["FWebShopID"]);
                                 allDataRows = dtLogistice.Select(String.Format(" FItemID = {0}", row["FLogisticsID"]));
-                                node["FLogisticsNumber"] = allDataRows.Count() > 0 ? Convert.ToString(allDataRows[0]["FNumber"]) : "";
-                                node["FLogisticsOrder"] = Convert.ToString(row["FLogisticsOrder"]);
-                                node["FOrderID"] = Convert.ToString(row["FChildOrderID"]);
-                                node["FID"] = Convert.ToInt32(row["FID"]);
-                                if ("".Equals(Convert.ToString(node["FLogisticsNumber"])) || "".Equals(Convert.ToString(node["FLogisticsOrder"])) && Convert.ToString(node["FLogisticsNumber"]).ToUpper() != "WXWL")
+                                uploadRow["FLogisticsNumber"] = allDataRows.Count() > 0 ? Convert.ToString(allDataRows[0]["FNumber"]) : "";
+                                uploadRow["FLogisticsOrder"] = Convert.ToString(row["FLogisticsOrder"]);
+                                uploadRow["FOrderID"] = Convert.ToString(row["FChildOrderID"]);
+                                uploadRow["FID"] = Convert.ToInt32(row["FID"]);
+                                if ("".Equals(Convert.ToString(uploadRow["FLogisticsNumber"])) || "".Equals(Convert.ToString(uploadRow["FLogisticsOrder"])) && Convert.ToString(uploadRow["FLogisticsNumber"]).ToUpper() != "WXWL")
                                 {
-                                    node["FUpStatus"] = 2;
+                                    uploadRow["FUpStatus"] = 2;
                                 }
                                 else
                                 {
-                                    node["FUpStatus"] = 0;
+                                    uploadRow["FUpStatus"] = 0;
                                 }
-                                node["FError"] = Convert.ToInt32(node["FUpStatus"]) == 0 ? "" : "物流公司，物流单号不可为空";
-                                dt2.Rows.Add(node);
+                                uploadRow["FError"] = Convert.ToInt32(uploadRow["FUpStatus"]) == 0 ? "" : "物流公司，物流单号不可为空";
+                                dtUpload.Rows.Add(uploadRow);
                             }
                         }
                     }
@@ -729,7 +729,7 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
                         strTempTable);
                     strSql.AppendLine("   AND s.FChildIDs=t.FChildIDs AND s.FIsSplit=t.FIsSplit AND s.FLogisticsOrder=t.FLogisticsOrder AND s.FLogisticsNumber=t.FLogisticsNumber )");
 
-                    SqlCopySave(dt2, copyPara_UploadWebOrderIndicator, strSql.ToString(), new Action<long>
+                    SqlCopySave(dtUpload, copyPara_UploadWebOrderIndicator, strSql.ToString(), new Action<long>
                         (rows =>
                         {
 
@@ -904,20 +904,20 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
                             }
                             dicExpressCount[sSiteOrderID].Add(Convert.ToString(drAll["FLogisticsOrder"]));
                         }
-                        DataTable dt2 = new DataTable("Table_Result");
+                        DataTable dtUpload = new DataTable("Table_Result");
 
-                        dt2.Columns.Add("FTaskID", Type.GetType("System.String"));
-                        dt2.Columns.Add("FSiteOrderID", Type.GetType("System.String"));
-                        dt2.Columns.Add("FChildIDs", Type.GetType("System.String"));
-                        dt2.Columns.Add("FIsSplit", Type.GetType("System.Boolean"));
-                        dt2.Columns.Add("FWebshopID", Type.GetType("System.String"));
-                        dt2.Columns.Add("FLogisticsNumber", Type.GetType("System.String"));
-                        dt2.Columns.Add("FLogisticsOrder", Type.GetType("System.String"));
-                        dt2.Columns.Add("FOrderID", Type.GetType("System.String"));
-                        dt2.Columns.Add("FID", Type.GetType("System.Int32"));
-                        dt2.Columns.Add("FIs_jzservice_order", Type.GetType("System.String"));
-                        dt2.Columns.Add("FUpStatus", Type.GetType("System.Int32"));
-                        dt2.Columns.Add("FError", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FTaskID", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FSiteOrderID", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FChildIDs", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FIsSplit", Type.GetType("System.Boolean"));
+                        dtUpload.Columns.Add("FWebshopID", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FLogisticsNumber", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FLogisticsOrder", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FOrderID", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FID", Type.GetType("System.Int32"));
+                        dtUpload.Columns.Add("FIs_jzservice_order", Type.GetType("System.String"));
+                        dtUpload.Columns.Add("FUpStatus", Type.GetType("System.Int32"));
+                        dtUpload.Columns.Add("FError", Type.GetType("System.String"));
 
                         List<UploadParam> lstParam = new List<UploadParam>();
                         foreach (DataRow drAll in dtAll.Rows)
@@ -1165,7 +1165,7 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
 
                         foreach (var lp in lstParam)
                         {
-                            dt2.Rows.Add(lp.FTaskID, lp.FSiteOrderID, string.Join(",", lp.FChildIDs), lp.FIsSplit, lp.FWebshopID, lp.FLogisticsNumber, lp.FLogisticsOrder, lp.FOrderID, lp.FID, lp.FIs_jzservice_order, lp.FUpStatus, lp.FError);
+                            dtUpload.Rows.Add(lp.FTaskID, lp.FSiteOrderID, string.Join(",", lp.FChildIDs), lp.FIsSplit, lp.FWebshopID, lp.FLogisticsNumber, lp.FLogisticsOrder, lp.FOrderID, lp.FID, lp.FIs_jzservice_order, lp.FUpStatus, lp.FError);
                         }
 
                         #endregion
@@ -1178,7 +1178,7 @@ where NOT EXISTS(SELECT 1 FROM IC_Web2ERPOrdersEntry with(nolock) WHERE FID = t2
                                                                 strTempTable);
                         strSql.AppendLine("   AND s.FChildIDs=t.FChildIDs AND s.FIsSplit=t.FIsSplit AND s.FLogisticsOrder=t.FLogisticsOrder AND s.FLogisticsNumber=t.FLogisticsNumber )");
 
-                        SqlCopySave(dt2, copyPara_UploadWebOrderIndicator, strSql.ToString(), new Action<long>
+                        SqlCopySave(dtUpload, copyPara_UploadWebOrderIndicator, strSql.ToString(), new Action<long>
                             (rows =>
                             {
 
