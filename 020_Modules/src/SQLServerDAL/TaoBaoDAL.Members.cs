@@ -73,12 +73,12 @@ namespace Kingdee.ECP.SQLServerDAL
                 SqlParameter[] paras =
                 {
                     new SqlParameter("@FCreateTime", SqlDbType.DateTime) { Value = DateTime.Now },
-                    new SqlParameter("@FWebshopID", (object)logInfo.WebshopID ?? string.Empty),
+                    new SqlParameter("@FWebshopID", logInfo.WebshopID ?? string.Empty),
                     new SqlParameter("@FLogDesc", desc),
-                    new SqlParameter("@FTaskId", (object)logInfo.TaskId ?? string.Empty),
+                    new SqlParameter("@FTaskId", logInfo.TaskId ?? string.Empty),
                     new SqlParameter("@FRecordType", SqlDbType.Int) { Value = logInfo.RecordType },
                     new SqlParameter("@FLogTypeCode", SqlDbType.Int) { Value = logInfo.TypeCode },
-                    new SqlParameter("@FWebOrderID", (object)logInfo.OrderID ?? string.Empty)
+                    new SqlParameter("@FWebOrderID", logInfo.OrderID ?? string.Empty)
                 };
                 MidData.ExecuteSql(@"INSERT INTO IC_SynchLog(FCreateTime,FWebshopID,FLogDesc,FTaskId,FRecordType,FLogTypeCode,FWebOrderID)
 VALUES(@FCreateTime,@FWebshopID,@FLogDesc,@FTaskId,@FRecordType,@FLogTypeCode,@FWebOrderID)", paras);
