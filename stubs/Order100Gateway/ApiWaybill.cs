@@ -1,6 +1,6 @@
 // Stand-in for the Order100 gateway: express trace, home installation, fresh food, CaiNiao and JD waybills, address
 // reachability, CRM shop info and points, refund sub-user check; written from the callers (016 KOLogistics/KOOrder/
-// KOCloundVIP/KORefund, 010 Jzservice and Missing/WayBill.cs, which send each order row as JSON).
+// KOCloundVIP/KORefund, 010 Jzservice and WayBill.cs, which send each order row as JSON).
 // Data: "logistics_traces" (steps by waybill number), "jz_partners" (home-install providers by city), "fresh_food" (cp codes,
 // logistics orders), "cainiao" (subscriptions of a shop's app_key per cp code, sorting by city, waybills issued),
 // "reachable" (areas a carrier reaches), "etms" (JD customer codes per app_key, delivery ids, areas), "crm" (shop info,
