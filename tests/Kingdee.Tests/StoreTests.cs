@@ -69,6 +69,38 @@ namespace Kingdee.Tests
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FID = 9501")));
         }
 
+        // 9002: buy two 9102 get one 9202, once (FGiftDouble 2), no addition count;
+        // 9006: buy one 9104 get gift group 1 (9204 and 9205, none of 9205 left) or else group 2 (9204), two 9204 in all
+        [DbFact]
+        public void OnceGiftsWithoutAdditionAndGiftGroupsWithinTheirLimitsAreAdded()
+        {
+            Sql(@"DELETE FROM IC_CDPSActivity WHERE FActivityID IN (9002, 9006); DELETE FROM IC_CDPSPromotion WHERE FPromotionID IN (9002, 9006);
+                  DELETE FROM IC_CDPSBuyItem WHERE FPromotionID IN (9002, 9006); DELETE FROM IC_CDPSGiftItem WHERE FPromotionID IN (9002, 9006);
+                  DELETE FROM t_ICItem WHERE FItemID IN (9102, 9104, 9202, 9204, 9205);
+                  DELETE FROM IC_Web2ERPOrders WHERE FID IN (9502, 9506, 9507, 9508); DELETE FROM IC_Web2ERPOrdersEntry WHERE FID IN (9502, 9506, 9507, 9508);
+                  INSERT INTO t_ICItem (FItemID, FNumber, FName, FModel, FSalePrice, FBarcode, FErpClsID) VALUES (9102, 'T9102', N'牙膏', '', 10, '69102', 1),
+                      (9104, 'T9104', N'洗衣液', '', 30, '69104', 1), (9202, 'T9202', N'牙刷', '', 5, '69202', 1), (9204, 'T9204', N'衣架', '', 5, '69204', 1), (9205, 'T9205', N'晾衣夹', '', 5, '69205', 1);
+                  INSERT INTO IC_CDPSActivity (FActivityID, FActivityType, FActivityName, FStartTime, FEndTime, FWebShopInActivity, FStoreInActivity, FVIPLevels)
+                  VALUES (9002, 11, N'买二送一', '2026-01-01', '2026-12-31 23:59:59', 'tshop', '', ''), (9006, 11, N'买送限量', '2026-01-01', '2026-12-31 23:59:59', 'tshop', '', '');
+                  INSERT INTO IC_CDPSPromotion (FPromotionID, FActivityID, FAmount, FDescription, FGiftTypeID, FGiftModeID, FGiftDouble, FBuyTypeCount, FGiftAdditionCount)
+                  VALUES (9002, 9002, 0, '', 1, 7, 2, 2, 0), (9006, 9006, 0, '', 1, 7, 1, 1, 0);
+                  INSERT INTO IC_CDPSBuyItem (FPromotionID, FItemID, FQty) VALUES (9002, 9102, 1), (9006, 9104, 1);
+                  INSERT INTO IC_CDPSGiftItem (FPromotionID, FItemID, FQty, FUnitID, FSum, FIndex) VALUES (9002, 9202, 1, 1, NULL, NULL),
+                      (9006, 9204, 1, 1, 2, 1), (9006, 9205, 1, 1, 0, 1), (9006, 9204, 1, 1, 2, 2);
+                  INSERT INTO IC_Web2ERPOrders (FID, FOrderID, FSiteOrderID, FWebshopID, FWebShopType, FSitePayDate, FAmount, FDiscountFee, FBillDiscountFee, FCheckStatus, FOrderStatus)
+                  VALUES (9502, 'WO9002', 'T9002', 'tshop', 1, '2026-06-15 10:00:00', 30, 0, 0, 1, 2), (9506, 'WO9006', 'T9006', 'tshop', 1, '2026-06-15 10:00:00', 30, 0, 0, 1, 2),
+                      (9507, 'WO9007', 'T9007', 'tshop', 1, '2026-06-15 10:00:00', 30, 0, 0, 1, 2), (9508, 'WO9008', 'T9008', 'tshop', 1, '2026-06-15 10:00:00', 30, 0, 0, 1, 2);
+                  INSERT INTO IC_Web2ERPOrdersEntry (FID, FIndex, FOrderID, FSiteOrderID, FItemID, FQuantity, FPrice, FDiscountFee, FPromotionID, FPackagedGoods)
+                  VALUES (9502, 1, 'WO9002', 'T9002', 9102, 3, 10, 0, 0, 0), (9506, 1, 'WO9006', 'T9006', 9104, 1, 30, 0, 0, 0),
+                      (9507, 1, 'WO9007', 'T9007', 9104, 1, 30, 0, 0, 0), (9508, 1, 'WO9008', 'T9008', 9104, 1, 30, 0, 0, 0);");
+
+            Assert.Equal("WO9002", new AddGiftForWebShop(Props).AddGift("9502"));
+            Assert.Equal(1m, Convert.ToDecimal(Scalar("SELECT FQuantity FROM IC_Web2ERPOrdersEntry WHERE FID = 9502 AND FPromotionID = 9002 AND FItemID = 9202")));
+
+            Assert.Equal("WO9006,WO9007", new AddGiftForWebShop(Props).AddGift("9506,9507,9508"));
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM IC_Web2ERPOrdersEntry WHERE FPromotionID = 9006 AND FItemID = 9204")));
+        }
+
         [DbFact]
         public void TheStoreBasketGetsTheGiftsOfTheActivitiesOfItsStoreOnly()
         {

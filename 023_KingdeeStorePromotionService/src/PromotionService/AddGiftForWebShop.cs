@@ -571,7 +571,7 @@ namespace Kingdee.Store.PromotionService
                     }
                 }
                 //还剩余的数量，将多余的体现在头表或者BOM表
-                decimal remain = buyTotalQty - (decimal)((int)(buyTotalQty - (decimal)pro.FBuyTypeCount) / pro.FGiftAdditionCount * pro.FGiftAdditionCount) - (decimal)pro.FBuyTypeCount;
+                decimal remain = buyTotalQty - (pro.FGiftAdditionCount > 0 ? (decimal)((int)(buyTotalQty - (decimal)pro.FBuyTypeCount) / pro.FGiftAdditionCount * pro.FGiftAdditionCount) : 0) - (decimal)pro.FBuyTypeCount;
                 for (int i = 0; i < items.Count; i++)
                 {
 
@@ -1161,27 +1161,33 @@ namespace Kingdee.Store.PromotionService
         /// </summary>
         private List<GiftItem> GetGift(int intimes, Promotion maxPro, int fid, decimal buyCount)
         {
+            List<KeyValuePair<string, decimal>> lstTaken = new List<KeyValuePair<string, decimal>>();//本组已扣减的赠品限量
             System.Func<int, decimal, bool> TryControlGiftSum = (iItemID, iQty) =>
             {
                 bool bResult = true;
                 decimal? qty = 0;
                 string key = string.Format("{0}|{1}", maxPro.FPromotionID, iItemID);
-                var isexist = this._cacheEntities.TryGetGiftSum(key, out qty);
-                if (isexist)
+                //分批并行添加时，检查与扣减限量须一并完成
+                lock (this._objLock)
                 {
-                    if (iQty <= qty && qty != null)
+                    var isexist = this._cacheEntities.TryGetGiftSum(key, out qty);
+                    if (isexist)
                     {
-                        this._cacheEntities.UpdateGiftSum(key, iQty);
-                        bResult = true;
+                        if (iQty <= qty && qty != null)
+                        {
+                            this._cacheEntities.UpdateGiftSum(key, iQty);
+                            lstTaken.Add(new KeyValuePair<string, decimal>(key, iQty));
+                            bResult = true;
+                        }
+                        else
+                        {
+                            bResult = false;
+                        }
                     }
                     else
                     {
-                        bResult = false;
+                        bResult = true;
                     }
-                }
-                else
-                {
-                    bResult = true;
                 }
                 return bResult;
             };
@@ -1199,9 +1205,18 @@ namespace Kingdee.Store.PromotionService
                 for (int i = min; i <= max; i++)
                 {
                     tmpgifts = lstgifts.FindAll(a => a.FIndex == i);
+                    lstTaken.Clear();
                     if (this.TryControlPackageGoods(fid, tmpgifts, lstorder, TryControlGiftSum, otimes, maxPro, true, out gifts, buyCount))
                     {
                         break;
+                    }
+                    //此组赠品不全满足、改用下一组时，退回此组已扣减的限量
+                    if (i < max)
+                    {
+                        lock (this._objLock)
+                        {
+                            lstTaken.ForEach(t => this._cacheEntities.UpdateGiftSum(t.Key, -t.Value));
+                        }
                     }
                 }
                 lstgifts = gifts;
