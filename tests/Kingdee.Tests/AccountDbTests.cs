@@ -43,6 +43,15 @@ namespace Kingdee.Tests
             DataTable receiver = MidData.ExecuteDt("SELECT r.FProvince, r.FCity, r.FDistrict FROM IC_WebShopClient c JOIN IC_WebShopRecevier r ON r.FID = c.FID WHERE c.FNick = 'buyer3001'");
             Assert.Equal(new[] { 1, 2, 3 }, Array.ConvertAll(receiver.Rows[0].ItemArray, Convert.ToInt32));
             Assert.Single(receiver.Rows);
+
+            // a district name that another city has too (杭州 西湖区, FID 3) is the one of the receiver's city
+            MidData.ExecuteSql(@"INSERT INTO IC_Area (FID, FName, FName_CHT, FParentID, FType, FZipCode) VALUES (360000, '江西省', '江西省', 0, 2, ''),
+                (360100, '南昌市', '南昌市', 360000, 3, '330000'), (360103, '西湖区', '西湖區', 360100, 4, '330006')");
+            DataBuffer.ReSetAreaData();
+            Trade nanchang = NewTrade("3003", "WAIT_SELLER_SEND_GOODS");
+            nanchang.ReceiverState = "江西省"; nanchang.ReceiverCity = "南昌市";
+            TaoBaoDAL.UpdateTradeAndOrdersToERP(new TaskInfo("t-save"), shop, new List<Trade> { nanchang }, ref converted, 50);
+            Assert.Equal(360103, Convert.ToInt32(MidData.ExecuteScalar("SELECT r.FDistrict FROM IC_WebShopClient c JOIN IC_WebShopRecevier r ON r.FID = c.FID WHERE c.FNick = 'buyer3003'")));
         }
 
         [Fact]

@@ -360,7 +360,7 @@ END
                 //最后找出区域的ID
                 else if (dr["FType"].ToString() == "4")
                 {
-                    if (dr["FName"].ToString() == client.District || dr["FName_CHT"].ToString() == client.District)
+                    if ((dr["FName"].ToString() == client.District || dr["FName_CHT"].ToString() == client.District) && dr["FParentID"].ToString() == client.CityID.ToString())
                     {
                         client.DistrictID = Convert.ToInt32(dr["FID"]);
                     }
