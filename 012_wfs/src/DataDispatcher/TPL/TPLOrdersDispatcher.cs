@@ -753,7 +753,7 @@ namespace Kingdee.ECP.DataDispatcher.TPL
                                                 foreach (TPLSailOrderContainerItem model in detail.ContainerList)
                                                 {
                                                     var dr1 = fitemTable.Select("FBarcode='" + model.Item + "'");
-                                                    model.Item = dr1[0]["FItemID"].ToString();
+                                                    model.Item = dr1.Length > 0 ? dr1[0]["FItemID"].ToString() : string.Empty;//条码找不到物料时不按物料更新明细
                                                 }
                                             }
                                             //保存发货单
