@@ -80,6 +80,7 @@ namespace Kingdee.ECP.SQLServerDAL
             }
             if (dicSqlLists.Count>0)
             {
+                MidData.ExecuteSql(dicSqlLists);
                 dicSqlLists.Clear();
             }
         }
