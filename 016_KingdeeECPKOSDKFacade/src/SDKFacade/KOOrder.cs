@@ -85,12 +85,12 @@ namespace Kingdee.ECP.KOSDKFacade
             try
             {
                 AutoRetryClient client = _kokernel.GetInstance();
-                //加上自动重试功能 为了解决网络连接异常
-                KOUnits.LogOnAutoRetry<TradesSoldGetResponse>(client, _webshop.WebShopInfo, req, task);
 
 
 
                 req = new TradesSoldGetRequest();
+                //加上自动重试功能 为了解决网络连接异常
+                KOUnits.LogOnAutoRetry<TradesSoldGetResponse>(client, _webshop.WebShopInfo, req, task);
                 req.DateType = dataType;
                 LogProxy.Logger().FunctionBegin(task, shopinfo, FunName + " - " + req.GetApiName(), LogType.BaseType);
                 TradesSoldGetPageRequest(ref req, pageSize, pageNo);
