@@ -65,10 +65,12 @@ namespace Kingdee.StockTactics
                     FSkuName = this.FSkuName,
                     FSPID = this.FSPID,
                     FSPName = this.FSPName,
+                    FSPNumber = this.FSPNumber,
                     FStockID = this.FStockID,
                     FStockName = this.FStockName,
                     FTitle = this.FTitle,
                     SPID = this.SPID,
+                    FMainStock = this.FMainStock,
                 };
             return go;
         }
