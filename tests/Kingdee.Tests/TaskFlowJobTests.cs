@@ -121,6 +121,14 @@ DELETE FROM IC_Web2ERPOrders WHERE FSiteOrderID IN ('1001','1002')");
         }
 
         [Fact]
+        public void RefundDownloadTaskSavesTheShopsRefunds()
+        {
+            MidData.ExecuteSql("DELETE FROM IC_Refunds WHERE frefund_id = '5001'");
+            RunTaskOnGateway("task-115", "2024-05-01 00:00:00,2024-05-07 00:00:00", 115, data =>
+                Assert.Equal("1002", Convert.ToString(MidData.ExecuteScalar("SELECT ftid FROM IC_Refunds WHERE frefund_id = '5001'"))));
+        }
+
+        [Fact]
         public void TransferOrderStatusTaskUpdatesTheShipment()
         {
             // 任务参数：状态列表,调拨单号列表

@@ -122,6 +122,7 @@ namespace Kingdee.ECP.Bussiness
                     case StartSyncDataMode.UpdateShipment:
                         UpdateShipmentStatus.UpdateShipment(task, shopInfo);
                         break;
+                    case StartSyncDataMode.DownRefund://下载退款信息
                     case StartSyncDataMode.RefreshRefund:
                         TradeBLL.TradeRefundHelper refundHelper=new TradeBLL.TradeRefundHelper();
                         refundHelper.DownRefunds(task, shopInfo);
