@@ -24,11 +24,14 @@ namespace Kingdee.ECP.KException
         }
 
         public DetailLogException(KLogInfo log)
+            : base(log.Desc)
         {
+            //尚未抛出，位置和堆栈取自构造处
+            System.Diagnostics.StackTrace trace = new System.Diagnostics.StackTrace(1);
             StringBuilder sb = new StringBuilder();
             sb.Append("原因 ：").Append(this.Message).AppendLine();
-            sb.Append("位置 ：").Append(this.TargetSite != null ? this.TargetSite.Name : string.Empty).AppendLine();
-            sb.Append("堆栈 ：").Append(this.StackTrace).AppendLine();
+            sb.Append("位置 ：").Append(trace.FrameCount > 0 ? trace.GetFrame(0).GetMethod().Name : string.Empty).AppendLine();
+            sb.Append("堆栈 ：").Append(trace.ToString()).AppendLine();
 
             log.Desc = sb.ToString();
             log.CreateTime = DateTime.Now;
